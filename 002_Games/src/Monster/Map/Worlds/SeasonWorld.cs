@@ -1,0 +1,44 @@
+using System.Collections;
+using UnityEngine;
+
+namespace Monster.Map.Worlds
+{
+    public class SeasonWorld : AbstractWorld
+    {
+        [SerializeField] private GameObject[] seaBackground = null;
+
+        [SerializeField] private GameObject lockedBossIcon = null;
+        [SerializeField] private GameObject unlockedBossIcon = null;
+
+        /// <summary>
+        /// Switches the boss icon to match the cleared state; the two objects are never both
+        /// active.
+        /// </summary>
+        public override void SetMissionsCleared(bool cleared)
+        {
+            lockedBossIcon.SetActive(!cleared);
+            unlockedBossIcon.SetActive(cleared);
+        }
+
+        private void Start()
+        {
+            StartCoroutine(AnimateSea());
+        }
+
+        /// <summary>
+        /// Alternates two sea frames every 0.5 s; the array needs at least two entries.
+        /// </summary>
+        private IEnumerator AnimateSea()
+        {
+            while (true)
+            {
+                seaBackground[0].SetActive(true);
+                seaBackground[1].SetActive(false);
+                yield return new WaitForSeconds(0.5f);
+                seaBackground[1].SetActive(true);
+                seaBackground[0].SetActive(false);
+                yield return new WaitForSeconds(0.5f);
+            }
+        }
+    }
+}

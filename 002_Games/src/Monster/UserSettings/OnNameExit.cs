@@ -1,0 +1,7 @@
+namespace Monster.UserSettings
+{
+	/// <summary>
+	/// Takes no arguments, unlike OnNameFinished.
+	/// </summary>
+	public delegate void OnNameExit();
+}

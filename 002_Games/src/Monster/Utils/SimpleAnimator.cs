@@ -1,0 +1,43 @@
+using System.Collections;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Monster.Utils
+{
+    public class SimpleAnimator : MonoBehaviour
+    {
+        [SerializeField]
+        private Image image;
+
+        [SerializeField]
+        private Sprite[] sprites;
+
+        [SerializeField]
+        private float time;
+
+        void OnEnable()
+        {
+            StartCoroutine(Animate());
+        }
+
+        /// <summary>
+        /// Loops through the frames while the object is active, waiting time seconds per frame.
+        /// With no sprites and an active object the loop never yields.
+        /// </summary>
+        private IEnumerator Animate()
+        {
+            while(gameObject.activeSelf)
+            {
+                for (int num = 0; num < sprites.Length; num++)
+                {
+                    image.sprite = sprites[num];
+                    yield return new WaitForSeconds(time);
+                    if(!gameObject.activeSelf)
+                    {
+                        yield break;
+                    }
+                }
+            }
+        }
+    }
+}
