@@ -1,0 +1,443 @@
+// Stand-in for DOTween (outside plug-in, DG.Tweening): tweens and sequences that a hidden "[DOTween]" runner advances each frame.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace DG.Tweening
+{
+	public delegate void TweenCallback();
+	public delegate void TweenCallback<in T>(T value);
+	public delegate T DOGetter<out T>();
+	public delegate void DOSetter<in T>(T pNewValue);
+
+	// After Unset and Linear, grouped by three (In, Out, InOut) so that the family and mode follow from the value.
+	public enum Ease
+	{
+		Unset, Linear,
+		InSine, OutSine, InOutSine,
+		InQuad, OutQuad, InOutQuad,
+		InCubic, OutCubic, InOutCubic,
+		InQuart, OutQuart, InOutQuart,
+		InQuint, OutQuint, InOutQuint,
+		InExpo, OutExpo, InOutExpo,
+		InCirc, OutCirc, InOutCirc,
+		InElastic, OutElastic, InOutElastic,
+		InBack, OutBack, InOutBack,
+		InBounce, OutBounce, InOutBounce
+	}
+
+	public enum LoopType { Restart, Yoyo, Incremental }
+	public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+	public enum PathType { Linear, CatmullRom }
+
+	/// <summary>
+	/// A tween or a sequence: a timeline of duration × loops that Goto moves along, firing the
+	/// callbacks once each.
+	/// </summary>
+	public abstract class Tween
+	{
+		internal float duration, delay, delayLeft, position, startTime;
+		internal int loops = 1, completedLoops;
+		internal LoopType loopType;
+		internal Ease ease = Ease.OutQuad;
+		internal bool active = true, playing = true, started, complete, autoKill = true, relative, unscaled;
+		internal object target, id;
+		internal Sequence parent;
+		internal TweenCallback onStart, onUpdate, onComplete, onStepComplete, onKill;
+
+		internal Tween() { DOTween.Add(this); }
+
+		internal float Full { get { return loops < 0 ? float.PositiveInfinity : duration * loops; } }
+		internal bool TargetGone { get { return target is UnityEngine.Object && (UnityEngine.Object)target == null; } }
+		internal virtual void Startup() { }
+		internal abstract void Render(float t, int loop);
+		internal virtual void Rewind() { position = 0; completedLoops = 0; complete = false; }
+		internal virtual void NextLoop() { }
+		internal virtual void Killed() { }
+
+		internal void Goto(float pos)
+		{
+			if (complete)
+				return;
+			position = Math.Min(pos, Full);
+			if (!started)
+			{
+				started = true;
+				Startup();
+				if (onStart != null) onStart();
+			}
+			while (duration <= 0 || position >= (completedLoops + 1) * duration)
+			{
+				Render(duration, completedLoops);
+				completedLoops++;
+				if (onStepComplete != null) onStepComplete();
+				if (duration <= 0 || (loops >= 0 && completedLoops >= loops))
+				{
+					complete = true;
+					if (onUpdate != null) onUpdate();
+					if (onComplete != null) onComplete();
+					if (autoKill && parent == null) Kill();
+					return;
+				}
+				NextLoop();
+			}
+			Render(position - completedLoops * duration, completedLoops);
+			if (onUpdate != null) onUpdate();
+		}
+
+		public void Kill(bool complete = false)
+		{
+			if (!active)
+				return;
+			if (complete && loops >= 0)
+			{
+				Goto(Full);
+				if (!active)
+					return;
+			}
+			active = false;
+			Killed();
+			if (onKill != null) onKill();
+		}
+
+		public void Complete()
+		{
+			if (active && loops >= 0)
+				Goto(Full);
+		}
+
+		public void Restart()
+		{
+			Rewind();
+			delayLeft = delay;
+			playing = true;
+			if (started)
+				Render(0, 0);
+		}
+
+		public bool IsActive() { return active; }
+		public bool IsPlaying() { return active && playing && !complete; }
+		public CustomYieldInstruction WaitForCompletion() { return new WaitForTween(this); }
+
+		sealed class WaitForTween : CustomYieldInstruction
+		{
+			readonly Tween tween;
+			public WaitForTween(Tween t) { tween = t; }
+			public override bool keepWaiting { get { return tween.active && !tween.complete; } }
+		}
+	}
+
+	/// <summary>One value going from its value at the start to the end value.</summary>
+	public class Tweener : Tween
+	{
+		internal Action startup;
+		internal Action<float> apply;
+
+		internal Tweener() { }
+
+		internal override void Startup() { if (startup != null) startup(); }
+
+		internal override void Render(float t, int loop)
+		{
+			float f = duration > 0 ? t / duration : 1;
+			if (loopType == LoopType.Yoyo && loop % 2 == 1)
+				f = 1 - f;
+			apply(DOTween.EaseValue(ease, f));
+		}
+	}
+
+	public sealed class Sequence : Tween
+	{
+		readonly List<Tween> items = new List<Tween>();
+		float lastStart;
+
+		internal Sequence() { }
+
+		public Sequence Append(Tween t) { return Insert(duration, t); }
+		public Sequence Join(Tween t) { return Insert(lastStart, t); }
+		public Sequence AppendInterval(float interval) { duration += interval; return this; }
+		public Sequence AppendCallback(TweenCallback callback) { return InsertCallback(duration, callback); }
+		public Sequence InsertCallback(float atPosition, TweenCallback callback) { return Insert(atPosition, new Callback { onComplete = callback }); }
+
+		public Sequence Insert(float atPosition, Tween t)
+		{
+			t.parent = this;
+			t.startTime = atPosition + t.delay;
+			lastStart = atPosition;
+			items.Add(t);
+			duration = Math.Max(duration, t.startTime + t.Full);
+			return this;
+		}
+
+		internal override void Render(float t, int loop)
+		{
+			if (loopType == LoopType.Yoyo && loop % 2 == 1)
+				t = duration - t;
+			foreach (Tween item in items)
+			{
+				if (!item.active || item.complete || t < item.startTime)
+					continue;
+				if (item.TargetGone)
+					item.active = false;
+				else
+					item.Goto(Math.Min(t - item.startTime, item.Full));
+			}
+		}
+
+		internal override void Rewind() { base.Rewind(); NextLoop(); }
+		internal override void NextLoop() { foreach (Tween item in items) item.Rewind(); }
+		internal override void Killed() { foreach (Tween item in items) item.active = false; }
+
+		sealed class Callback : Tween
+		{
+			internal override void Render(float t, int loop) { }
+		}
+	}
+
+	public static class DOTween
+	{
+		static readonly List<Tween> tweens = new List<Tween>();
+		static Runner runner;
+
+		public static Sequence Sequence() { return new Sequence(); }
+		public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration) { return Make(null, getter, setter, endValue, duration, Mathf.LerpUnclamped, (a, b) => a + b); }
+		public static Tweener To(DOGetter<Vector2> getter, DOSetter<Vector2> setter, Vector2 endValue, float duration) { return Make(null, getter, setter, endValue, duration, Vector2.LerpUnclamped, (a, b) => a + b); }
+		public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration) { return Make(null, getter, setter, endValue, duration, Vector3.LerpUnclamped, (a, b) => a + b); }
+		public static Tweener To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration) { return Make(null, getter, setter, endValue, duration, LerpColor, (a, b) => a + b); }
+
+		/// <summary>Kills the running tweens whose target or id is targetOrId; returns how many.</summary>
+		public static int Kill(object targetOrId, bool complete = false)
+		{
+			int n = 0;
+			foreach (Tween t in tweens.ToArray())
+				if (t.active && t.parent == null && (Equals(t.target, targetOrId) || Equals(t.id, targetOrId)))
+				{
+					t.Kill(complete);
+					n++;
+				}
+			return n;
+		}
+
+		public static int KillAll(bool complete = false)
+		{
+			int n = 0;
+			foreach (Tween t in tweens.ToArray())
+				if (t.active && t.parent == null)
+				{
+					t.Kill(complete);
+					n++;
+				}
+			return n;
+		}
+
+		/// <summary>
+		/// A new tween starts the runner when there is none; a runner found destroyed means a new
+		/// engine run, so the tweens of the old one are dropped.
+		/// </summary>
+		internal static void Add(Tween t)
+		{
+			if (runner == null)
+			{
+				foreach (Tween old in tweens)
+					old.active = false;
+				tweens.Clear();
+				GameObject go = new GameObject("[DOTween]");
+				UnityEngine.Object.DontDestroyOnLoad(go);
+				runner = go.AddComponent<Runner>();
+			}
+			tweens.Add(t);
+		}
+
+		/// <summary>Advances the playing top-level tweens; those whose target is destroyed are killed silently.</summary>
+		internal static void Tick()
+		{
+			foreach (Tween t in tweens.ToArray())
+			{
+				if (!t.active || t.parent != null)
+					continue;
+				if (t.TargetGone)
+				{
+					t.active = false;
+					continue;
+				}
+				if (!t.playing || t.complete)
+					continue;
+				float dt = t.unscaled ? Time.unscaledDeltaTime : Time.deltaTime;
+				if (t.delayLeft > 0)
+				{
+					t.delayLeft -= dt;
+					if (t.delayLeft > 0)
+						continue;
+					dt = -t.delayLeft;
+					t.delayLeft = 0;
+				}
+				t.Goto(t.position + dt);
+			}
+			tweens.RemoveAll(t => !t.active || t.parent != null);
+		}
+
+		internal static Tweener Make<T>(object target, DOGetter<T> getter, DOSetter<T> setter, T endValue, float duration, Func<T, T, float, T> lerp, Func<T, T, T> add)
+		{
+			Tweener tw = new Tweener { target = target, duration = duration };
+			T from = default(T), to = endValue;
+			tw.startup = () =>
+			{
+				from = getter();
+				to = tw.relative ? add(from, endValue) : endValue;
+			};
+			tw.apply = f => setter(lerp(from, to, f));
+			return tw;
+		}
+
+		internal static Color LerpColor(Color a, Color b, float f)
+		{
+			return new Color(a.r + (b.r - a.r) * f, a.g + (b.g - a.g) * f, a.b + (b.b - a.b) * f, a.a + (b.a - a.a) * f);
+		}
+
+		/// <summary>Progress 0..1 to eased progress 0..1.</summary>
+		internal static float EaseValue(Ease e, float t)
+		{
+			if (e == Ease.Unset)
+				e = Ease.OutQuad;
+			if (e == Ease.Linear)
+				return t;
+			int family = ((int)e - 2) / 3, mode = ((int)e - 2) % 3;
+			if (mode == 0)
+				return EaseIn(family, t);
+			if (mode == 1)
+				return 1 - EaseIn(family, 1 - t);
+			return t < 0.5f ? EaseIn(family, 2 * t) / 2 : 1 - EaseIn(family, 2 - 2 * t) / 2;
+		}
+
+		static float EaseIn(int family, float t)
+		{
+			switch (family)
+			{
+			case 0: return 1 - Mathf.Cos(t * Mathf.PI / 2);
+			case 1: return t * t;
+			case 2: return t * t * t;
+			case 3: return t * t * t * t;
+			case 4: return t * t * t * t * t;
+			case 5: return t <= 0 ? 0 : Mathf.Pow(2, 10 * (t - 1));
+			case 6: return 1 - Mathf.Sqrt(Mathf.Max(0, 1 - t * t));
+			case 7: return t <= 0 || t >= 1 ? t : -Mathf.Pow(2, 10 * (t - 1)) * Mathf.Sin((t - 1.075f) * 2 * Mathf.PI / 0.3f);
+			case 8: return t * t * (2.70158f * t - 1.70158f);
+			default: return 1 - BounceOut(1 - t);
+			}
+		}
+
+		static float BounceOut(float t)
+		{
+			const float k = 7.5625f;
+			if (t < 1 / 2.75f)
+				return k * t * t;
+			if (t < 2 / 2.75f)
+				return k * (t -= 1.5f / 2.75f) * t + 0.75f;
+			if (t < 2.5f / 2.75f)
+				return k * (t -= 2.25f / 2.75f) * t + 0.9375f;
+			return k * (t -= 2.625f / 2.75f) * t + 0.984375f;
+		}
+
+		sealed class Runner : MonoBehaviour
+		{
+			void Update() { Tick(); }
+		}
+	}
+
+	/// <summary>Chain settings; each returns the tween it was given.</summary>
+	public static class TweenSettingsExtensions
+	{
+		public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
+		public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = t.delayLeft = delay; return t; }
+		public static T SetLoops<T>(this T t, int loops) where T : Tween { t.loops = loops == 0 ? 1 : loops; return t; }
+		public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween { t.loopType = loopType; return t.SetLoops(loops); }
+		public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween { t.relative = isRelative; return t; }
+		public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween { t.autoKill = autoKillOnCompletion; return t; }
+		public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { t.unscaled = isIndependentUpdate; return t; }
+		public static T SetId<T>(this T t, object id) where T : Tween { t.id = id; return t; }
+		public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { t.onStart = action; return t; }
+		public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }
+		public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
+		public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween { t.onStepComplete = action; return t; }
+		public static T OnKill<T>(this T t, TweenCallback action) where T : Tween { t.onKill = action; return t; }
+		public static T Play<T>(this T t) where T : Tween { t.playing = true; return t; }
+		public static T Pause<T>(this T t) where T : Tween { t.playing = false; return t; }
+	}
+
+	/// <summary>The DO… shortcuts on Unity components that the game calls.</summary>
+	public static class ShortcutExtensions
+	{
+		public static Tweener DOMove(this Transform t, Vector3 endValue, float duration, bool snapping = false) { return V3(t, () => t.position, v => t.position = v, endValue, duration, snapping); }
+		public static Tweener DOMoveX(this Transform t, float endValue, float duration, bool snapping = false) { return F(t, () => t.position.x, x => { Vector3 p = t.position; p.x = x; t.position = p; }, endValue, duration, snapping); }
+		public static Tweener DOLocalMoveX(this Transform t, float endValue, float duration, bool snapping = false) { return F(t, () => t.localPosition.x, x => { Vector3 p = t.localPosition; p.x = x; t.localPosition = p; }, endValue, duration, snapping); }
+		public static Tweener DOLocalMoveY(this Transform t, float endValue, float duration, bool snapping = false) { return F(t, () => t.localPosition.y, y => { Vector3 p = t.localPosition; p.y = y; t.localPosition = p; }, endValue, duration, snapping); }
+		public static Tweener DOScale(this Transform t, Vector3 endValue, float duration) { return V3(t, () => t.localScale, v => t.localScale = v, endValue, duration, false); }
+		public static Tweener DORotate(this Transform t, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast) { return Rotate(t, false, endValue, duration, mode); }
+		public static Tweener DOLocalRotate(this Transform t, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast) { return Rotate(t, true, endValue, duration, mode); }
+		public static Tweener DOAnchorPos(this RectTransform t, Vector2 endValue, float duration, bool snapping = false) { return DOTween.Make(t, () => t.anchoredPosition, v => t.anchoredPosition = snapping ? new Vector2(Mathf.Round(v.x), Mathf.Round(v.y)) : v, endValue, duration, Vector2.LerpUnclamped, (a, b) => a + b); }
+		public static Tweener DOAnchorPosX(this RectTransform t, float endValue, float duration, bool snapping = false) { return F(t, () => t.anchoredPosition.x, x => { Vector2 p = t.anchoredPosition; p.x = x; t.anchoredPosition = p; }, endValue, duration, snapping); }
+		public static Tweener DOColor(this Graphic g, Color endValue, float duration) { return DOTween.Make(g, () => g.color, c => g.color = c, endValue, duration, DOTween.LerpColor, (a, b) => a + b); }
+		public static Tweener DOFade(this Graphic g, float endValue, float duration) { return F(g, () => g.color.a, a => { Color c = g.color; c.a = a; g.color = c; }, endValue, duration, false); }
+		public static Tweener DOFade(this CanvasGroup g, float endValue, float duration) { return F(g, () => g.alpha, a => g.alpha = a, endValue, duration, false); }
+		public static Tweener DOFillAmount(this Image image, float endValue, float duration) { return F(image, () => image.fillAmount, v => image.fillAmount = v, endValue, duration, false); }
+
+		/// <summary>
+		/// Not one of DOTween's own shortcuts (the game calls it with DG.Tweening in scope): counts
+		/// from one number to another, showing each value through format.
+		/// </summary>
+		public static Tweener DOTextFloat(this Text text, float from, float to, float duration, Func<float, string> format)
+		{
+			return F(text, () => from, v => text.text = format(v), to, duration, false);
+		}
+
+		/// <summary>Shakes away along punch and back, vibrato times, ending where it began.</summary>
+		public static Tweener DOPunchPosition(this Transform t, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1, bool snapping = false)
+		{
+			Tweener tw = new Tweener { target = t, duration = duration };
+			Vector3 start = default(Vector3);
+			tw.startup = () => start = t.localPosition;
+			tw.apply = f =>
+			{
+				float s = f <= 0 || f >= 1 ? 0 : Mathf.Sin(f * Mathf.PI * Math.Max(1, vibrato)) * (1 - f);
+				Vector3 p = start + punch * (s < 0 ? s * elasticity : s);
+				t.localPosition = snapping ? new Vector3(Mathf.Round(p.x), Mathf.Round(p.y), Mathf.Round(p.z)) : p;
+			};
+			return tw;
+		}
+
+		static Tweener F(object target, DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration, bool snapping)
+		{
+			return DOTween.Make(target, getter, v => setter(snapping ? Mathf.Round(v) : v), endValue, duration, Mathf.LerpUnclamped, (a, b) => a + b);
+		}
+
+		static Tweener V3(object target, DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration, bool snapping)
+		{
+			return DOTween.Make(target, getter, v => setter(snapping ? new Vector3(Mathf.Round(v.x), Mathf.Round(v.y), Mathf.Round(v.z)) : v), endValue, duration, Vector3.LerpUnclamped, (a, b) => a + b);
+		}
+
+		/// <summary>Fast takes the short way; FastBeyond360 turns through every degree (720 = two turns).</summary>
+		static Tweener Rotate(Transform t, bool local, Vector3 endValue, float duration, RotateMode mode)
+		{
+			Tweener tw = new Tweener { target = t, duration = duration };
+			Quaternion q0 = Quaternion.identity, q1 = Quaternion.identity;
+			Vector3 e0 = Vector3.zero, e1 = endValue;
+			tw.startup = () =>
+			{
+				q0 = local ? t.localRotation : t.rotation;
+				e0 = q0.eulerAngles;
+				e1 = tw.relative ? e0 + endValue : endValue;
+				q1 = Quaternion.Euler(e1);
+			};
+			tw.apply = f =>
+			{
+				Quaternion q = mode == RotateMode.Fast ? Quaternion.SlerpUnclamped(q0, q1, f) : Quaternion.Euler(Vector3.LerpUnclamped(e0, e1, f));
+				if (local)
+					t.localRotation = q;
+				else
+					t.rotation = q;
+			};
+			return tw;
+		}
+	}
+}

@@ -1,0 +1,59 @@
+// Stand-in for the Facebook SDK for Unity (Facebook.Unity): initialises at once and logs nobody in (the login comes back cancelled) unless a test sets FB.TestUserId; callbacks run in the frame loop.
+using System.Collections.Generic;
+using SdkStandIns;
+
+namespace Facebook.Unity
+{
+	public delegate void InitDelegate();
+	public delegate void FacebookDelegate<T>(T result);
+
+	public interface ILoginResult
+	{
+		AccessToken AccessToken { get; }
+		bool Cancelled { get; }
+		string Error { get; }
+	}
+
+	public class AccessToken
+	{
+		public static AccessToken CurrentAccessToken { get; internal set; }
+		public string UserId { get; }
+		internal AccessToken(string userId) { UserId = userId; }
+	}
+
+	public static class FB
+	{
+		// Only tests set this: login then succeeds as this user.
+		public static string TestUserId;
+
+		public static bool IsInitialized { get; private set; }
+		public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
+
+		public static void Init(InitDelegate onInitComplete)
+		{
+			FrameQueue.Post(() =>
+			{
+				IsInitialized = true;
+				if (onInitComplete != null) onInitComplete();
+			});
+		}
+
+		public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
+		{
+			string userId = TestUserId;
+			FrameQueue.Post(() =>
+			{
+				AccessToken.CurrentAccessToken = userId == null ? null : new AccessToken(userId);
+				if (callback != null) callback(new LoginResult(AccessToken.CurrentAccessToken));
+			});
+		}
+
+		class LoginResult : ILoginResult
+		{
+			public AccessToken AccessToken { get; }
+			public bool Cancelled { get { return AccessToken == null; } }
+			public string Error { get { return null; } }
+			public LoginResult(AccessToken token) { AccessToken = token; }
+		}
+	}
+}

@@ -1,0 +1,140 @@
+// Stand-in for Unity IAP (UnityEngine.Purchasing): answers unpaid; initialisation succeeds with the configured products, a purchase fails as cancelled by the user unless a test sets UnityPurchasing.TestApproves; the listener is called back in the frame loop.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using SdkStandIns;
+
+namespace UnityEngine.Purchasing
+{
+	public enum ProductType { Consumable, NonConsumable, Subscription }
+	public enum PurchaseProcessingResult { Complete, Pending }
+	public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+	public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+
+	public interface IStoreListener
+	{
+		void OnInitialized(IStoreController controller, IExtensionProvider extensions);
+		void OnInitializeFailed(InitializationFailureReason error);
+		PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
+		void OnPurchaseFailed(Product product, PurchaseFailureReason reason);
+	}
+
+	public interface IStoreController
+	{
+		ProductCollection products { get; }
+		void InitiatePurchase(Product product);
+		void InitiatePurchase(string productId);
+		void ConfirmPendingPurchase(Product product);
+	}
+
+	public interface IStoreExtension { }
+	public interface IAppleExtensions : IStoreExtension { void RestoreTransactions(Action<bool> callback); }
+	public interface IExtensionProvider { T GetExtension<T>() where T : IStoreExtension; }
+	public interface IPurchasingModule { }
+
+	public class StandardPurchasingModule : IPurchasingModule
+	{
+		static readonly StandardPurchasingModule instance = new StandardPurchasingModule();
+		public static StandardPurchasingModule Instance() { return instance; }
+	}
+
+	public class ConfigurationBuilder
+	{
+		internal readonly List<ProductDefinition> definitions = new List<ProductDefinition>();
+		public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) { return new ConfigurationBuilder(); }
+		public ConfigurationBuilder AddProduct(string id, ProductType type)
+		{
+			definitions.RemoveAll(d => d.id == id);
+			definitions.Add(new ProductDefinition(id, type));
+			return this;
+		}
+	}
+
+	public class ProductDefinition
+	{
+		public string id { get; }
+		public string storeSpecificId { get; }
+		public ProductType type { get; }
+		public ProductDefinition(string id, ProductType type) { this.id = id; storeSpecificId = id; this.type = type; }
+	}
+
+	// Unpaid: every product is priced 0 yen and titled with its id.
+	public class ProductMetadata
+	{
+		public string localizedPriceString { get; } = "¥0";
+		public string localizedTitle { get; }
+		public string localizedDescription { get; } = "";
+		public string isoCurrencyCode { get; } = "JPY";
+		public decimal localizedPrice { get; } = 0m;
+		internal ProductMetadata(string title) { localizedTitle = title; }
+	}
+
+	public class Product
+	{
+		public ProductDefinition definition { get; }
+		public ProductMetadata metadata { get; }
+		public bool availableToPurchase { get { return true; } }
+		public bool hasReceipt { get { return receipt != null; } }
+		public string receipt { get; internal set; }
+		public string transactionID { get; internal set; }
+		internal Product(ProductDefinition definition) { this.definition = definition; metadata = new ProductMetadata(definition.id); }
+	}
+
+	public class ProductCollection
+	{
+		public Product[] all { get; }
+		internal ProductCollection(Product[] all) { this.all = all; }
+		public Product WithID(string id) { return all.FirstOrDefault(p => p.definition.id == id); }
+	}
+
+	public class PurchaseEventArgs
+	{
+		public Product purchasedProduct { get; }
+		internal PurchaseEventArgs(Product product) { purchasedProduct = product; }
+	}
+
+	public static class UnityPurchasing
+	{
+		// Only tests set this: purchases then succeed with a receipt.
+		public static bool TestApproves;
+
+		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
+		{
+			Store store = new Store(listener, new ProductCollection(builder.definitions.Select(d => new Product(d)).ToArray()));
+			FrameQueue.Post(() =>
+			{
+				if (store.products.all.Length == 0) listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
+				else listener.OnInitialized(store, store);
+			});
+		}
+	}
+
+	class Store : IStoreController, IExtensionProvider, IAppleExtensions
+	{
+		readonly IStoreListener listener;
+		public ProductCollection products { get; }
+		public Store(IStoreListener listener, ProductCollection products) { this.listener = listener; this.products = products; }
+
+		public void InitiatePurchase(string productId) { InitiatePurchase(products.WithID(productId)); }
+		public void InitiatePurchase(Product product)
+		{
+			bool approved = UnityPurchasing.TestApproves;
+			FrameQueue.Post(() =>
+			{
+				if (product == null || !products.all.Contains(product)) listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable);
+				else if (!approved) listener.OnPurchaseFailed(product, PurchaseFailureReason.UserCancelled);
+				else
+				{
+					product.transactionID = Guid.NewGuid().ToString("N");
+					product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"" + product.definition.id + "\"}";
+					listener.ProcessPurchase(new PurchaseEventArgs(product));
+				}
+			});
+		}
+		public void ConfirmPendingPurchase(Product product) { }
+
+		public T GetExtension<T>() where T : IStoreExtension { return this is T ? (T)(object)this : default(T); }
+		// Nothing was ever bought, so the restore finds nothing and succeeds.
+		public void RestoreTransactions(Action<bool> callback) { FrameQueue.Post(() => callback(true)); }
+	}
+}

@@ -1,0 +1,689 @@
+// Stand-in for the Unity engine's UI (UnityEngine.UI, UnityEngine.EventSystems, UnityEngine.Events): UI components
+// as data, button clicks and pointer events delivered to the handler interfaces, layout groups that place children.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine
+{
+	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+	public class Canvas : Behaviour
+	{
+		public RenderMode renderMode { get; set; }
+		public Camera worldCamera { get; set; }
+		public float scaleFactor { get; set; } = 1;
+		public int sortingOrder { get; set; }
+		public string sortingLayerName { get; set; } = "Default";
+		public bool overrideSorting { get; set; }
+		public float planeDistance { get; set; } = 100;
+		public Canvas rootCanvas { get { Canvas c = this; foreach (Canvas p in GetComponentsInParent<Canvas>()) c = p; return c; } }
+		public bool isRootCanvas { get { return rootCanvas == this; } }
+		public static void ForceUpdateCanvases() { }
+	}
+	public class CanvasGroup : Behaviour
+	{
+		public float alpha { get; set; } = 1;
+		public bool interactable { get; set; } = true;
+		public bool blocksRaycasts { get; set; } = true;
+		public bool ignoreParentGroups { get; set; }
+	}
+	public class CanvasRenderer : Component { public void SetAlpha(float a) { } public float GetAlpha() { return 1; } public bool cull { get; set; } }
+	public interface ICanvasRaycastFilter { bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera); }
+}
+
+namespace UnityEngine.Events
+{
+	public delegate void UnityAction();
+	public delegate void UnityAction<T0>(T0 a);
+	public delegate void UnityAction<T0, T1>(T0 a, T1 b);
+	public delegate void UnityAction<T0, T1, T2>(T0 a, T1 b, T2 c);
+	public abstract class UnityEventBase
+	{
+		public int GetPersistentEventCount() { return 0; }
+	}
+	public class UnityEvent : UnityEventBase
+	{
+		private readonly List<UnityAction> calls = new List<UnityAction>();
+		public void AddListener(UnityAction a) { calls.Add(a); }
+		public void RemoveListener(UnityAction a) { calls.Remove(a); }
+		public void RemoveAllListeners() { calls.Clear(); }
+		public int ListenerCount { get { return calls.Count; } }
+		public void Invoke() { foreach (UnityAction a in calls.ToList()) a(); }
+	}
+	public class UnityEvent<T0> : UnityEventBase
+	{
+		private readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
+		public void AddListener(UnityAction<T0> a) { calls.Add(a); }
+		public void RemoveListener(UnityAction<T0> a) { calls.Remove(a); }
+		public void RemoveAllListeners() { calls.Clear(); }
+		public void Invoke(T0 v) { foreach (UnityAction<T0> a in calls.ToList()) a(v); }
+	}
+	public class UnityEvent<T0, T1> : UnityEventBase
+	{
+		private readonly List<UnityAction<T0, T1>> calls = new List<UnityAction<T0, T1>>();
+		public void AddListener(UnityAction<T0, T1> a) { calls.Add(a); }
+		public void RemoveListener(UnityAction<T0, T1> a) { calls.Remove(a); }
+		public void RemoveAllListeners() { calls.Clear(); }
+		public void Invoke(T0 v, T1 w) { foreach (UnityAction<T0, T1> a in calls.ToList()) a(v, w); }
+	}
+}
+
+namespace UnityEngine.EventSystems
+{
+	public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, Scroll, UpdateSelected, Select, Deselect, Move, InitializePotentialDrag, BeginDrag, EndDrag, Submit, Cancel }
+	public interface IEventSystemHandler { }
+	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData e); }
+	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData e); }
+	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData e); }
+	public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData e); }
+	public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData e); }
+	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData e); }
+	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData e); }
+	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData e); }
+	public interface IDropHandler : IEventSystemHandler { void OnDrop(PointerEventData e); }
+	public interface IInitializePotentialDragHandler : IEventSystemHandler { void OnInitializePotentialDrag(PointerEventData e); }
+	public interface IScrollHandler : IEventSystemHandler { void OnScroll(PointerEventData e); }
+	public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData e); }
+	public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData e); }
+	public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData e); }
+
+	public class BaseEventData
+	{
+		public BaseEventData() { }
+		public BaseEventData(EventSystem es) { }
+		public bool used { get; private set; }
+		public void Use() { used = true; }
+		public GameObject selectedObject { get; set; }
+	}
+	public struct RaycastResult
+	{
+		public GameObject gameObject;
+		public float distance;
+		public Vector3 worldPosition;
+		public Vector2 screenPosition;
+		public bool isValid { get { return gameObject != null; } }
+	}
+	public class PointerEventData : BaseEventData
+	{
+		public enum InputButton { Left, Right, Middle }
+		public PointerEventData() { }
+		public PointerEventData(EventSystem es) { }
+		public Vector2 position { get; set; }
+		public Vector2 delta { get; set; }
+		public Vector2 pressPosition { get; set; }
+		public Vector3 worldPosition { get; set; }
+		public int pointerId { get; set; }
+		public int clickCount { get; set; } = 1;
+		public float clickTime { get; set; }
+		public InputButton button { get; set; }
+		public bool dragging { get; set; }
+		public bool eligibleForClick { get; set; } = true;
+		public GameObject pointerEnter { get; set; }
+		public GameObject pointerPress { get; set; }
+		public GameObject rawPointerPress { get; set; }
+		public GameObject pointerDrag { get; set; }
+		public GameObject lastPress { get; set; }
+		public RaycastResult pointerCurrentRaycast { get; set; }
+		public RaycastResult pointerPressRaycast { get; set; }
+		public Camera enterEventCamera { get; set; }
+		public Camera pressEventCamera { get; set; }
+		public List<GameObject> hovered = new List<GameObject>();
+		public bool IsPointerMoving() { return delta.sqrMagnitude > 0; }
+	}
+
+	public class UIBehaviour : MonoBehaviour
+	{
+		protected virtual void Awake() { }
+		protected virtual void OnEnable() { }
+		protected virtual void Start() { }
+		protected virtual void OnDisable() { }
+		protected virtual void OnDestroy() { }
+		public virtual bool IsActive() { return isActiveAndEnabled; }
+	}
+
+	public class EventSystem : UIBehaviour
+	{
+		private static EventSystem cur;
+		public static EventSystem current { get { if (cur == null) cur = FindObjectOfType<EventSystem>(); return cur; } set { cur = value; } }
+		public GameObject currentSelectedGameObject { get; private set; }
+		public bool sendNavigationEvents { get; set; } = true;
+		public int pixelDragThreshold { get; set; } = 10;
+		public void SetSelectedGameObject(GameObject g) { currentSelectedGameObject = g; }
+		public void SetSelectedGameObject(GameObject g, BaseEventData e) { currentSelectedGameObject = g; }
+		public bool IsPointerOverGameObject() { return false; }
+		public bool IsPointerOverGameObject(int id) { return false; }
+		public void RaycastAll(PointerEventData e, List<RaycastResult> results) { results.Clear(); }
+	}
+	public class BaseInputModule : UIBehaviour { }
+	public class StandaloneInputModule : BaseInputModule { }
+	public class BaseRaycaster : UIBehaviour { }
+	public class PhysicsRaycaster : BaseRaycaster { }
+	public class Physics2DRaycaster : BaseRaycaster { }
+
+	public static class ExecuteEvents
+	{
+		public delegate void EventFunction<T>(T handler, BaseEventData eventData);
+		public static readonly EventFunction<IPointerClickHandler> pointerClickHandler = (h, e) => h.OnPointerClick((PointerEventData)e);
+		public static readonly EventFunction<IPointerDownHandler> pointerDownHandler = (h, e) => h.OnPointerDown((PointerEventData)e);
+		public static readonly EventFunction<IPointerUpHandler> pointerUpHandler = (h, e) => h.OnPointerUp((PointerEventData)e);
+		public static readonly EventFunction<IPointerEnterHandler> pointerEnterHandler = (h, e) => h.OnPointerEnter((PointerEventData)e);
+		public static readonly EventFunction<IPointerExitHandler> pointerExitHandler = (h, e) => h.OnPointerExit((PointerEventData)e);
+		public static readonly EventFunction<IBeginDragHandler> beginDragHandler = (h, e) => h.OnBeginDrag((PointerEventData)e);
+		public static readonly EventFunction<IDragHandler> dragHandler = (h, e) => h.OnDrag((PointerEventData)e);
+		public static readonly EventFunction<IEndDragHandler> endDragHandler = (h, e) => h.OnEndDrag((PointerEventData)e);
+		public static readonly EventFunction<IDropHandler> dropHandler = (h, e) => h.OnDrop((PointerEventData)e);
+		public static readonly EventFunction<ISubmitHandler> submitHandler = (h, e) => h.OnSubmit(e);
+		/// <summary>Calls the handler interface T on every enabled component of the object; returns whether any took it.</summary>
+		public static bool Execute<T>(GameObject target, BaseEventData data, EventFunction<T> f) where T : IEventSystemHandler
+		{
+			if (target == null || !target.activeInHierarchy) return false;
+			bool any = false;
+			foreach (Component c in target.GetComponents<Component>())
+			{
+				if (!(c is T) || (c is Behaviour && !((Behaviour)c).isActiveAndEnabled)) continue;
+				any = true;
+				try { f((T)(object)c, data); } catch (Exception ex) { Engine.Report(ex); }
+			}
+			return any;
+		}
+		public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData data, EventFunction<T> f) where T : IEventSystemHandler
+		{
+			GameObject h = GetEventHandler<T>(root);
+			if (h != null) Execute(h, data, f);
+			return h;
+		}
+		public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
+		{
+			for (Transform t = root != null ? root.transform : null; t != null; t = t.parent)
+				if (CanHandleEvent<T>(t.gameObject)) return t.gameObject;
+			return null;
+		}
+		public static bool CanHandleEvent<T>(GameObject g) where T : IEventSystemHandler
+		{
+			return g.GetComponents<Component>().Any(c => c is T && (!(c is Behaviour) || ((Behaviour)c).isActiveAndEnabled));
+		}
+	}
+
+	public class EventTrigger : MonoBehaviour, IPointerClickHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, IBeginDragHandler, IDragHandler, IEndDragHandler, IDropHandler
+	{
+		public class TriggerEvent : UnityEvent<BaseEventData> { }
+		public class Entry { public EventTriggerType eventID = EventTriggerType.PointerClick; public TriggerEvent callback = new TriggerEvent(); }
+		public List<Entry> triggers = new List<Entry>();
+		public List<Entry> delegates { get { return triggers; } set { triggers = value; } }
+		private void Fire(EventTriggerType id, BaseEventData e) { foreach (Entry en in triggers.ToList()) if (en.eventID == id) en.callback.Invoke(e); }
+		public virtual void OnPointerClick(PointerEventData e) { Fire(EventTriggerType.PointerClick, e); }
+		public virtual void OnPointerDown(PointerEventData e) { Fire(EventTriggerType.PointerDown, e); }
+		public virtual void OnPointerUp(PointerEventData e) { Fire(EventTriggerType.PointerUp, e); }
+		public virtual void OnPointerEnter(PointerEventData e) { Fire(EventTriggerType.PointerEnter, e); }
+		public virtual void OnPointerExit(PointerEventData e) { Fire(EventTriggerType.PointerExit, e); }
+		public virtual void OnBeginDrag(PointerEventData e) { Fire(EventTriggerType.BeginDrag, e); }
+		public virtual void OnDrag(PointerEventData e) { Fire(EventTriggerType.Drag, e); }
+		public virtual void OnEndDrag(PointerEventData e) { Fire(EventTriggerType.EndDrag, e); }
+		public virtual void OnDrop(PointerEventData e) { Fire(EventTriggerType.Drop, e); }
+	}
+
+	/// <summary>The player's finger: taps and drags on a named object, delivered as Unity's input module does.</summary>
+	public static class PointerInput
+	{
+		public static PointerEventData Data(GameObject target, Vector2 pos)
+		{
+			RaycastResult r = new RaycastResult { gameObject = target, screenPosition = pos, worldPosition = pos };
+			return new PointerEventData { position = pos, pressPosition = pos, worldPosition = pos, pointerCurrentRaycast = r, pointerPressRaycast = r, pointerEnter = target, pointerPress = target, rawPointerPress = target, clickTime = Time.unscaledTime };
+		}
+		private static Vector2 PositionOf(GameObject g) { return g.transform.position; }
+		/// <summary>Down, up and click on the object (or the nearest parent that handles each).</summary>
+		public static void Tap(GameObject target)
+		{
+			PointerEventData e = Data(target, PositionOf(target));
+			ExecuteEvents.ExecuteHierarchy(target, e, ExecuteEvents.pointerEnterHandler);
+			ExecuteEvents.ExecuteHierarchy(target, e, ExecuteEvents.pointerDownHandler);
+			ExecuteEvents.ExecuteHierarchy(target, e, ExecuteEvents.pointerUpHandler);
+			ExecuteEvents.ExecuteHierarchy(target, e, ExecuteEvents.pointerClickHandler);
+			ExecuteEvents.ExecuteHierarchy(target, e, ExecuteEvents.pointerExitHandler);
+		}
+		/// <summary>Drags the object to a world position in a few steps, then drops it on whatever lies there.</summary>
+		public static void Drag(GameObject target, Vector2 to, GameObject dropOn = null, int steps = 4)
+		{
+			Vector2 from = PositionOf(target);
+			PointerEventData e = Data(target, from);
+			ExecuteEvents.ExecuteHierarchy(target, e, ExecuteEvents.pointerDownHandler);
+			GameObject dragged = ExecuteEvents.GetEventHandler<IDragHandler>(target) ?? target;
+			e.pointerDrag = dragged; e.dragging = true;
+			ExecuteEvents.Execute(dragged, e, ExecuteEvents.beginDragHandler);
+			Vector2 last = from;
+			for (int i = 1; i <= steps; i++)
+			{
+				Vector2 p = Vector2.Lerp(from, to, i / (float)steps);
+				e.delta = p - last; e.position = p; e.worldPosition = p; last = p;
+				e.pointerCurrentRaycast = new RaycastResult { gameObject = dropOn, screenPosition = p, worldPosition = p };
+				ExecuteEvents.Execute(dragged, e, ExecuteEvents.dragHandler);
+			}
+			if (dropOn != null) ExecuteEvents.ExecuteHierarchy(dropOn, e, ExecuteEvents.dropHandler);
+			ExecuteEvents.ExecuteHierarchy(target, e, ExecuteEvents.pointerUpHandler);
+			e.dragging = false;
+			ExecuteEvents.Execute(dragged, e, ExecuteEvents.endDragHandler);
+		}
+	}
+}
+
+namespace UnityEngine.UI
+{
+	public abstract class Graphic : UIBehaviour
+	{
+		[SerializeField] private Color m_Color = Color.white;
+		public virtual Color color { get { return m_Color; } set { m_Color = value; } }
+		public bool raycastTarget { get; set; } = true;
+		public Material material { get; set; }
+		public virtual Material materialForRendering { get { return material; } }
+		public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
+		public RectTransform rectTransform { get { return (RectTransform)transform; } }
+		public CanvasRenderer canvasRenderer { get { return GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>(); } }
+		public Texture mainTexture { get { return null; } }
+		public virtual void SetAllDirty() { }
+		public virtual void SetVerticesDirty() { }
+		public virtual void SetMaterialDirty() { }
+		public virtual void SetLayoutDirty() { }
+		public void CrossFadeAlpha(float a, float d, bool ignoreTimeScale) { Color c = color; c.a = a; color = c; }
+		public void CrossFadeColor(Color c, float d, bool ignoreTimeScale, bool useAlpha) { color = c; }
+		public virtual void SetNativeSize() { }
+		protected virtual void OnPopulateMesh(VertexHelper vh) { }
+	}
+	public abstract class MaskableGraphic : Graphic { public bool maskable { get; set; } = true; }
+	public class VertexHelper : IDisposable
+	{
+		public readonly List<UIVertex> Vertices = new List<UIVertex>();
+		public readonly List<int> Indices = new List<int>();
+		public int currentVertCount { get { return Vertices.Count; } }
+		public void Clear() { Vertices.Clear(); Indices.Clear(); }
+		public void AddVert(UIVertex v) { Vertices.Add(v); }
+		public void AddVert(Vector3 p, Color32 c, Vector2 uv) { Vertices.Add(new UIVertex { position = p, color = c, uv0 = uv }); }
+		public void AddTriangle(int a, int b, int c) { Indices.Add(a); Indices.Add(b); Indices.Add(c); }
+		public void AddUIVertexQuad(UIVertex[] q) { int s = Vertices.Count; Vertices.AddRange(q); AddTriangle(s, s + 1, s + 2); AddTriangle(s + 2, s + 3, s); }
+		public void Dispose() { }
+	}
+	public struct UIVertex
+	{
+		public Vector3 position; public Vector3 normal; public Color32 color; public Vector2 uv0; public Vector2 uv1;
+		public static UIVertex simpleVert { get { return new UIVertex { color = Color.white }; } }
+	}
+
+	public class Image : MaskableGraphic
+	{
+		public enum Type { Simple, Sliced, Tiled, Filled }
+		public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+		public enum OriginHorizontal { Left, Right }
+		public enum OriginVertical { Bottom, Top }
+		public enum Origin90 { BottomLeft, TopLeft, TopRight, BottomRight }
+		public enum Origin180 { Bottom, Left, Top, Right }
+		public enum Origin360 { Bottom, Right, Top, Left }
+		[SerializeField] private Sprite m_Sprite;
+		public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
+		public Sprite overrideSprite { get { return m_Sprite; } set { m_Sprite = value; } }
+		public Type type { get; set; }
+		public FillMethod fillMethod { get; set; }
+		public int fillOrigin { get; set; }
+		public bool fillClockwise { get; set; } = true;
+		public float fillAmount { get; set; } = 1;
+		public bool preserveAspect { get; set; }
+		public float alphaHitTestMinimumThreshold { get; set; }
+	}
+	public class RawImage : MaskableGraphic { public Texture texture { get; set; } public Rect uvRect { get; set; } }
+
+	public enum HorizontalWrapMode { Wrap, Overflow }
+	public enum VerticalWrapMode { Truncate, Overflow }
+	public class Text : MaskableGraphic
+	{
+		[SerializeField] private string m_Text = "";
+		public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
+		public Font font { get; set; }
+		public int fontSize { get; set; } = 14;
+		public FontStyle fontStyle { get; set; }
+		public TextAnchor alignment { get; set; }
+		public bool supportRichText { get; set; } = true;
+		public bool resizeTextForBestFit { get; set; }
+		public int resizeTextMaxSize { get; set; } = 40;
+		public int resizeTextMinSize { get; set; } = 10;
+		public float lineSpacing { get; set; } = 1;
+		public HorizontalWrapMode horizontalOverflow { get; set; }
+		public VerticalWrapMode verticalOverflow { get; set; }
+		public float preferredWidth { get { return text.Length * fontSize * 0.6f; } }
+		public float preferredHeight { get { return (text.Count(c => c == '\n') + 1) * fontSize * 1.2f; } }
+	}
+
+	public abstract class BaseMeshEffect : UIBehaviour { public abstract void ModifyMesh(VertexHelper vh); }
+	public class Shadow : BaseMeshEffect
+	{
+		public Color effectColor { get; set; } = new Color(0, 0, 0, 0.5f);
+		public Vector2 effectDistance { get; set; } = new Vector2(1, -1);
+		public bool useGraphicAlpha { get; set; } = true;
+		public override void ModifyMesh(VertexHelper vh) { }
+	}
+	public class Outline : Shadow { }
+	public class Mask : UIBehaviour { public bool showMaskGraphic { get; set; } = true; }
+	public class RectMask2D : UIBehaviour { }
+	public class GraphicRaycaster : BaseRaycaster { }
+	public class CanvasScaler : UIBehaviour
+	{
+		public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
+		public ScaleMode uiScaleMode { get; set; }
+		public Vector2 referenceResolution { get; set; } = new Vector2(1080, 1920);
+		public float matchWidthOrHeight { get; set; }
+	}
+
+	public struct ColorBlock
+	{
+		public Color normalColor, highlightedColor, pressedColor, disabledColor, selectedColor;
+		public float colorMultiplier, fadeDuration;
+		public static ColorBlock defaultColorBlock { get { return new ColorBlock { normalColor = Color.white, highlightedColor = Color.white, pressedColor = Color.gray, disabledColor = Color.gray, colorMultiplier = 1, fadeDuration = 0.1f }; } }
+	}
+	public struct SpriteState { public Sprite highlightedSprite, pressedSprite, disabledSprite; }
+	public struct Navigation { public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 } public Mode mode; }
+
+	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
+	{
+		public enum Transition { None, ColorTint, SpriteSwap, Animation }
+		public static List<Selectable> allSelectables { get { return FindObjectsOfType<Selectable>().ToList(); } }
+		[SerializeField] private bool m_Interactable = true;
+		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
+		public Graphic targetGraphic { get; set; }
+		public Image image { get { return targetGraphic as Image ?? GetComponent<Image>(); } set { targetGraphic = value; } }
+		public Transition transition { get; set; }
+		public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
+		public SpriteState spriteState { get; set; }
+		public Navigation navigation { get; set; }
+		public Animator animator { get { return GetComponent<Animator>(); } }
+		public virtual bool IsInteractable() { return m_Interactable && GetComponentsInParent<CanvasGroup>().All(g => g.interactable); }
+		public virtual void Select() { EventSystem.current?.SetSelectedGameObject(gameObject); }
+		public virtual void OnPointerDown(PointerEventData e) { }
+		public virtual void OnPointerUp(PointerEventData e) { }
+		public virtual void OnPointerEnter(PointerEventData e) { }
+		public virtual void OnPointerExit(PointerEventData e) { }
+	}
+
+	public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+	{
+		public class ButtonClickedEvent : UnityEvent { }
+		[SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+		public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
+		public virtual void OnPointerClick(PointerEventData e) { if (IsActive() && IsInteractable()) m_OnClick.Invoke(); }
+		public virtual void OnSubmit(BaseEventData e) { if (IsActive() && IsInteractable()) m_OnClick.Invoke(); }
+	}
+
+	public class Toggle : Selectable, IPointerClickHandler
+	{
+		public enum ToggleTransition { None, Fade }
+		public class ToggleEvent : UnityEvent<bool> { }
+		[SerializeField] private bool m_IsOn;
+		public ToggleEvent onValueChanged = new ToggleEvent();
+		public Graphic graphic;
+		public ToggleTransition toggleTransition;
+		[SerializeField] private ToggleGroup m_Group;
+		public ToggleGroup group { get { return m_Group; } set { m_Group = value; if (value != null) value.RegisterToggle(this); } }
+		public bool isOn { get { return m_IsOn; } set { Set(value, true); } }
+		public void SetIsOnWithoutNotify(bool v) { Set(v, false); }
+		private void Set(bool v, bool notify)
+		{
+			if (m_IsOn == v) return;
+			m_IsOn = v;
+			if (v && m_Group != null) m_Group.NotifyToggleOn(this);
+			if (graphic != null) graphic.CrossFadeAlpha(v ? 1 : 0, 0, true);
+			if (notify) onValueChanged.Invoke(v);
+		}
+		public virtual void OnPointerClick(PointerEventData e) { if (IsActive() && IsInteractable()) isOn = !isOn; }
+	}
+	public class ToggleGroup : UIBehaviour
+	{
+		private readonly List<Toggle> toggles = new List<Toggle>();
+		public bool allowSwitchOff { get; set; }
+		internal void RegisterToggle(Toggle t) { if (!toggles.Contains(t)) toggles.Add(t); }
+		public void UnregisterToggle(Toggle t) { toggles.Remove(t); }
+		public void NotifyToggleOn(Toggle t) { foreach (Toggle o in toggles.ToList()) if (o != t) o.isOn = false; }
+		public bool AnyTogglesOn() { return toggles.Any(t => t.isOn); }
+		public IEnumerable<Toggle> ActiveToggles() { return toggles.Where(t => t.isOn); }
+		public void SetAllTogglesOff() { foreach (Toggle t in toggles.ToList()) t.isOn = false; }
+	}
+
+	public class Slider : Selectable
+	{
+		public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
+		public class SliderEvent : UnityEvent<float> { }
+		[SerializeField] private float m_Value;
+		public float minValue = 0, maxValue = 1;
+		public bool wholeNumbers;
+		public Direction direction;
+		public RectTransform fillRect, handleRect;
+		public SliderEvent onValueChanged = new SliderEvent();
+		public float value
+		{
+			get { return m_Value; }
+			set
+			{
+				float v = Mathf.Clamp(value, minValue, maxValue);
+				if (wholeNumbers) v = Mathf.Round(v);
+				if (v == m_Value) return;
+				m_Value = v; onValueChanged.Invoke(v);
+			}
+		}
+		public float normalizedValue { get { return Mathf.InverseLerp(minValue, maxValue, m_Value); } set { this.value = Mathf.Lerp(minValue, maxValue, value); } }
+		public void SetValueWithoutNotify(float v) { m_Value = Mathf.Clamp(v, minValue, maxValue); }
+	}
+	public class Scrollbar : Selectable
+	{
+		public class ScrollEvent : UnityEvent<float> { }
+		public float value { get; set; }
+		public float size { get; set; }
+		public ScrollEvent onValueChanged = new ScrollEvent();
+	}
+	public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
+	{
+		public enum MovementType { Unrestricted, Elastic, Clamped }
+		public class ScrollRectEvent : UnityEvent<Vector2> { }
+		public RectTransform content;
+		public RectTransform viewport;
+		public bool horizontal = true, vertical = true, inertia = true;
+		public MovementType movementType = MovementType.Elastic;
+		public float decelerationRate = 0.135f, scrollSensitivity = 1, elasticity = 0.1f;
+		public Scrollbar horizontalScrollbar, verticalScrollbar;
+		public ScrollRectEvent onValueChanged = new ScrollRectEvent();
+		private Vector2 normalized = new Vector2(0, 1);
+		public Vector2 normalizedPosition { get { return normalized; } set { normalized = value; onValueChanged.Invoke(value); } }
+		public float horizontalNormalizedPosition { get { return normalized.x; } set { normalizedPosition = new Vector2(value, normalized.y); } }
+		public float verticalNormalizedPosition { get { return normalized.y; } set { normalizedPosition = new Vector2(normalized.x, value); } }
+		public Vector2 velocity { get; set; }
+		public void StopMovement() { velocity = Vector2.zero; }
+		public virtual void OnBeginDrag(PointerEventData e) { }
+		public virtual void OnDrag(PointerEventData e) { if (content != null) content.anchoredPosition += new Vector2(horizontal ? e.delta.x : 0, vertical ? e.delta.y : 0); }
+		public virtual void OnEndDrag(PointerEventData e) { }
+	}
+
+	public class InputField : Selectable, IPointerClickHandler
+	{
+		public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
+		public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
+		public enum InputType { Standard, AutoCorrect, Password }
+		public enum CharacterValidation { None, Integer, Decimal, Alphanumeric, Name, EmailAddress }
+		public class SubmitEvent : UnityEvent<string> { }
+		public class OnChangeEvent : UnityEvent<string> { }
+		public delegate char OnValidateInput(string text, int charIndex, char addedChar);
+		[SerializeField] private string m_Text = "";
+		public Text textComponent;
+		public Graphic placeholder;
+		public int characterLimit;
+		public ContentType contentType;
+		public LineType lineType;
+		public InputType inputType;
+		public CharacterValidation characterValidation;
+		public TouchScreenKeyboardType keyboardType;
+		public bool readOnly;
+		public bool shouldHideMobileInput;
+		public SubmitEvent onEndEdit = new SubmitEvent();
+		public OnChangeEvent onValueChanged = new OnChangeEvent();
+		public OnChangeEvent onValueChange { get { return onValueChanged; } }
+		public OnValidateInput onValidateInput;
+		public bool isFocused { get; private set; }
+		public int caretPosition { get; set; }
+		public string text
+		{
+			get { return m_Text; }
+			set
+			{
+				string v = value ?? "";
+				if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
+				if (v == m_Text) return;
+				m_Text = v;
+				if (textComponent != null) textComponent.text = v;
+				onValueChanged.Invoke(v);
+			}
+		}
+		public void SetTextWithoutNotify(string v) { m_Text = v ?? ""; }
+		/// <summary>The player types: each character goes through onValidateInput, then the edit ends.</summary>
+		public void Type(string typed)
+		{
+			isFocused = true;
+			string t = "";
+			foreach (char c in typed ?? "")
+			{
+				char a = onValidateInput != null ? onValidateInput(t, t.Length, c) : c;
+				if (a != '\0') t += a;
+			}
+			text = t;
+			isFocused = false;
+			onEndEdit.Invoke(m_Text);
+		}
+		public void ActivateInputField() { isFocused = true; }
+		public void DeactivateInputField() { isFocused = false; }
+		public void ForceLabelUpdate() { }
+		public void MoveTextEnd(bool shift) { }
+		public virtual void OnPointerClick(PointerEventData e) { ActivateInputField(); }
+	}
+
+	public class Dropdown : Selectable, IPointerClickHandler
+	{
+		public class OptionData { public string text; public Sprite image; public OptionData() { } public OptionData(string t) { text = t; } public OptionData(Sprite i) { image = i; } public OptionData(string t, Sprite i) { text = t; image = i; } }
+		public class DropdownEvent : UnityEvent<int> { }
+		[SerializeField] private int m_Value;
+		public List<OptionData> options = new List<OptionData>();
+		public Text captionText, itemText;
+		public Image captionImage;
+		public RectTransform template;
+		public DropdownEvent onValueChanged = new DropdownEvent();
+		public int value { get { return m_Value; } set { if (m_Value == value) return; m_Value = value; RefreshShownValue(); onValueChanged.Invoke(value); } }
+		public void AddOptions(List<string> o) { options.AddRange(o.Select(s => new OptionData(s))); RefreshShownValue(); }
+		public void AddOptions(List<OptionData> o) { options.AddRange(o); RefreshShownValue(); }
+		public void AddOptions(List<Sprite> o) { options.AddRange(o.Select(s => new OptionData(s))); }
+		public void ClearOptions() { options.Clear(); m_Value = 0; }
+		public void RefreshShownValue() { if (captionText != null && m_Value >= 0 && m_Value < options.Count) captionText.text = options[m_Value].text; }
+		public void SetValueWithoutNotify(int v) { m_Value = v; RefreshShownValue(); }
+		public void Show() { }
+		public void Hide() { }
+		public virtual void OnPointerClick(PointerEventData e) { }
+	}
+
+	public interface ILayoutElement { }
+	public interface ILayoutController { }
+	public class LayoutElement : UIBehaviour, ILayoutElement
+	{
+		public bool ignoreLayout;
+		public float minWidth = -1, minHeight = -1, preferredWidth = -1, preferredHeight = -1, flexibleWidth = -1, flexibleHeight = -1;
+		public int layoutPriority = 1;
+	}
+	public abstract class LayoutGroup : UIBehaviour, ILayoutController
+	{
+		public RectOffset padding = new RectOffset();
+		public TextAnchor childAlignment;
+		protected IEnumerable<RectTransform> Children
+		{
+			get
+			{
+				foreach (Transform t in transform)
+				{
+					if (!t.gameObject.activeSelf) continue;
+					LayoutElement le = t.GetComponent<LayoutElement>();
+					if (le != null && le.ignoreLayout) continue;
+					yield return (RectTransform)t;
+				}
+			}
+		}
+		/// <summary>Places the active children (Unity does this before each frame is drawn).</summary>
+		public abstract void Arrange();
+		protected virtual void LateUpdate() { Arrange(); }
+		public virtual void SetLayoutHorizontal() { Arrange(); }
+		public virtual void SetLayoutVertical() { Arrange(); }
+		public virtual void CalculateLayoutInputHorizontal() { }
+		public virtual void CalculateLayoutInputVertical() { }
+	}
+	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
+	{
+		public float spacing;
+		public bool childForceExpandWidth = true, childForceExpandHeight = true, childControlWidth, childControlHeight, childScaleWidth, childScaleHeight, reverseArrangement;
+		protected void Line(bool horizontal)
+		{
+			float at = horizontal ? padding.left : -padding.top;
+			foreach (RectTransform c in Children)
+			{
+				float size = horizontal ? c.sizeDelta.x : c.sizeDelta.y;
+				c.anchoredPosition = horizontal ? new Vector2(at + size / 2, c.anchoredPosition.y) : new Vector2(c.anchoredPosition.x, at - size / 2);
+				at += horizontal ? size + spacing : -(size + spacing);
+			}
+		}
+	}
+	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { public override void Arrange() { Line(true); } }
+	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { public override void Arrange() { Line(false); } }
+	public class GridLayoutGroup : LayoutGroup
+	{
+		public enum Corner { UpperLeft, UpperRight, LowerLeft, LowerRight }
+		public enum Axis { Horizontal, Vertical }
+		public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
+		public Vector2 cellSize = new Vector2(100, 100);
+		public Vector2 spacing;
+		public Corner startCorner;
+		public Axis startAxis;
+		public Constraint constraint;
+		public int constraintCount = 2;
+		public override void Arrange()
+		{
+			List<RectTransform> cs = Children.ToList();
+			if (cs.Count == 0) return;
+			RectTransform me = (RectTransform)transform;
+			int cols = constraint == Constraint.FixedColumnCount ? Math.Max(1, constraintCount)
+				: constraint == Constraint.FixedRowCount ? Math.Max(1, (cs.Count + constraintCount - 1) / Math.Max(1, constraintCount))
+				: Math.Max(1, (int)((me.sizeDelta.x - padding.horizontal + spacing.x) / (cellSize.x + spacing.x)));
+			int rows = (cs.Count + cols - 1) / cols;
+			float w = cols * cellSize.x + (cols - 1) * spacing.x, h = rows * cellSize.y + (rows - 1) * spacing.y;
+			for (int i = 0; i < cs.Count; i++)
+			{
+				int col = startAxis == Axis.Horizontal ? i % cols : i / rows, row = startAxis == Axis.Horizontal ? i / cols : i % rows;
+				cs[i].sizeDelta = cellSize;
+				cs[i].anchoredPosition = new Vector2(-w / 2 + cellSize.x / 2 + col * (cellSize.x + spacing.x), h / 2 - cellSize.y / 2 - row * (cellSize.y + spacing.y));
+			}
+		}
+	}
+	public class ContentSizeFitter : UIBehaviour
+	{
+		public enum FitMode { Unconstrained, MinSize, PreferredSize }
+		public FitMode horizontalFit, verticalFit;
+	}
+	public class AspectRatioFitter : UIBehaviour
+	{
+		public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
+		public AspectMode aspectMode; public float aspectRatio = 1;
+	}
+	public static class LayoutRebuilder
+	{
+		public static void ForceRebuildLayoutImmediate(RectTransform rt) { foreach (LayoutGroup g in rt.GetComponentsInChildren<LayoutGroup>()) g.Arrange(); }
+		public static void MarkLayoutForRebuild(RectTransform rt) { ForceRebuildLayoutImmediate(rt); }
+	}
+	public static class LayoutUtility
+	{
+		public static float GetPreferredWidth(RectTransform rt) { return rt.sizeDelta.x; }
+		public static float GetPreferredHeight(RectTransform rt) { return rt.sizeDelta.y; }
+	}
+}
+
+namespace UnityEngine
+{
+	public enum TouchScreenKeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress }
+	public class TouchScreenKeyboard { public static bool hideInput { get; set; } public string text { get; set; } public bool active { get; set; } public static bool isSupported { get { return true; } } }
+}

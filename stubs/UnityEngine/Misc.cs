@@ -1,0 +1,115 @@
+// Stand-in for the Unity engine: UnityEngine.U2D (SpriteAtlas), UnityEngine.Networking (UnityWebRequest over
+// HttpClient), UnityEngine.Serialization, UnityEngine.SocialPlatforms and UnityEngine.Experimental.UIElements.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+
+namespace UnityEngine.U2D
+{
+	/// <summary>An atlas without art: each sprite asked for is a blank one of that name.</summary>
+	public class SpriteAtlas : Object
+	{
+		private readonly Dictionary<string, Sprite> sprites = new Dictionary<string, Sprite>();
+		public int spriteCount { get { return sprites.Count; } }
+		public Sprite GetSprite(string name)
+		{
+			Sprite s;
+			if (!sprites.TryGetValue(name, out s)) { s = Sprite.Create(new Texture2D(2, 2) { name = name }, new Rect(0, 0, 2, 2), new Vector2(0.5f, 0.5f)); s.name = name; sprites[name] = s; }
+			return s;
+		}
+		public int GetSprites(Sprite[] result) { Sprite[] all = sprites.Values.ToArray(); Array.Copy(all, result, Math.Min(all.Length, result.Length)); return all.Length; }
+	}
+}
+
+namespace UnityEngine.Serialization
+{
+	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+	public class FormerlySerializedAsAttribute : Attribute { public FormerlySerializedAsAttribute(string oldName) { } }
+}
+
+namespace UnityEngine.SocialPlatforms { public interface ILocalUser { } }
+namespace UnityEngine.Experimental.UIElements { public class VisualElement { } }
+
+namespace UnityEngine.Networking
+{
+	public class DownloadHandler
+	{
+		internal byte[] bytes = new byte[0];
+		public byte[] data { get { return bytes; } }
+		public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
+	}
+	public class DownloadHandlerBuffer : DownloadHandler { }
+	public class DownloadHandlerTexture : DownloadHandler
+	{
+		public Texture2D texture { get { Texture2D t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
+		public static Texture2D GetContent(UnityWebRequest r) { return ((DownloadHandlerTexture)r.downloadHandler).texture; }
+	}
+	public class UploadHandler { }
+	public class UploadHandlerRaw : UploadHandler { internal byte[] data; public UploadHandlerRaw(byte[] d) { data = d; } }
+	public class UnityWebRequestAsyncOperation : AsyncOperation
+	{
+		public UnityWebRequest webRequest { get; internal set; }
+	}
+
+	/// <summary>A web request carried out by HttpClient; the frame loop waits for it before the next frame.</summary>
+	public class UnityWebRequest : IDisposable
+	{
+		private static readonly HttpClient client = new HttpClient();
+		private readonly Dictionary<string, string> headers = new Dictionary<string, string>();
+		private WWWForm form;
+		public string url { get; set; }
+		public string method { get; set; } = "GET";
+		public int timeout { get; set; }
+		public DownloadHandler downloadHandler { get; set; } = new DownloadHandlerBuffer();
+		public UploadHandler uploadHandler { get; set; }
+		public long responseCode { get; private set; }
+		public string error { get; private set; }
+		public bool isDone { get; private set; }
+		public bool isNetworkError { get; private set; }
+		public bool isHttpError { get { return responseCode >= 400; } }
+		public Result result { get { return !isDone ? Result.InProgress : isNetworkError ? Result.ConnectionError : isHttpError ? Result.ProtocolError : Result.Success; } }
+		public float downloadProgress { get { return isDone ? 1 : 0; } }
+		public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
+
+		public UnityWebRequest() { }
+		public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
+		public static UnityWebRequest Get(string url) { return new UnityWebRequest(url, "GET"); }
+		public static UnityWebRequest Post(string url, WWWForm form) { return new UnityWebRequest(url, "POST") { form = form }; }
+		public static UnityWebRequest Post(string url, string data) { return new UnityWebRequest(url, "POST") { uploadHandler = new UploadHandlerRaw(System.Text.Encoding.UTF8.GetBytes(data ?? "")) }; }
+		public void SetRequestHeader(string k, string v) { headers[k] = v; }
+		public string GetResponseHeader(string k) { return null; }
+
+		public UnityWebRequestAsyncOperation SendWebRequest()
+		{
+			UnityWebRequestAsyncOperation op = new UnityWebRequestAsyncOperation { webRequest = this };
+			HttpRequestMessage msg = new HttpRequestMessage(new HttpMethod(method), url);
+			if (form != null) msg.Content = new FormUrlEncodedContent(form.Fields);
+			else if (uploadHandler is UploadHandlerRaw) msg.Content = new ByteArrayContent(((UploadHandlerRaw)uploadHandler).data);
+			foreach (var h in headers) if (!msg.Headers.TryAddWithoutValidation(h.Key, h.Value) && msg.Content != null) msg.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
+			var cts = new System.Threading.CancellationTokenSource(timeout > 0 ? TimeSpan.FromSeconds(timeout) : TimeSpan.FromSeconds(60));
+			Task t = Task.Run(async () =>
+			{
+				try
+				{
+					HttpResponseMessage r = await client.SendAsync(msg, cts.Token);
+					responseCode = (long)r.StatusCode;
+					downloadHandler.bytes = await r.Content.ReadAsByteArrayAsync();
+					if (responseCode >= 400) error = "HTTP/1.1 " + responseCode + " " + r.ReasonPhrase;
+				}
+				catch (Exception e) { isNetworkError = true; error = e is TaskCanceledException ? "Request timeout" : e.Message; }
+				isDone = true;
+			});
+			Engine.TrackIO(t);
+			Engine.AtEndOfFrame(() => Poll(op, t));
+			return op;
+		}
+		private static void Poll(UnityWebRequestAsyncOperation op, Task t)
+		{
+			if (t.IsCompleted) op.Complete(); else Engine.AtEndOfFrame(() => Poll(op, t));
+		}
+		public void Abort() { }
+		public void Dispose() { }
+	}
+}

@@ -1,0 +1,290 @@
+// Stand-in for the Unity engine (UnityEngine): Time, Debug, Input, Resources, PlayerPrefs (kept in a file), Application, Screen.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace UnityEngine
+{
+	public static class Time
+	{
+		public static float time { get; private set; }
+		public static float deltaTime { get; private set; }
+		public static float unscaledTime { get; private set; }
+		public static float unscaledDeltaTime { get; private set; }
+		public static float timeScale { get; set; } = 1f;
+		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float fixedTime { get { return time; } }
+		public static float smoothDeltaTime { get { return deltaTime; } }
+		public static float maximumDeltaTime { get; set; } = 0.3333f;
+		public static int frameCount { get; private set; }
+		public static float realtimeSinceStartup { get { return unscaledTime; } }
+		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
+		private static float levelLoadTime;
+		internal static void Advance(float dt)
+		{
+			frameCount++;
+			unscaledDeltaTime = dt; unscaledTime += dt;
+			deltaTime = dt * timeScale; time += deltaTime;
+		}
+		internal static void LevelLoaded() { levelLoadTime = time; }
+		internal static void Reset() { time = deltaTime = unscaledTime = unscaledDeltaTime = 0; timeScale = 1; frameCount = 0; levelLoadTime = 0; }
+	}
+
+	public enum LogType { Error, Assert, Warning, Log, Exception }
+
+	public static class Debug
+	{
+		/// <summary>Where the log goes; Player and tests may point it elsewhere.</summary>
+		public static Action<LogType, string> Sink = (t, m) => Console.Error.WriteLine((t == LogType.Log ? "" : t + ": ") + m);
+		public static readonly List<string> Lines = new List<string>();
+		private static void Write(LogType t, object m)
+		{
+			string s = m == null ? "Null" : m.ToString();
+			lock (Lines) { Lines.Add(s); if (Lines.Count > 2000) Lines.RemoveAt(0); }
+			Sink?.Invoke(t, s);
+		}
+		public static bool isDebugBuild { get { return true; } }
+		public static void Log(object m) { Write(LogType.Log, m); }
+		public static void Log(object m, Object context) { Write(LogType.Log, m); }
+		public static void LogFormat(string f, params object[] a) { Write(LogType.Log, string.Format(f, a)); }
+		public static void LogWarning(object m) { Write(LogType.Warning, m); }
+		public static void LogWarning(object m, Object context) { Write(LogType.Warning, m); }
+		public static void LogWarningFormat(string f, params object[] a) { Write(LogType.Warning, string.Format(f, a)); }
+		public static void LogError(object m) { Write(LogType.Error, m); }
+		public static void LogError(object m, Object context) { Write(LogType.Error, m); }
+		public static void LogErrorFormat(string f, params object[] a) { Write(LogType.Error, string.Format(f, a)); }
+		public static void LogException(Exception e) { Write(LogType.Exception, e); }
+		public static void LogException(Exception e, Object context) { Write(LogType.Exception, e); }
+		public static void Assert(bool c) { if (!c) Write(LogType.Assert, "Assertion failed"); }
+		public static void Assert(bool c, object m) { if (!c) Write(LogType.Assert, m); }
+		public static void DrawLine(Vector3 a, Vector3 b) { }
+		public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
+		public static void DrawLine(Vector3 a, Vector3 b, Color c, float d) { }
+		public static void DrawRay(Vector3 a, Vector3 b) { }
+		public static void DrawRay(Vector3 a, Vector3 b, Color c) { }
+		public static void DrawRay(Vector3 a, Vector3 b, Color c, float d) { }
+		public static void Break() { }
+	}
+
+	public enum KeyCode
+	{
+		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+		UpArrow = 273, DownArrow, RightArrow, LeftArrow, LeftShift = 304, Mouse0 = 323, Mouse1, Mouse2
+	}
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public struct Touch
+	{
+		public int fingerId;
+		public Vector2 position;
+		public Vector2 deltaPosition;
+		public TouchPhase phase;
+		public int tapCount;
+	}
+
+	/// <summary>Keys, mouse and touches as the player's finger gives them: Player and tests press them for one frame.</summary>
+	public static class Input
+	{
+		private static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+		private static readonly HashSet<KeyCode> pendingDown = new HashSet<KeyCode>(), pendingUp = new HashSet<KeyCode>();
+		public static Vector3 mousePosition { get; set; }
+		public static List<Touch> touches = new List<Touch>();
+		public static bool multiTouchEnabled { get; set; } = true;
+		public static bool touchSupported { get { return true; } }
+		public static int touchCount { get { return touches.Count; } }
+		public static Touch GetTouch(int i) { return touches[i]; }
+		public static bool anyKey { get { return held.Count > 0; } }
+		public static bool anyKeyDown { get { return down.Count > 0; } }
+		public static Vector3 acceleration { get { return Vector3.zero; } }
+
+		/// <summary>Presses a key (or mouse button) from the next frame on.</summary>
+		public static void Press(KeyCode k) { pendingDown.Add(k); }
+		/// <summary>Lets a key go on the next frame.</summary>
+		public static void Release(KeyCode k) { pendingUp.Add(k); }
+		internal static void BeginFrame()
+		{
+			foreach (KeyCode k in pendingDown) { down.Add(k); held.Add(k); }
+			foreach (KeyCode k in pendingUp) { up.Add(k); held.Remove(k); }
+			pendingDown.Clear(); pendingUp.Clear();
+		}
+		internal static void EndFrame() { down.Clear(); up.Clear(); }
+		internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); pendingDown.Clear(); pendingUp.Clear(); touches.Clear(); mousePosition = Vector3.zero; }
+
+		public static bool GetKey(KeyCode k) { return held.Contains(k); }
+		public static bool GetKeyDown(KeyCode k) { return down.Contains(k); }
+		public static bool GetKeyUp(KeyCode k) { return up.Contains(k); }
+		public static bool GetKey(string k) { return false; }
+		public static bool GetKeyDown(string k) { return false; }
+		public static bool GetMouseButton(int b) { return held.Contains(KeyCode.Mouse0 + b); }
+		public static bool GetMouseButtonDown(int b) { return down.Contains(KeyCode.Mouse0 + b); }
+		public static bool GetMouseButtonUp(int b) { return up.Contains(KeyCode.Mouse0 + b); }
+		public static float GetAxis(string a) { return 0; }
+		public static float GetAxisRaw(string a) { return 0; }
+		public static bool GetButtonDown(string b) { return false; }
+	}
+
+	public class TextAsset : Object
+	{
+		private readonly string content;
+		public TextAsset() : this("") { }
+		public TextAsset(string text) { content = text ?? ""; }
+		public string text { get { return content; } }
+		public byte[] bytes { get { return Encoding.UTF8.GetBytes(content); } }
+		public override string ToString() { return content; }
+	}
+
+	public class ResourceRequest : AsyncOperation
+	{
+		public Object asset { get; internal set; }
+	}
+
+	/// <summary>Resources.Load: asks the Player's prefab table (Provider); any other path is blank art of the asked type.</summary>
+	public static class Resources
+	{
+		public static Func<string, Type, Object> Provider;
+		private static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+		public static void ClearCache() { cache.Clear(); }
+		public static Object Load(string path) { return Load(path, typeof(Object)); }
+		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+		public static Object Load(string path, Type type)
+		{
+			string key = path + "|" + type.FullName;
+			Object o;
+			if (cache.TryGetValue(key, out o) && o) return o;
+			using (Engine.AssetScope())
+			{
+				o = Provider != null ? Provider(path, type) : null;
+				if (o == null) o = Blank(path, type);
+			}
+			cache[key] = o;
+			return o;
+		}
+		/// <summary>Missing art: a blank object of the asked type, named after the last part of its path.</summary>
+		public static Object Blank(string path, Type type)
+		{
+			string name = path.Substring(path.LastIndexOf('/') + 1);
+			if (type == typeof(Object) || type == typeof(GameObject)) return new GameObject(name);
+			if (typeof(Component).IsAssignableFrom(type))
+			{
+				GameObject g = new GameObject(name);
+				return g.AddComponent(type);
+			}
+			if (type == typeof(Sprite)) return Sprite.Create(new Texture2D(2, 2) { name = name }, new Rect(0, 0, 2, 2), new Vector2(0.5f, 0.5f));
+			Object b = type.IsAbstract ? null : (Object)Activator.CreateInstance(type, true);
+			if (b != null) b.name = name;
+			return b;
+		}
+		public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
+		public static Object[] LoadAll(string path) { return new Object[0]; }
+		public static Object[] LoadAll(string path, Type t) { return new Object[0]; }
+		public static ResourceRequest LoadAsync(string path) { return LoadAsync<Object>(path); }
+		public static ResourceRequest LoadAsync<T>(string path) where T : Object { ResourceRequest r = new ResourceRequest { asset = Load<T>(path) }; r.Complete(); return r; }
+		public static AsyncOperation UnloadUnusedAssets() { AsyncOperation a = new AsyncOperation(); a.Complete(); return a; }
+		public static void UnloadAsset(Object o) { }
+	}
+
+	/// <summary>PlayerPrefs kept in a file (PlayerPrefs.FilePath; Player and tests may point it elsewhere).</summary>
+	public static class PlayerPrefs
+	{
+		public static string FilePath = Path.Combine(Path.GetTempPath(), "games-playerprefs.txt");
+		private static Dictionary<string, string> values;
+		private static Dictionary<string, string> Values
+		{
+			get
+			{
+				if (values != null) return values;
+				values = new Dictionary<string, string>();
+				if (File.Exists(FilePath))
+					foreach (string line in File.ReadAllLines(FilePath))
+					{
+						int i = line.IndexOf('\t');
+						if (i > 0) values[Unescape(line.Substring(0, i))] = Unescape(line.Substring(i + 1));
+					}
+				return values;
+			}
+		}
+		private static string Escape(string s) { return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n"); }
+		private static string Unescape(string s)
+		{
+			StringBuilder b = new StringBuilder();
+			for (int i = 0; i < s.Length; i++)
+			{
+				if (s[i] == '\\' && i + 1 < s.Length) { char n = s[++i]; b.Append(n == 't' ? '\t' : n == 'n' ? '\n' : n); }
+				else b.Append(s[i]);
+			}
+			return b.ToString();
+		}
+		/// <summary>Forgets what was loaded, so the next read loads FilePath again.</summary>
+		public static void Reload() { values = null; }
+		public static void Save() { File.WriteAllLines(FilePath, Values.Select(kv => Escape(kv.Key) + "\t" + Escape(kv.Value))); }
+		public static bool HasKey(string k) { return Values.ContainsKey(k); }
+		public static void DeleteKey(string k) { Values.Remove(k); Save(); }
+		public static void DeleteAll() { Values.Clear(); Save(); }
+		public static void SetString(string k, string v) { Values[k] = v ?? ""; Save(); }
+		public static void SetInt(string k, int v) { SetString(k, v.ToString(CultureInfo.InvariantCulture)); }
+		public static void SetFloat(string k, float v) { SetString(k, v.ToString("R", CultureInfo.InvariantCulture)); }
+		public static string GetString(string k) { return GetString(k, ""); }
+		public static string GetString(string k, string d) { string v; return Values.TryGetValue(k, out v) ? v : d; }
+		public static int GetInt(string k) { return GetInt(k, 0); }
+		public static int GetInt(string k, int d) { int r; return Values.ContainsKey(k) && int.TryParse(Values[k], NumberStyles.Integer, CultureInfo.InvariantCulture, out r) ? r : d; }
+		public static float GetFloat(string k) { return GetFloat(k, 0); }
+		public static float GetFloat(string k, float d) { float r; return Values.ContainsKey(k) && float.TryParse(Values[k], NumberStyles.Float, CultureInfo.InvariantCulture, out r) ? r : d; }
+	}
+
+	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
+	public enum SystemLanguage { Japanese = 22, English = 10, Chinese = 6, Korean = 23, Unknown = 42 }
+	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
+	public static class Application
+	{
+		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
+		public static bool isEditor { get { return false; } }
+		public static bool isMobilePlatform { get { return true; } }
+		public static bool isPlaying { get { return true; } }
+		public static string version { get; set; } = "1.0.0";
+		public static string identifier { get; set; } = "jp.games.monster";
+		public static string productName { get; set; } = "Games";
+		public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "games-data");
+		public static string dataPath { get { return persistentDataPath; } }
+		public static string streamingAssetsPath { get { return persistentDataPath; } }
+		public static string temporaryCachePath { get { return Path.GetTempPath(); } }
+		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.Japanese;
+		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+		public static int targetFrameRate { get; set; } = 60;
+		public static bool runInBackground { get; set; }
+		/// <summary>URLs the game asked the device to open (a browser or a store).</summary>
+		public static readonly List<string> OpenedUrls = new List<string>();
+		public static bool QuitRequested;
+		public static void OpenURL(string url) { OpenedUrls.Add(url); Debug.Log("OpenURL " + url); }
+		public static void Quit() { QuitRequested = true; Debug.Log("Application.Quit"); }
+		public static event Action<string, string, LogType> logMessageReceived;
+	}
+
+	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
+	public struct Resolution { public int width, height, refreshRate; }
+	public static class Screen
+	{
+		public static int width { get; set; } = 1080;
+		public static int height { get; set; } = 1920;
+		public static float dpi { get { return 326; } }
+		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
+		public static int sleepTimeout { get; set; }
+		public static bool fullScreen { get; set; } = true;
+		public static Rect safeArea { get { return new Rect(0, 0, width, height); } }
+		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
+		public static void SetResolution(int w, int h, bool full) { width = w; height = h; }
+	}
+	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+	public static class SystemInfo
+	{
+		public static string deviceUniqueIdentifier { get { return "device-0001"; } }
+		public static string deviceModel { get { return "Stand-in"; } }
+		public static string operatingSystem { get { return "Android OS 9"; } }
+		public static int systemMemorySize { get { return 4096; } }
+	}
+	public static class Handheld { public static void Vibrate() { } }
+}
