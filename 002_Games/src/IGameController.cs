@@ -400,6 +400,10 @@ public abstract class IGameController : MonoBehaviour {
 		questionAnswered();
 	}
 
+	public IEnumerator SubmitAnswer(bool isCorrect) {
+		return SubmitAnswer(isCorrect, null);
+	}
+
 	/**
 	 * ゲーム画面で回答する場合
 	 */
@@ -438,7 +442,7 @@ public abstract class IGameController : MonoBehaviour {
 	}
 
 	// Change Background
-	public void SetBackgroundColor(Color? color) {
+	public void SetBackgroundColor(Color? color = null) {
 		view.SetBackgroundColor(color);
 	}
 

@@ -9,7 +9,6 @@ using Monster.Utils;
 using UnityEngine;
 using UnityEngine.U2D;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 
 namespace Core.Boss
 {

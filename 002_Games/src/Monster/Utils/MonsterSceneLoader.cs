@@ -89,7 +89,7 @@ namespace Monster.Utils
             LoadingMain(false);
         }
 
-        public void LoadingMain(bool active)
+        public void LoadingMain(bool active = true)
         {
             currentLoading = loadingGame;
             ShowLoading(active);
