@@ -19,4 +19,33 @@ public static class ObjectCreator
 		}
 		return all;
 	}
+
+	/// <summary>
+	/// A copy of prefab as the last child of parent, keeping the prefab's local position.
+	/// </summary>
+	public static GameObject CreateInObject(Transform parent, GameObject prefab)
+	{
+		return Object.Instantiate(prefab, parent, false);
+	}
+
+	public static GameObject CreateInObject(GameObject parent, GameObject prefab)
+	{
+		return CreateInObject(parent.transform, prefab);
+	}
+
+	/// <summary>
+	/// Destroys every child of parent; like Destroy, they go at the end of the frame.
+	/// </summary>
+	public static void DestroyAllChild(GameObject parent)
+	{
+		foreach (Transform child in parent.transform)
+		{
+			Object.Destroy(child.gameObject);
+		}
+	}
+
+	public static void DestroyAllChild(Transform parent)
+	{
+		DestroyAllChild(parent.gameObject);
+	}
 }

@@ -396,6 +396,13 @@ namespace UnityEngine.UI
 		public Animator animator { get { return GetComponent<Animator>(); } }
 		public virtual bool IsInteractable() { return m_Interactable && GetComponentsInParent<CanvasGroup>().All(g => g.interactable); }
 		public virtual void Select() { EventSystem.current?.SetSelectedGameObject(gameObject); }
+		/// <summary>The nearest selectable to the right (Unity's automatic navigation), else null.</summary>
+		public Selectable FindSelectableOnRight()
+		{
+			Vector3 p = transform.position;
+			return allSelectables.Where(s => s != this && s.IsInteractable() && s.transform.position.x > p.x)
+				.OrderBy(s => (s.transform.position - p).sqrMagnitude).FirstOrDefault();
+		}
 		public virtual void OnPointerDown(PointerEventData e) { }
 		public virtual void OnPointerUp(PointerEventData e) { }
 		public virtual void OnPointerEnter(PointerEventData e) { }

@@ -110,7 +110,21 @@ namespace UnityEngine
 		}
 		public void RecalculateTangents() { }
 		public void MarkDynamic() { }
+		/// <summary>Joins the meshes into this one, each moved by its transform.</summary>
+		public void CombineMeshes(CombineInstance[] combine)
+		{
+			var v = new List<Vector3>(); var t = new List<int>();
+			foreach (CombineInstance c in combine)
+			{
+				if (c.mesh == null) continue;
+				int start = v.Count;
+				v.AddRange(c.mesh.vertices.Select(p => c.transform.MultiplyPoint(p)));
+				t.AddRange(c.mesh.triangles.Select(i => i + start));
+			}
+			vertices = v.ToArray(); triangles = t.ToArray();
+		}
 	}
+	public struct CombineInstance { public Mesh mesh; public int subMeshIndex; public Matrix4x4 transform; }
 	public class MeshFilter : Component
 	{
 		public Mesh mesh { get; set; } = new Mesh();
@@ -327,6 +341,8 @@ namespace UnityEngine
 	}
 	public class BoxCollider2D : Collider2D { public Vector2 size { get; set; } = Vector2.one; public override Bounds bounds { get { return new Bounds(transform.TransformPoint(offset), Vector3.Scale(transform.lossyScale, new Vector3(size.x, size.y, 1))); } } }
 	public class CircleCollider2D : Collider2D { public float radius { get; set; } = 0.5f; public override Bounds bounds { get { float d = radius * 2; return new Bounds(transform.TransformPoint(offset), Vector3.Scale(transform.lossyScale, new Vector3(d, d, 1))); } } }
+	public enum CapsuleDirection2D { Vertical, Horizontal }
+	public class CapsuleCollider2D : Collider2D { public Vector2 size { get; set; } = Vector2.one; public CapsuleDirection2D direction { get; set; } public override Bounds bounds { get { return new Bounds(transform.TransformPoint(offset), Vector3.Scale(transform.lossyScale, new Vector3(size.x, size.y, 1))); } } }
 	public class PolygonCollider2D : Collider2D { public Vector2[] points { get; set; } = new Vector2[0]; }
 	public class EdgeCollider2D : Collider2D { public Vector2[] points { get; set; } = new Vector2[0]; }
 	public enum RigidbodyType2D { Dynamic, Kinematic, Static }
@@ -460,6 +476,7 @@ namespace UnityEngine
 		public bool isEmitting { get { return playing; } }
 		public bool loop { get; set; }
 		public Color startColor { get { return color.color; } set { color = value; } }
+		public float startLifetime { get; set; } = 5;
 		public float duration { get { return 1f; } }
 		public int particleCount { get { return 0; } }
 		public MainModule main { get { return new MainModule { ps = this }; } }

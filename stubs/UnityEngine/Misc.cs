@@ -113,3 +113,50 @@ namespace UnityEngine.Networking
 		public void Dispose() { }
 	}
 }
+
+namespace UnityEngine
+{
+	/// <summary>JSON of an object's serialized fields (public, or marked SerializeField), as Unity writes it.</summary>
+	public static class JsonUtility
+	{
+		public static string ToJson(object obj) { return ToJson(obj, false); }
+		public static string ToJson(object obj, bool prettyPrint)
+		{
+			if (obj == null) return "";
+			var b = new System.Text.StringBuilder();
+			Write(b, obj, prettyPrint, 0);
+			return b.ToString();
+		}
+		private static void Write(System.Text.StringBuilder b, object v, bool pretty, int depth)
+		{
+			if (v == null) { b.Append("null"); return; }
+			Type t = v.GetType();
+			if (v is string) { b.Append(System.Text.Json.JsonSerializer.Serialize((string)v)); return; }
+			if (v is bool) { b.Append((bool)v ? "true" : "false"); return; }
+			if (t.IsEnum) { b.Append(System.Convert.ToInt64(v)); return; }
+			if (v is float || v is double) { b.Append(System.Convert.ToDouble(v).ToString("R", System.Globalization.CultureInfo.InvariantCulture)); return; }
+			if (t.IsPrimitive || v is decimal) { b.Append(System.Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture)); return; }
+			string nl = pretty ? "\n" + new string(' ', (depth + 1) * 4) : "", end = pretty ? "\n" + new string(' ', depth * 4) : "";
+			if (v is System.Collections.IList)
+			{
+				b.Append('[');
+				bool first = true;
+				foreach (object x in (System.Collections.IList)v) { if (!first) b.Append(','); first = false; b.Append(nl); Write(b, x, pretty, depth + 1); }
+				b.Append(first ? "" : end).Append(']');
+				return;
+			}
+			b.Append('{');
+			bool any = false;
+			foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+			{
+				if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
+				if (f.IsNotSerialized) continue;
+				if (any) b.Append(',');
+				any = true;
+				b.Append(nl).Append('"').Append(f.Name).Append(pretty ? "\": " : "\":");
+				Write(b, f.GetValue(v), pretty, depth + 1);
+			}
+			b.Append(any ? end : "").Append('}');
+		}
+	}
+}

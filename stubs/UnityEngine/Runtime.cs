@@ -66,6 +66,8 @@ namespace UnityEngine
 		public static void DrawRay(Vector3 a, Vector3 b) { }
 		public static void DrawRay(Vector3 a, Vector3 b, Color c) { }
 		public static void DrawRay(Vector3 a, Vector3 b, Color c, float d) { }
+		public static void DrawRay(Vector3 a, Vector3 b, Color c, float d, bool depthTest) { }
+		public static void DrawLine(Vector3 a, Vector3 b, Color c, float d, bool depthTest) { }
 		public static void Break() { }
 	}
 
@@ -92,11 +94,13 @@ namespace UnityEngine
 		private static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
 		private static readonly HashSet<KeyCode> pendingDown = new HashSet<KeyCode>(), pendingUp = new HashSet<KeyCode>();
 		public static Vector3 mousePosition { get; set; }
-		public static List<Touch> touches = new List<Touch>();
+		/// <summary>The touches of this frame; Player and tests set them.</summary>
+		public static readonly List<Touch> TouchList = new List<Touch>();
+		public static Touch[] touches { get { return TouchList.ToArray(); } }
 		public static bool multiTouchEnabled { get; set; } = true;
 		public static bool touchSupported { get { return true; } }
-		public static int touchCount { get { return touches.Count; } }
-		public static Touch GetTouch(int i) { return touches[i]; }
+		public static int touchCount { get { return TouchList.Count; } }
+		public static Touch GetTouch(int i) { return TouchList[i]; }
 		public static bool anyKey { get { return held.Count > 0; } }
 		public static bool anyKeyDown { get { return down.Count > 0; } }
 		public static Vector3 acceleration { get { return Vector3.zero; } }
@@ -112,7 +116,7 @@ namespace UnityEngine
 			pendingDown.Clear(); pendingUp.Clear();
 		}
 		internal static void EndFrame() { down.Clear(); up.Clear(); }
-		internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); pendingDown.Clear(); pendingUp.Clear(); touches.Clear(); mousePosition = Vector3.zero; }
+		internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); pendingDown.Clear(); pendingUp.Clear(); TouchList.Clear(); mousePosition = Vector3.zero; }
 
 		public static bool GetKey(KeyCode k) { return held.Contains(k); }
 		public static bool GetKeyDown(KeyCode k) { return down.Contains(k); }

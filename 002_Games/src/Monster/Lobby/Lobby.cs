@@ -1,5 +1,5 @@
 using I2.Loc;
-using Monster.Core.Boss;
+using Core.Boss;
 using Monster.Utils;
 using Monster.Tutorial;
 using System;

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Monster.Core.Boss;
+using Core.Boss;
 
 namespace Monster.Tutorial
 {
