@@ -8,13 +8,19 @@ namespace PlayerApp
 	/// <summary>
 	/// Starts the game at the PreStart scene and reads the player's commands from standard input or
 	/// from a script file: call Type.Method [args], tap NAME, drag NAME X Y, type NAME TEXT,
-	/// wait SECONDS, tree, quit. One frame runs after each command.
+	/// wait SECONDS, tree, quit. One frame runs after each command. The game talks to the server named by
+	/// GAME_SERVER_URL, else to the server stand-in, started here with the data beside the program.
 	/// </summary>
 	public static class Program
 	{
 		public static int Main(string[] args)
 		{
 			TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
+			if (Environment.GetEnvironmentVariable("GAME_SERVER_URL") == null)
+			{
+				Const.Urls.SERVER_URL = new GameServer.Server(Path.Combine(AppContext.BaseDirectory, "GameServerData")).Url;
+			}
+			Console.WriteLine("game server: " + Const.Urls.SERVER_URL);
 			Host.Init(Path.Combine(Path.GetTempPath(), "games-player-prefs.txt"));
 			Host.Start(Monster.Utils.Scene.PreStart.ToString());
 			string line;

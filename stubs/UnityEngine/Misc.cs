@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: UnityEngine.U2D (SpriteAtlas), UnityEngine.Networking (UnityWebRequest over
-// HttpClient), UnityEngine.Serialization, UnityEngine.SocialPlatforms and UnityEngine.Experimental.UIElements.
+// HttpClient), the old UnityEngine.WWW (a GET by UnityWebRequest), UnityEngine.Serialization,
+// UnityEngine.SocialPlatforms and UnityEngine.Experimental.UIElements.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -110,6 +111,23 @@ namespace UnityEngine.Networking
 			if (t.IsCompleted) op.Complete(); else Engine.AtEndOfFrame(() => Poll(op, t));
 		}
 		public void Abort() { }
+		public void Dispose() { }
+	}
+}
+
+namespace UnityEngine
+{
+	/// <summary>The old web request: a GET carried out by UnityWebRequest; yield it in a coroutine until it is done.</summary>
+	public class WWW : CustomYieldInstruction, IDisposable
+	{
+		private readonly Networking.UnityWebRequest request;
+		public WWW(string url) { request = Networking.UnityWebRequest.Get(url); request.SendWebRequest(); }
+		public override bool keepWaiting { get { return !request.isDone; } }
+		public bool isDone { get { return request.isDone; } }
+		public string error { get { return request.error; } }
+		public string text { get { return request.downloadHandler.text; } }
+		public byte[] bytes { get { return request.downloadHandler.data; } }
+		public void LoadImageIntoTexture(Texture2D texture) { texture.LoadImage(bytes); }
 		public void Dispose() { }
 	}
 }

@@ -1,5 +1,4 @@
 using System.Collections;
-using Monster.Def;
 using UnityEngine;
 using UnityEngine.UI;
 

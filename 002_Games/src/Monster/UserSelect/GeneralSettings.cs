@@ -1,15 +1,12 @@
 using System.Collections;
 using System.Collections.Generic;
-using Stores;
 using Facebook.Unity;
 using I2.Loc;
-using Monster.Client;
 using Monster.HTTP;
 using Monster.IAP;
 using Monster.Utils;
 using UnityEngine;
 using UnityEngine.UI;
-using Monster.Def;
 
 namespace Monster.UserSelect
 {
