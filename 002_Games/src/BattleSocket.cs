@@ -275,7 +275,7 @@ public class BattleSocket : Singleton<BattleSocket>
     {
         if (OnErrorEvent != null) OnErrorEvent();
         timeout = true;
-        errorPopup.Show(identifier, domain, null, websocket.error);
+        errorPopup.Show(identifier, domain, null, websocket.error, timeout);
         connectionOpen = false;
         // Only this exact error text marks the socket as terminated, and that flag decides whether
         // Retry reconnects from scratch.

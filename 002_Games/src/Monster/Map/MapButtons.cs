@@ -1,4 +1,5 @@
 using I2.Loc;
+using Monster.HTTP;
 using Monster.Tutorial;
 using Monster.Utils;
 using System;
