@@ -94,7 +94,7 @@ namespace Monster.HTTP
 				// popup is dealt with.
 				if (response["error"].Get<bool>() && response["error_message"].Get<string>() == "no_account")
 				{
-					this.OnError("No Account", false);
+					this.OnError("no_account", false);
 				}
 				else
 				{
