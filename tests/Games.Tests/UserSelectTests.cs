@@ -111,6 +111,13 @@ namespace Games.Tests
 			Assert.Equal("google", server.Last("accounts/remove_sns")["type"]);
 			Assert.Contains(Answers.Events, e => e.Name == "SignUp" && (string)e.Attributes["method"] == "line" && e.Attributes.ContainsKey("Add"));
 			Assert.Contains(Answers.Events, e => e.Name == "SignUp" && (string)e.Attributes["method"] == "google" && e.Attributes.ContainsKey("Remove"));
+
+			// the transfer of another account replaces this one
+			Host.TypeText("idInput", "ID2");
+			Host.TypeText("passInput", "PW2");
+			Host.Call("GeneralSettings.OnMigrate");
+			Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Start", 1f));
+			Assert.Equal("ID2", server.Last("accounts/login")["migrate_id"]);
 		}
 
 		[Fact]
@@ -183,6 +190,16 @@ namespace Games.Tests
 			Assert.True(Engine.RunUntil(() => Active("InquiryController/donePopup"), 1f));
 			Assert.Equal("aki@example.jp", server.Last("contact")["mail"]);
 			Assert.Equal("その他", server.Last("contact")["kind"]);
+		}
+
+		[Fact]
+		public void TheContactChecksTakeOnlyRealTextAndAnAddressWithAnAt()
+		{
+			Assert.True(Validation.IsNullOrWhiteSpace(" \t\u3000"));
+			Assert.False(Validation.IsNullOrWhiteSpace(" a "));
+			Assert.True(Validation.IsEmail("a@b"));
+			Assert.False(Validation.IsEmail("a b@c"));
+			Assert.False(Validation.IsEmail("a@"));
 		}
 
 		[Fact]
