@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using GameServer;
 using UnityEngine;
 
@@ -10,6 +11,13 @@ namespace Games.Tests
 	public static class TestServer
 	{
 		private static Server server;
+
+		/// <summary>No test reaches the server that the code names by default: from the start, a stand-in with no data.</summary>
+		[ModuleInitializer]
+		internal static void PointAtThisMachine()
+		{
+			Start("None");
+		}
 
 		/// <summary>
 		/// A fresh server answering from these folders of ServerData (the first that holds a file

@@ -31,7 +31,8 @@ namespace Games.Tests
 			Server server = TestServer.Start("Base");
 			Answers.Events.Clear();
 			Harness.Start("UserSelect");
-			Assert.True(Engine.RunUntil(() => Active("notificationObject"), 5f));
+			GameObject slotsShown = Find("notificationObject");
+			Assert.True(Engine.RunUntil(() => slotsShown.activeSelf, 5f));
 			return server;
 		}
 
@@ -226,7 +227,7 @@ namespace Games.Tests
 			Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "NewUser", 1f));
 			Engine.Step();
 			Assert.False(Active("nameOkButtonActive"));
-			Find("nameInput/nameInput").GetComponent<InputField>().Type("Mika");
+			Host.TypeText("nameInput", "Mika");
 			Assert.True(Active("nameOkButtonActive"));
 			Host.Call("NameInput.OnNameOk");
 			Assert.True(Active("playerCreator"));
