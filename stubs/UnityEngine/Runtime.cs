@@ -172,7 +172,7 @@ namespace UnityEngine
 		{
 			string name = path.Substring(path.LastIndexOf('/') + 1);
 			if (type == typeof(Object) || type == typeof(GameObject)) return new GameObject(name);
-			if (typeof(Component).IsAssignableFrom(type))
+			if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
 			{
 				GameObject g = new GameObject(name);
 				return g.AddComponent(type);

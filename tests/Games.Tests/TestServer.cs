@@ -26,7 +26,7 @@ namespace Games.Tests
 		public static Server Start(params string[] folders)
 		{
 			if (server != null) server.Dispose();
-			server = new Server(folders.Select(f => Path.Combine(AppContext.BaseDirectory, "ServerData", f)).ToArray());
+			server = new Server(folders.Select(f => Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "ServerData", f))).ToArray());
 			Const.Urls.SERVER_URL = server.Url;
 			return server;
 		}
