@@ -1,4 +1,5 @@
 using System.Linq;
+using Core.Boss;
 using Games.Count;
 using PlayerApp;
 using UnityEngine;
@@ -9,11 +10,47 @@ namespace Games.Tests
 {
 	public class BattleTests
 	{
-		[Fact]
-		public void CountIsPlayedToTheResult()
+		/// <summary>A stack of three cubes and one block that is not counted.</summary>
+		private static Object Stack()
 		{
-			IGameController game = Harness.StartGame("count");
+			GameObject stack = new GameObject("stack3");
+			for (int i = 0; i < 4; i++)
+			{
+				GameObject cube = new GameObject("cube" + i);
+				cube.tag = i < 3 ? "Cube" : "Untagged";
+				cube.transform.SetParent(stack.transform);
+				cube.transform.localPosition = new Vector3(0, i, 0);
+			}
+			return stack;
+		}
+
+		/// <summary>Counts up when the counter takes taps again (the next question is shown), then submits.</summary>
+		private static void Answer(int count)
+		{
+			Assert.True(Engine.RunUntil(() => Harness.Find<CanvasGroup>("upButtonCanvasGroup").interactable, 10f));
+			for (int i = 0; i < count; i++) Host.Call("CounterButtons.OnUpPressed");
+			Host.Call("CounterButtons.OnSubmitPressed");
+		}
+
+		[Fact]
+		public void CountIsAnsweredRightWrongAndSkippedUntilTimeIsUpAndTheMapReturns()
+		{
+			IGameController game = Harness.StartGame("count", () => Host.Assets["External/Games/Count/Prefabs/stack3"] = Stack);
 			Assert.IsType<CountController>(game);
+
+			Answer(3);
+			Assert.True(Engine.RunUntil(() => Harness.Score() == 10, 10f));
+			Answer(2);
+			Assert.True(Engine.RunUntil(() => Harness.Score() == 5, 10f));
+
+			// The skip button opens ten seconds after the next question is shown.
+			Assert.True(Engine.RunUntil(() => Harness.Find<CanvasGroup>("upButtonCanvasGroup").interactable, 10f));
+			Engine.Run(10.5f);
+			Host.Call("BossView.Skip");
+			Engine.Step();
+			Assert.Equal("2", Harness.Model().OnGameFinished().answers.Last().status);
+
+			Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Map", 70f));
 			Assert.Empty(Engine.Errors);
 		}
 	}
