@@ -1,0 +1,75 @@
+using Monster.Utils;
+using PlayerApp;
+using UnityEngine;
+using Xunit;
+
+namespace Games.Tests
+{
+	public class WorldMapTests
+	{
+		private static bool Active(string path) { return Screen.Active(path); }
+		private static string TextOf(string path) { return Screen.TextOf(path); }
+
+		private static void StartWorldMap(string selected, params string[] folders)
+		{
+			TestServer.Start(folders);
+			Harness.Start("WorldMap");
+			Screen.Tutorial(true);
+			PlayerPrefs.SetString(Constants.SELECTED_WORLD, selected);
+			Assert.True(Engine.RunUntil(() => TextOf("ribbonText") != "", 2f));
+		}
+
+		[Fact]
+		public void TheWorldMapShowsTheSavedWorldAndOpensTheMapOfTheOneChosen()
+		{
+			StartWorldMap("SeasonWorld", "Worlds");
+			Assert.Equal("SeasonWorld", TextOf("ribbonText"));
+			Assert.True(Active("leftArrow") && Active("rightArrow"));
+			Assert.True(!Active("lockedIcons1") && Active("lockedIcons2"));
+
+			Host.Call("WorldMap.MoveToWorld", "true");
+			Assert.Equal("HomeWorld", TextOf("ribbonText"));
+			Engine.Run(0.5f);
+			Assert.Equal(840f, Host.Find("allIslands").transform.localPosition.x);
+			Assert.True(!Active("leftArrow") && Active("rightArrow"));
+
+			Host.Call("WorldMap.OnSelect");
+			Assert.True(Screen.SceneIs("Map"));
+			Assert.Equal("HomeWorld", PlayerPrefs.GetString(Constants.SELECTED_WORLD));
+		}
+
+		[Fact]
+		public void ALockedWorldAsksToClearThePreviousOneElseItIsComingSoon()
+		{
+			StartWorldMap("SeasonWorld", "Worlds");
+			Host.Call("WorldMap.MoveToWorld", "false");
+			Engine.Run(0.5f);
+			Assert.False(Active("rightArrow"));
+			Host.Call("WorldMap.OnSelect");
+			Assert.True(Active("clearWorldPopup") && !Active("comingSoonPopup"));
+			Host.Call("WorldMap.OnClosePopup");
+			Assert.False(Active("clearWorldPopup"));
+
+			StartWorldMap("SeasonWorld", "Cleared");
+			Host.Call("WorldMap.MoveToWorld", "false");
+			Engine.Run(0.5f);
+			Host.Call("WorldMap.OnSelect");
+			Assert.True(Active("comingSoonPopup") && !Active("clearWorldPopup"));
+			Assert.Equal("WorldMap", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		}
+
+		[Fact]
+		public void ANewlyUnlockedWorldIsRevealedInTheNextSlot()
+		{
+			StartWorldMap("SeasonWorld", "Unlock");
+			Assert.True(Active("unlockFlash"));
+			Assert.True(Engine.RunUntil(() => TextOf("ribbonText") == "???", 3f));
+			Assert.True(Active("lockedIcons2"));
+			Assert.True(Engine.RunUntil(() => TextOf("ribbonText") == "RobotWorld", 3f));
+			Assert.False(Active("lockedIcons2"));
+			Assert.True(Engine.RunUntil(() => !Active("unlockFlash"), 1f));
+			Assert.Equal(-1680f, Host.Find("allIslands").transform.localPosition.x);
+			Assert.Empty(Engine.Errors);
+		}
+	}
+}
