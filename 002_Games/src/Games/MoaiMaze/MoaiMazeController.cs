@@ -1,5 +1,4 @@
 using System;
-using RennoRix;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -288,7 +287,7 @@ namespace Games.MoaiMaze {
 		// 移動を開始
 		public void Move(int dir) {
 			if(!isPressing) {
-				AudioManager.Instance.PlaySE(RennoRix.Const.AudioName.SE_MEIROBUTTON, false);
+				AudioManager.Instance.PlaySE(Const.AudioName.SE_MEIROBUTTON, false);
 			}
 			// isPressing only gates the sound; Move itself still runs on every call while the
 			// button is held.
@@ -328,7 +327,7 @@ namespace Games.MoaiMaze {
 		}
 		public void Undo() {
 			if(!isPressing) {
-				AudioManager.Instance.PlaySE(RennoRix.Const.AudioName.SE_BACK_PROMENU, false);
+				AudioManager.Instance.PlaySE(Const.AudioName.SE_BACK_PROMENU, false);
 			}
 			isPressing = true;
 
