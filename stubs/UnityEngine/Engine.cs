@@ -435,6 +435,8 @@ namespace UnityEngine
 			if (v == null) return null;
 			Object o = v as Object;
 			if (o != null) { Object m; return map.TryGetValue(o, out m) ? m : o; }
+			// Listeners added at run time are not serialized: a clone's event starts without them.
+			if (v is Events.UnityEventBase) return Activator.CreateInstance(v.GetType());
 			Array a = v as Array;
 			if (a != null)
 			{
