@@ -1,10 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using SimpleJSON;
 using DG.Tweening;
-using Sound;
-using Calligraphy;
-using Utility;
 
 namespace Games.NumberPittan
 {
