@@ -1,4 +1,3 @@
-using Classes;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -8,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 using Games.InGameEditor;
-using Games.DragAndDrop;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
