@@ -11,7 +11,7 @@ namespace Games.Pittan3D
         /// Returns a position relative to the canvas centre, so a viewport point of (0.5, 0.5) maps
         /// to (0, 0).
         /// </summary>
-        public static Vector2 WorldToCanvas(Canvas canvas, Camera camera, Vector3 world_position)
+        public static Vector2 WorldToCanvas(this Canvas canvas, Camera camera, Vector3 world_position)
         {
             Vector3 v         = camera.WorldToViewportPoint(world_position);
             RectTransform rt  = canvas.GetComponent<RectTransform>();
