@@ -8,15 +8,13 @@ namespace Games.RotateDoorMaze
     /// </summary>
     public class RotateDoorMazePlayer : MonoBehaviour
     {
+        [SerializeField]
+        private RotateDoorMazeController mainController;
+
         public int PlayerID;
         public int NumI = -1;
 
         private bool isMoving;
-
-        private RotateDoorMazeController mainController
-        {
-            get { return GetComponentInParent<RotateDoorMazeController>(); }
-        }
 
         /// <summary>
         /// 盤面を読み込んだ後、どの門がプレイヤーの周りにあるかを調べ直す。
