@@ -388,5 +388,42 @@ namespace Games.Tests
 			Assert.Equal(-5, Play(game, () => game.ShowAnswer(map(false))));
 			Assert.Empty(Engine.Errors);
 		}
+
+		[Fact]
+		public void PlanesIsClearedWhenThePlaneIsFlownToItsGoal()
+		{
+			Start<Games.Planes.PlanesController>("planes", c => { },
+				("External/Games/Planes/Prefabs/q1", () =>
+				{
+					GameObject q = new GameObject("q1"), planes = new GameObject("planes"), plane = new GameObject("1");
+					GameObject goal = new GameObject("1", typeof(BoxCollider), typeof(SpriteRenderer));
+					planes.transform.SetParent(q.transform, false);
+					plane.transform.SetParent(planes.transform, false);
+					new GameObject("plane").transform.SetParent(plane.transform, false);
+					new GameObject("lineColliders").transform.SetParent(q.transform, false);
+					goal.transform.SetParent(q.transform, false);
+					goal.transform.localPosition = new Vector3(3, 0, 0);
+					return q;
+				}));
+			var flown = UnityEngine.Object.FindObjectOfType<Games.Planes.PlaneObject>();
+			int before = Harness.Score();
+			Action<float> point = x => { Input.mousePosition = Camera.main.WorldToScreenPoint(new Vector3(x, 0, 0)); Engine.Run(0.2f); };
+			Action<float, float> drag = (from, to) =>
+			{
+				point(from);
+				Input.Press(KeyCode.Mouse0);
+				point(from + (to - from) / 2);
+				point(to);
+				Input.Release(KeyCode.Mouse0);
+				Engine.Step();
+			};
+
+			drag(-3, -1);
+			Assert.Equal(0, flown.transform.position.x);
+			Assert.Equal(before, Harness.Score());
+			drag(0, 3);
+			Assert.True(Engine.RunUntil(() => Harness.Score() == before + 10, 10));
+			Assert.Empty(Engine.Errors);
+		}
 	}
 }
