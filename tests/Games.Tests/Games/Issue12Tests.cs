@@ -425,5 +425,41 @@ namespace Games.Tests
 			Assert.True(Engine.RunUntil(() => Harness.Score() == before + 10, 10));
 			Assert.Empty(Engine.Errors);
 		}
+
+		[Fact]
+		public void Pittan3DIsClearedWhenTheAnswerLinesAndNoOthersAreDrawn()
+		{
+			var game = Start<Games.Pittan3D.Pittan3DController>("pittan3d", c =>
+			{
+				var line = Prefab("line", typeof(Games.Pittan3D.Pittan3DNodeConnection)).GetComponent<Games.Pittan3D.Pittan3DNodeConnection>();
+				var nodes = Filled(Cells<Games.Pittan3D.Pittan3DNode>(c, "node", 3));
+				Vector3[] at = { Vector3.zero, new Vector3(0, 0, -1), new Vector3(1, 0, 0) };
+				for (int i = 0; i < 3; i++)
+				{
+					Set(nodes[i], "nodeIndex", at[i]);
+					Set(nodes[i], "prefabConnections", Enumerable.Repeat(line, 6).ToList());
+				}
+				Set(c, "nodes", nodes);
+				c.levelColors = new Color[1];
+				Set(c, "adjustmentScale", new float[4]);
+				Set(c, "adjustmentY", new float[4]);
+				Set(c, "prefabBlockList", new[] { new GameObject("block") });
+				Set(c, "blocksTilingAndOffset", new Quaternion[1]);
+				Set(c, "nodeIndexBlackList", new[] { new Games.Pittan3D.Pittan3DController.NodeIndexBlackList { nodeIndexes = new Vector3[0] } });
+				((Component)Get(c, "draggableLine")).gameObject.SetActive(false);
+			});
+			var lines = Host.Find("rootConnections").GetComponentsInChildren<Games.Pittan3D.Pittan3DNodeConnection>();
+			var answer = lines.First(l => l.IsConnectionAnswer() && l.GetSourceNode().GetNodeIndex() == Vector3.zero);
+			var wrong = lines.First(l => l.GetSourceNode() == answer.GetSourceNode() && l.GetNodeIndex() == new Vector3(1, 0, 0));
+			int before = Harness.Score();
+			Action<Games.Pittan3D.Pittan3DNodeConnection> tap = l => game.OnPointerClick(PointerInput.Data(l.gameObject, l.transform.position));
+
+			tap(wrong);
+			tap(answer);
+			Engine.Run(1);
+			Assert.Equal(before, Harness.Score());
+			Assert.Equal(10, Play(game, () => tap(wrong)));
+			Assert.Empty(Engine.Errors);
+		}
 	}
 }
