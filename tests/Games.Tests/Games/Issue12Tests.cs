@@ -43,7 +43,7 @@ namespace Games.Tests
 			return o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
 		}
 
-		/// <summary>n objects NAME1..NAMEn under parent, with the components (the first one returned).</summary>
+		/// <summary>n objects NAME1..NAMEn under parent with the components; returns their T.</summary>
 		private static T[] Cells<T>(Component parent, string name, int n, params Type[] more) where T : Component
 		{
 			return Enumerable.Range(1, n).Select(i =>
@@ -308,7 +308,6 @@ namespace Games.Tests
 					Set(c, field, nodes);
 				}
 				c.levelColors = new Color[1];
-				((Component)Get(c, "draggableLine")).gameObject.SetActive(false);
 			});
 			var lines = Host.Find("rootConnections").GetComponentsInChildren<Games.Pittan.PittanNodeConnection>();
 			var answer = lines.Single(l => l.IsLineAnswer());
@@ -354,8 +353,8 @@ namespace Games.Tests
 				Set(c, "allGridLayoutGroupArea", Cells<GridLayoutGroup>(c, "area", 3));
 				GameObject tile = new GameObject("tile"), blue = new GameObject("blue"), stick = new GameObject("stick");
 				new GameObject("stone").transform.SetParent(tile.transform, false);
-				Cells<RectTransform>(blue.transform, "strip", 2);
-				Cells<RectTransform>(Cells<RectTransform>(Cells<RectTransform>(stick.transform, "post", 1)[0], "doors", 1)[0], "door", 4);
+				Cells<Transform>(blue.transform, "strip", 2);
+				Cells<Transform>(Cells<Transform>(Cells<Transform>(stick.transform, "post", 1)[0], "doors", 1)[0], "door", 4);
 				Set(c, "tile", tile);
 				Set(c, "blueTileLayer", blue);
 				Set(c, "stick", stick);
@@ -446,7 +445,6 @@ namespace Games.Tests
 				Set(c, "prefabBlockList", new[] { new GameObject("block") });
 				Set(c, "blocksTilingAndOffset", new Quaternion[1]);
 				Set(c, "nodeIndexBlackList", new[] { new Games.Pittan3D.Pittan3DController.NodeIndexBlackList { nodeIndexes = new Vector3[0] } });
-				((Component)Get(c, "draggableLine")).gameObject.SetActive(false);
 			});
 			var lines = Host.Find("rootConnections").GetComponentsInChildren<Games.Pittan3D.Pittan3DNodeConnection>();
 			var answer = lines.First(l => l.IsConnectionAnswer() && l.GetSourceNode().GetNodeIndex() == Vector3.zero);
