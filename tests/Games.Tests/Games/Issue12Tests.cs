@@ -456,6 +456,8 @@ namespace Games.Tests
 			Engine.Run(1);
 			Assert.Equal(before, Harness.Score());
 			Assert.Equal(10, Play(game, () => tap(wrong)));
+			// the other question, q2 in the old form (z one step higher), has the same line
+			Assert.True(answer.IsConnectionAnswer());
 			Assert.Empty(Engine.Errors);
 		}
 	}
