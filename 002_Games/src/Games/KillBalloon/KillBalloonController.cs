@@ -1,4 +1,3 @@
-using TelraVo;
 using System;
 using System.Collections;
 using System.Collections.Generic;
