@@ -275,7 +275,10 @@ namespace UnityEngine.UI
 		[SerializeField] private Color m_Color = Color.white;
 		public virtual Color color { get { return m_Color; } set { m_Color = value; } }
 		public bool raycastTarget { get; set; } = true;
-		public Material material { get; set; }
+		private Material m_Material;
+		private static Material s_DefaultGraphicMaterial;
+		public Material material { get { return m_Material ?? defaultGraphicMaterial; } set { m_Material = value; } }
+		public static Material defaultGraphicMaterial { get { return s_DefaultGraphicMaterial ?? (s_DefaultGraphicMaterial = new Material()); } }
 		public virtual Material materialForRendering { get { return material; } }
 		public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
 		public RectTransform rectTransform { get { return (RectTransform)transform; } }
