@@ -21,42 +21,49 @@ namespace Games.Tests
 			return Harness.Score() - before;
 		}
 
-		/// <summary>Two questions, drawn in either order: the same move is right on one and wrong on the other.</summary>
-		private static void RightAndWrong(Action move)
+		/// <summary>
+		/// Two questions, "right" and "wrong", drawn in either order: the same move scores on the one and
+		/// not on the other.
+		/// </summary>
+		private static void RightAndWrong(IGameController game, Action move)
 		{
-			int[] changes = { Answer(move), Answer(move) };
-			Assert.Contains(changes, c => c > 0);
-			Assert.Contains(changes, c => c <= 0);
+			FieldInfo question = typeof(IGameController).GetField("nextQuestion", BindingFlags.NonPublic | BindingFlags.Instance);
+			for (int i = 0; i < 2; i++)
+			{
+				bool right = (string)((System.Collections.Generic.Dictionary<string, object>)question.GetValue(game))["name"] == "right";
+				int change = Answer(move);
+				Assert.True(right ? change > 0 : change <= 0, "question " + (right ? "right" : "wrong") + " changed the score by " + change);
+			}
 			Assert.Empty(Engine.Errors);
 		}
 
 		[Fact]
 		public void JalroRoIsRightWhenOneBalloonIsLeft()
 		{
-			Harness.StartGame("jalroro");
-			RightAndWrong(() => Host.Call("JalroRoController.MyClick"));
+			IGameController game = Harness.StartGame("jalroro");
+			RightAndWrong(game, () => Host.Call("JalroRoController.MyClick"));
 		}
 
 		[Fact]
 		public void IcLeftBalloonIsRightWhenOneBalloonIsLeft()
 		{
-			Harness.StartGame("icleftballoon", () => Prefab("icleftballoon", prefab =>
+			IGameController game = Harness.StartGame("icleftballoon", () => Prefab("icleftballoon", prefab =>
 			{
 				foreach (Transform arrow in prefab.transform) if (arrow.name.StartsWith("baseYas")) arrow.gameObject.AddComponent<Image>();
 			}));
-			RightAndWrong(() => Host.Call("icLeftballoonController.MyClick"));
+			RightAndWrong(game, () => Host.Call("icLeftballoonController.MyClick"));
 		}
 
 		[Fact]
 		public void KillBalloonIsRightWhenNoBalloonIsLeft()
 		{
-			Harness.StartGame("killballoon", () => Prefab("killballoon", prefab =>
+			IGameController game = Harness.StartGame("killballoon", () => Prefab("killballoon", prefab =>
 			{
 				GameObject go = prefab.transform.Find("goBtnImg").gameObject;
 				go.AddComponent<Animator>();
 				go.AddComponent<EventTrigger>();
 			}));
-			RightAndWrong(() => Host.Call("KillBalloonController.OnClickAnswerBtn"));
+			RightAndWrong(game, () => Host.Call("KillBalloonController.OnClickAnswerBtn"));
 		}
 
 		/// <summary>A question's balloons: balloon_1 … balloon_N, each with its picture.</summary>
@@ -75,12 +82,12 @@ namespace Games.Tests
 		[Fact]
 		public void LeftBalloonIsRightWhenTheBalloonNoArrowHitsIsPicked()
 		{
-			Harness.StartGame("leftballoon", () =>
+			IGameController game = Harness.StartGame("leftballoon", () =>
 			{
-				Host.Assets["External/Games/LeftBalloon/Prefabs/one"] = () => Balloons(1);
-				Host.Assets["External/Games/LeftBalloon/Prefabs/two"] = () => Balloons(2);
+				Host.Assets["External/Games/LeftBalloon/Prefabs/right"] = () => Balloons(1);
+				Host.Assets["External/Games/LeftBalloon/Prefabs/wrong"] = () => Balloons(2);
 			});
-			RightAndWrong(() => Host.Call("Games.LeftBalloon.Balloon.OnMouseUpAsButton"));
+			RightAndWrong(game, () => Host.Call("Games.LeftBalloon.Balloon.OnMouseUpAsButton"));
 		}
 
 		/// <summary>The right choice that the game holds (the player reads it from the picture).</summary>
@@ -133,14 +140,14 @@ namespace Games.Tests
 		[Fact]
 		public void LaserBeamIsRightWhenTheBeamReachesTheGoal()
 		{
-			Harness.StartGame("laserbeam", () => Prefab("laserbeam", prefab =>
+			IGameController game = Harness.StartGame("laserbeam", () => Prefab("laserbeam", prefab =>
 			{
 				Set(prefab.GetComponent<Games.LaserBeam.LaserBeamController>(), "canvasSize", 600f);
 				GameObject goal = prefab.transform.Find("goal").gameObject;
 				goal.name = "Goal";
 				goal.AddComponent<BoxCollider>();
 			}));
-			RightAndWrong(() => Host.Call("LaserBeamController.Submit"));
+			RightAndWrong(game, () => Host.Call("LaserBeamController.Submit"));
 		}
 
 		/// <summary>A level of size x size cells, all blank but the given ones (column, row, cell).</summary>
