@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using PlayerApp;
@@ -30,7 +31,7 @@ namespace Games.Tests
 			FieldInfo question = typeof(IGameController).GetField("nextQuestion", BindingFlags.NonPublic | BindingFlags.Instance);
 			for (int i = 0; i < 2; i++)
 			{
-				bool right = (string)((System.Collections.Generic.Dictionary<string, object>)question.GetValue(game))["name"] == "right";
+				bool right = (string)((Dictionary<string, object>)question.GetValue(game))["name"] == "right";
 				int change = Answer(move);
 				Assert.True(right ? change > 0 : change <= 0, "question " + (right ? "right" : "wrong") + " changed the score by " + change);
 			}
