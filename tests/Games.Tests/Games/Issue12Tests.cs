@@ -86,10 +86,8 @@ namespace Games.Tests
 			var game = Start<Games.Progression.ProgressionController>("progression", c =>
 			{
 				Set(c, "NumbersText", Cells<Text>(c, "number", 5));
-				Set(c, "AnswersText", Cells<Text>(c, "answer", 3));
-				Set(c, "AnswerButtons", Cells<Button>(c, "button", 3));
 			});
-			Func<string, Text> answer = s => Enumerable.Range(1, 3).Select(i => Harness.Find<Text>("answer" + i)).First(t => t.text == s);
+			Func<string, Text> answer = s => UnityEngine.Object.FindObjectsOfType<Text>().First(t => t.name == "AnswersText" && t.text == s);
 			Assert.Equal("→", Harness.Find<Text>("number2").text);
 			Assert.Equal("?", Harness.Find<Text>("number5").text);
 
@@ -117,12 +115,7 @@ namespace Games.Tests
 		[Fact]
 		public void PuzzleKaizenJudgesThePieceDroppedInTheGap()
 		{
-			var game = Start<Games.PuzzleKaizen.PuzzleController>("puzzlekaizen", c =>
-			{
-				Set(c, "dropPlacePrefab", Prefab("gap", typeof(Games.PuzzleKaizen.PuzzleDrop)));
-				Set(c, "dragPiecePrefab", Prefab("piece", typeof(Games.PuzzleKaizen.PuzzleDrag), typeof(Image)));
-				Set(c, "boardPiecePrefab", Prefab("cell", typeof(Image)));
-			});
+			var game = Start<Games.PuzzleKaizen.PuzzleController>("puzzlekaizen", c => { });
 			Action<bool> drop = right =>
 			{
 				var gap = UnityEngine.Object.FindObjectsOfType<Games.PuzzleKaizen.PuzzleDrop>().Single(d => d.enabled);
@@ -231,11 +224,7 @@ namespace Games.Tests
 		public void SimplePuzzleTakesTheChoiceThatShowsTheSpunShape()
 		{
 			string spin = "External/Games/SpinSpin/Prefabs/Questions/";
-			var game = Start<Games.SimplePuzzle.SpinSpinController>("simplepuzzle", c =>
-			{
-				var buttons = (GameAnsBtnManager)Get(c, "gameAnsBtnManager");
-				Set(buttons, "ansBtns", Cells<ButtonAnimator>(buttons, "choice", 3, typeof(Image), typeof(Animator)));
-			},
+			var game = Start<Games.SimplePuzzle.SpinSpinController>("simplepuzzle", c => { },
 				(spin + "q1", () =>
 				{
 					GameObject shape = new GameObject("q1");
@@ -244,7 +233,8 @@ namespace Games.Tests
 					return shape;
 				}),
 				(spin + "fa", () => new GameObject("fa")), (spin + "fb", () => new GameObject("fb")));
-			Func<bool, int> choice = right => Enumerable.Range(1, 3).First(i => (Host.Find("choice" + i).transform.GetChild(0).name == "ansObject(Clone)") == right) - 1;
+			var choices = ((GameAnsBtnManager)Get(game, "gameAnsBtnManager")).ansBtns;
+			Func<bool, int> choice = right => Array.FindIndex(choices, b => (b.transform.GetChild(0).name == "ansObject(Clone)") == right);
 
 			Assert.Equal(10, Play(game, () => game.OnClickChoice(choice(true))));
 			Assert.Equal(-5, Play(game, () => game.OnClickChoice(choice(false))));
@@ -331,7 +321,6 @@ namespace Games.Tests
 				goal.isTrigger = true;
 				goal.size = new Vector3(1, 4, 1);
 				Set(c, "goal", goal.gameObject);
-				((Component)Get(c, "player")).gameObject.AddComponent<CharacterController>();
 			});
 			var player = UnityEngine.Object.FindObjectOfType<Games.Rittai.RittaiPlayer>();
 			int before = Harness.Score();
@@ -347,17 +336,7 @@ namespace Games.Tests
 		[Fact]
 		public void RotateDoorIsClearedAtTheGoalAroundTheStone()
 		{
-			Start<Games.RotateDoor.RotateDoorController>("rotatedoor", c =>
-			{
-				Set(c, "allGridLayoutGroupArea", Cells<GridLayoutGroup>(c, "area", 3));
-				GameObject tile = new GameObject("tile"), blue = new GameObject("blue"), stick = new GameObject("stick");
-				new GameObject("stone").transform.SetParent(tile.transform, false);
-				Cells<Transform>(blue.transform, "strip", 2);
-				Cells<Transform>(Cells<Transform>(Cells<Transform>(stick.transform, "post", 1)[0], "doors", 1)[0], "door", 4);
-				Set(c, "tile", tile);
-				Set(c, "blueTileLayer", blue);
-				Set(c, "stick", stick);
-			});
+			Start<Games.RotateDoor.RotateDoorController>("rotatedoor", c => { });
 			var player = UnityEngine.Object.FindObjectOfType<Games.RotateDoor.RotateDoorPlayer>();
 			int before = Harness.Score();
 			Action<int> move = i => { player.Move(i); Engine.Run(0.5f); };
@@ -376,8 +355,6 @@ namespace Games.Tests
 		{
 			var game = Start<Games.SeeAbove.SeeAboveController>("seeabove", c =>
 			{
-				Set(c, "buttons", Cells<Button>(c, "button", 3, typeof(Image)));
-				Set(c, "selectedButtons", Cells<Transform>(c, "selected", 3).Select(t => t.gameObject).ToArray());
 				foreach (var map in Cells<Transform>(c, "map", 3)) map.name = map.name.Substring(3);
 			});
 			Func<bool, int> map = right => Enumerable.Range(1, 3).First(i => (Host.Find(i.ToString()).transform.Find("answerMaze(Clone)") != null) == right) - 1;
