@@ -70,6 +70,11 @@ namespace Games.DivideBlock
 			}
 		}
 
+		void Awake ()
+		{
+			Instance = this;
+		}
+
 		public override void LoadQuestion(Dictionary<string,object> question)
 		{
 			base.LoadQuestion (question);
@@ -90,16 +95,14 @@ namespace Games.DivideBlock
 		}
 		private void StartGame ()
 		{
-				// The local "problem" declared below shadows the field, so this destroys the
-				// previous instance held by the field.
 				Destroy (problem);
 			Destroy (hint);
 				isClick = false;
 				isGoal = false;
-				GameObject problem = (GameObject)Resources.Load (Const.DirPath.GAMEASSETS_DIR_PATH + "DivideSame/Prefabs/" + nextQuestion ["name"]);
+				GameObject problemPrefab = (GameObject)Resources.Load (Const.DirPath.GAMEASSETS_DIR_PATH + "DivideSame/Prefabs/" + nextQuestion ["name"]);
 				Debug.Log ("name = " + nextQuestion ["name"]);
 				Debug.Log ("level` = " + nextQuestion ["level"]);
-				this.problem = Instantiate (problem);
+				this.problem = Instantiate (problemPrefab);
 				this.problem.transform.SetParent (questionParent.transform, false);
 				currentColorNum = 0;
 				currentCorrectBlocksCount = 0;
