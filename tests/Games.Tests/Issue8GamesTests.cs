@@ -1,0 +1,243 @@
+using System;
+using System.Linq;
+using PlayerApp;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Games.Tests
+{
+	/// <summary>
+	/// Issue 8's mini-games, each started as the battle does and played to a right answer (10 points)
+	/// and a wrong one (5 off, or none for the games that wait for a right one).
+	/// </summary>
+	public class Issue8GamesTests
+	{
+		/// <summary>Plays a move and runs the frames until the score changes (or 10 s pass).</summary>
+		private static int Play(Action move)
+		{
+			int before = Harness.Score();
+			move();
+			Engine.RunUntil(() => Harness.Score() != before, 10);
+			return Harness.Score();
+		}
+
+		/// <summary>Plays a right move, then runs the frames until the next question is loaded.</summary>
+		private static int PlayRight(IGameController game, Action move)
+		{
+			bool loaded = false;
+			game.AddOnQuestionLoadedEvent(() => loaded = true);
+			int score = Play(move);
+			Engine.RunUntil(() => loaded, 10);
+			Engine.Step();
+			return score;
+		}
+
+		/// <summary>A question's art: an object with the named children (a/b for a grandchild), each with a renderer.</summary>
+		private static void Art(string path, params string[] children)
+		{
+			Host.Assets["External/Games/" + path] = () =>
+			{
+				GameObject g = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
+				foreach (string c in children)
+				{
+					Transform t = g.transform;
+					foreach (string part in c.Split('/'))
+					{
+						Transform n = t.Find(part) ?? new GameObject(part, typeof(MeshRenderer)).transform;
+						n.SetParent(t, false);
+						t = n;
+					}
+				}
+				return g;
+			};
+		}
+
+		/// <summary>An object that the game's scene holds by name.</summary>
+		private static void SceneObject(string name)
+		{
+			UnityEngine.Object.DontDestroyOnLoad(new GameObject(name));
+		}
+
+		/// <summary>The first of the three answer slots that does (or doesn't) hold the named model.</summary>
+		private static string Slot(Func<int, string> slot, string model, bool holds)
+		{
+			return Enumerable.Range(0, 3).First(i => Host.Find(slot(i)).transform.Cast<Transform>().Any(t => t.name == model + "(Clone)") == holds).ToString();
+		}
+
+		private static void Pointer<T>(GameObject g, ExecuteEvents.EventFunction<T> f) where T : IEventSystemHandler
+		{
+			ExecuteEvents.Execute(g, PointerInput.Data(g, g.transform.position), f);
+		}
+
+		/// <summary>A stroke of the finger: pressed on the first block, moved over the others, let go.</summary>
+		private static void Stroke(params GameObject[] blocks)
+		{
+			Input.Press(KeyCode.Mouse0);
+			Engine.Step();
+			Pointer(blocks[0], ExecuteEvents.pointerDownHandler);
+			foreach (GameObject b in blocks) Pointer(b, ExecuteEvents.pointerEnterHandler);
+			Pointer(blocks[blocks.Length - 1], ExecuteEvents.pointerUpHandler);
+			Input.Release(KeyCode.Mouse0);
+			Engine.Step();
+		}
+
+		[Fact]
+		public void ConnectImagesScoresTheCorrectPictureAndDeductsADummy()
+		{
+			IGameController game = Harness.StartGame("connectimages");
+			Func<bool, string> slot = correct => Enumerable.Range(0, 3).First(i => (Harness.Find<Image>("choiceImages" + i).sprite.name == "q1_correct") == correct).ToString();
+			Assert.Equal(10, PlayRight(game, () => Host.Call("Games.ConnectImages.ConnectimagesController.OnClickAnswerBtn", slot(true))));
+			Assert.Equal(5, Play(() => Host.Call("Games.ConnectImages.ConnectimagesController.OnClickAnswerBtn", slot(false))));
+			Assert.Empty(Engine.Errors);
+		}
+
+		[Fact]
+		public void CubeAttachScoresTheCubeThatFitsAndDeductsAnother()
+		{
+			IGameController game = Harness.StartGame("cubeattach", () =>
+			{
+				Art("CubeAttach/Prefabs/Questions/q1-1", "Cube1/Sprite");
+				Art("CubeAttach/Prefabs/Questions/q1-2", "Cube1/Sprite");
+			});
+			Assert.Equal(10, PlayRight(game, () => Host.Call("Games.CubeAttach.CubeAttachController.OnClickChoice", Slot(i => "ansBtns" + i, "q1-true", true))));
+			Assert.Equal(5, Play(() => Host.Call("Games.CubeAttach.CubeAttachController.OnClickChoice", Slot(i => "ansBtns" + i, "q1-true", false))));
+			Assert.Empty(Engine.Errors);
+		}
+
+		[Fact]
+		public void CubeCubeScoresThePairThatMakesTheShapeAndDeductsAWrongPair()
+		{
+			IGameController game = Harness.StartGame("cubecube", () => Art("CubeCube/Prefabs/Questions/q1", "left/a", "right/b"));
+			string odd = Slot(i => "ansBtnImages" + i, "q1-false", true);
+			Assert.Equal(10, PlayRight(game, () =>
+			{
+				foreach (string i in new[] { "0", "1", "2" }.Where(i => i != odd))
+					Host.Call("Games.CubeCube.CubeCubeController.OnClickChoice", i);
+			}));
+			odd = Slot(i => "ansBtnImages" + i, "q1-false", true);
+			Host.Call("Games.CubeCube.CubeCubeController.OnClickChoice", odd);
+			Assert.Equal(5, Play(() => Host.Call("Games.CubeCube.CubeCubeController.OnClickChoice", odd == "0" ? "1" : "0")));
+			Assert.Empty(Engine.Errors);
+		}
+
+		[Fact]
+		public void CubeCombinationScoresThePieceThatCompletesTheShapeAndDeductsAnother()
+		{
+			IGameController game = Harness.StartGame("cubecombination", () =>
+			{
+				SceneObject("1"); SceneObject("2"); SceneObject("3");
+				Art("CubeCombination/Prefabs/Questions/q1-1", "a");
+				Art("CubeCombination/Prefabs/Questions/q1-2", "b");
+			});
+			Assert.Equal(10, PlayRight(game, () => Host.Call("Games.CubeCombination.CubeCombinationController.OnClickChoice", Slot(i => (i + 1).ToString(), "q1-true", true))));
+			Assert.Equal(5, Play(() => Host.Call("Games.CubeCombination.CubeCombinationController.OnClickChoice", Slot(i => (i + 1).ToString(), "q1-true", false))));
+			Assert.Empty(Engine.Errors);
+		}
+
+		[Fact]
+		public void DivideBlockScoresTheGridSplitIntoItsPiecesAndWaitsOnAWrongSplit()
+		{
+			Harness.StartGame("divideblock", () =>
+			{
+				SceneObject("hintImage");
+				Host.Assets["External/Games/DivideSame/Prefabs/q1"] = () =>
+				{
+					GameObject q = new GameObject("q1");
+					for (int p = 0; p < 2; p++)
+					{
+						Transform piece = new GameObject("correctblocks_" + (p + 1)).transform;
+						piece.SetParent(q.transform, false);
+						for (int k = 0; k < 2; k++)
+						{
+							GameObject b = new GameObject("b" + p + k, typeof(BoxCollider), typeof(MeshRenderer), typeof(Games.DivideBlock.DivideBlock));
+							b.GetComponent<Games.DivideBlock.DivideBlock>().pos = new Vector2(k, p);
+							b.transform.SetParent(piece, false);
+						}
+					}
+					return q;
+				};
+			});
+			Stroke(Host.Find("b00"), Host.Find("b10"));
+			Assert.Equal(0, Play(() => Stroke(Host.Find("b01"), Host.Find("b11"))));
+			Host.Call("Games.DivideBlock.DivideSameController.Restart");
+			Engine.Step();
+			Stroke(Host.Find("b00"), Host.Find("b01"));
+			Assert.Equal(10, Play(() => Stroke(Host.Find("b10"), Host.Find("b11"))));
+			Assert.Empty(Engine.Errors);
+		}
+
+		[Fact]
+		public void DivideBlockKaizenScoresEachPieceInItsOwnColourAndWaitsOnOneColourForAll()
+		{
+			IGameController game = Harness.StartGame("divideblockkaizen");
+			// The scene's palette.
+			typeof(Games.DivideBlockKaizen.DivideSameController).GetField("blockColors", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+				.SetValue(game, new[] { Color.red, Color.blue });
+			GameObject[] blocks = Host.Find("blocksParent").GetComponentsInChildren<Games.DivideBlockKaizen.DivideSameBlock>().Select(b => b.gameObject).ToArray();
+			Assert.Equal(0, Play(() => Stroke(blocks)));
+			PointerInput.Tap(blocks[2]);
+			PointerInput.Tap(blocks[3]);
+			Assert.Equal(10, Play(() => Stroke(blocks[2], blocks[3])));
+			Assert.Empty(Engine.Errors);
+		}
+
+		/// <summary>The scene's DanmenParameters: a unit cube to cut, three answer models m0 to m2.</summary>
+		private static Games.DanmenKaizen.DanmenParameters Parameters()
+		{
+			using (Engine.AssetScope())
+			{
+				Mesh mesh = new Mesh();
+				mesh.vertices = Enumerable.Range(0, 8).Select(i => new Vector3((i & 1) - 0.5f, (i >> 1 & 1) - 0.5f, (i >> 2) - 0.5f)).ToArray();
+				mesh.triangles = new[] { 0, 2, 1, 1, 2, 3, 4, 5, 6, 5, 7, 6, 0, 1, 4, 1, 5, 4, 2, 6, 3, 3, 6, 7, 0, 4, 2, 2, 4, 6, 1, 3, 5, 3, 7, 5 };
+				GameObject cube = new GameObject("cube", typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider));
+				cube.GetComponent<MeshFilter>().mesh = mesh;
+				Games.DanmenKaizen.DanmenParameters p = ScriptableObject.CreateInstance<Games.DanmenKaizen.DanmenParameters>();
+				p.Prefabs3DObjects = new[] { cube };
+				p.ModelAnswers = new[] { new GameObject("m0"), new GameObject("m1"), new GameObject("m2") };
+				p.PrefabDot = new GameObject("dot");
+				p.PrefabLineRenderer = new GameObject("line", typeof(LineRenderer)).GetComponent<LineRenderer>();
+				p.SlicedSurfaceMaterial = new Material();
+				return p;
+			}
+		}
+
+		[Fact]
+		public void DanmenKaizenScoresTheCrossSectionOfTheCutAndDeductsAnother()
+		{
+			IGameController game = Harness.StartGame("danmenkaizen", () =>
+			{
+				Func<string, Type, UnityEngine.Object> table = Resources.Provider;
+				Resources.Provider = (path, type) =>
+				{
+					UnityEngine.Object prefab = table(path, type);
+					if (path == "External/GamePrefabs/danmenkaizen")
+						typeof(Games.DanmenKaizen.DanmenController).GetField("parameters", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+							.SetValue(((GameObject)prefab).GetComponent<Games.DanmenKaizen.DanmenController>(), Parameters());
+					return prefab;
+				};
+			});
+			// The door's and the blade's animation events.
+			Engine.Step();
+			Host.Call("Games.DanmenKaizen.DanmenDoorAnimatorCallback.OnDoorOpened");
+			Assert.Equal(10, PlayRight(game, () =>
+			{
+				Host.Call("Games.DanmenKaizen.DanmenController.OnAnswerSelected", Slot(i => "transAnswerChoices" + i, "m0", true));
+				Engine.Run(0.5f);
+				Host.Call("Games.DanmenKaizen.DanmenBladeAnimatorCallback.OnBladeCutDone");
+			}));
+			Host.Call("Games.DanmenKaizen.DanmenDoorAnimatorCallback.OnDoorClosed");
+			Engine.Step();
+			Host.Call("Games.DanmenKaizen.DanmenDoorAnimatorCallback.OnDoorOpened");
+			Assert.Equal(5, Play(() =>
+			{
+				Host.Call("Games.DanmenKaizen.DanmenController.OnAnswerSelected", Slot(i => "transAnswerChoices" + i, "m0", false));
+				Engine.Run(0.5f);
+				Host.Call("Games.DanmenKaizen.DanmenBladeAnimatorCallback.OnBladeCutDone");
+			}));
+			Assert.Equal(16, Games.DanmenKaizen.BLINDED_AM_ME.MeshCut._new_vertices.Count);
+			Assert.Empty(Engine.Errors);
+		}
+	}
+}
