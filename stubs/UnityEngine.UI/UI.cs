@@ -275,7 +275,9 @@ namespace UnityEngine.UI
 		[SerializeField] private Color m_Color = Color.white;
 		public virtual Color color { get { return m_Color; } set { m_Color = value; } }
 		public bool raycastTarget { get; set; } = true;
-		public Material material { get; set; }
+		private Material m_Material;
+		/// <summary>Unset, the default UI material, as in Unity.</summary>
+		public Material material { get { return m_Material ?? (m_Material = new Material()); } set { m_Material = value; } }
 		public virtual Material materialForRendering { get { return material; } }
 		public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
 		public RectTransform rectTransform { get { return (RectTransform)transform; } }

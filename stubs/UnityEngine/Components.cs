@@ -298,6 +298,8 @@ namespace UnityEngine
 			hit = default(RaycastHit);
 			if (!c.enabled || !c.gameObject.activeInHierarchy) return false;
 			Bounds b = c.bounds;
+			// As in Unity, a ray that starts inside a collider does not hit it.
+			if (b.Contains(ray.origin)) return false;
 			float tmin = 0, tmax = max;
 			for (int i = 0; i < 3; i++)
 			{

@@ -206,18 +206,8 @@ namespace Games.Tests
 		[Fact]
 		public void DanmenKaizenScoresTheCrossSectionOfTheCutAndDeductsAnother()
 		{
-			IGameController game = Harness.StartGame("danmenkaizen", () =>
-			{
-				Func<string, Type, UnityEngine.Object> table = Resources.Provider;
-				Resources.Provider = (path, type) =>
-				{
-					UnityEngine.Object prefab = table(path, type);
-					if (path == "External/GamePrefabs/danmenkaizen")
-						typeof(Games.DanmenKaizen.DanmenController).GetField("parameters", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-							.SetValue(((GameObject)prefab).GetComponent<Games.DanmenKaizen.DanmenController>(), Parameters());
-					return prefab;
-				};
-			});
+			IGameController game = Harness.StartGame("danmenkaizen",
+				() => SceneValue<Games.DanmenKaizen.DanmenController>("danmenkaizen", "parameters", Parameters()));
 			// The door's and the blade's animation events.
 			Engine.Step();
 			Host.Call("Games.DanmenKaizen.DanmenDoorAnimatorCallback.OnDoorOpened");
@@ -237,6 +227,47 @@ namespace Games.Tests
 				Host.Call("Games.DanmenKaizen.DanmenBladeAnimatorCallback.OnBladeCutDone");
 			}));
 			Assert.Equal(16, Games.DanmenKaizen.BLINDED_AM_ME.MeshCut._new_vertices.Count);
+			Assert.Empty(Engine.Errors);
+		}
+
+		/// <summary>The scene's value of a serialized field of the game's prefab, set as the prefab loads.</summary>
+		private static void SceneValue<T>(string qtype, string field, object value)
+		{
+			Func<string, Type, UnityEngine.Object> table = Resources.Provider;
+			Resources.Provider = (path, type) =>
+			{
+				UnityEngine.Object prefab = table(path, type);
+				if (path == "External/GamePrefabs/" + qtype)
+					typeof(T).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(((GameObject)prefab).GetComponent<T>(), value);
+				return prefab;
+			};
+		}
+
+		[Fact]
+		public void DoubleLaserBeamScoresTheBeamMirroredIntoItsGoalAndDeductsOneTurnedAway()
+		{
+			IGameController game = Harness.StartGame("doublelaserbeam", () =>
+			{
+				SceneValue<Games.DoubleLaserBeam.DoubleLaserBeamController>("doublelaserbeam", "canvasSize", 300f);
+				Host.Assets["External/Games/DoubleLaserBeam/Prefabs/Goal"] = () =>
+				{
+					GameObject goal = new GameObject("Goal", typeof(BoxCollider));
+					new GameObject("Goal", typeof(Image)).transform.SetParent(goal.transform, false);
+					new GameObject("ShiningGoal", typeof(Image)).transform.SetParent(goal.transform, false);
+					return goal;
+				};
+				Host.Assets["External/Games/DoubleLaserBeam/Prefabs/WallContainer"] = () =>
+				{
+					Component wall = Host.Create(typeof(Games.DoubleLaserBeam.DoubleLaserBeamAnimateController), "WallContainer");
+					new GameObject("Wall", typeof(BoxCollider)).transform.SetParent(wall.transform.Find("wall"), false);
+					return wall.gameObject;
+				};
+			});
+			// The mirror starts turned (a "1"): the beam goes right, then down into its goal.
+			Assert.Equal(10, PlayRight(game, () => Host.Call("Games.DoubleLaserBeam.DoubleLaserBeamController.Submit")));
+			Host.Tap("WallContainer(Clone)");
+			Engine.Run(0.6f);
+			Assert.Equal(5, Play(() => Host.Call("Games.DoubleLaserBeam.DoubleLaserBeamController.Submit")));
 			Assert.Empty(Engine.Errors);
 		}
 	}
