@@ -171,10 +171,8 @@ namespace Games.Tests
 		[Fact]
 		public void DivideBlockKaizenScoresEachPieceInItsOwnColourAndWaitsOnOneColourForAll()
 		{
-			IGameController game = Harness.StartGame("divideblockkaizen");
-			// The scene's palette.
-			typeof(Games.DivideBlockKaizen.DivideSameController).GetField("blockColors", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-				.SetValue(game, new[] { Color.red, Color.blue });
+			Harness.StartGame("divideblockkaizen",
+				() => SceneValue<Games.DivideBlockKaizen.DivideSameController>("divideblockkaizen", "blockColors", new[] { Color.red, Color.blue }));
 			GameObject[] blocks = Host.Find("blocksParent").GetComponentsInChildren<Games.DivideBlockKaizen.DivideSameBlock>().Select(b => b.gameObject).ToArray();
 			Assert.Equal(0, Play(() => Stroke(blocks)));
 			PointerInput.Tap(blocks[2]);
