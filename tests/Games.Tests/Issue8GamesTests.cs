@@ -60,10 +60,16 @@ namespace Games.Tests
 			UnityEngine.Object.DontDestroyOnLoad(new GameObject(name));
 		}
 
-		/// <summary>The first of the three answer slots that does (or doesn't) hold the named model.</summary>
-		private static string Slot(Func<int, string> slot, string model, bool holds)
+		/// <summary>The placeholders of an array field, in order (they share its name).</summary>
+		private static GameObject[] Entries(string field)
 		{
-			return Enumerable.Range(0, 3).First(i => Host.Find(slot(i)).transform.Cast<Transform>().Any(t => t.name == model + "(Clone)") == holds).ToString();
+			return Engine.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>(true)).Where(t => t.name == field).Select(t => t.gameObject).ToArray();
+		}
+
+		/// <summary>The first of the three answer slots that does (or doesn't) hold the named model.</summary>
+		private static string Slot(Func<int, GameObject> slot, string model, bool holds)
+		{
+			return Enumerable.Range(0, 3).First(i => slot(i).transform.Cast<Transform>().Any(t => t.name == model + "(Clone)") == holds).ToString();
 		}
 
 		private static void Pointer<T>(GameObject g, ExecuteEvents.EventFunction<T> f) where T : IEventSystemHandler
@@ -87,7 +93,7 @@ namespace Games.Tests
 		public void ConnectImagesScoresTheCorrectPictureAndDeductsADummy()
 		{
 			IGameController game = Harness.StartGame("connectimages");
-			Func<bool, string> slot = correct => Enumerable.Range(0, 3).First(i => (Harness.Find<Image>("choiceImages" + i).sprite.name == "q1_correct") == correct).ToString();
+			Func<bool, string> slot = correct => Enumerable.Range(0, 3).First(i => (Entries("choiceImages")[i].GetComponent<Image>().sprite.name == "q1_correct") == correct).ToString();
 			Assert.Equal(10, PlayRight(game, () => Host.Call("Games.ConnectImages.ConnectimagesController.OnClickAnswerBtn", slot(true))));
 			Assert.Equal(5, Play(() => Host.Call("Games.ConnectImages.ConnectimagesController.OnClickAnswerBtn", slot(false))));
 			Assert.Empty(Engine.Errors);
@@ -101,8 +107,8 @@ namespace Games.Tests
 				Art("CubeAttach/Prefabs/Questions/q1-1", "Cube1/Sprite");
 				Art("CubeAttach/Prefabs/Questions/q1-2", "Cube1/Sprite");
 			});
-			Assert.Equal(10, PlayRight(game, () => Host.Call("Games.CubeAttach.CubeAttachController.OnClickChoice", Slot(i => "ansBtns" + i, "q1-true", true))));
-			Assert.Equal(5, Play(() => Host.Call("Games.CubeAttach.CubeAttachController.OnClickChoice", Slot(i => "ansBtns" + i, "q1-true", false))));
+			Assert.Equal(10, PlayRight(game, () => Host.Call("Games.CubeAttach.CubeAttachController.OnClickChoice", Slot(i => UnityEngine.Object.FindObjectOfType<GameAnsBtnManager>().ansBtns[i].gameObject, "q1-true", true))));
+			Assert.Equal(5, Play(() => Host.Call("Games.CubeAttach.CubeAttachController.OnClickChoice", Slot(i => UnityEngine.Object.FindObjectOfType<GameAnsBtnManager>().ansBtns[i].gameObject, "q1-true", false))));
 			Assert.Empty(Engine.Errors);
 		}
 
@@ -110,13 +116,13 @@ namespace Games.Tests
 		public void CubeCubeScoresThePairThatMakesTheShapeAndDeductsAWrongPair()
 		{
 			IGameController game = Harness.StartGame("cubecube", () => Art("CubeCube/Prefabs/Questions/q1", "left/a", "right/b"));
-			string odd = Slot(i => "ansBtnImages" + i, "q1-false", true);
+			string odd = Slot(i => Entries("ansBtnImages")[i], "q1-false", true);
 			Assert.Equal(10, PlayRight(game, () =>
 			{
 				foreach (string i in new[] { "0", "1", "2" }.Where(i => i != odd))
 					Host.Call("Games.CubeCube.CubeCubeController.OnClickChoice", i);
 			}));
-			odd = Slot(i => "ansBtnImages" + i, "q1-false", true);
+			odd = Slot(i => Entries("ansBtnImages")[i], "q1-false", true);
 			Host.Call("Games.CubeCube.CubeCubeController.OnClickChoice", odd);
 			Assert.Equal(5, Play(() => Host.Call("Games.CubeCube.CubeCubeController.OnClickChoice", odd == "0" ? "1" : "0")));
 			Assert.Empty(Engine.Errors);
@@ -131,8 +137,8 @@ namespace Games.Tests
 				Art("CubeCombination/Prefabs/Questions/q1-1", "a");
 				Art("CubeCombination/Prefabs/Questions/q1-2", "b");
 			});
-			Assert.Equal(10, PlayRight(game, () => Host.Call("Games.CubeCombination.CubeCombinationController.OnClickChoice", Slot(i => (i + 1).ToString(), "q1-true", true))));
-			Assert.Equal(5, Play(() => Host.Call("Games.CubeCombination.CubeCombinationController.OnClickChoice", Slot(i => (i + 1).ToString(), "q1-true", false))));
+			Assert.Equal(10, PlayRight(game, () => Host.Call("Games.CubeCombination.CubeCombinationController.OnClickChoice", Slot(i => Host.Find((i + 1).ToString()), "q1-true", true))));
+			Assert.Equal(5, Play(() => Host.Call("Games.CubeCombination.CubeCombinationController.OnClickChoice", Slot(i => Host.Find((i + 1).ToString()), "q1-true", false))));
 			Assert.Empty(Engine.Errors);
 		}
 
@@ -211,7 +217,7 @@ namespace Games.Tests
 			Host.Call("Games.DanmenKaizen.DanmenDoorAnimatorCallback.OnDoorOpened");
 			Assert.Equal(10, PlayRight(game, () =>
 			{
-				Host.Call("Games.DanmenKaizen.DanmenController.OnAnswerSelected", Slot(i => "transAnswerChoices" + i, "m0", true));
+				Host.Call("Games.DanmenKaizen.DanmenController.OnAnswerSelected", Slot(i => Host.Find("transAnswerChoices" + i), "m0", true));
 				Engine.Run(0.5f);
 				Host.Call("Games.DanmenKaizen.DanmenBladeAnimatorCallback.OnBladeCutDone");
 			}));
@@ -220,7 +226,7 @@ namespace Games.Tests
 			Host.Call("Games.DanmenKaizen.DanmenDoorAnimatorCallback.OnDoorOpened");
 			Assert.Equal(5, Play(() =>
 			{
-				Host.Call("Games.DanmenKaizen.DanmenController.OnAnswerSelected", Slot(i => "transAnswerChoices" + i, "m0", false));
+				Host.Call("Games.DanmenKaizen.DanmenController.OnAnswerSelected", Slot(i => Host.Find("transAnswerChoices" + i), "m0", false));
 				Engine.Run(0.5f);
 				Host.Call("Games.DanmenKaizen.DanmenBladeAnimatorCallback.OnBladeCutDone");
 			}));
