@@ -262,8 +262,12 @@ namespace Games.Tests
 				};
 				Host.Assets["External/Games/DoubleLaserBeam/Prefabs/WallContainer"] = () =>
 				{
+					// The mirror's face, just before its pivot (where the beam turns).
 					Component wall = Host.Create(typeof(Games.DoubleLaserBeam.DoubleLaserBeamAnimateController), "WallContainer");
-					new GameObject("Wall", typeof(BoxCollider)).transform.SetParent(wall.transform.Find("wall"), false);
+					Transform pivot = new GameObject("mirror").transform, face = new GameObject("Wall", typeof(BoxCollider)).transform;
+					pivot.SetParent(wall.transform, false);
+					face.SetParent(pivot, false);
+					face.localPosition = new Vector3(-1, 0, 0);
 					return wall.gameObject;
 				};
 			});
