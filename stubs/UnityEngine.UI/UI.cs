@@ -276,8 +276,9 @@ namespace UnityEngine.UI
 		public virtual Color color { get { return m_Color; } set { m_Color = value; } }
 		public bool raycastTarget { get; set; } = true;
 		private Material m_Material;
-		/// <summary>Unset, the default UI material, as in Unity.</summary>
-		public Material material { get { return m_Material ?? (m_Material = new Material()); } set { m_Material = value; } }
+		private static Material s_DefaultGraphicMaterial;
+		public Material material { get { return m_Material ?? defaultGraphicMaterial; } set { m_Material = value; } }
+		public static Material defaultGraphicMaterial { get { return s_DefaultGraphicMaterial ?? (s_DefaultGraphicMaterial = new Material()); } }
 		public virtual Material materialForRendering { get { return material; } }
 		public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
 		public RectTransform rectTransform { get { return (RectTransform)transform; } }
