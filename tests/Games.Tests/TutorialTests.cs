@@ -1,0 +1,116 @@
+using Monster.Map;
+using Monster.Utils;
+using PlayerApp;
+using UnityEngine;
+using Xunit;
+
+namespace Games.Tests
+{
+	public class TutorialTests
+	{
+		private static bool Active(string path) { return Screen.Active(path); }
+		private static string TextOf(string path) { return Screen.TextOf(path); }
+
+		/// <summary>The new user's tutorial up to the king's words after the name and the clothes.</summary>
+		private static void StartNewUserTutorial()
+		{
+			TestServer.Start("Base");
+			Harness.Start("NewUser");
+			Screen.Tutorial(false);
+			Assert.True(Engine.RunUntil(() => Active("kingButton"), 4f));
+			Assert.StartsWith("tutorialWelcome<color=black>", TextOf("kingText"));
+			Host.Call("NewUserTutorial.OnKingClick");
+			Assert.False(Active("kingPanel"));
+			Host.TypeText("nameInput", "Mika");
+			Host.Call("NameInput.OnNameOk");
+			Assert.True(Active("kingPanel") && Active("kingButton"));
+			Host.Call("NewUserTutorial.OnKingClick");
+			Host.Call("PlayerCreator.OnPlayerFinished");
+			Assert.True(Engine.RunUntil(() => Active("kingButton"), 2f));
+			Engine.Run(1f);
+			Assert.StartsWith("tutorialClothes<color=black>", TextOf("kingText"));
+			Host.Call("NewUserTutorial.OnKingClick");
+			Assert.True(Active("prologuePanel"));
+		}
+
+		[Fact]
+		public void TheNewUsersTutorialTellsTheStoryThenOpensTheWorldMap()
+		{
+			StartNewUserTutorial();
+			Assert.True(Engine.RunUntil(() => Active("kingButton"), 40f));
+			Assert.False(Active("prologuePanel"));
+			Assert.StartsWith("tutorialPrologue9", TextOf("kingText"));
+			Assert.Empty(Engine.Errors);
+			Host.Call("NewUserTutorial.OnKingClick");
+			Assert.True(Screen.SceneIs("WorldMap"));
+
+			TestServer.Start("Worlds");
+			Assert.True(Engine.RunUntil(() => Active("tutorialPane"), 2f));
+			Assert.True(Active("yellowArrow"));
+			Assert.Same(Host.Find("tutorialPane").transform, Host.Find("islands0").transform.parent);
+			Host.Call("WorldMap.OnSelect");
+			Assert.True(Screen.SceneIs("Map"));
+		}
+
+		[Fact]
+		public void SkippingTheStoryGoesToTheKingsLastWords()
+		{
+			StartNewUserTutorial();
+			Host.Call("NewUserTutorial.Skip");
+			Assert.False(Active("prologuePanel"));
+			Engine.Run(10f);
+			Assert.StartsWith("tutorialSkip", TextOf("kingText"));
+			Host.Call("NewUserTutorial.OnKingClick");
+			Assert.True(Screen.SceneIs("WorldMap"));
+		}
+
+		[Fact]
+		public void TheMapTutorialLeadsToTheFirstBattleThenEndsAfterItAndIsSaved()
+		{
+			MapTests.StartMap(false, "Map");
+			Assert.Equal("WORLD-1", TextOf("bannerText"));
+			Assert.False(Active("nagivationButtons0"));
+			Host.Call("welcomeBannerEvent.OnFinish");
+			Assert.True(Engine.RunUntil(() => Active("mapTutorial/screenButton"), 3f));
+			Assert.Equal("tutorialMap1", TextOf("infoText"));
+			Host.Call("MapTutorial.OnScreenClick");
+			Assert.True(Engine.RunUntil(() => Active("mapTutorial/yellowArrow"), 1f));
+			Assert.Same(Host.Find("mapTutorial").transform, Host.Find("buttonAnimators0").transform.parent);
+
+			Host.Call("HomeWorld.SelectArea", "0");
+			Assert.True(Engine.RunUntil(() => Active("mapTutorial/screenButton"), 2f));
+			Assert.Equal("tutorialMap3", TextOf("infoText"));
+			Host.Call("MapTutorial.OnScreenClick");
+			Assert.True(Active("difficultyPopup"));
+			Host.Call("MapTutorial.OnScreenClick");
+			Assert.Equal("tutorialMap5", TextOf("infoText"));
+			Assert.Same(Host.Find("mapTutorial").transform, Host.Find("startButton").transform.parent);
+			Host.Call("MapView.StartMatchmaker");
+			Assert.True(Screen.SceneIs("Lobby"));
+			Assert.Equal("TUTORIAL", Monster.Lobby.Lobby.MatchmakingToken);
+
+			// the tutorial's battle won, back to the map
+			TestServer.Start("DailyBonus", "Map");
+			MapView.IsTutorialEnd = true;
+			MonsterSceneLoader.Instance.Replace(Monster.Utils.Scene.Map);
+			Engine.Step();
+			Assert.True(Engine.RunUntil(() => TextOf("worldName") != "", 2f));
+			Host.Call("showButtonEvent.OnFinish");
+			Assert.True(Engine.RunUntil(() => Active("mapTutorial/screenButton"), 2f));
+			Assert.Equal("tutorialLast1", TextOf("infoText"));
+			Host.Call("MapTutorial.OnScreenClick");
+			Assert.Equal("tutorialLast2", TextOf("infoText"));
+			Host.Call("MapTutorial.OnScreenClick");
+			Assert.Equal("tutorialLast3", TextOf("infoText"));
+			Host.Call("MapTutorial.OnScreenClick");
+			Assert.Equal("true", PlayerPrefs.GetString(Constants.FINISHED_TUTORIAL));
+			Assert.True(Active("nagivationButtons0") && Active("dailyBonus"));
+
+			Engine.Run(3f);
+			Host.Call("DailyBonus.OnOk");
+			Assert.True(Engine.RunUntil(() => Active("newIcon"), 15f));
+			Assert.False(MapView.IsTutorialEnd);
+			Assert.Empty(Engine.Errors);
+		}
+	}
+}
