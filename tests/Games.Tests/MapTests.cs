@@ -103,6 +103,27 @@ namespace Games.Tests
 		}
 
 		[Fact]
+		public void APresentIsMarkedSeenAndTheAreaLeftOpenReopensOnTheNextVisit()
+		{
+			Server server = StartMap(true, "Present", "Map");
+			ButtonsOpened();
+			Assert.True(Active("presentPopup"));
+			Assert.Equal("A gift", TextOf("presentText"));
+			Host.Call("MapButtons.OnClickPresentClose");
+			Assert.True(Engine.RunUntil(() => !Active("presentPopup"), 1f));
+			Assert.Equal("7", server.Last("seen_present")["present"]);
+
+			Host.Call("HomeWorld.SelectArea", "3");
+			MonsterSceneLoader.Instance.Replace(Monster.Utils.Scene.Map);
+			Engine.Step();
+			Assert.True(Engine.RunUntil(() => TextOf("worldName") != "", 2f));
+			Assert.False(Active("gameSelect"));
+			ButtonsOpened();
+			Assert.True(Active("gameSelect"));
+			Assert.Equal("003", TextOf("detailsMonsterName"));
+		}
+
+		[Fact]
 		public void AStrongMonsterShowsItsExtraStrengthAndItsTutorialOnlyOnce()
 		{
 			Server server = StartMap(true, "Map");

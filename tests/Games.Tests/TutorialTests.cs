@@ -88,6 +88,10 @@ namespace Games.Tests
 			Host.Call("MapView.StartMatchmaker");
 			Assert.True(Screen.SceneIs("Lobby"));
 			Assert.Equal("TUTORIAL", Monster.Lobby.Lobby.MatchmakingToken);
+			// the lobby's tutorial begins: no way out while it runs
+			Assert.True(Engine.RunUntil(() => Active("lobbyTutorial/screenButton"), 3f));
+			Assert.Equal("tutorialLobby1", TextOf("lobbyTutorial/infoText"));
+			Assert.False(Active("cancelButton"));
 
 			// the tutorial's battle won, back to the map
 			TestServer.Start("DailyBonus", "Map");
