@@ -9,8 +9,8 @@ namespace Games.Tests
 {
 	public class LabTests
 	{
-		private static bool Active(string path) { return Screen.Active(path); }
-		private static string TextOf(string path) { return Screen.TextOf(path); }
+		private static bool Active(string path) { return Ui.Active(path); }
+		private static string TextOf(string path) { return Ui.TextOf(path); }
 
 		private static Server StartLab(params string[] folders)
 		{
@@ -45,7 +45,7 @@ namespace Games.Tests
 			Assert.Empty(Engine.Errors);
 
 			Host.Call("Lab.OnBack");
-			Assert.True(Screen.SceneIs("Map"));
+			Assert.True(Ui.SceneIs("Map"));
 		}
 
 		[Fact]

@@ -14,7 +14,7 @@ using Xunit;
 namespace Games.Tests
 {
 	/// <summary>The screens' objects by name: "parent/child" reaches a child of the object of that name.</summary>
-	public static class Screen
+	public static class Ui
 	{
 		public static GameObject Find(string path)
 		{
@@ -30,8 +30,8 @@ namespace Games.Tests
 
 	public class MapTests
 	{
-		private static bool Active(string path) { return Screen.Active(path); }
-		private static string TextOf(string path) { return Screen.TextOf(path); }
+		private static bool Active(string path) { return Ui.Active(path); }
+		private static string TextOf(string path) { return Ui.TextOf(path); }
 
 		/// <summary>The map of the data in these folders, as its response has filled it; the map's session flags cleared.</summary>
 		public static Server StartMap(bool finishedTutorial, params string[] folders)
@@ -43,7 +43,7 @@ namespace Games.Tests
 			typeof(MapView).GetField("selectedRoom", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, -1);
 			typeof(MapView).GetField("NewWorldTutorial", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 			Harness.Start("Map");
-			Screen.Tutorial(finishedTutorial);
+			Ui.Tutorial(finishedTutorial);
 			Assert.True(Engine.RunUntil(() => TextOf("worldName") != "", 2f));
 			return server;
 		}
@@ -80,7 +80,7 @@ namespace Games.Tests
 
 			Host.Call("MapView.OpenPractise");
 			Host.Call("MapButtons.OnSelectPractise", "1");
-			Assert.True(Screen.SceneIs("Game"));
+			Assert.True(Ui.SceneIs("Game"));
 			Assert.Equal("hiddencount", typeof(Core.Boss.Loader).GetField("qtype", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null));
 		}
 
@@ -91,14 +91,14 @@ namespace Games.Tests
 			ButtonsOpened();
 			Host.Call("HomeWorld.SelectArea", "3");
 			Host.Call("MapView.StartMatchmaker");
-			Assert.True(Screen.SceneIs("Lobby"));
+			Assert.True(Ui.SceneIs("Lobby"));
 			Assert.Equal("room-4", Monster.Lobby.Lobby.MatchmakingToken);
 
 			foreach (string[] button in new[] { new[] { "OnClickMap", "WorldMap" }, new[] { "OnClickItems", "Lab" }, new[] { "OnClickBook", "MonsterCollection" }, new[] { "OnClickBack", "UserSelect" } })
 			{
 				StartMap(true, "Map");
 				Host.Call("MapButtons." + button[0]);
-				Assert.True(Screen.SceneIs(button[1]));
+				Assert.True(Ui.SceneIs(button[1]));
 			}
 		}
 
@@ -121,6 +121,24 @@ namespace Games.Tests
 			ButtonsOpened();
 			Assert.True(Active("gameSelect"));
 			Assert.Equal("003", TextOf("detailsMonsterName"));
+		}
+
+		[Fact]
+		public void TheBackKeyClosesWhatIsOpenThenLeavesForUserSelect()
+		{
+			StartMap(true, "Map");
+			ButtonsOpened();
+			Host.Call("MapView.OpenBoss");
+			Host.Call("HomeBoss.OnViewMissions");
+			TestServer.PressBack();
+			Assert.False(Active("missionScreen"));
+			TestServer.PressBack();
+			Assert.False(Active("missionView"));
+			Host.Call("HomeWorld.SelectArea", "0");
+			TestServer.PressBack();
+			Assert.False(Active("gameSelect"));
+			TestServer.PressBack();
+			Assert.True(Ui.SceneIs("UserSelect"));
 		}
 
 		[Fact]

@@ -8,15 +8,15 @@ namespace Games.Tests
 {
 	public class TutorialTests
 	{
-		private static bool Active(string path) { return Screen.Active(path); }
-		private static string TextOf(string path) { return Screen.TextOf(path); }
+		private static bool Active(string path) { return Ui.Active(path); }
+		private static string TextOf(string path) { return Ui.TextOf(path); }
 
 		/// <summary>The new user's tutorial up to the king's words after the name and the clothes.</summary>
 		private static void StartNewUserTutorial()
 		{
 			TestServer.Start("Base");
 			Harness.Start("NewUser");
-			Screen.Tutorial(false);
+			Ui.Tutorial(false);
 			Assert.True(Engine.RunUntil(() => Active("kingButton"), 4f));
 			Assert.StartsWith("tutorialWelcome<color=black>", TextOf("kingText"));
 			Host.Call("NewUserTutorial.OnKingClick");
@@ -42,14 +42,14 @@ namespace Games.Tests
 			Assert.StartsWith("tutorialPrologue9", TextOf("kingText"));
 			Assert.Empty(Engine.Errors);
 			Host.Call("NewUserTutorial.OnKingClick");
-			Assert.True(Screen.SceneIs("WorldMap"));
+			Assert.True(Ui.SceneIs("WorldMap"));
 
 			TestServer.Start("Worlds");
 			Assert.True(Engine.RunUntil(() => Active("tutorialPane"), 2f));
 			Assert.True(Active("yellowArrow"));
 			Assert.Same(Host.Find("tutorialPane").transform, Host.Find("islands0").transform.parent);
 			Host.Call("WorldMap.OnSelect");
-			Assert.True(Screen.SceneIs("Map"));
+			Assert.True(Ui.SceneIs("Map"));
 		}
 
 		[Fact]
@@ -61,7 +61,7 @@ namespace Games.Tests
 			Engine.Run(10f);
 			Assert.StartsWith("tutorialSkip", TextOf("kingText"));
 			Host.Call("NewUserTutorial.OnKingClick");
-			Assert.True(Screen.SceneIs("WorldMap"));
+			Assert.True(Ui.SceneIs("WorldMap"));
 		}
 
 		[Fact]
@@ -86,7 +86,7 @@ namespace Games.Tests
 			Assert.Equal("tutorialMap5", TextOf("infoText"));
 			Assert.Same(Host.Find("mapTutorial").transform, Host.Find("startButton").transform.parent);
 			Host.Call("MapView.StartMatchmaker");
-			Assert.True(Screen.SceneIs("Lobby"));
+			Assert.True(Ui.SceneIs("Lobby"));
 			Assert.Equal("TUTORIAL", Monster.Lobby.Lobby.MatchmakingToken);
 			// the lobby's tutorial begins: no way out while it runs
 			Assert.True(Engine.RunUntil(() => Active("lobbyTutorial/screenButton"), 3f));

@@ -7,14 +7,14 @@ namespace Games.Tests
 {
 	public class WorldMapTests
 	{
-		private static bool Active(string path) { return Screen.Active(path); }
-		private static string TextOf(string path) { return Screen.TextOf(path); }
+		private static bool Active(string path) { return Ui.Active(path); }
+		private static string TextOf(string path) { return Ui.TextOf(path); }
 
 		private static void StartWorldMap(string selected, params string[] folders)
 		{
 			TestServer.Start(folders);
 			Harness.Start("WorldMap");
-			Screen.Tutorial(true);
+			Ui.Tutorial(true);
 			PlayerPrefs.SetString(Constants.SELECTED_WORLD, selected);
 			Assert.True(Engine.RunUntil(() => TextOf("ribbonText") != "", 2f));
 		}
@@ -34,7 +34,7 @@ namespace Games.Tests
 			Assert.True(!Active("leftArrow") && Active("rightArrow"));
 
 			Host.Call("WorldMap.OnSelect");
-			Assert.True(Screen.SceneIs("Map"));
+			Assert.True(Ui.SceneIs("Map"));
 			Assert.Equal("HomeWorld", PlayerPrefs.GetString(Constants.SELECTED_WORLD));
 		}
 
