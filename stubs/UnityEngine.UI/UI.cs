@@ -281,8 +281,10 @@ namespace UnityEngine.UI
 		public RectTransform rectTransform { get { return (RectTransform)transform; } }
 		public CanvasRenderer canvasRenderer { get { return GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>(); } }
 		public Texture mainTexture { get { return null; } }
-		public virtual void SetAllDirty() { }
-		public virtual void SetVerticesDirty() { }
+		/// <summary>The mesh of the last rebuild, which SetAllDirty or SetVerticesDirty asks for (the canvas's part).</summary>
+		public VertexHelper Mesh { get; private set; }
+		public virtual void SetAllDirty() { SetVerticesDirty(); }
+		public virtual void SetVerticesDirty() { Mesh = new VertexHelper(); OnPopulateMesh(Mesh); }
 		public virtual void SetMaterialDirty() { }
 		public virtual void SetLayoutDirty() { }
 		public void CrossFadeAlpha(float a, float d, bool ignoreTimeScale) { Color c = color; c.a = a; color = c; }

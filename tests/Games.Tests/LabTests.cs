@@ -28,8 +28,13 @@ namespace Games.Tests
 			Assert.Equal(new[] { "3", "5", "12", "2", "3" }, new[] { 0, 1, 2, 3, 4 }.Select(i => TextOf("typeCounts" + i)));
 			// 12 attacks of 25 plays: an attacker of the 21 to 40 band
 			Assert.Equal("type031", TextOf("playerTitle"));
-			float[] volumes = Harness.Find<RadarChart>("chart").Volumes;
-			Assert.Equal(new[] { 0.202f, 0.168f, 0.202f, 0.508f, 0.27f }, volumes.Select(v => (float)System.Math.Round(v, 3)));
+			RadarChart chart = Harness.Find<RadarChart>("chart");
+			Assert.Equal(new[] { 0.202f, 0.168f, 0.202f, 0.508f, 0.27f }, chart.Volumes.Select(v => (float)System.Math.Round(v, 3)));
+			// drawn from the centre: a corner per axis at its share of the radius (50), the first at the top
+			Assert.Equal(6, chart.Mesh.currentVertCount);
+			Assert.Equal(0f, chart.Mesh.Vertices[1].position.x, 3);
+			Assert.Equal(10.1f, chart.Mesh.Vertices[1].position.y, 3);
+			Assert.Equal(25.4f, chart.Mesh.Vertices[4].position.magnitude, 3);
 			Assert.Equal("sword (Lv.2)", TextOf("weaponTitle"));
 
 			Host.Call("Lab.OnShowStorePane");
