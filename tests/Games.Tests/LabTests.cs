@@ -77,6 +77,21 @@ namespace Games.Tests
 		}
 
 		[Fact]
+		public void TheNameIsEditedFromTheCurrentOneAndKeptOnceSent()
+		{
+			Server server = StartLab("Lab");
+			Host.Call("Lab.OnEditName");
+			Engine.Step();
+			Assert.Equal("Aki", Host.Find("nameInput").GetComponentInChildren<UnityEngine.UI.InputField>(true).text);
+			Host.TypeText("nameInput", "Mika");
+			Host.Call("NameInput.OnNameOk");
+			Assert.True(Engine.RunUntil(() => !Active("nameInput"), 1f));
+			Assert.Equal("Mika", server.Last("users/change_name")["name"]);
+			Assert.Equal("Mika", TextOf("userName"));
+			Assert.Equal("Mika", PlayerPrefs.GetString(Monster.Utils.Constants.USER_NAME));
+		}
+
+		[Fact]
 		public void ARefusedUpgradeClosesTheStoreAndKeepsTheCoins()
 		{
 			StartLab("Refused", "Lab");
