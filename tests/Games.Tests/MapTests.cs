@@ -231,6 +231,18 @@ namespace Games.Tests
 		}
 
 		[Fact]
+		public void TheBossUnlockWaitsForEveryMissionAndEnoughCoins()
+		{
+			StartMap(true, "MissionsDone", "Map");
+			Assert.Equal("playtype_mission", TextOf("titles1"));
+			Assert.Equal("support", TextOf("missionParts3/missionName"));
+			Assert.False(Active("buttonLock"));
+			// 50 coins of the 100 asked
+			Assert.True(Active("finalUnlockButtonShadow"));
+			Assert.Equal("50", TextOf("unlockPopupTotalCoins"));
+		}
+
+		[Fact]
 		public void TheBossIsUnlockedForItsCoinsOnceTheServerAgrees()
 		{
 			Server server = StartMap(true, "Map");
