@@ -1,4 +1,3 @@
-using CommonObject;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
