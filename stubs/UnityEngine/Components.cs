@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): rendering, camera, physics, animation and audio components as plain
-// data. Nothing is drawn or simulated; a ray hits the colliders that lie under it.
+// data. Nothing is drawn; a ray hits the colliders that lie under it, and touching 2D colliders get trigger messages.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -378,6 +378,46 @@ namespace UnityEngine
 			return c != null ? new RaycastHit2D { collider = c, point = origin } : default(RaycastHit2D);
 		}
 		public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 dir, float distance = float.PositiveInfinity, int mask = -1) { return OverlapPointAll(origin).Select(c => new RaycastHit2D { collider = c, point = origin }).ToArray(); }
+
+		// Trigger messages: each frame, pairs of enabled colliders (one a trigger) that touch get OnTriggerEnter2D,
+		// OnTriggerStay2D while they touch, OnTriggerExit2D when they part. Circles and edges touch by distance,
+		// other shapes by their bounds; no rigidbody is asked for.
+		private static HashSet<Tuple<Collider2D, Collider2D>> touching = new HashSet<Tuple<Collider2D, Collider2D>>();
+		internal static void Reset() { touching.Clear(); }
+		internal static void Step()
+		{
+			Collider2D[] all = Object.FindObjectsOfType<Collider2D>().Where(c => c.enabled).ToArray();
+			HashSet<Tuple<Collider2D, Collider2D>> now = new HashSet<Tuple<Collider2D, Collider2D>>();
+			for (int i = 0; i < all.Length; i++)
+				for (int j = i + 1; j < all.Length; j++)
+					if ((all[i].isTrigger || all[j].isTrigger) && Touch(all[i], all[j])) now.Add(Tuple.Create(all[i], all[j]));
+			foreach (var p in now) Send(p, touching.Remove(p) ? "OnTriggerStay2D" : "OnTriggerEnter2D");
+			foreach (var p in touching.Where(p => p.Item1 && p.Item2)) Send(p, "OnTriggerExit2D");
+			touching = now;
+		}
+		private static void Send(Tuple<Collider2D, Collider2D> p, string message)
+		{
+			if (p.Item1) p.Item1.gameObject.SendMessage(message, p.Item2, SendMessageOptions.DontRequireReceiver);
+			if (p.Item2) p.Item2.gameObject.SendMessage(message, p.Item1, SendMessageOptions.DontRequireReceiver);
+		}
+		private static bool Touch(Collider2D a, Collider2D b)
+		{
+			if (b is EdgeCollider2D) { Collider2D t = a; a = b; b = t; }
+			Vector2 c = b.bounds.center;
+			if (a is EdgeCollider2D)
+			{
+				Vector2[] p = ((EdgeCollider2D)a).points.Select(x => (Vector2)a.transform.TransformPoint(x + a.offset)).ToArray();
+				for (int i = 0; i + 1 < p.Length && !(b is EdgeCollider2D); i++)
+				{
+					Vector2 d = p[i + 1] - p[i];
+					float k = d.sqrMagnitude > 0 ? Mathf.Clamp01(Vector2.Dot(c - p[i], d) / d.sqrMagnitude) : 0;
+					if (Vector2.Distance(c, p[i] + d * k) <= b.bounds.extents.x) return true;
+				}
+				return false;
+			}
+			if (a is CircleCollider2D && b is CircleCollider2D) return Vector2.Distance(a.bounds.center, c) <= a.bounds.extents.x + b.bounds.extents.x;
+			return a.bounds.Intersects(b.bounds);
+		}
 	}
 	public struct LayerMask
 	{

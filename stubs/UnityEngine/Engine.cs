@@ -39,6 +39,7 @@ namespace UnityEngine
 			Errors.Clear();
 			Time.Reset();
 			Input.Reset();
+			Physics2D.Reset();
 			SceneManagement.SceneManager.Reset();
 		}
 
@@ -291,6 +292,7 @@ namespace UnityEngine
 			Input.BeginFrame();
 			foreach (MonoBehaviour b in behaviours.ToList())
 				if (!b.started && b.awoken && b.isActiveAndEnabled) { b.started = true; Call(b, "Start"); }
+			Physics2D.Step();
 			foreach (MonoBehaviour b in behaviours.ToList())
 				if (b.started && b.isActiveAndEnabled) Call(b, "Update");
 			foreach (InvokeEntry i in invokes.Where(i => Time.time >= i.at).ToList())
