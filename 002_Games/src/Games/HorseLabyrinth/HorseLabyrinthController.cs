@@ -49,8 +49,8 @@ namespace Games.HorseLabyrinth{
 		private int pointi;
 		private GameObject touchedMasu;
         /// <summary>
-        /// Static fields keep their values across scene loads and controller instances, so getScore
-        /// stays true once any question is solved.
+        /// Static fields keep their values across scene loads and controller instances; getScore is
+        /// cleared when the next question loads.
         /// </summary>
         private static int[] startPos = new int[2];
         private int questionLevel;
@@ -176,6 +176,7 @@ namespace Games.HorseLabyrinth{
 
         void LoadNextLevel() {
 			gameOver=false;
+			getScore = false;
         }
 
         //マウスが押されたとき(押した瞬間)に実行される
