@@ -18,7 +18,7 @@ namespace UnityEngine
 		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
-			if (ReferenceEquals(p, parentT)) return;
+			if (ReferenceEquals(p, parentT) || p != null && p.IsChildOf(this)) return;
 			Vector3 wp = position; Quaternion wr = rotation; Vector3 ws = lossyScale;
 			bool wasActive = gameObject.activeInHierarchy;
 			bool wasAsset = gameObject.IsAssetObject;

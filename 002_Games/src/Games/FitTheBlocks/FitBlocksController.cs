@@ -321,7 +321,7 @@ namespace Games.FitTheBlocks
         {
             foreach (Transform block in activeBlock.transform)
             {
-                var image = block.gameObject.GetComponentInChildren<Image>();
+                var image = block.gameObject.GetComponentInChildren<Image>(true);
                 image.color = color;
             }
         }
