@@ -294,13 +294,13 @@ namespace Games.FitTheColorfulBlocks
                 }
                 else
                 {
-                    Image img = tmp.GetComponentInChildren<Image>();
+                    Image img = tmp.GetComponentInChildren<Image>(true);
                     img.color = new Color32(255,255,255,255);
                     img.sprite = Resources.Load(
                         Const.DirPath.GAMEASSETS_DIR_PATH +
                         "FittheColorfulBlocks/onaziironikasaneyou_red",
                         typeof(Sprite)) as Sprite;
-                    Image img1 = tmp1.GetComponentInChildren<Image>();
+                    Image img1 = tmp1.GetComponentInChildren<Image>(true);
                     img1.color = new Color32(255,255,255,255);
                     img1.sprite = Resources.Load(
                         Const.DirPath.GAMEASSETS_DIR_PATH +
