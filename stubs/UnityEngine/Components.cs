@@ -249,12 +249,30 @@ namespace UnityEngine
 	{
 		public bool isGrounded { get { return true; } }
 		public Vector3 velocity { get; private set; }
-		public CollisionFlags Move(Vector3 motion) { transform.position += motion; velocity = Time.deltaTime > 0 ? motion / Time.deltaTime : Vector3.zero; return CollisionFlags.None; }
+		private readonly HashSet<Collider> inside = new HashSet<Collider>();
+		/// <summary>Moves without collisions; entering or leaving a trigger collider sends OnTriggerEnter/OnTriggerExit to both.</summary>
+		public CollisionFlags Move(Vector3 motion)
+		{
+			transform.position += motion; velocity = Time.deltaTime > 0 ? motion / Time.deltaTime : Vector3.zero;
+			foreach (Collider c in Object.FindObjectsOfType<Collider>())
+			{
+				if (c == this || !c.isTrigger) continue;
+				bool now = c.enabled && c.bounds.Intersects(bounds);
+				if (now == inside.Contains(c)) continue;
+				string message = now ? "OnTriggerEnter" : "OnTriggerExit";
+				if (now) inside.Add(c); else inside.Remove(c);
+				SendMessage(message, c, SendMessageOptions.DontRequireReceiver);
+				c.SendMessage(message, this, SendMessageOptions.DontRequireReceiver);
+			}
+			return CollisionFlags.None;
+		}
 		public bool SimpleMove(Vector3 speed) { Move(speed * Time.deltaTime); return true; }
 	}
 	public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
 	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
 	public enum RigidbodyConstraints { None = 0, FreezeAll = 126 }
+	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
+	public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic, ContinuousSpeculative }
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity { get; set; }
@@ -264,6 +282,8 @@ namespace UnityEngine
 		public float mass { get; set; } = 1;
 		public float drag { get; set; }
 		public RigidbodyConstraints constraints { get; set; }
+		public RigidbodyInterpolation interpolation { get; set; }
+		public CollisionDetectionMode collisionDetectionMode { get; set; }
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public void AddForce(Vector3 f) { velocity += f / mass * Time.fixedDeltaTime; }
 		public void AddForce(Vector3 f, ForceMode m) { velocity += m == ForceMode.Impulse || m == ForceMode.VelocityChange ? f / (m == ForceMode.Impulse ? mass : 1) : f * Time.fixedDeltaTime; }
