@@ -9,7 +9,7 @@ using Monster;
 
 public class BattleSocket : Singleton<BattleSocket>
 {
-    private readonly string domain = "wss://game-server.example";
+    private readonly string domain = "ws" + Const.Urls.SERVER_URL.Substring(4).TrimEnd('/');
     private ErrorPopup errorPopup;
     public Action OnErrorEvent, OnRecoverEvent;
 

@@ -1,7 +1,8 @@
 // Stand-in for the game's server: a plain HTTP server on a free loopback port. It answers each endpoint
 // from the file of that path in its data folders ("users/select_user" -> users/select_user.json; the
 // first folder that holds the file answers, "{server}" in it reads as the server's own address; a
-// path with no file is 404) and records each request with its form fields, for the tests.
+// path with no file is 404) and records each request with its form fields, for the tests. WebSocket
+// requests go to the battle socket's relay (Relay.cs), which records each message as "socket/<message>".
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,6 +25,10 @@ namespace GameServer
 		private readonly string[] folders;
 		private readonly HttpListener listener = new HttpListener();
 		private readonly List<Request> requests = new List<Request>();
+		private readonly Relay relay;
+
+		/// <summary>Whether the battle socket pings its clients (a test turns it off to let a client time out).</summary>
+		public bool Pinging { get; set; } = true;
 
 		/// <summary>The server's address, ending in a slash: the game's Const.Urls.SERVER_URL.</summary>
 		public string Url { get; }
@@ -37,6 +42,7 @@ namespace GameServer
 			probe.Stop();
 			listener.Prefixes.Add(Url);
 			listener.Start();
+			relay = new Relay(this);
 			Task.Run(Serve);
 		}
 
@@ -66,10 +72,27 @@ namespace GameServer
 
 		private void Handle(HttpListenerContext context)
 		{
+			if (context.Request.IsWebSocketRequest)
+			{
+				relay.Serve(context).Wait();
+				return;
+			}
 			string path = context.Request.Url.AbsolutePath.Trim('/');
 			string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-			lock (requests) requests.Add(new Request { Path = path, Form = ParseForm(body) });
+			Record(path, ParseForm(body));
 			Answer(context.Response, path);
+		}
+
+		internal void Record(string path, Dictionary<string, string> form)
+		{
+			lock (requests) requests.Add(new Request { Path = path, Form = form });
+		}
+
+		/// <summary>The text of the JSON file of that path in the data folders, or null.</summary>
+		internal string Read(string path)
+		{
+			string file = folders.Select(f => Path.Combine(f, path + ".json")).FirstOrDefault(File.Exists);
+			return file == null ? null : File.ReadAllText(file).Replace("{server}", Url);
 		}
 
 		private void Answer(HttpListenerResponse response, string path)

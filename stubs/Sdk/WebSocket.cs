@@ -43,9 +43,11 @@ public class WebSocket
 		After(() => socket.SendAsync(new ArraySegment<byte>(data), WebSocketMessageType.Text, true, CancellationToken.None));
 	}
 
-	// Null when nothing has arrived.
+	// Null when nothing has arrived. The game polls it once a frame; the frame waits its time out, so
+	// that game time keeps to the server's (its pings) while a connection is polled.
 	public string RecvString()
 	{
+		UnityEngine.Engine.TrackIO(Task.Delay(TimeSpan.FromSeconds(UnityEngine.Time.deltaTime)));
 		string text;
 		if (!received.TryDequeue(out text)) return null;
 		if (text == null) error = failure;
