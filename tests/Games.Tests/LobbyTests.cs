@@ -94,16 +94,20 @@ namespace Games.Tests
 			BattleSocket socket = BattleSocket.Instance;
 			bool connected = false, failed = false, recovered = false;
 			JsonNode hello = null;
+			float serverTime = 0;
 			socket.OnErrorEvent = () => failed = true;
 			socket.OnRecoverEvent = () => recovered = true;
 			socket.Connect(() => connected = true, "GameChannel", "room-9");
 			socket.AddOnRecMsg("hello", m => hello = m);
+			socket.AddOnTimeUpdate((time, attack) => serverTime = time);
 			Peer ken = new Peer("ken", "GameChannel", "room-9");
 			Assert.True(Engine.RunUntil(() => connected, 5f));
 
-			ken.Send("hello", "text", "hi");
+			// A message with a time sets the battle's clock.
+			ken.Send("hello", "time", 42.5);
 			Assert.True(Engine.RunUntil(() => hello != null, 5f));
 			Assert.Equal("ken", hello["user"].Get<string>());
+			Assert.Equal(42.5f, serverTime);
 			socket.SendPackage(new BattleSocket.Data { message = "wave" });
 			Assert.Equal("aki", ken.Await("wave")["user"].Get<string>());
 
@@ -141,6 +145,20 @@ namespace Games.Tests
 			Host.TypeText("hpInput", "900");
 			Host.Call("DebugLoader.OnGo");
 			Assert.Equal("043,900,80,5", Sent(server, "socket/join_queue")["extraData"]);
+		}
+
+		[Fact]
+		public void TheLoadingScreenHopsItsLettersAndTheDinoJumpsWithTheFourth()
+		{
+			Harness.Start("None");
+			MonsterSceneLoader.Instance.LoadingMain(true);
+			Transform dino = Host.Find("dino").transform, fourth = Host.Find("letters3").transform;
+			Assert.True(Engine.RunUntil(() => fourth.localPosition.y == 15, 1f));
+			Assert.Equal(49, dino.localPosition.y);
+			Assert.Equal(0, Host.Find("letters2").transform.localPosition.y);
+			Engine.Run(0.2f);
+			Assert.Equal(34, dino.localPosition.y);
+			Assert.Equal(15, Host.Find("letters4").transform.localPosition.y);
 		}
 	}
 }
