@@ -66,10 +66,14 @@ namespace Games.Tests
 			Host.Call("Lobby.SwitchWeapon", "true");
 			Host.Call("Lobby.SelectWeapon");
 			Assert.Equal("axe", Sent(server, "socket/select_weapon")["weapon"]);
+			// Ken's bubble types its dots until he takes his weapon, then shows its text again.
+			GameObject kensBubbleText = Host.Find("bubbles0").transform.Find("text").gameObject;
+			Assert.False(kensBubbleText.activeSelf);
 			ken.Send("change_weapon", "weapon", "bow_lv1");
 			ken.Send("select_weapon", "weapon", "bow");
 
 			JsonNode start = ken.Await("start");
+			Assert.True(Engine.RunUntil(() => kensBubbleText.activeSelf, 1f));
 			Assert.Equal("axe_lv1", start["weapons"]["aki"].Get<string>());
 			Assert.Equal("count", start["qtypes"]["ken"].Get<string>());
 			Assert.True(Engine.RunUntil(() => InScene("Game") && server.Last("socket/loaded") != null, 10f));
