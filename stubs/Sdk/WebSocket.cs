@@ -1,4 +1,4 @@
-// Stand-in for the WebSocket client class that BattleSocket uses: hands on to System.Net.WebSockets.ClientWebSocket; connecting, receiving and sending run on background tasks (the frame loop waits for connecting and sending), and received texts wait in a queue for RecvString.
+// Stand-in for the WebSocket client class that BattleSocket uses: hands on to System.Net.WebSockets.ClientWebSocket; connecting, receiving and sending run on background tasks (the frame loop waits for connecting and sending, and for each frame's time while the game polls), and received texts wait in a queue for RecvString.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
