@@ -3,7 +3,8 @@
 // subscription to a channel and room (identifier {"channel", "room_token"}), pings every three seconds
 // (while Pinging) and relays each message that a client sends to the others in its room, as
 // {"type": <message>, "user": <token>, …its fields}. Where the game waits on the server it answers as
-// plainly as the messages imply: two players in one matchmaking room make a match (waiting, ready); in
+// plainly as the messages imply: two players in one matchmaking room make a match (waiting, ready; the
+// TUTORIAL room, where a new player can neither wait nor leave, matches the one player alone); in
 // the match's room it lists the users on login and moves on once every player has sent the same step
 // (usersready, animationsfinished, selectweapon, start, go, timeup), echoing each choice to all. The
 // match's contents come from the data folders: lobby/users.json (the profiles by token),
@@ -113,7 +114,7 @@ namespace GameServer
 				c.ExtraData = extraData;
 			}
 			List<Client> queue = clients.Where(q => q.Channel == c.Channel && q.Room == c.Room && q.Queued).ToList();
-			if (queue.Count < 2)
+			if (queue.Count < (c.Room == "TUTORIAL" ? 1 : 2))
 			{
 				To(queue, "waiting", new JsonObject { ["users"] = new JsonArray(queue.Select(q => Profile(q.Token)).ToArray()) });
 				return;
