@@ -34,6 +34,14 @@ public static class ObjectCreator
 	}
 
 	/// <summary>
+	/// A copy of obj beside it, under the same parent, keeping its local position, rotation and scale.
+	/// </summary>
+	public static GameObject Clone(GameObject obj)
+	{
+		return Object.Instantiate(obj, obj.transform.parent, false);
+	}
+
+	/// <summary>
 	/// Destroys every child of parent; like Destroy, they go at the end of the frame.
 	/// </summary>
 	public static void DestroyAllChild(GameObject parent)

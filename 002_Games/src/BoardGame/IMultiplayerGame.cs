@@ -16,7 +16,7 @@ namespace BoardGame
         {
             base.OnStartedGame();
             // Sets a very large play time so the shared timer does not end the match.
-            aah.SetPlayTime(99999);
+            gameModel.SetPlayTime(99999);
         }
 
         protected void InitRemoveDefaultCanvases()

@@ -1,5 +1,3 @@
-using Common;
-using Common.EnumType;
 using UnityEngine;
 
 namespace Games.BalloonsBombs

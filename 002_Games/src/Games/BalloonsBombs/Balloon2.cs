@@ -1,6 +1,4 @@
 using System.Collections;
-using Common;
-using Common.EnumType;
 using UnityEngine;
 
 namespace Games.BalloonsBombs

@@ -31,7 +31,7 @@ namespace Games.CoinMazeBattle {
             sq.Append(coinImage.DOColor(new Color(255f, 255f, 255f, 0f), animationSpeed).SetEase(Ease.OutCubic));
             // The coin drifts one unit right for the first player and left otherwise; the callback
             // runs when this move ends.
-            sq.Join(coinImage.transform.DOMoveX(coinImage.transform.position.x + (playerIndex == PlayerIndex.FIRST ? 1f : -1f), animationSpeed).OnComplete(callback).SetEase(Ease.OutCubic));
+            sq.Join(coinImage.transform.DOMoveX(coinImage.transform.position.x + (playerIndex == PlayerIndex.Player1 ? 1f : -1f), animationSpeed).OnComplete(callback).SetEase(Ease.OutCubic));
             sq.Play();
         }
     }
