@@ -170,7 +170,7 @@ namespace Games.ColorfulPallete
 				if (topCell >= 0)
 				{
 					var cell = this.cellBlocks[topCell];
-					if (cell.GetCellBlockData().state != CellBlockState.Unused)
+					if (cell.GetCellBlockData().state != (int)CellBlockState.Unused)
 					{
 						if (cell.GetCellBlockData().groupId == currentCell.GetCellBlockData().groupId)
 						{
@@ -185,7 +185,7 @@ namespace Games.ColorfulPallete
 				if (leftCell >= 0)
 				{
 					var cell = this.cellBlocks[leftCell];
-					if (cell.GetCellBlockData().state != CellBlockState.Unused)
+					if (cell.GetCellBlockData().state != (int)CellBlockState.Unused)
 					{
 						if (cell.GetCellBlockData().groupId == currentCell.GetCellBlockData().groupId)
 						{
@@ -200,7 +200,7 @@ namespace Games.ColorfulPallete
 				if (rightCell >= 0)
 				{
 					var cell = this.cellBlocks[rightCell];
-					if (cell.GetCellBlockData().state != CellBlockState.Unused)
+					if (cell.GetCellBlockData().state != (int)CellBlockState.Unused)
 					{
 						if (cell.GetCellBlockData().groupId == currentCell.GetCellBlockData().groupId)
 						{
@@ -215,7 +215,7 @@ namespace Games.ColorfulPallete
 				if (bottomCell >= 0)
 				{
 					var cell = this.cellBlocks[bottomCell];
-					if (cell.GetCellBlockData().state != CellBlockState.Unused)
+					if (cell.GetCellBlockData().state != (int)CellBlockState.Unused)
 					{
 						if (cell.GetCellBlockData().groupId == currentCell.GetCellBlockData().groupId)
 						{
