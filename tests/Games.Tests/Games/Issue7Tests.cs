@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using PlayerApp;
+using UnityEngine;
+using Xunit;
+
+namespace Games.Tests
+{
+	/// <summary>Issue 7's mini-games, each started as the battle does and played to a right and a wrong answer.</summary>
+	public class Issue7Tests
+	{
+		private static T Get<T>(object o, string field)
+		{
+			return (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+		}
+
+		/// <summary>Plays one move, waits for the score to change and the next question: +1 up, -1 down, 0 none.</summary>
+		private static int Play(Action move)
+		{
+			int before = Harness.Score();
+			move();
+			Engine.RunUntil(() => Harness.Score() != before, 10);
+			Engine.Run(2);
+			Assert.Empty(Engine.Errors);
+			return Math.Sign(Harness.Score() - before);
+		}
+
+		[Fact]
+		public void Bongard()
+		{
+			IGameController game = Harness.StartGame("bongard");
+			Func<bool, string> panel = right => Get<List<GameObject>>(game, "questionPrefabs").First(p => (p.name == "002") == right).name;
+			Assert.Equal(1, Play(() => Host.Tap(panel(true))));
+			Assert.Equal(-1, Play(() => Host.Tap(panel(false))));
+		}
+
+		[Fact]
+		public void BackView()
+		{
+			IGameController game = Harness.StartGame("backview");
+			Func<bool, string> choice = right => ((Get<int>(game, "ans") + (right ? 0 : 1)) % 3).ToString();
+			Assert.Equal(1, Play(() => Host.Call("BackViewController.ToggleAnsButton", choice(true))));
+			Assert.Equal(-1, Play(() => Host.Call("BackViewController.ToggleAnsButton", choice(false))));
+		}
+
+		/// <summary>A group of melons that a question's prefab holds: children of one tag.</summary>
+		private static GameObject Group(string tag, int count)
+		{
+			GameObject group = new GameObject(tag);
+			for (int i = 0; i < count; i++)
+			{
+				GameObject item = new GameObject(tag + i, typeof(SpriteRenderer));
+				item.tag = tag;
+				item.transform.SetParent(group.transform, false);
+			}
+			return group;
+		}
+
+		[Fact]
+		public void ArrangeWatermelon()
+		{
+			Harness.StartGame("arrangewatermelon");
+			// The first question's groups are blank (as many melons as watermelons: none); the next one's are not.
+			foreach (string q in new[] { "q1", "q2" })
+			{
+				Host.Assets["External/Games/ArrangeWatermelon/melon/" + q + "_melon"] = () => Group("melon", 2);
+				Host.Assets["External/Games/ArrangeWatermelon/wmelon/" + q + "_wmelon"] = () => Group("wmelon", 1);
+			}
+			Engine.Run(2);
+			Assert.Equal(1, Play(() => Host.Call("ArrangeWatermelonController.Decide", "true")));
+			Assert.Equal(-1, Play(() => Host.Call("ArrangeWatermelonController.Decide", "true")));
+		}
+
+		/// <summary>An object with children at the given paths ("a/b"), each path's last child carrying the components.</summary>
+		private static GameObject Prefab(string name, params (string path, Type[] parts)[] children)
+		{
+			GameObject root = new GameObject(name);
+			foreach (var child in children)
+			{
+				Transform parent = root.transform;
+				foreach (string part in child.path.Split('/', StringSplitOptions.RemoveEmptyEntries))
+				{
+					Transform t = parent.Find(part) ?? new GameObject(part).transform;
+					t.SetParent(parent, false);
+					parent = t;
+				}
+				foreach (Type c in child.parts) parent.gameObject.AddComponent(c);
+			}
+			return root;
+		}
+
+		[Fact]
+		public void BlockOverlap()
+		{
+			const string prefabs = "External/Games/BlockOverlap/Prefabs/";
+			Harness.StartGame("blockoverlap", () =>
+			{
+				Host.Assets["External/Jsons/block"] = () => new TextAsset("[{\"type\": \"bar\", \"array\": [[1, 1]]}]");
+				Host.Assets[prefabs + "blockpanel"] = () => new GameObject("blockpanel");
+				Host.Assets[prefabs + "blockunit"] = () => Prefab("blockunit", ("", new[] { typeof(BoxCollider) }), ("sprite", new[] { typeof(SpriteRenderer) }), ("bgwhite", new Type[0]),
+					("outline/up", new Type[0]), ("outline/right", new Type[0]), ("outline/down", new Type[0]), ("outline/left", new Type[0]));
+			});
+			// The cells where both shapes are filled: the first one only.
+			Host.Tap("unit0_0");
+			Assert.Equal(1, Play(() => Host.Call("BlockOverlapController.Submit")));
+			Assert.Equal(-1, Play(() => Host.Call("BlockOverlapController.Submit")));
+		}
+	}
+}
