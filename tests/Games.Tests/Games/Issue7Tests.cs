@@ -107,5 +107,16 @@ namespace Games.Tests
 			Assert.Equal(1, Play(() => Host.Call("BlockOverlapController.Submit")));
 			Assert.Equal(-1, Play(() => Host.Call("BlockOverlapController.Submit")));
 		}
+
+		[Fact]
+		public void ArrowMaze()
+		{
+			Harness.StartGame("arrowmaze");
+			Engine.Run(4);
+			// The car starts on the left square; the arrow leads right to the goal, the way left is blocked.
+			Assert.Equal(1, Play(() => Host.Call("ArrowMazePlayer.Move", "1")));
+			Engine.Run(2);
+			Assert.Equal(0, Play(() => Host.Call("ArrowMazePlayer.Move", "3")));
+		}
 	}
 }
