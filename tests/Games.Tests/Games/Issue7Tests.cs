@@ -118,5 +118,14 @@ namespace Games.Tests
 			Engine.Run(2);
 			Assert.Equal(0, Play(() => Host.Call("ArrowMazePlayer.Move", "3")));
 		}
+
+		[Fact]
+		public void ArrowBarrierMaze()
+		{
+			Harness.StartGame("arrowbarriermaze");
+			// The mushroom starts in the top left corner, the goal is to its right; the way left is the maze's edge.
+			Assert.Equal(1, Play(() => Host.Call("ArrowBarrierMazePlayer.LongPressMove", "1")));
+			Assert.Equal(0, Play(() => Host.Call("ArrowBarrierMazePlayer.LongPressMove", "3")));
+		}
 	}
 }
