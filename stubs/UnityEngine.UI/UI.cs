@@ -154,7 +154,17 @@ namespace UnityEngine.EventSystems
 		public void SetSelectedGameObject(GameObject g, BaseEventData e) { currentSelectedGameObject = g; }
 		public bool IsPointerOverGameObject() { return false; }
 		public bool IsPointerOverGameObject(int id) { return false; }
-		public void RaycastAll(PointerEventData e, List<RaycastResult> results) { results.Clear(); }
+		/// <summary>The UI under the pointer: each active raycast target whose rectangle holds the position, the last drawn first.</summary>
+		public void RaycastAll(PointerEventData e, List<RaycastResult> results)
+		{
+			results.Clear();
+			foreach (UnityEngine.UI.Graphic g in FindObjectsOfType<UnityEngine.UI.Graphic>().Reverse())
+			{
+				RectTransform r = g.transform as RectTransform;
+				if (g.raycastTarget && g.isActiveAndEnabled && r != null && r.rect.Contains((Vector2)r.InverseTransformPoint(e.position)))
+					results.Add(new RaycastResult { gameObject = g.gameObject, screenPosition = e.position, worldPosition = e.position });
+			}
+		}
 	}
 	public class BaseInputModule : UIBehaviour { }
 	public class StandaloneInputModule : BaseInputModule { }

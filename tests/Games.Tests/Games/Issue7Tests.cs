@@ -127,5 +127,26 @@ namespace Games.Tests
 			Assert.Equal(1, Play(() => Host.Call("ArrowBarrierMazePlayer.LongPressMove", "1")));
 			Assert.Equal(0, Play(() => Host.Call("ArrowBarrierMazePlayer.LongPressMove", "3")));
 		}
+
+		[Fact]
+		public void ColorfulPallete()
+		{
+			var game = (Games.ColorfulPallete.ColorfulPaletteController)Harness.StartGame("colorfulpallete");
+			Engine.Run(1);
+			GameObject ketchup = Host.Find("PaletteKetchup");
+			// Drags the ketchup from the palette and lets go at a point; the splash's animation then ends.
+			Action<Vector3> drop = at =>
+			{
+				var e = new UnityEngine.EventSystems.PointerEventData { pointerEnter = ketchup, position = at };
+				game.OnPointerDown(e);
+				game.OnDragPalette(e);
+				game.OnPointerUp(e);
+				foreach (var splash in UnityEngine.Object.FindObjectsOfType<Games.ColorfulPallete.ColorfulPaletteSplashPaletteAnimation>())
+					splash.OnSplashAnimationEnded();
+			};
+			Vector3 cell = Get<Games.ColorfulPallete.ColorfulPaletteCellBlock[]>(game, "cellBlocks")[0].transform.position;
+			Assert.Equal(1, Play(() => drop(cell)));
+			Assert.Equal(0, Play(() => drop(cell + new Vector3(5000, 0, 0))));
+		}
 	}
 }
