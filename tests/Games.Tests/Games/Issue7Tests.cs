@@ -148,5 +148,14 @@ namespace Games.Tests
 			Assert.Equal(1, Play(() => drop(cell)));
 			Assert.Equal(0, Play(() => drop(cell + new Vector3(5000, 0, 0))));
 		}
+
+		[Fact]
+		public void BalloonsBombs()
+		{
+			Harness.StartGame("balloonsbombs");
+			// One balloon and nothing to pop it: it is picked. Then (the next level) two balloons, of which one is picked.
+			Assert.Equal(1, Play(() => Host.Find("balloon_1").SendMessage("OnMouseUpAsButton")));
+			Assert.Equal(-1, Play(() => Host.Find("balloon_1").SendMessage("OnMouseUpAsButton")));
+		}
 	}
 }
