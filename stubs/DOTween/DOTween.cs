@@ -77,7 +77,7 @@ namespace DG.Tweening
 					complete = true;
 					if (onUpdate != null) onUpdate();
 					if (onComplete != null) onComplete();
-					if (autoKill && parent == null) Kill();
+					if (autoKill && parent == null) KillTween(false);
 					return;
 				}
 				NextLoop();
@@ -86,7 +86,7 @@ namespace DG.Tweening
 			if (onUpdate != null) onUpdate();
 		}
 
-		public void Kill(bool complete = false)
+		internal void KillTween(bool complete)
 		{
 			if (!active)
 				return;
@@ -346,6 +346,11 @@ namespace DG.Tweening
 	}
 
 	/// <summary>Chain settings; each returns the tween it was given.</summary>
+	/// <summary>Kill is an extension, as in DOTween: killing a tween that was never made (null) does nothing.</summary>
+	public static class TweenExtensions
+	{
+		public static void Kill(this Tween t, bool complete = false) { if (t != null) t.KillTween(complete); }
+	}
 	public static class TweenSettingsExtensions
 	{
 		public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }

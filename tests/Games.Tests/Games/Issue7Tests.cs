@@ -157,5 +157,16 @@ namespace Games.Tests
 			Assert.Equal(1, Play(() => Host.Find("balloon_1").SendMessage("OnMouseUpAsButton")));
 			Assert.Equal(-1, Play(() => Host.Find("balloon_1").SendMessage("OnMouseUpAsButton")));
 		}
+
+		[Fact]
+		public void AroundTheWorld()
+		{
+			IGameController game = Harness.StartGame("aroundtheworld");
+			Engine.Run(1);
+			// Two islands: the start (left) and the goal (right). Going to the goal ends the trip; the start is no move.
+			Func<int, GameObject> panel = j => Get<GameObject[,]>(game, "panels")[0, j];
+			Assert.Equal(1, Play(() => UnityEngine.EventSystems.PointerInput.Tap(panel(1))));
+			Assert.Equal(0, Play(() => UnityEngine.EventSystems.PointerInput.Tap(panel(0))));
+		}
 	}
 }
