@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using PlayerApp;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Games.Tests
@@ -167,6 +168,29 @@ namespace Games.Tests
 			Func<int, GameObject> panel = j => Get<GameObject[,]>(game, "panels")[0, j];
 			Assert.Equal(1, Play(() => UnityEngine.EventSystems.PointerInput.Tap(panel(1))));
 			Assert.Equal(0, Play(() => UnityEngine.EventSystems.PointerInput.Tap(panel(0))));
+		}
+
+		[Fact]
+		public void BlackWhiteTictactoe()
+		{
+			var game = (Games.BlackWhiteTictactoe.BlackWhiteTictactoe)Harness.StartGame("blackwhitetictactoe");
+			// The tray (the parameters asset): three permanent white pieces, played by the two sides in turn.
+			Get<Games.BlackWhiteTictactoe.BlackWhiteTictactoeParameters>(game, "parameters").initialPieces =
+				Enumerable.Repeat(Games.BlackWhiteTictactoe.PieceTypes.WhitePermanent, 3).ToArray();
+			Host.Call("BlackWhiteTictactoe.OnPressedRetry");
+			Engine.Run(1);
+			var tiles = Get<Games.BlackWhiteTictactoe.Tile[]>(game, "tiles");
+			var tray = Get<Games.BlackWhiteTictactoe.Tile[]>(game, "choices");
+			Text result = Get<Text>(game, "gameoverText");
+			for (int i = 0; i < 3; i++)
+			{
+				Assert.Equal("", result.text);
+				UnityEngine.EventSystems.PointerInput.Tap(tray[i].gameObject);
+				UnityEngine.EventSystems.PointerInput.Tap(tiles[i].gameObject);
+			}
+			// The top row is white: white wins.
+			Assert.Contains("White</color> Wins!", result.text);
+			Assert.Empty(Engine.Errors);
 		}
 	}
 }
