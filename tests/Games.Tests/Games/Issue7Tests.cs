@@ -192,5 +192,21 @@ namespace Games.Tests
 			Assert.Contains("White</color> Wins!", result.text);
 			Assert.Empty(Engine.Errors);
 		}
+
+		[Fact]
+		public void CoinMazeBattle()
+		{
+			var game = Harness.StartGame("coinmazebattle");
+			Engine.Run(1);
+			var menus = Get<Games.CoinMazeBattle.CoinMazeBattlePlayerMenu[]>(game, "playerMenus");
+			// Player 1 (top left) steps right onto the coin; player 2 (bottom left) runs into the maze's edge.
+			Host.Call("CoinMazeBattleController.OnDirectionalPadPressed", "3");
+			Engine.Run(2);
+			Assert.Equal(1, menus[0].PlayerScore);
+			Host.Call("CoinMazeBattleController.OnDirectionalPadPressed", "5");
+			Engine.Run(2);
+			Assert.Equal(0, menus[1].PlayerScore);
+			Assert.Empty(Engine.Errors);
+		}
 	}
 }
