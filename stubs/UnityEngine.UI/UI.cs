@@ -285,14 +285,19 @@ namespace UnityEngine.UI
 		[SerializeField] private Color m_Color = Color.white;
 		public virtual Color color { get { return m_Color; } set { m_Color = value; } }
 		public bool raycastTarget { get; set; } = true;
-		public Material material { get; set; }
+		private Material m_Material;
+		private static Material s_DefaultGraphicMaterial;
+		public Material material { get { return m_Material ?? defaultGraphicMaterial; } set { m_Material = value; } }
+		public static Material defaultGraphicMaterial { get { return s_DefaultGraphicMaterial ?? (s_DefaultGraphicMaterial = new Material()); } }
 		public virtual Material materialForRendering { get { return material; } }
 		public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
 		public RectTransform rectTransform { get { return (RectTransform)transform; } }
 		public CanvasRenderer canvasRenderer { get { return GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>(); } }
 		public Texture mainTexture { get { return null; } }
-		public virtual void SetAllDirty() { }
-		public virtual void SetVerticesDirty() { }
+		/// <summary>The mesh of the last rebuild, which SetAllDirty or SetVerticesDirty asks for (the canvas's part).</summary>
+		public VertexHelper Mesh { get; private set; }
+		public virtual void SetAllDirty() { SetVerticesDirty(); }
+		public virtual void SetVerticesDirty() { Mesh = new VertexHelper(); OnPopulateMesh(Mesh); }
 		public virtual void SetMaterialDirty() { }
 		public virtual void SetLayoutDirty() { }
 		public void CrossFadeAlpha(float a, float d, bool ignoreTimeScale) { Color c = color; c.a = a; color = c; }

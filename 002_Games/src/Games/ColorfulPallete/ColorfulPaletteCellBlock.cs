@@ -5,7 +5,7 @@ namespace Games.ColorfulPallete
 
     /// <summary>
     /// One cell of the 8x8 grid. An Unused cell is hidden; a Filled or PreFilled cell shows its
-    /// pattern. Its sibling index under the grid, kept from the start, is its grid index.
+    /// pattern. Its place among the grid's cells, kept from the start, is its grid index.
     /// </summary>
     public class ColorfulPaletteCellBlock : MonoBehaviour
     {
@@ -25,7 +25,15 @@ namespace Games.ColorfulPallete
 
         private void Awake()
         {
-            originalSiblingIndex = transform.GetSiblingIndex();
+            // Its place among the cells under the same parent (the grid holds only cells).
+            foreach (Transform sibling in transform.parent)
+            {
+                if (sibling == transform)
+                {
+                    break;
+                }
+                originalSiblingIndex += sibling.GetComponent<ColorfulPaletteCellBlock>() != null ? 1 : 0;
+            }
         }
 
         public CellBlockData GetCellBlockData()
