@@ -208,5 +208,44 @@ namespace Games.Tests
 			Assert.Equal(0, menus[1].PlayerScore);
 			Assert.Empty(Engine.Errors);
 		}
+
+		/// <summary>
+		/// The bomb mazes: their prefab as Player's table makes it, completed with what the scene says (the
+		/// player object named Player, the goal and fence prefabs' tags and colliders); a 20x20 level, the
+		/// player at (1, 1) and the goal at (3, 1). The engine stand-in has no physics, so the test gives the
+		/// contacts: the goal's trigger is a right answer, a fence's sends the player back.
+		/// </summary>
+		[Theory]
+		[InlineData("bomb", "Bomb", "Player", "player")]
+		[InlineData("bomb2nd", "Bomb2nd", "player", "player/player")]
+		public void BombMaze(string qtype, string folder, string mover, string named)
+		{
+			string path = "External/GamePrefabs/" + qtype;
+			Harness.StartGame(qtype, () =>
+			{
+				Host.Assets[path] = () =>
+				{
+					Host.Assets.Remove(path);
+					GameObject prefab = Resources.Load<GameObject>(path);
+					prefab.transform.Find(named).name = "Player";
+					foreach (Component c in prefab.GetComponentsInChildren<Games.Bomb.BombPlayer>())
+						c.GetType().GetField("controller", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(c, prefab);
+					GameObject[] prefabs = Get<GameObject[]>(prefab.GetComponent<IGameController>(), "prefabs");
+					foreach (var tag in new[] { (2, "Finish"), (3, "fence") })
+					{
+						prefabs[tag.Item1].tag = tag.Item2;
+						prefabs[tag.Item1].AddComponent<BoxCollider>();
+					}
+					return prefab;
+				};
+				string[] level = Enumerable.Repeat(string.Join(",", Enumerable.Repeat("1", 20)), 20).ToArray();
+				level[1] = "1,P,1,G" + string.Concat(Enumerable.Repeat(",1", 16));
+				Host.Assets["External/Games/" + folder + "/q1"] = () => new TextAsset(string.Join("\n", level));
+			});
+			GameObject player = Host.Find(mover);
+			Action<string> contact = tag => player.SendMessage("OnTriggerEnter", GameObject.FindGameObjectWithTag(tag).GetComponent<Collider>());
+			Assert.Equal(1, Play(() => contact("Finish")));
+			Assert.Equal(0, Play(() => contact("fence")));
+		}
 	}
 }
