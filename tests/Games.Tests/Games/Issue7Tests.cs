@@ -116,7 +116,6 @@ namespace Games.Tests
 			Engine.Run(4);
 			// The car starts on the left square; the arrow leads right to the goal, the way left is blocked.
 			Assert.Equal(1, Play(() => Host.Call("ArrowMazePlayer.Move", "1")));
-			Engine.Run(2);
 			Assert.Equal(0, Play(() => Host.Call("ArrowMazePlayer.Move", "3")));
 		}
 
