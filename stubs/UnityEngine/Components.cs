@@ -249,21 +249,10 @@ namespace UnityEngine
 	{
 		public bool isGrounded { get { return true; } }
 		public Vector3 velocity { get; private set; }
-		private readonly HashSet<Collider> inside = new HashSet<Collider>();
-		/// <summary>Moves without collisions; entering or leaving a trigger collider sends OnTriggerEnter/OnTriggerExit to both.</summary>
+		/// <summary>Moves without collisions (the frame's contacts send the trigger messages).</summary>
 		public CollisionFlags Move(Vector3 motion)
 		{
 			transform.position += motion; velocity = Time.deltaTime > 0 ? motion / Time.deltaTime : Vector3.zero;
-			foreach (Collider c in Object.FindObjectsOfType<Collider>())
-			{
-				if (c == this || !c.isTrigger) continue;
-				bool now = c.enabled && c.bounds.Intersects(bounds);
-				if (now == inside.Contains(c)) continue;
-				string message = now ? "OnTriggerEnter" : "OnTriggerExit";
-				if (now) inside.Add(c); else inside.Remove(c);
-				SendMessage(message, c, SendMessageOptions.DontRequireReceiver);
-				c.SendMessage(message, this, SendMessageOptions.DontRequireReceiver);
-			}
 			return CollisionFlags.None;
 		}
 		public bool SimpleMove(Vector3 speed) { Move(speed * Time.deltaTime); return true; }

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): the frame loop that Unity runs. Messages (Awake, OnEnable, Start,
-// Update, LateUpdate, OnDisable, OnDestroy), coroutines, Invoke, deferred Destroy and Instantiate as a deep clone.
-// Player and the tests drive it with Step/Run/RunUntil.
+// Update, trigger and collision contacts, LateUpdate, OnDisable, OnDestroy), coroutines, Invoke, deferred Destroy and
+// Instantiate as a deep clone. Player and the tests drive it with Step/Run/RunUntil.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -39,6 +39,7 @@ namespace UnityEngine
 			Errors.Clear();
 			Time.Reset();
 			Input.Reset();
+			Contacts.Reset();
 			SceneManagement.SceneManager.Reset();
 		}
 
@@ -299,6 +300,7 @@ namespace UnityEngine
 				if (!i.owner.destroyed && i.owner.isActiveAndEnabled) Invoke(i.owner, i.name, null, false);
 			}
 			RunCoroutines(false);
+			Contacts.Step();
 			foreach (MonoBehaviour b in behaviours.ToList())
 				if (b.started && b.isActiveAndEnabled) Call(b, "LateUpdate");
 			RunCoroutines(true);
