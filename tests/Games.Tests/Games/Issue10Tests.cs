@@ -98,13 +98,13 @@ namespace Games.Tests
 		}
 
 		/// <summary>Sets a serialized field that Player's table leaves blank.</summary>
-		private static void Set(Component c, string field, object value)
+		internal static void Set(Component c, string field, object value)
 		{
 			c.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(c, value);
 		}
 
 		/// <summary>The game's prefab as Player's table makes it, completed with what the table can't say (names, sizes, parts).</summary>
-		private static void Prefab(string qtype, Action<GameObject> complete)
+		internal static void Prefab(string qtype, Action<GameObject> complete)
 		{
 			string path = "External/GamePrefabs/" + qtype;
 			Host.Assets[path] = () =>
@@ -152,7 +152,7 @@ namespace Games.Tests
 		}
 
 		/// <summary>A level of size x size cells, all blank but the given ones (column, row, cell).</summary>
-		private static TextAsset Level(int size, string blank, params object[] cells)
+		internal static TextAsset Level(int size, string blank, params object[] cells)
 		{
 			string[,] grid = new string[size, size];
 			for (int i = 0; i < cells.Length; i += 3) grid[(int)cells[i], (int)cells[i + 1]] = (string)cells[i + 2];
