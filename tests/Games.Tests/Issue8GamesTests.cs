@@ -294,7 +294,7 @@ namespace Games.Tests
 				Issue10Tests.Prefab("crocodile", prefab =>
 				{
 					var game = prefab.GetComponent<Games.Crocodile.CrocodileController>();
-					GameObject[] prefabs = (GameObject[])typeof(Games.Crocodile.CrocodileController).GetField("prefabs", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(game);
+					GameObject[] prefabs = Get<GameObject[]>(game, "prefabs");
 					Trigger(prefabs[2], "crocodile");
 					Trigger(prefabs[5], "Finish");
 					Transform player = prefab.transform.Find("player");
@@ -309,6 +309,34 @@ namespace Games.Tests
 			Assert.Equal(0, Play(() => Host.Call("CrocodilePlayer.Move", "3")));
 			Assert.Equal(start, player.position);
 			Assert.Equal(10, Play(() => Host.Call("CrocodilePlayer.Move", "1")));
+			Assert.Empty(Engine.Errors);
+		}
+
+		/// <summary>A serialized field's value.</summary>
+		private static T Get<T>(object c, string field)
+		{
+			return (T)c.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(c);
+		}
+
+		[Fact]
+		public void CombineBlocksScoresThePieceDroppedOntoTheBoardAndNotOneHangingOffIt()
+		{
+			Harness.StartGame("combineblocks", () => Issue10Tests.Prefab("combineblocks", prefab =>
+			{
+				// The scene's sizes: a board 200 wide, pieces laid out in rows as long as the board's.
+				var game = prefab.GetComponent<Games.CombineBlocks.CombineBlocksController>();
+				Get<GameObject>(game, "board").GetComponent<RectTransform>().sizeDelta = new Vector2(200, 200);
+				GameObject piece = Get<GameObject>(game, "draggableBlocksPrefab");
+				piece.GetComponent<GridLayoutGroup>().constraint = GridLayoutGroup.Constraint.FixedColumnCount;
+				Issue10Tests.Set(piece.GetComponent<Games.CombineBlocks.CombineBlocksDrag>(), "rect", piece.transform);
+			}));
+			Engine.Run(1.2f);
+			// The finger on a corner block of the square piece (turned a quarter at the start).
+			GameObject block = Host.Find("block(Clone)");
+			Vector3 board = Host.Find("board").transform.position, corner = block.transform.position - block.transform.parent.position;
+			Pointer(block, ExecuteEvents.pointerEnterHandler);
+			Assert.Equal(0, Play(() => Host.Drag("block(Clone)", board.x - corner.x, board.y - corner.y)));
+			Assert.Equal(10, Play(() => Host.Drag("block(Clone)", board.x + corner.x, board.y + corner.y)));
 			Assert.Empty(Engine.Errors);
 		}
 	}
