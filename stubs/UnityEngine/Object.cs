@@ -193,7 +193,8 @@ namespace UnityEngine
 			if (name.Contains("/"))
 			{
 				string[] parts = name.TrimStart('/').Split(new[] { '/' }, 2);
-				foreach (GameObject r in Engine.Roots()) if (r.name == parts[0] && r.activeInHierarchy) { Transform t = r.transform.Find(parts[1]); if (t != null && t.gameObject.activeInHierarchy) return t.gameObject; }
+				// "/A/B" starts at a root object; "A/B" finds B under an A anywhere.
+				foreach (GameObject r in name[0] == '/' ? Engine.Roots() : Engine.AllObjects()) if (r.name == parts[0] && r.activeInHierarchy) { Transform t = r.transform.Find(parts[1]); if (t != null && t.gameObject.activeInHierarchy) return t.gameObject; }
 				return null;
 			}
 			return Engine.AllObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);

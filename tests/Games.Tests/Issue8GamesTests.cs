@@ -339,5 +339,42 @@ namespace Games.Tests
 			Assert.Equal(10, Play(() => Host.Drag("block(Clone)", board.x + corner.x, board.y + corner.y)));
 			Assert.Empty(Engine.Errors);
 		}
+
+		/// <summary>The game's drawing panel where the scene holds it, as DrawPanel under the canvas of that name.</summary>
+		private static void DrawPanel(string qtype, string canvas)
+		{
+			Issue10Tests.Prefab(qtype, prefab =>
+			{
+				Transform panel = prefab.transform.Find("DrawCanvasPanel"), parent = new GameObject(canvas).transform;
+				parent.SetParent(prefab.transform, false);
+				panel.SetParent(parent, false);
+				panel.name = "DrawPanel";
+			});
+		}
+
+		/// <summary>A stroke of the finger over the drawing panel, through the named nodes.</summary>
+		private static void Draw(params string[] nodes)
+		{
+			GameObject panel = Host.Find("DrawPanel");
+			PointerEventData e = PointerInput.Data(panel, Host.Find(nodes[0]).transform.position);
+			ExecuteEvents.Execute(panel, e, ExecuteEvents.beginDragHandler);
+			foreach (string n in nodes.Skip(1))
+			{
+				e.position = Host.Find(n).transform.position;
+				ExecuteEvents.Execute(panel, e, ExecuteEvents.dragHandler);
+				Engine.Step();
+			}
+			ExecuteEvents.Execute(panel, e, ExecuteEvents.endDragHandler);
+		}
+
+		[Fact]
+		public void ConnectInOrderScoresTheLineThroughThePointsInOrderAndNotAPartOfIt()
+		{
+			Harness.StartGame("connectinorder", () => DrawPanel("connectinorder", "CanvasDraw"));
+			Assert.Equal(0, Play(() => Draw("Node0-0", "Node0-1")));
+			Assert.Equal(10, Play(() => Draw("Node0-1", "Node0-2")));
+			Assert.Empty(Engine.Errors);
+		}
+
 	}
 }
