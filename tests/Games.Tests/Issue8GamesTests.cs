@@ -376,5 +376,13 @@ namespace Games.Tests
 			Assert.Empty(Engine.Errors);
 		}
 
+		[Fact]
+		public void ConnectMarkScoresTheLineJoiningTheMarksAndNotAPartOfIt()
+		{
+			Harness.StartGame("connectmark", () => DrawPanel("connectmark", "GameCanvas"));
+			Assert.Equal(0, Play(() => Draw("Node0-0", "Node0-1")));
+			Assert.Equal(10, Play(() => Draw("Node0-1", "Node0-2")));
+			Assert.Empty(Engine.Errors);
+		}
 	}
 }

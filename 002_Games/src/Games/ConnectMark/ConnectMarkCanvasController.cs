@@ -105,7 +105,7 @@ namespace Games.ConnectMark
             // Finds the address of that nearest node. SingleOrDefault throws if more than one row
             // holds exactly the same minimum distance.
             var nodeAddress = distanceMatrix.Where(p => p.Contains(minDistance))
-                .Select(p => new { row = Array.IndexOf(p, minDistance), column = Array.IndexOf(distanceMatrix, p) })
+                .Select(p => new { row = Array.IndexOf(distanceMatrix, p), column = Array.IndexOf(p, minDistance) })
                 .SingleOrDefault();
 
             lineBeginPoint = (Vector2)nodeMatrix[nodeAddress.row, nodeAddress.column].transform.localPosition;
@@ -182,7 +182,7 @@ namespace Games.ConnectMark
             if(minDistance < tieDistance)
             {
                 var nodeAddress = distanceMatrix.Where(p => p.Contains(minDistance))
-                    .Select(p => new { row = Array.IndexOf(p, minDistance), column = Array.IndexOf(distanceMatrix, p) })
+                    .Select(p => new { row = Array.IndexOf(distanceMatrix, p), column = Array.IndexOf(p, minDistance) })
                     .SingleOrDefault();
 
                 var nearLinkDestination = (Vector2)nodeMatrix[nodeAddress.row, nodeAddress.column].transform.localPosition;
