@@ -278,5 +278,111 @@ namespace Games.Tests
 			Assert.Equal(5, Play(() => Host.Call("Games.DoubleLaserBeam.DoubleLaserBeamController.Submit")));
 			Assert.Empty(Engine.Errors);
 		}
+
+		/// <summary>A trigger collider with that tag on the object.</summary>
+		private static void Trigger(GameObject g, string tag)
+		{
+			g.tag = tag;
+			g.AddComponent<BoxCollider>().isTrigger = true;
+		}
+
+		[Fact]
+		public void CrocodileScoresTheStepOntoTheGoalAndSendsThePlayerBackFromTheCrocodile()
+		{
+			Harness.StartGame("crocodile", () =>
+			{
+				Issue10Tests.Prefab("crocodile", prefab =>
+				{
+					var game = prefab.GetComponent<Games.Crocodile.CrocodileController>();
+					GameObject[] prefabs = Get<GameObject[]>(game, "prefabs");
+					Trigger(prefabs[2], "crocodile");
+					Trigger(prefabs[5], "Finish");
+					Transform player = prefab.transform.Find("player");
+					player.name = "Player";
+					Issue10Tests.Set(player.GetComponent<Games.Crocodile.CrocodilePlayer>(), "dev", prefab);
+				});
+				// A crocodile facing west, the player and the goal in a row.
+				Host.Assets["External/Games/Crocodile/q1"] = () => Issue10Tests.Level(20, "0", 0, 1, "W", 1, 1, "P", 2, 1, "G");
+			});
+			Transform player = Host.Find("Player").transform;
+			Vector3 start = player.position;
+			Assert.Equal(0, Play(() => Host.Call("CrocodilePlayer.Move", "3")));
+			Assert.Equal(start, player.position);
+			Assert.Equal(10, Play(() => Host.Call("CrocodilePlayer.Move", "1")));
+			Assert.Empty(Engine.Errors);
+		}
+
+		/// <summary>A serialized field's value.</summary>
+		private static T Get<T>(object c, string field)
+		{
+			return (T)c.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(c);
+		}
+
+		[Fact]
+		public void CombineBlocksScoresThePieceDroppedOntoTheBoardAndNotOneHangingOffIt()
+		{
+			Harness.StartGame("combineblocks", () => Issue10Tests.Prefab("combineblocks", prefab =>
+			{
+				// The scene's sizes: a board 200 wide, pieces laid out in rows as long as the board's.
+				var game = prefab.GetComponent<Games.CombineBlocks.CombineBlocksController>();
+				Get<GameObject>(game, "board").GetComponent<RectTransform>().sizeDelta = new Vector2(200, 200);
+				GameObject piece = Get<GameObject>(game, "draggableBlocksPrefab");
+				piece.GetComponent<GridLayoutGroup>().constraint = GridLayoutGroup.Constraint.FixedColumnCount;
+				Issue10Tests.Set(piece.GetComponent<Games.CombineBlocks.CombineBlocksDrag>(), "rect", piece.transform);
+			}));
+			Engine.Run(1.2f);
+			// The finger on a corner block of the square piece (turned a quarter at the start).
+			GameObject block = Host.Find("block(Clone)");
+			Vector3 board = Host.Find("board").transform.position, corner = block.transform.position - block.transform.parent.position;
+			Pointer(block, ExecuteEvents.pointerEnterHandler);
+			Assert.Equal(0, Play(() => Host.Drag("block(Clone)", board.x - corner.x, board.y - corner.y)));
+			Assert.Equal(10, Play(() => Host.Drag("block(Clone)", board.x + corner.x, board.y + corner.y)));
+			Assert.Empty(Engine.Errors);
+		}
+
+		/// <summary>The game's drawing panel where the scene holds it, as DrawPanel under the canvas of that name.</summary>
+		private static void DrawPanel(string qtype, string canvas)
+		{
+			Issue10Tests.Prefab(qtype, prefab =>
+			{
+				Transform panel = prefab.transform.Find("DrawCanvasPanel"), parent = new GameObject(canvas).transform;
+				parent.SetParent(prefab.transform, false);
+				panel.SetParent(parent, false);
+				panel.name = "DrawPanel";
+			});
+		}
+
+		/// <summary>A stroke of the finger over the drawing panel, through the named nodes.</summary>
+		private static void Draw(params string[] nodes)
+		{
+			GameObject panel = Host.Find("DrawPanel");
+			PointerEventData e = PointerInput.Data(panel, Host.Find(nodes[0]).transform.position);
+			ExecuteEvents.Execute(panel, e, ExecuteEvents.beginDragHandler);
+			foreach (string n in nodes.Skip(1))
+			{
+				e.position = Host.Find(n).transform.position;
+				ExecuteEvents.Execute(panel, e, ExecuteEvents.dragHandler);
+				Engine.Step();
+			}
+			ExecuteEvents.Execute(panel, e, ExecuteEvents.endDragHandler);
+		}
+
+		[Fact]
+		public void ConnectInOrderScoresTheLineThroughThePointsInOrderAndNotAPartOfIt()
+		{
+			Harness.StartGame("connectinorder", () => DrawPanel("connectinorder", "CanvasDraw"));
+			Assert.Equal(0, Play(() => Draw("Node0-0", "Node0-1")));
+			Assert.Equal(10, Play(() => Draw("Node0-1", "Node0-2")));
+			Assert.Empty(Engine.Errors);
+		}
+
+		[Fact]
+		public void ConnectMarkScoresTheLineJoiningTheMarksAndNotAPartOfIt()
+		{
+			Harness.StartGame("connectmark", () => DrawPanel("connectmark", "GameCanvas"));
+			Assert.Equal(0, Play(() => Draw("Node0-0", "Node0-1")));
+			Assert.Equal(10, Play(() => Draw("Node0-1", "Node0-2")));
+			Assert.Empty(Engine.Errors);
+		}
 	}
 }
