@@ -1,0 +1,28 @@
+using PlayerApp;
+using UnityEngine;
+using Xunit;
+
+namespace Games.Tests
+{
+	/// <summary>The games of issue 13, each started as the battle does and played to a right and a wrong answer.</summary>
+	public class Issue13Tests
+	{
+		/// <summary>Plays the right answer, then the wrong one: 10 points, then 5 taken off.</summary>
+		private static void RightThenWrong(System.Action right, System.Action wrong)
+		{
+			right();
+			Assert.True(Engine.RunUntil(() => Harness.Score() == 10, 10), string.Join("\n", Engine.Errors));
+			Engine.Run(2);
+			wrong();
+			Assert.True(Engine.RunUntil(() => Harness.Score() == 5, 10), string.Join("\n", Engine.Errors));
+			Assert.Empty(Engine.Errors);
+		}
+
+		[Fact]
+		public void TaoreruTowerSaidToFallThatFallsIsRight()
+		{
+			Harness.StartGame("taoreru");
+			RightThenWrong(() => Host.Call("TaoreruController.OnClickTrueButton"), () => Host.Call("TaoreruController.OnClickFalseButton"));
+		}
+	}
+}
