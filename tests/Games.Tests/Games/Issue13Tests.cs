@@ -24,5 +24,12 @@ namespace Games.Tests
 			Harness.StartGame("taoreru");
 			RightThenWrong(() => Host.Call("TaoreruController.OnClickTrueButton"), () => Host.Call("TaoreruController.OnClickFalseButton"));
 		}
+
+		[Fact]
+		public void UnbalanceBlockWhosePullTopplesTheTowerIsRight()
+		{
+			Harness.StartGame("unbalance");
+			RightThenWrong(() => Host.Call("UnbalanceController.OnClickBlueButton"), () => Host.Call("UnbalanceController.OnClickRedButton"));
+		}
 	}
 }
