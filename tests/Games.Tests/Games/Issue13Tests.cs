@@ -1,3 +1,4 @@
+using System.Linq;
 using PlayerApp;
 using UnityEngine;
 using Xunit;
@@ -30,6 +31,20 @@ namespace Games.Tests
 		{
 			Harness.StartGame("unbalance");
 			RightThenWrong(() => Host.Call("UnbalanceController.OnClickBlueButton"), () => Host.Call("UnbalanceController.OnClickRedButton"));
+		}
+
+		[Fact]
+		public void TwoImagesChoiceThatThePanelsMakeIsRight()
+		{
+			Harness.StartGame("twoimages");
+			RightThenWrong(() => Host.Call("TwoimagesController.OnClickAnswerBtn", Choice(true)), () => Host.Call("TwoimagesController.OnClickAnswerBtn", Choice(false)));
+		}
+
+		/// <summary>The index of the choice whose image is (or is not) the question's correct one.</summary>
+		private static string Choice(bool correct)
+		{
+			var choices = Object.FindObjectsOfType<UnityEngine.UI.Image>().Where(i => i.name == "choiceImages").ToList();
+			return choices.FindIndex(i => i.sprite.name.EndsWith("_correct") == correct).ToString();
 		}
 	}
 }
