@@ -46,5 +46,19 @@ namespace Games.Tests
 			var choices = Object.FindObjectsOfType<UnityEngine.UI.Image>().Where(i => i.name == "choiceImages").ToList();
 			return choices.FindIndex(i => i.sprite.name.EndsWith("_correct") == correct).ToString();
 		}
+
+		[Fact]
+		public void TwoColorsCutFaceOfTheQuestionsSolidIsRight()
+		{
+			Harness.StartGame("twocolors");
+			RightThenWrong(() => Host.Call("TwocolorsController.ToggleAns", Face("q1")), () => Host.Call("TwocolorsController.ToggleAns", Face("c1")));
+		}
+
+		/// <summary>The index of the answer button that shows the cut face of that solid.</summary>
+		private static string Face(string solid)
+		{
+			var buttons = Object.FindObjectOfType<GameAnsBtnManager>().ansBtns.ToList();
+			return buttons.FindIndex(b => b.transform.Find(solid + "_lower(Clone)") != null).ToString();
+		}
 	}
 }
