@@ -60,5 +60,25 @@ namespace Games.Tests
 			var buttons = Object.FindObjectOfType<GameAnsBtnManager>().ansBtns.ToList();
 			return buttons.FindIndex(b => b.transform.Find(solid + "_lower(Clone)") != null).ToString();
 		}
+
+		[Fact]
+		public void TransitCarThatDrivesByRoadToTheGoalIsRight()
+		{
+			// the player's car, a road to the next car, a road down from it to the goal: the goal out of reach first scores nothing
+			Harness.StartGame("transit");
+			Engine.Step();
+			var places = Host.Find("gameGrid").GetComponentsInChildren<Games.Transit.TransitController.Place>();
+			foreach (int place in new[] { 2, 1 }) Tap(places[place].gameObject);
+			Assert.Equal(0, Harness.Score());
+			Tap(places[2].gameObject);
+			Assert.True(Engine.RunUntil(() => Harness.Score() == 10, 10));
+			Assert.Empty(Engine.Errors);
+		}
+
+		private static void Tap(GameObject button)
+		{
+			button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			Engine.Run(0.5f);
+		}
 	}
 }
