@@ -80,5 +80,21 @@ namespace Games.Tests
 			button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 			Engine.Run(0.5f);
 		}
+
+		[Fact]
+		public void TurnBlocksTurnThatDropsTheAnswerBlockOffTheBoardIsRight()
+		{
+			// the answer block has walls above, left and below it: a left turn keeps it, a right turn from the start drops it
+			Harness.StartGame("turnblocks");
+			Engine.Step();
+			Host.Call("TurnBlocksController.TurnLeft");
+			Engine.Run(2);
+			Assert.Equal(0, Harness.Score());
+			Host.Call("TurnBlocksController.TurnRight");
+			Engine.Run(2);
+			Host.Call("TurnBlocksController.TurnRight");
+			Assert.True(Engine.RunUntil(() => Harness.Score() == 10, 10));
+			Assert.Empty(Engine.Errors);
+		}
 	}
 }
