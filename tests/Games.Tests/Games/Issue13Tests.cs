@@ -96,5 +96,22 @@ namespace Games.Tests
 			Assert.True(Engine.RunUntil(() => Harness.Score() == 10, 10));
 			Assert.Empty(Engine.Errors);
 		}
+
+		[Fact]
+		public void TwinMazeMovesThatBringBothPiecesToTheirGoalsAreRight()
+		{
+			// down puts the first piece on a needle and both go back; right, right reaches both goals
+			Harness.StartGame("twinmaze");
+			Host.Call("TwinMazeController.OnClickButton", "3");
+			Engine.Run(2);
+			Assert.Equal(0, Harness.Score());
+			foreach (string right in new[] { "2", "2" })
+			{
+				Host.Call("TwinMazeController.OnClickButton", right);
+				Engine.Run(0.5f);
+			}
+			Assert.True(Engine.RunUntil(() => Harness.Score() == 10, 10));
+			Assert.Empty(Engine.Errors);
+		}
 	}
 }
