@@ -113,5 +113,24 @@ namespace Games.Tests
 			Assert.True(Engine.RunUntil(() => Harness.Score() == 10, 10));
 			Assert.Empty(Engine.Errors);
 		}
+
+		[Fact]
+		public void WindMazeWayToTheGoalWithTheWindIsRight()
+		{
+			// goal, start, wind change in a row, the wind from the left: the goal against the wind is
+			// not taken; to the wind change, which turns the wind, then back to the start and the goal is
+			Harness.StartGame("windmaze");
+			Engine.Step();
+			var tiles = Host.Find("maze").GetComponentsInChildren<Games.WindMaze.WindMazeTile>();
+			foreach (int tile in new[] { 0, 2, 1 })
+			{
+				tiles[tile].OnClick();
+				Engine.Run(1.5f);
+			}
+			Assert.Equal(0, Harness.Score());
+			tiles[0].OnClick();
+			Assert.True(Engine.RunUntil(() => Harness.Score() == 10, 10));
+			Assert.Empty(Engine.Errors);
+		}
 	}
 }

@@ -188,11 +188,14 @@ namespace Games.WindMaze
 
         public void Move(WindMazeTile toTile)
         {
-            // playerPos is updated even if MovePlayer rejects the move because of the wind, so the
-            // two positions can diverge.
             if (!playerController.IsMoving && tileController[playerPos].IsMovable(toTile))
             {
                 playerController.MovePlayer(toTile);
+                // MovePlayer turns away a move against the wind: then the player stays where it is.
+                if (!playerController.IsMoving)
+                {
+                    return;
+                }
                 playerPos = toTile.pos;
                 if (toTile.IsWindChangeButton())
                 {
