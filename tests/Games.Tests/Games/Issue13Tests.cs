@@ -132,5 +132,20 @@ namespace Games.Tests
 			Assert.True(Engine.RunUntil(() => Harness.Score() == 10, 10));
 			Assert.Empty(Engine.Errors);
 		}
+
+		[Fact]
+		public void StampFloorThatTheCubePrintsOnIsRight()
+		{
+			// the cube rolls right twice from its top face: the second roll prints, on the third floor
+			Harness.StartGame("stamp");
+			RightThenWrong(() => Floor(2), () => Floor(1));
+		}
+
+		/// <summary>Taps the floor of that x on the cube's row (the floors go x by x, two rows each).</summary>
+		private static void Floor(int x)
+		{
+			Engine.Step();
+			Host.Find("parents0").GetComponentsInChildren<Games.Stamp.FloorClickHandler>(true)[x * 2].OnPointerClick(null);
+		}
 	}
 }

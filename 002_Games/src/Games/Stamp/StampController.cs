@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using static Const;
+using Const;
 
 namespace Games.Stamp {
     public class StampController : IGameController
