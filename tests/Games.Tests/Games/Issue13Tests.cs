@@ -147,5 +147,21 @@ namespace Games.Tests
 			Engine.Step();
 			Host.Find("parents0").GetComponentsInChildren<Games.Stamp.FloorClickHandler>(true)[x * 2].OnPointerClick(null);
 		}
+
+		[Fact]
+		public void SuperKillBalloonNoBalloonLeftAfterTheArrowsIsRight()
+		{
+			// an arrow from the top-left cell flies left, off the board: a board of a rock only is
+			// cleared (right), the next level's balloon in the far corner stays (wrong)
+			Harness.StartGame("superkillballoonkaizen");
+			RightThenWrong(ShootLeftFromTheCorner, ShootLeftFromTheCorner);
+		}
+
+		private static void ShootLeftFromTheCorner()
+		{
+			Host.Find("arrowElement").GetComponent<Games.SuperKillBalloonKaizen.ArrowElement>().OnPointerDown();
+			Host.Find("0").GetComponent<Games.SuperKillBalloonKaizen.BalloonElement>().OnDrop();
+			Host.Call("SuperKillBalloonController.OnClickAnswerBtn");
+		}
 	}
 }

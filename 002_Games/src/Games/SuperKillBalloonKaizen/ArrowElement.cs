@@ -1,7 +1,7 @@
 using UnityEngine;
 using DG.Tweening;
 using UnityEngine.UI;
-using static Const;
+using Const;
 
 namespace Games.SuperKillBalloonKaizen
 {
