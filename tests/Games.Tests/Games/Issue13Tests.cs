@@ -163,5 +163,20 @@ namespace Games.Tests
 			Host.Find("0").GetComponent<Games.SuperKillBalloonKaizen.BalloonElement>().OnDrop();
 			Host.Call("SuperKillBalloonController.OnClickAnswerBtn");
 		}
+
+		[Fact]
+		public void SixSightViewFromTheCameraIsRight()
+		{
+			// the answer is submitted when the camera's shutter animation ends (its clip's event)
+			Harness.StartGame("sixsight");
+			RightThenWrong(() => Snap("1"), () => Snap("0"));
+		}
+
+		private static void Snap(string choice)
+		{
+			Host.Call("Games.SixSight.SixSightController.OnAnswerClicked", choice);
+			Engine.Run(1.5f);
+			Host.Call("cameraShutterAnimation.OnAnimationEnded");
+		}
 	}
 }
