@@ -178,5 +178,31 @@ namespace Games.Tests
 			Engine.Run(1.5f);
 			Host.Call("cameraShutterAnimation.OnAnimationEnded");
 		}
+
+		[Fact]
+		public void WaterMazeGoalReachedIsRight()
+		{
+			// the player walks by its arrow buttons; the physics engine's part, the trigger message of
+			// what the player runs into, is delivered by the test: the crystal raises the water, the goal scores
+			Harness.StartGame("watermaze");
+			var player = Object.FindObjectOfType<Games.WaterMaze.WaterMazePlayer>();
+			Vector3 start = player.transform.position;
+			Host.Call("WaterMazePlayer.PointerEnter", "1");
+			Engine.Run(0.5f);
+			Host.Call("WaterMazePlayer.PointerExit", "1");
+			Assert.True(player.transform.position.x > start.x + 1);
+			RunInto(player, "Crystal");
+			Assert.True(Host.Find("Water").activeSelf);
+			Assert.Equal(0, Harness.Score());
+			RunInto(player, "Goal");
+			Assert.True(Engine.RunUntil(() => Harness.Score() == 10, 10));
+			Assert.Empty(Engine.Errors);
+		}
+
+		private static void RunInto(Component player, string trigger)
+		{
+			player.SendMessage("OnTriggerEnter", Host.Find(trigger).GetComponent<Collider>());
+			Engine.Run(1);
+		}
 	}
 }
