@@ -204,5 +204,30 @@ namespace Games.Tests
 			player.SendMessage("OnTriggerEnter", Host.Find(trigger).GetComponent<Collider>());
 			Engine.Run(1);
 		}
+
+		[Fact]
+		public void TsuraraMazeStairUpToTheGoalIsRight()
+		{
+			// two floors of 2x2: the icicle right of the start falls when the player steps under it and then
+			// blocks its tile; the stair below the start leads up to the goal's floor
+			Harness.StartGame("tsuraramaze");
+			var player = Object.FindObjectOfType<Games.TsuraraMaze.TsuraraMazePlayer>();
+			foreach (string dir in new[] { "1", "3" }) Step(dir);
+			Vector3 start = player.transform.localPosition;
+			Step("1");
+			Assert.Equal(start, player.transform.localPosition);
+			foreach (string dir in new[] { "2", "0" }) Step(dir);
+			Assert.Equal(0, Harness.Score());
+			Step("1");
+			Assert.True(Engine.RunUntil(() => Harness.Score() == 10, 10));
+			Assert.Empty(Engine.Errors);
+		}
+
+		/// <summary>A step of the arrow buttons: 0 up, 1 right, 2 down, 3 left.</summary>
+		private static void Step(string dir)
+		{
+			Host.Call("TsuraraMazePlayer.Move", dir);
+			Engine.Run(0.5f);
+		}
 	}
 }
