@@ -223,6 +223,24 @@ namespace Games.Tests
 			Assert.Empty(Engine.Errors);
 		}
 
+		[Fact]
+		public void TsuraraMazeUndoHangsTheIcicleAgainAndTakesThePlayerDownTheStair()
+		{
+			Harness.StartGame("tsuraramaze");
+			var player = Object.FindObjectOfType<Games.TsuraraMaze.TsuraraMazePlayer>();
+			Vector3 start = player.transform.localPosition;
+			Step("1");
+			Host.Call("TsuraraMazePlayer.Back");
+			Assert.Equal(start, player.transform.localPosition);
+			Step("1");
+			Assert.NotEqual(start, player.transform.localPosition);
+			foreach (string dir in new[] { "3", "2" }) Step(dir);
+			Assert.False(Host.Find("floor0").activeSelf);
+			Host.Call("TsuraraMazePlayer.Back");
+			Assert.True(Host.Find("floor0").activeSelf);
+			Assert.Empty(Engine.Errors);
+		}
+
 		/// <summary>A step of the arrow buttons: 0 up, 1 right, 2 down, 3 left.</summary>
 		private static void Step(string dir)
 		{
