@@ -1,4 +1,4 @@
-// Stand-in for the WebSocket client class that BattleSocket uses: hands on to System.Net.WebSockets.ClientWebSocket; connecting, receiving and sending run on background tasks (the frame loop waits for connecting and sending), and received texts wait in a queue for RecvString.
+// Stand-in for the WebSocket client class that BattleSocket uses: hands on to System.Net.WebSockets.ClientWebSocket; connecting, receiving and sending run on background tasks (the frame loop waits for connecting and sending, and for each frame's time while the game polls), and received texts wait in a queue for RecvString.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -43,9 +43,11 @@ public class WebSocket
 		After(() => socket.SendAsync(new ArraySegment<byte>(data), WebSocketMessageType.Text, true, CancellationToken.None));
 	}
 
-	// Null when nothing has arrived.
+	// Null when nothing has arrived. The game polls it once a frame; the frame waits its time out, so
+	// that game time keeps to the server's (its pings) while a connection is polled.
 	public string RecvString()
 	{
+		UnityEngine.Engine.TrackIO(Task.Delay(TimeSpan.FromSeconds(UnityEngine.Time.deltaTime)));
 		string text;
 		if (!received.TryDequeue(out text)) return null;
 		if (text == null) error = failure;

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): rendering, camera, physics, animation and audio components as plain
-// data. Nothing is drawn or simulated; a ray hits the colliders that lie under it.
+// data. Nothing is drawn; a ray hits the colliders that lie under it, and touching 2D colliders get trigger messages.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -243,18 +243,36 @@ namespace UnityEngine
 		public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), Vector3.Scale(transform.lossyScale, size)); } }
 	}
 	public class SphereCollider : Collider { public Vector3 center { get; set; } public float radius { get; set; } = 0.5f; }
-	public class CapsuleCollider : Collider { public Vector3 center { get; set; } public float radius { get; set; } = 0.5f; public float height { get; set; } = 2; }
+	public class CapsuleCollider : Collider { public Vector3 center { get; set; } public float radius { get; set; } = 0.5f; public float height { get; set; } = 2; public int direction { get; set; } = 1; }
 	public class MeshCollider : Collider { public Mesh sharedMesh { get; set; } public bool convex { get; set; } }
 	public class CharacterController : Collider
 	{
 		public bool isGrounded { get { return true; } }
 		public Vector3 velocity { get; private set; }
-		public CollisionFlags Move(Vector3 motion) { transform.position += motion; velocity = Time.deltaTime > 0 ? motion / Time.deltaTime : Vector3.zero; return CollisionFlags.None; }
+		private readonly HashSet<Collider> inside = new HashSet<Collider>();
+		/// <summary>Moves without collisions; entering or leaving a trigger collider sends OnTriggerEnter/OnTriggerExit to both.</summary>
+		public CollisionFlags Move(Vector3 motion)
+		{
+			transform.position += motion; velocity = Time.deltaTime > 0 ? motion / Time.deltaTime : Vector3.zero;
+			foreach (Collider c in Object.FindObjectsOfType<Collider>())
+			{
+				if (c == this || !c.isTrigger) continue;
+				bool now = c.enabled && c.bounds.Intersects(bounds);
+				if (now == inside.Contains(c)) continue;
+				string message = now ? "OnTriggerEnter" : "OnTriggerExit";
+				if (now) inside.Add(c); else inside.Remove(c);
+				SendMessage(message, c, SendMessageOptions.DontRequireReceiver);
+				c.SendMessage(message, this, SendMessageOptions.DontRequireReceiver);
+			}
+			return CollisionFlags.None;
+		}
 		public bool SimpleMove(Vector3 speed) { Move(speed * Time.deltaTime); return true; }
 	}
 	public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
 	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
 	public enum RigidbodyConstraints { None = 0, FreezeAll = 126 }
+	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
+	public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic, ContinuousSpeculative }
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity { get; set; }
@@ -264,6 +282,8 @@ namespace UnityEngine
 		public float mass { get; set; } = 1;
 		public float drag { get; set; }
 		public RigidbodyConstraints constraints { get; set; }
+		public RigidbodyInterpolation interpolation { get; set; }
+		public CollisionDetectionMode collisionDetectionMode { get; set; }
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public void AddForce(Vector3 f) { velocity += f / mass * Time.fixedDeltaTime; }
 		public void AddForce(Vector3 f, ForceMode m) { velocity += m == ForceMode.Impulse || m == ForceMode.VelocityChange ? f / (m == ForceMode.Impulse ? mass : 1) : f * Time.fixedDeltaTime; }
@@ -378,6 +398,46 @@ namespace UnityEngine
 			return c != null ? new RaycastHit2D { collider = c, point = origin } : default(RaycastHit2D);
 		}
 		public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 dir, float distance = float.PositiveInfinity, int mask = -1) { return OverlapPointAll(origin).Select(c => new RaycastHit2D { collider = c, point = origin }).ToArray(); }
+
+		// Trigger messages: each frame, pairs of enabled colliders (one a trigger) that touch get OnTriggerEnter2D,
+		// OnTriggerStay2D while they touch, OnTriggerExit2D when they part. Circles and edges touch by distance,
+		// other shapes by their bounds; no rigidbody is asked for.
+		private static HashSet<Tuple<Collider2D, Collider2D>> touching = new HashSet<Tuple<Collider2D, Collider2D>>();
+		internal static void Reset() { touching.Clear(); }
+		internal static void Step()
+		{
+			Collider2D[] all = Object.FindObjectsOfType<Collider2D>().Where(c => c.enabled).ToArray();
+			HashSet<Tuple<Collider2D, Collider2D>> now = new HashSet<Tuple<Collider2D, Collider2D>>();
+			for (int i = 0; i < all.Length; i++)
+				for (int j = i + 1; j < all.Length; j++)
+					if ((all[i].isTrigger || all[j].isTrigger) && Touch(all[i], all[j])) now.Add(Tuple.Create(all[i], all[j]));
+			foreach (var p in now) Send(p, touching.Remove(p) ? "OnTriggerStay2D" : "OnTriggerEnter2D");
+			foreach (var p in touching.Where(p => p.Item1 && p.Item2)) Send(p, "OnTriggerExit2D");
+			touching = now;
+		}
+		private static void Send(Tuple<Collider2D, Collider2D> p, string message)
+		{
+			if (p.Item1) p.Item1.gameObject.SendMessage(message, p.Item2, SendMessageOptions.DontRequireReceiver);
+			if (p.Item2) p.Item2.gameObject.SendMessage(message, p.Item1, SendMessageOptions.DontRequireReceiver);
+		}
+		private static bool Touch(Collider2D a, Collider2D b)
+		{
+			if (b is EdgeCollider2D) { Collider2D t = a; a = b; b = t; }
+			Vector2 c = b.bounds.center;
+			if (a is EdgeCollider2D)
+			{
+				Vector2[] p = ((EdgeCollider2D)a).points.Select(x => (Vector2)a.transform.TransformPoint(x + a.offset)).ToArray();
+				for (int i = 0; i + 1 < p.Length && !(b is EdgeCollider2D); i++)
+				{
+					Vector2 d = p[i + 1] - p[i];
+					float k = d.sqrMagnitude > 0 ? Mathf.Clamp01(Vector2.Dot(c - p[i], d) / d.sqrMagnitude) : 0;
+					if (Vector2.Distance(c, p[i] + d * k) <= b.bounds.extents.x) return true;
+				}
+				return false;
+			}
+			if (a is CircleCollider2D && b is CircleCollider2D) return Vector2.Distance(a.bounds.center, c) <= a.bounds.extents.x + b.bounds.extents.x;
+			return a.bounds.Intersects(b.bounds);
+		}
 	}
 	public struct LayerMask
 	{

@@ -39,6 +39,7 @@ namespace UnityEngine
 			Errors.Clear();
 			Time.Reset();
 			Input.Reset();
+			Physics2D.Reset();
 			SceneManagement.SceneManager.Reset();
 		}
 
@@ -291,6 +292,7 @@ namespace UnityEngine
 			Input.BeginFrame();
 			foreach (MonoBehaviour b in behaviours.ToList())
 				if (!b.started && b.awoken && b.isActiveAndEnabled) { b.started = true; Call(b, "Start"); }
+			Physics2D.Step();
 			foreach (MonoBehaviour b in behaviours.ToList())
 				if (b.started && b.isActiveAndEnabled) Call(b, "Update");
 			foreach (InvokeEntry i in invokes.Where(i => Time.time >= i.at).ToList())
@@ -451,6 +453,8 @@ namespace UnityEngine
 				foreach (object x in (IList)v) l.Add(Remap(x, map));
 				return l;
 			}
+			// A copy's events start without the listeners added at run time (only persistent calls are serialized).
+			if (v is UnityEngine.Events.UnityEventBase) return Activator.CreateInstance(t);
 			return v;
 		}
 	}
