@@ -43,7 +43,8 @@ namespace Games.Tests
 		/// <summary>The index of the choice whose image is (or is not) the question's correct one.</summary>
 		private static string Choice(bool correct)
 		{
-			var choices = Object.FindObjectsOfType<UnityEngine.UI.Image>().Where(i => i.name == "choiceImages").ToList();
+			var controller = Object.FindObjectOfType<Games.TwoImages.TwoimagesController>();
+			var choices = controller.GetComponentsInChildren<UnityEngine.UI.Image>().Where(i => i.name == "choiceImages").ToList();
 			return choices.FindIndex(i => i.sprite.name.EndsWith("_correct") == correct).ToString();
 		}
 
