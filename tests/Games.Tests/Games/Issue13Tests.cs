@@ -1,0 +1,252 @@
+using System.Linq;
+using PlayerApp;
+using UnityEngine;
+using Xunit;
+
+namespace Games.Tests
+{
+	/// <summary>The games of issue 13, each started as the battle does and played to a right and a wrong answer.</summary>
+	public class Issue13Tests
+	{
+		/// <summary>Plays the right answer, then the wrong one: 10 points, then 5 taken off.</summary>
+		private static void RightThenWrong(System.Action right, System.Action wrong)
+		{
+			right();
+			Assert.True(Engine.RunUntil(() => Harness.Score() == 10, 10), string.Join("\n", Engine.Errors));
+			Engine.Run(2);
+			wrong();
+			Assert.True(Engine.RunUntil(() => Harness.Score() == 5, 10), string.Join("\n", Engine.Errors));
+			Assert.Empty(Engine.Errors);
+		}
+
+		[Fact]
+		public void TaoreruTowerSaidToFallThatFallsIsRight()
+		{
+			Harness.StartGame("taoreru");
+			RightThenWrong(() => Host.Call("TaoreruController.OnClickTrueButton"), () => Host.Call("TaoreruController.OnClickFalseButton"));
+		}
+
+		[Fact]
+		public void UnbalanceBlockWhosePullTopplesTheTowerIsRight()
+		{
+			Harness.StartGame("unbalance");
+			RightThenWrong(() => Host.Call("UnbalanceController.OnClickBlueButton"), () => Host.Call("UnbalanceController.OnClickRedButton"));
+		}
+
+		[Fact]
+		public void TwoImagesChoiceThatThePanelsMakeIsRight()
+		{
+			Harness.StartGame("twoimages");
+			RightThenWrong(() => Host.Call("TwoimagesController.OnClickAnswerBtn", Choice(true)), () => Host.Call("TwoimagesController.OnClickAnswerBtn", Choice(false)));
+		}
+
+		/// <summary>The index of the choice whose image is (or is not) the question's correct one.</summary>
+		private static string Choice(bool correct)
+		{
+			var controller = Object.FindObjectOfType<Games.TwoImages.TwoimagesController>();
+			var choices = controller.GetComponentsInChildren<UnityEngine.UI.Image>().Where(i => i.name == "choiceImages").ToList();
+			return choices.FindIndex(i => i.sprite.name.EndsWith("_correct") == correct).ToString();
+		}
+
+		[Fact]
+		public void TwoColorsCutFaceOfTheQuestionsSolidIsRight()
+		{
+			Harness.StartGame("twocolors");
+			RightThenWrong(() => Host.Call("TwocolorsController.ToggleAns", Face("q1")), () => Host.Call("TwocolorsController.ToggleAns", Face("c1")));
+		}
+
+		/// <summary>The index of the answer button that shows the cut face of that solid.</summary>
+		private static string Face(string solid)
+		{
+			var buttons = Object.FindObjectOfType<GameAnsBtnManager>().ansBtns.ToList();
+			return buttons.FindIndex(b => b.transform.Find(solid + "_lower(Clone)") != null).ToString();
+		}
+
+		[Fact]
+		public void TransitCarThatDrivesByRoadToTheGoalIsRight()
+		{
+			// the player's car, a road to the next car, a road down from it to the goal: the goal out of reach first scores nothing
+			Harness.StartGame("transit");
+			Engine.Step();
+			var places = Host.Find("gameGrid").GetComponentsInChildren<Games.Transit.TransitController.Place>();
+			foreach (int place in new[] { 2, 1 }) Tap(places[place].gameObject);
+			Assert.Equal(0, Harness.Score());
+			Tap(places[2].gameObject);
+			Assert.True(Engine.RunUntil(() => Harness.Score() == 10, 10));
+			Assert.Empty(Engine.Errors);
+		}
+
+		private static void Tap(GameObject button)
+		{
+			button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			Engine.Run(0.5f);
+		}
+
+		[Fact]
+		public void TurnBlocksTurnThatDropsTheAnswerBlockOffTheBoardIsRight()
+		{
+			// the answer block has walls above, left and below it: a left turn keeps it, a right turn from the start drops it
+			Harness.StartGame("turnblocks");
+			Engine.Step();
+			Host.Call("TurnBlocksController.TurnLeft");
+			Engine.Run(2);
+			Assert.Equal(0, Harness.Score());
+			Host.Call("TurnBlocksController.TurnRight");
+			Engine.Run(2);
+			Host.Call("TurnBlocksController.TurnRight");
+			Assert.True(Engine.RunUntil(() => Harness.Score() == 10, 10));
+			Assert.Empty(Engine.Errors);
+		}
+
+		[Fact]
+		public void TwinMazeMovesThatBringBothPiecesToTheirGoalsAreRight()
+		{
+			// down puts the first piece on a needle and both go back; right, right reaches both goals
+			Harness.StartGame("twinmaze");
+			Host.Call("TwinMazeController.OnClickButton", "3");
+			Engine.Run(2);
+			Assert.Equal(0, Harness.Score());
+			foreach (string right in new[] { "2", "2" })
+			{
+				Host.Call("TwinMazeController.OnClickButton", right);
+				Engine.Run(0.5f);
+			}
+			Assert.True(Engine.RunUntil(() => Harness.Score() == 10, 10));
+			Assert.Empty(Engine.Errors);
+		}
+
+		[Fact]
+		public void WindMazeWayToTheGoalWithTheWindIsRight()
+		{
+			// goal, start, wind change in a row, the wind from the left: the goal against the wind is
+			// not taken; to the wind change, which turns the wind, then back to the start and the goal is
+			Harness.StartGame("windmaze");
+			Engine.Step();
+			var tiles = Host.Find("maze").GetComponentsInChildren<Games.WindMaze.WindMazeTile>();
+			foreach (int tile in new[] { 0, 2, 1 })
+			{
+				tiles[tile].OnClick();
+				Engine.Run(1.5f);
+			}
+			Assert.Equal(0, Harness.Score());
+			tiles[0].OnClick();
+			Assert.True(Engine.RunUntil(() => Harness.Score() == 10, 10));
+			Assert.Empty(Engine.Errors);
+		}
+
+		[Fact]
+		public void StampFloorThatTheCubePrintsOnIsRight()
+		{
+			// the cube rolls right twice from its top face: the second roll prints, on the third floor
+			Harness.StartGame("stamp");
+			RightThenWrong(() => Floor(2), () => Floor(1));
+		}
+
+		/// <summary>Taps the floor of that x on the cube's row (the floors go x by x, two rows each).</summary>
+		private static void Floor(int x)
+		{
+			Engine.Step();
+			Host.Find("parents0").GetComponentsInChildren<Games.Stamp.FloorClickHandler>(true)[x * 2].OnPointerClick(null);
+		}
+
+		[Fact]
+		public void SuperKillBalloonNoBalloonLeftAfterTheArrowsIsRight()
+		{
+			// an arrow from the top-left cell flies left, off the board: a board of a rock only is
+			// cleared (right), the next level's balloon in the far corner stays (wrong)
+			Harness.StartGame("superkillballoonkaizen");
+			RightThenWrong(ShootLeftFromTheCorner, ShootLeftFromTheCorner);
+		}
+
+		private static void ShootLeftFromTheCorner()
+		{
+			Host.Find("arrowElement").GetComponent<Games.SuperKillBalloonKaizen.ArrowElement>().OnPointerDown();
+			Host.Find("0").GetComponent<Games.SuperKillBalloonKaizen.BalloonElement>().OnDrop();
+			Host.Call("SuperKillBalloonController.OnClickAnswerBtn");
+		}
+
+		[Fact]
+		public void SixSightViewFromTheCameraIsRight()
+		{
+			// the answer is submitted when the camera's shutter animation ends (its clip's event)
+			Harness.StartGame("sixsight");
+			RightThenWrong(() => Snap("1"), () => Snap("0"));
+		}
+
+		private static void Snap(string choice)
+		{
+			Host.Call("Games.SixSight.SixSightController.OnAnswerClicked", choice);
+			Engine.Run(1.5f);
+			Host.Call("cameraShutterAnimation.OnAnimationEnded");
+		}
+
+		[Fact]
+		public void WaterMazeGoalReachedIsRight()
+		{
+			// the player walks by its arrow buttons; the physics engine's part, the trigger message of
+			// what the player runs into, is delivered by the test: the crystal raises the water, the goal scores
+			Harness.StartGame("watermaze");
+			var player = Object.FindObjectOfType<Games.WaterMaze.WaterMazePlayer>();
+			Vector3 start = player.transform.position;
+			Host.Call("WaterMazePlayer.PointerEnter", "1");
+			Engine.Run(0.5f);
+			Host.Call("WaterMazePlayer.PointerExit", "1");
+			Assert.True(player.transform.position.x > start.x + 1);
+			RunInto(player, "Crystal");
+			Assert.True(Host.Find("Water").activeSelf);
+			Assert.Equal(0, Harness.Score());
+			RunInto(player, "Goal");
+			Assert.True(Engine.RunUntil(() => Harness.Score() == 10, 10));
+			Assert.Empty(Engine.Errors);
+		}
+
+		private static void RunInto(Component player, string trigger)
+		{
+			player.SendMessage("OnTriggerEnter", Host.Find(trigger).GetComponent<Collider>());
+			Engine.Run(1);
+		}
+
+		[Fact]
+		public void TsuraraMazeStairUpToTheGoalIsRight()
+		{
+			// two floors of 2x2: the icicle right of the start falls when the player steps under it and then
+			// blocks its tile; the stair below the start leads up to the goal's floor
+			Harness.StartGame("tsuraramaze");
+			var player = Object.FindObjectOfType<Games.TsuraraMaze.TsuraraMazePlayer>();
+			foreach (string dir in new[] { "1", "3" }) Step(dir);
+			Vector3 start = player.transform.localPosition;
+			Step("1");
+			Assert.Equal(start, player.transform.localPosition);
+			foreach (string dir in new[] { "2", "0" }) Step(dir);
+			Assert.Equal(0, Harness.Score());
+			Step("1");
+			Assert.True(Engine.RunUntil(() => Harness.Score() == 10, 10));
+			Assert.Empty(Engine.Errors);
+		}
+
+		[Fact]
+		public void TsuraraMazeUndoHangsTheIcicleAgainAndTakesThePlayerDownTheStair()
+		{
+			Harness.StartGame("tsuraramaze");
+			var player = Object.FindObjectOfType<Games.TsuraraMaze.TsuraraMazePlayer>();
+			Vector3 start = player.transform.localPosition;
+			Step("1");
+			Host.Call("TsuraraMazePlayer.Back");
+			Assert.Equal(start, player.transform.localPosition);
+			Step("1");
+			Assert.NotEqual(start, player.transform.localPosition);
+			foreach (string dir in new[] { "3", "2" }) Step(dir);
+			Assert.False(Host.Find("floor0").activeSelf);
+			Host.Call("TsuraraMazePlayer.Back");
+			Assert.True(Host.Find("floor0").activeSelf);
+			Assert.Empty(Engine.Errors);
+		}
+
+		/// <summary>A step of the arrow buttons: 0 up, 1 right, 2 down, 3 left.</summary>
+		private static void Step(string dir)
+		{
+			Host.Call("TsuraraMazePlayer.Move", dir);
+			Engine.Run(0.5f);
+		}
+	}
+}
