@@ -39,10 +39,10 @@ public class WorldCupController : IGameController
         }
 
         IGameController controller = go.GetComponent<IGameController>();
-        controller.Set(mGame, view, mixQtypes[gameNum], qTracker, true);
+        controller.Set(gameModel, view, mixQtypes[gameNum], stage, true);
         controller.SetIsFirstQuestion(false);
         // Answering or skipping in a child game moves the round on. A skip is also recorded on
-        // mGame.
+        // gameModel.
         controller.AddQuestionAnsweredEvent(delegate()
         {
             isFirstQuestion = false;
@@ -51,7 +51,7 @@ public class WorldCupController : IGameController
         controller.AddSkipOverride(delegate ()
         {
             isFirstQuestion = false;
-            mGame.UsedSkip();
+            gameModel.UsedSkip();
             NextQuestion();
         });
         controllers[gameNum] = controller;

@@ -68,8 +68,10 @@ namespace Core.Boss
             }
 
             var questionManager = gameData.Questions();
+            // A mix game plays its games' questions in turn, each with its own points.
+            var mixQuestionManager = questionManager as MixQuestionManager;
 
-            int[][] points = { new[]
+            int[][] points = mixQuestionManager != null ? mixQuestionManager.Points() : new[] { new[]
             {
                 gameData.NormalPoint(), gameData.HintPoint(), gameData.MinusPoint()
             }};
@@ -89,6 +91,10 @@ namespace Core.Boss
             gameView.SetMonsterContent(isPractise, bossModel, monsterFactory, world, place, attackTime, timeLimit, isBoss, isStrong, isTutorial);
             gameView.SetContents(qtype, stage, gameController, gameData.Bgm(), gameData.BestScore());
             gameController.Set(bossModel, gameView, qtype, stage, false);
+            if (mixQuestionManager != null)
+            {
+                gameController.SetMixQtypes(mixQuestionManager.Qtypes());
+            }
             gameView.AddPlayers(playerJsons, weapons, userToken);
 
             // OnStart runs only after the model raises StartGame, which follows SendLoaded.

@@ -1,0 +1,45 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using PlayerApp;
+using UnityEngine;
+using Xunit;
+
+namespace Games.Tests
+{
+	/// <summary>Issue 14's games, each started as the battle does, and the shared controls through their callers.</summary>
+	public class Issue14Tests
+	{
+		private static object Get(object o, string field)
+		{
+			return o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
+		}
+
+		/// <summary>Plays a move and gives the change of the score once the answer has been scored.</summary>
+		private static int Answer(Action move)
+		{
+			int before = Harness.Score();
+			move();
+			Engine.Run(5);
+			return Harness.Score() - before;
+		}
+
+		[Fact]
+		public void WorldCupPlaysItsGamesInTurnEachWithItsOwnPoints()
+		{
+			Harness.StartGame("worldcup");
+			var makeCube = UnityEngine.Object.FindObjectOfType<Games.MakeCube.MakeCubeController>();
+
+			Assert.Equal(10, Answer(() => Host.Call("MakeCubeController.OnClickAnswerBtn", Get(makeCube, "ansNum").ToString())));
+			Assert.False(makeCube.gameObject.activeSelf);
+			Assert.Equal(20, Answer(() => Host.Call("JalroRoController.MyClick")));
+			Assert.True(makeCube.gameObject.activeSelf);
+			Engine.Run(10.5f);
+			Host.Call("BossView.Skip");
+			Engine.Step();
+			Assert.False(makeCube.gameObject.activeSelf);
+			Assert.Equal("2", Harness.Model().OnGameFinished().answers.Last().status);
+			Assert.Empty(Engine.Errors);
+		}
+	}
+}
