@@ -41,5 +41,22 @@ namespace Games.Tests
 			Assert.Equal("2", Harness.Model().OnGameFinished().answers.Last().status);
 			Assert.Empty(Engine.Errors);
 		}
+
+		[Fact]
+		public void ButtonManagerActsOnAPressWithItsFirstHandlerWhileTheButtonIsUsable()
+		{
+			Host.Init();
+			IButtonManager buttons = (ButtonManager)Host.Create(typeof(ButtonManager), "ButtonManager");
+			int first = 0, second = 0;
+			buttons.AddSkipEvent(() => first++);
+			buttons.AddSkipEvent(() => second++);
+
+			Host.Call("ButtonManager.Skip");
+			buttons.ToggleSkipUsable(false);
+			Host.Call("ButtonManager.Skip");
+			buttons.ToggleSkipActive(false);
+			Assert.Equal((1, 0), (first, second));
+			Assert.False(Host.Find("skipButton").activeSelf);
+		}
 	}
 }
