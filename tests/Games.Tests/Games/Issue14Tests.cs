@@ -43,6 +43,16 @@ namespace Games.Tests
 		}
 
 		[Fact]
+		public void MissionMazeTakesTheCheeseWhereTheMouseStopsAfterItsInstructions()
+		{
+			Harness.StartGame("missionmaze");
+
+			Assert.Equal(10, Answer(() => Host.Tap("2,0")));
+			Assert.Equal(-5, Answer(() => Host.Tap("2,2")));
+			Assert.Empty(Engine.Errors);
+		}
+
+		[Fact]
 		public void ButtonManagerActsOnAPressWithItsFirstHandlerWhileTheButtonIsUsable()
 		{
 			Host.Init();
