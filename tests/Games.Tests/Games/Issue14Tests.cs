@@ -52,6 +52,36 @@ namespace Games.Tests
 			Assert.Empty(Engine.Errors);
 		}
 
+		/// <summary>
+		/// The stamp rolled onto the goal: the engine stand-in has no physics step, so the test
+		/// delivers the trigger as it would, while the cube rolls.
+		/// </summary>
+		private static int RollOntoTheGoal()
+		{
+			return Answer(() =>
+			{
+				Host.Call("CubeStampController.PressDirectionButton", "2");
+				Engine.Run(0.2f);
+				UnityEngine.Object.FindObjectOfType<CubeStamp.CubeStampCollisionController>().SendMessage("OnTriggerEnter", Host.Find("floorPrefabsGoal(Clone)").GetComponent<Collider>());
+			});
+		}
+
+		[Fact]
+		public void CubeStampTakesTheStampLandedOnTheGoalTurnedAsItsKey()
+		{
+			Harness.StartGame("cubestamp");
+			var stamp = Host.Find("stampNormal").transform;
+			Vector3 start = stamp.position;
+
+			Assert.Equal(0, RollOntoTheGoal());
+			Assert.True(Vector3.Distance(start, stamp.position) < 0.01f);
+			Engine.Run(10.5f);
+			Host.Call("BossView.Skip");
+			Engine.Step();
+			Assert.Equal(10, RollOntoTheGoal());
+			Assert.Empty(Engine.Errors);
+		}
+
 		[Fact]
 		public void ButtonManagerActsOnAPressWithItsFirstHandlerWhileTheButtonIsUsable()
 		{
