@@ -83,6 +83,20 @@ namespace Games.Tests
 		}
 
 		[Fact]
+		public void SuperOneStrokeTakesAStrokeThroughEveryCellFromTheBattery()
+		{
+			Harness.StartGame("superonestroke");
+			Action<string[]> stroke = cells => { foreach (string c in cells) Host.Find(c).GetComponent<SuperOneStrokeButton>().OnPointerEnter(null); };
+
+			stroke(new[] { "1-2", "1-3", "2-3", "3-3" });
+			stroke(new[] { "1-1", "1-2", "1-3", "2-3" });
+			Host.Call("SuperOneStrokeController.OnReleaseAll");
+			Assert.Equal(0, Harness.Score());
+			Assert.Equal(10, Answer(() => stroke(new[] { "1-1", "1-2", "1-3", "2-3", "3-3" })));
+			Assert.Empty(Engine.Errors);
+		}
+
+		[Fact]
 		public void ButtonManagerActsOnAPressWithItsFirstHandlerWhileTheButtonIsUsable()
 		{
 			Host.Init();
