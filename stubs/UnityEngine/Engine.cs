@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): the frame loop that Unity runs. Messages (Awake, OnEnable, Start,
-// Update, LateUpdate, OnDisable, OnDestroy), coroutines, Invoke, deferred Destroy and Instantiate as a deep clone.
+// FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy), coroutines, Invoke, deferred Destroy and Instantiate as a deep clone.
 // Player and the tests drive it with Step/Run/RunUntil.
 using System;
 using System.Collections;
@@ -291,6 +291,8 @@ namespace UnityEngine
 			Input.BeginFrame();
 			foreach (MonoBehaviour b in behaviours.ToList())
 				if (!b.started && b.awoken && b.isActiveAndEnabled) { b.started = true; Call(b, "Start"); }
+			foreach (MonoBehaviour b in behaviours.ToList())
+				if (b.started && b.isActiveAndEnabled) Call(b, "FixedUpdate"); // one fixed step a frame
 			foreach (MonoBehaviour b in behaviours.ToList())
 				if (b.started && b.isActiveAndEnabled) Call(b, "Update");
 			foreach (InvokeEntry i in invokes.Where(i => Time.time >= i.at).ToList())

@@ -10,7 +10,7 @@ namespace Games.Tests
 		private static bool Active(string path) { return Screen.Active(path); }
 		private static string TextOf(string path) { return Screen.TextOf(path); }
 
-		private static void StartWorldMap(string selected, params string[] folders)
+		internal static void StartWorldMap(string selected, params string[] folders)
 		{
 			TestServer.Start(folders);
 			Harness.Start("WorldMap");

@@ -96,6 +96,37 @@ namespace Games.Tests
 			Assert.Empty(Engine.Errors);
 		}
 
+		/// <summary>One finger put down at x, moved to each of the points in turn, and lifted, a frame each.</summary>
+		private static void Swipe(params float[] xs)
+		{
+			foreach (float x in xs)
+			{
+				Input.TouchList.Clear();
+				Input.TouchList.Add(new Touch { position = new Vector2(x, 300) });
+				Engine.Step();
+			}
+			Input.TouchList.Clear();
+			Engine.Run(0.5f);
+		}
+
+		[Fact]
+		public void ASwipeOnTheWorldMapPastTheThresholdTurnsToTheNextWorld()
+		{
+			WorldMapTests.StartWorldMap("SeasonWorld", "Worlds");
+			var swipe = UnityEngine.Object.FindObjectOfType<SwipeInput>();
+			var map = UnityEngine.Object.FindObjectOfType<Monster.WorldMap.WorldMap>();
+			// the scene's wiring of the swipe's events
+			((UnityEngine.Events.UnityEvent)Get(swipe, "OnSwipeLeft")).AddListener(() => map.MoveToWorld(true));
+			((UnityEngine.Events.UnityEvent)Get(swipe, "OnSwipeRight")).AddListener(() => map.MoveToWorld(false));
+
+			Swipe(400, 450, 500);
+			Assert.Equal("SeasonWorld", Screen.TextOf("ribbonText"));
+			Swipe(200, 500);
+			Assert.Equal("HomeWorld", Screen.TextOf("ribbonText"));
+			Swipe(500, 300, 200);
+			Assert.Equal("SeasonWorld", Screen.TextOf("ribbonText"));
+		}
+
 		[Fact]
 		public void ButtonManagerActsOnAPressWithItsFirstHandlerWhileTheButtonIsUsable()
 		{
