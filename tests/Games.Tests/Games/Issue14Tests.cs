@@ -29,15 +29,16 @@ namespace Games.Tests
 		{
 			Harness.StartGame("worldcup");
 			var makeCube = UnityEngine.Object.FindObjectOfType<Games.MakeCube.MakeCubeController>();
+			Func<int, int> cube = shift => Answer(() => Host.Call("MakeCubeController.OnClickAnswerBtn", ((int)Get(makeCube, "ansNum") + shift) % 3 + ""));
 
-			Assert.Equal(10, Answer(() => Host.Call("MakeCubeController.OnClickAnswerBtn", Get(makeCube, "ansNum").ToString())));
+			Assert.Equal(10, cube(0));
 			Assert.False(makeCube.gameObject.activeSelf);
 			Assert.Equal(20, Answer(() => Host.Call("JalroRoController.MyClick")));
-			Assert.True(makeCube.gameObject.activeSelf);
+			Assert.Equal(-5, cube(1));
 			Engine.Run(10.5f);
 			Host.Call("BossView.Skip");
 			Engine.Step();
-			Assert.False(makeCube.gameObject.activeSelf);
+			Assert.True(makeCube.gameObject.activeSelf);
 			Assert.Equal("2", Harness.Model().OnGameFinished().answers.Last().status);
 			Assert.Empty(Engine.Errors);
 		}
