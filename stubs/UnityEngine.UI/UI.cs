@@ -154,7 +154,17 @@ namespace UnityEngine.EventSystems
 		public void SetSelectedGameObject(GameObject g, BaseEventData e) { currentSelectedGameObject = g; }
 		public bool IsPointerOverGameObject() { return false; }
 		public bool IsPointerOverGameObject(int id) { return false; }
-		public void RaycastAll(PointerEventData e, List<RaycastResult> results) { results.Clear(); }
+		/// <summary>The UI under the pointer: each active raycast target whose rectangle holds the position, the last drawn first.</summary>
+		public void RaycastAll(PointerEventData e, List<RaycastResult> results)
+		{
+			results.Clear();
+			foreach (UnityEngine.UI.Graphic g in FindObjectsOfType<UnityEngine.UI.Graphic>().Reverse())
+			{
+				RectTransform r = g.transform as RectTransform;
+				if (g.raycastTarget && g.isActiveAndEnabled && r != null && r.rect.Contains((Vector2)r.InverseTransformPoint(e.position)))
+					results.Add(new RaycastResult { gameObject = g.gameObject, screenPosition = e.position, worldPosition = e.position });
+			}
+		}
 	}
 	public class BaseInputModule : UIBehaviour { }
 	public class StandaloneInputModule : BaseInputModule { }
@@ -284,8 +294,10 @@ namespace UnityEngine.UI
 		public RectTransform rectTransform { get { return (RectTransform)transform; } }
 		public CanvasRenderer canvasRenderer { get { return GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>(); } }
 		public Texture mainTexture { get { return null; } }
-		public virtual void SetAllDirty() { }
-		public virtual void SetVerticesDirty() { }
+		/// <summary>The mesh of the last rebuild, which SetAllDirty or SetVerticesDirty asks for (the canvas's part).</summary>
+		public VertexHelper Mesh { get; private set; }
+		public virtual void SetAllDirty() { SetVerticesDirty(); }
+		public virtual void SetVerticesDirty() { Mesh = new VertexHelper(); OnPopulateMesh(Mesh); }
 		public virtual void SetMaterialDirty() { }
 		public virtual void SetLayoutDirty() { }
 		public void CrossFadeAlpha(float a, float d, bool ignoreTimeScale) { Color c = color; c.a = a; color = c; }

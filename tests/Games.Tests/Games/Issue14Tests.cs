@@ -121,11 +121,11 @@ namespace Games.Tests
 			((UnityEngine.Events.UnityEvent)Get(swipe, "OnSwipeRight")).AddListener(() => map.MoveToWorld(false));
 
 			Swipe(400, 450, 500);
-			Assert.Equal("SeasonWorld", Screen.TextOf("ribbonText"));
+			Assert.Equal("SeasonWorld", Ui.TextOf("ribbonText"));
 			Swipe(200, 500);
-			Assert.Equal("HomeWorld", Screen.TextOf("ribbonText"));
+			Assert.Equal("HomeWorld", Ui.TextOf("ribbonText"));
 			Swipe(500, 300, 200);
-			Assert.Equal("SeasonWorld", Screen.TextOf("ribbonText"));
+			Assert.Equal("SeasonWorld", Ui.TextOf("ribbonText"));
 		}
 
 		[Fact]
