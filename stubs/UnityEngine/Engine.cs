@@ -1,6 +1,11 @@
 // Stand-in for the Unity engine (UnityEngine): the frame loop that Unity runs. Messages (Awake, OnEnable, Start,
+<<<<<<< HEAD
 // Update, trigger and collision contacts, LateUpdate, OnDisable, OnDestroy), coroutines, Invoke, deferred Destroy and
 // Instantiate as a deep clone. Player and the tests drive it with Step/Run/RunUntil.
+=======
+// FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy), coroutines, Invoke, deferred Destroy and Instantiate as a deep clone.
+// Player and the tests drive it with Step/Run/RunUntil.
+>>>>>>> issue14
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -292,6 +297,8 @@ namespace UnityEngine
 			Input.BeginFrame();
 			foreach (MonoBehaviour b in behaviours.ToList())
 				if (!b.started && b.awoken && b.isActiveAndEnabled) { b.started = true; Call(b, "Start"); }
+			foreach (MonoBehaviour b in behaviours.ToList())
+				if (b.started && b.isActiveAndEnabled) Call(b, "FixedUpdate"); // one fixed step a frame
 			foreach (MonoBehaviour b in behaviours.ToList())
 				if (b.started && b.isActiveAndEnabled) Call(b, "Update");
 			foreach (InvokeEntry i in invokes.Where(i => Time.time >= i.at).ToList())

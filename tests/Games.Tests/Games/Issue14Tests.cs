@@ -1,0 +1,148 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using PlayerApp;
+using UnityEngine;
+using Xunit;
+
+namespace Games.Tests
+{
+	/// <summary>Issue 14's games, each started as the battle does, and the shared controls through their callers.</summary>
+	public class Issue14Tests
+	{
+		private static object Get(object o, string field)
+		{
+			return o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
+		}
+
+		/// <summary>Plays a move and gives the change of the score once the answer has been scored.</summary>
+		private static int Answer(Action move)
+		{
+			int before = Harness.Score();
+			move();
+			Engine.Run(5);
+			return Harness.Score() - before;
+		}
+
+		[Fact]
+		public void WorldCupPlaysItsGamesInTurnEachWithItsOwnPoints()
+		{
+			Harness.StartGame("worldcup");
+			var makeCube = UnityEngine.Object.FindObjectOfType<Games.MakeCube.MakeCubeController>();
+			Func<int, int> cube = shift => Answer(() => Host.Call("MakeCubeController.OnClickAnswerBtn", ((int)Get(makeCube, "ansNum") + shift) % 3 + ""));
+
+			Assert.Equal(10, cube(0));
+			Assert.False(makeCube.gameObject.activeSelf);
+			Assert.Equal(20, Answer(() => Host.Call("JalroRoController.MyClick")));
+			Assert.Equal(-5, cube(1));
+			Engine.Run(10.5f);
+			Host.Call("BossView.Skip");
+			Engine.Step();
+			Assert.True(makeCube.gameObject.activeSelf);
+			Assert.Equal("2", Harness.Model().OnGameFinished().answers.Last().status);
+			Assert.Empty(Engine.Errors);
+		}
+
+		[Fact]
+		public void MissionMazeTakesTheCheeseWhereTheMouseStopsAfterItsInstructions()
+		{
+			Harness.StartGame("missionmaze");
+
+			Assert.Equal(10, Answer(() => Host.Tap("2,0")));
+			Assert.Equal(-5, Answer(() => Host.Tap("2,2")));
+			Assert.Empty(Engine.Errors);
+		}
+
+		/// <summary>
+		/// The stamp rolled onto the goal: the engine stand-in has no physics step, so the test
+		/// delivers the trigger as it would, while the cube rolls.
+		/// </summary>
+		private static int RollOntoTheGoal()
+		{
+			return Answer(() =>
+			{
+				Host.Call("CubeStampController.PressDirectionButton", "2");
+				Engine.Run(0.2f);
+				UnityEngine.Object.FindObjectOfType<CubeStamp.CubeStampCollisionController>().SendMessage("OnTriggerEnter", Host.Find("floorPrefabsGoal(Clone)").GetComponent<Collider>());
+			});
+		}
+
+		[Fact]
+		public void CubeStampTakesTheStampLandedOnTheGoalTurnedAsItsKey()
+		{
+			Harness.StartGame("cubestamp");
+			var stamp = Host.Find("stampNormal").transform;
+			Vector3 start = stamp.position;
+
+			Assert.Equal(0, RollOntoTheGoal());
+			Assert.True(Vector3.Distance(start, stamp.position) < 0.01f);
+			Engine.Run(10.5f);
+			Host.Call("BossView.Skip");
+			Engine.Step();
+			Assert.Equal(10, RollOntoTheGoal());
+			Assert.Empty(Engine.Errors);
+		}
+
+		[Fact]
+		public void SuperOneStrokeTakesAStrokeThroughEveryCellFromTheBattery()
+		{
+			Harness.StartGame("superonestroke");
+			Action<string[]> stroke = cells => { foreach (string c in cells) Host.Find(c).GetComponent<SuperOneStrokeButton>().OnPointerEnter(null); };
+
+			stroke(new[] { "1-2", "1-3", "2-3", "3-3" });
+			stroke(new[] { "1-1", "1-2", "1-3", "2-3" });
+			Host.Call("SuperOneStrokeController.OnReleaseAll");
+			Assert.Equal(0, Harness.Score());
+			Assert.Equal(10, Answer(() => stroke(new[] { "1-1", "1-2", "1-3", "2-3", "3-3" })));
+			Assert.Empty(Engine.Errors);
+		}
+
+		/// <summary>One finger put down at x, moved to each of the points in turn, and lifted, a frame each.</summary>
+		private static void Swipe(params float[] xs)
+		{
+			foreach (float x in xs)
+			{
+				Input.TouchList.Clear();
+				Input.TouchList.Add(new Touch { position = new Vector2(x, 300) });
+				Engine.Step();
+			}
+			Input.TouchList.Clear();
+			Engine.Run(0.5f);
+		}
+
+		[Fact]
+		public void ASwipeOnTheWorldMapPastTheThresholdTurnsToTheNextWorld()
+		{
+			WorldMapTests.StartWorldMap("SeasonWorld", "Worlds");
+			var swipe = UnityEngine.Object.FindObjectOfType<SwipeInput>();
+			var map = UnityEngine.Object.FindObjectOfType<Monster.WorldMap.WorldMap>();
+			// the scene's wiring of the swipe's events
+			((UnityEngine.Events.UnityEvent)Get(swipe, "OnSwipeLeft")).AddListener(() => map.MoveToWorld(true));
+			((UnityEngine.Events.UnityEvent)Get(swipe, "OnSwipeRight")).AddListener(() => map.MoveToWorld(false));
+
+			Swipe(400, 450, 500);
+			Assert.Equal("SeasonWorld", Ui.TextOf("ribbonText"));
+			Swipe(200, 500);
+			Assert.Equal("HomeWorld", Ui.TextOf("ribbonText"));
+			Swipe(500, 300, 200);
+			Assert.Equal("SeasonWorld", Ui.TextOf("ribbonText"));
+		}
+
+		[Fact]
+		public void ButtonManagerActsOnAPressWithItsFirstHandlerWhileTheButtonIsUsable()
+		{
+			Host.Init();
+			IButtonManager buttons = (ButtonManager)Host.Create(typeof(ButtonManager), "ButtonManager");
+			int first = 0, second = 0;
+			buttons.AddSkipEvent(() => first++);
+			buttons.AddSkipEvent(() => second++);
+
+			Host.Call("ButtonManager.Skip");
+			buttons.ToggleSkipUsable(false);
+			Host.Call("ButtonManager.Skip");
+			buttons.ToggleSkipActive(false);
+			Assert.Equal((1, 0), (first, second));
+			Assert.False(Host.Find("skipButton").activeSelf);
+		}
+	}
+}
