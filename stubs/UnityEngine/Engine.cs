@@ -1,11 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): the frame loop that Unity runs. Messages (Awake, OnEnable, Start,
-<<<<<<< HEAD
-// Update, trigger and collision contacts, LateUpdate, OnDisable, OnDestroy), coroutines, Invoke, deferred Destroy and
-// Instantiate as a deep clone. Player and the tests drive it with Step/Run/RunUntil.
-=======
-// FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy), coroutines, Invoke, deferred Destroy and Instantiate as a deep clone.
-// Player and the tests drive it with Step/Run/RunUntil.
->>>>>>> issue14
+// FixedUpdate, Update, trigger and collision contacts, LateUpdate, OnDisable, OnDestroy), coroutines, Invoke, deferred
+// Destroy and Instantiate as a deep clone. Player and the tests drive it with Step/Run/RunUntil.
 using System;
 using System.Collections;
 using System.Collections.Generic;
