@@ -173,6 +173,9 @@ namespace Games.Tests
 		public void BlackWhiteTictactoe()
 		{
 			var game = (Games.BlackWhiteTictactoe.BlackWhiteTictactoe)Harness.StartGame("blackwhitetictactoe");
+			// A two-player game (IMultiplayerGame) is not ended by the battle's clock.
+			Engine.Run(1);
+			Assert.True(int.Parse(Harness.Find<Text>("timerLabel").text) > 60);
 			// The tray (the parameters asset): three permanent white pieces, played by the two sides in turn.
 			Get<Games.BlackWhiteTictactoe.BlackWhiteTictactoeParameters>(game, "parameters").initialPieces =
 				Enumerable.Repeat(Games.BlackWhiteTictactoe.PieceTypes.WhitePermanent, 3).ToArray();
