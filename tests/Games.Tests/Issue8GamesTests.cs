@@ -6,6 +6,8 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
+using static Games.Tests.Harness;
+
 namespace Games.Tests
 {
 	/// <summary>
@@ -299,7 +301,7 @@ namespace Games.Tests
 					Trigger(prefabs[5], "Finish");
 					Transform player = prefab.transform.Find("player");
 					player.name = "Player";
-					Issue10Tests.Set(player.GetComponent<Games.Crocodile.CrocodilePlayer>(), "dev", prefab);
+					Set(player.GetComponent<Games.Crocodile.CrocodilePlayer>(), "dev", prefab);
 				});
 				// A crocodile facing west, the player and the goal in a row.
 				Host.Assets["External/Games/Crocodile/q1"] = () => Issue10Tests.Level(20, "0", 0, 1, "W", 1, 1, "P", 2, 1, "G");
@@ -313,11 +315,6 @@ namespace Games.Tests
 		}
 
 		/// <summary>A serialized field's value.</summary>
-		private static T Get<T>(object c, string field)
-		{
-			return (T)c.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(c);
-		}
-
 		[Fact]
 		public void CombineBlocksScoresThePieceDroppedOntoTheBoardAndNotOneHangingOffIt()
 		{
@@ -328,7 +325,7 @@ namespace Games.Tests
 				Get<GameObject>(game, "board").GetComponent<RectTransform>().sizeDelta = new Vector2(200, 200);
 				GameObject piece = Get<GameObject>(game, "draggableBlocksPrefab");
 				piece.GetComponent<GridLayoutGroup>().constraint = GridLayoutGroup.Constraint.FixedColumnCount;
-				Issue10Tests.Set(piece.GetComponent<Games.CombineBlocks.CombineBlocksDrag>(), "rect", piece.transform);
+				Set(piece.GetComponent<Games.CombineBlocks.CombineBlocksDrag>(), "rect", piece.transform);
 			}));
 			Engine.Run(1.2f);
 			// The finger on a corner block of the square piece (turned a quarter at the start).

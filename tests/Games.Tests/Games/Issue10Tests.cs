@@ -8,6 +8,8 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
+using static Games.Tests.Harness;
+
 namespace Games.Tests
 {
 	/// <summary>Issue 10's games, each started as the battle does and played to a right and a wrong answer.</summary>
@@ -95,12 +97,6 @@ namespace Games.Tests
 		private static int Field(IGameController game, string name)
 		{
 			return (int)game.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
-		}
-
-		/// <summary>Sets a serialized field that Player's table leaves blank.</summary>
-		internal static void Set(Component c, string field, object value)
-		{
-			c.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(c, value);
 		}
 
 		/// <summary>The game's prefab as Player's table makes it, completed with what the table can't say (names, sizes, parts).</summary>

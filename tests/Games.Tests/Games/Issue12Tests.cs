@@ -8,6 +8,8 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
+using static Games.Tests.Harness;
+
 namespace Games.Tests
 {
 	/// <summary>Issue 12's games, each started as the battle does and played to a right and a wrong answer.</summary>
@@ -31,16 +33,6 @@ namespace Games.Tests
 					return c.gameObject;
 				};
 			});
-		}
-
-		private static void Set(object o, string field, object value)
-		{
-			o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(o, value);
-		}
-
-		private static object Get(object o, string field)
-		{
-			return o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
 		}
 
 		/// <summary>n objects NAME1..NAMEn under parent with the components; returns their T.</summary>

@@ -5,16 +5,13 @@ using PlayerApp;
 using UnityEngine;
 using Xunit;
 
+using static Games.Tests.Harness;
+
 namespace Games.Tests
 {
 	/// <summary>Issue 14's games, each started as the battle does, and the shared controls through their callers.</summary>
 	public class Issue14Tests
 	{
-		private static object Get(object o, string field)
-		{
-			return o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
-		}
-
 		/// <summary>Plays a move and gives the change of the score once the answer has been scored.</summary>
 		private static int Answer(Action move)
 		{

@@ -7,16 +7,13 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
+using static Games.Tests.Harness;
+
 namespace Games.Tests
 {
 	/// <summary>Issue 7's mini-games, each started as the battle does and played to a right and a wrong answer.</summary>
 	public class Issue7Tests
 	{
-		private static T Get<T>(object o, string field)
-		{
-			return (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-		}
-
 		/// <summary>Plays one move, waits for the score to change and the next question: +1 up, -1 down, 0 none.</summary>
 		private static int Play(Action move)
 		{

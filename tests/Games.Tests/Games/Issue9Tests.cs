@@ -4,16 +4,13 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
+using static Games.Tests.Harness;
+
 namespace Games.Tests
 {
 	/// <summary>Issue 9's mini-games, each started as the battle does and played to a right and a wrong answer.</summary>
 	public class Issue9Tests
 	{
-		private static T Get<T>(object o, string field)
-		{
-			return (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
-		}
-
 		/// <summary>Plays one move, waits for the score to change and the next question to come; the change.</summary>
 		private static int Scores(System.Action move)
 		{
