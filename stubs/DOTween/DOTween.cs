@@ -387,15 +387,6 @@ namespace DG.Tweening
 		public static Tweener DOFade(this CanvasGroup g, float endValue, float duration) { return F(g, () => g.alpha, a => g.alpha = a, endValue, duration, false); }
 		public static Tweener DOFillAmount(this Image image, float endValue, float duration) { return F(image, () => image.fillAmount, v => image.fillAmount = v, endValue, duration, false); }
 
-		/// <summary>
-		/// Not one of DOTween's own shortcuts (the game calls it with DG.Tweening in scope): counts
-		/// from one number to another, showing each value through format.
-		/// </summary>
-		public static Tweener DOTextFloat(this Text text, float from, float to, float duration, Func<float, string> format)
-		{
-			return F(text, () => from, v => text.text = format(v), to, duration, false);
-		}
-
 		/// <summary>Shakes away along punch and back, vibrato times, ending where it began.</summary>
 		public static Tweener DOPunchPosition(this Transform t, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1, bool snapping = false)
 		{
