@@ -11,7 +11,7 @@ namespace Games.Tests
 	public class BattleTests
 	{
 		/// <summary>A stack of three cubes and one block that is not counted.</summary>
-		private static Object Stack()
+		internal static Object Stack()
 		{
 			GameObject stack = new GameObject("stack3");
 			for (int i = 0; i < 4; i++)
@@ -25,7 +25,7 @@ namespace Games.Tests
 		}
 
 		/// <summary>Counts up when the counter takes taps again (the next question is shown), then submits.</summary>
-		private static void Answer(int count)
+		internal static void Answer(int count)
 		{
 			Assert.True(Engine.RunUntil(() => Harness.Find<CanvasGroup>("upButtonCanvasGroup").interactable, 10f));
 			for (int i = 0; i < count; i++) Host.Call("CounterButtons.OnUpPressed");

@@ -116,5 +116,53 @@ namespace Games.Tests
 			Assert.False(MapView.IsTutorialEnd);
 			Assert.Empty(Engine.Errors);
 		}
+
+		[Fact]
+		public void TheTutorialsBattleTeachesSavingAttackingAndTheBossAttackThenEndsIt()
+		{
+			Harness.StartGame("count", () => Host.Assets["External/Games/Count/Prefabs/stack3"] = BattleTests.Stack, true);
+			Assert.True(Engine.RunUntil(() => Active("gameTutorial/popup1"), 2f));
+			// a wrong answer with no gem stored: the mistake box, which one click closes
+			BattleTests.Answer(2);
+			Assert.True(Engine.RunUntil(() => Active("gameTutorial/infoBoxMiss"), 5f));
+			Host.Call("GameTutorial.OnScreenClick");
+			Assert.False(Active("gameTutorial/infoBoxMiss"));
+			BattleTests.Answer(3);
+			Assert.True(Engine.RunUntil(() => Active("gameTutorial/popup2"), 5f));
+			Assert.False(Active("gameTutorial/popup1"));
+			Host.Call("GameTutorial.OnScreenClick");
+			Assert.True(Engine.RunUntil(() => Active("gameTutorial/yellowArrow3"), 2f));
+			Host.Call("BossView.SaveAttack");
+			BattleTests.Answer(3);
+			Assert.True(Engine.RunUntil(() => Active("gameTutorial/popup4"), 5f));
+			Host.Call("GameTutorial.OnScreenClick");
+			Assert.True(Engine.RunUntil(() => Active("gameTutorial/yellowArrow5"), 2f));
+			Host.Call("BossView.Attack");
+
+			// the server's answers to the attack and to the boss's attack, sent through the room
+			Peer server = new Peer("ken", "GameChannel", "TUTORIAL-1");
+			server.Send("damage", "hp", 90.5, "bossdead", false, "blocks", 0);
+			Assert.True(Engine.RunUntil(() => Active("gameTutorial/infoBox6"), 5f));
+			Host.Call("GameTutorial.OnScreenClick");
+			Assert.True(Engine.RunUntil(() => Active("gameTutorial/popup7"), 2f));
+			server.Await("boss_attack", 15f);
+			server.Send("teamdamage", "damage", 10.5);
+			Assert.True(Engine.RunUntil(() => Active("gameTutorial/infoBox9"), 15f));
+			Host.Call("GameTutorial.OnScreenClick");
+			Assert.True(Engine.RunUntil(() => Active("gameTutorial/popup10"), 2f));
+			Host.Call("GameTutorial.OnScreenClick");
+			Assert.True(Engine.RunUntil(() => Active("gameTutorial/infoBox11"), 2f));
+			Host.Call("GameTutorial.OnScreenClick");
+			server.Await("finish_tutorial");
+			Assert.False(Host.Find("gameTutorial").activeSelf);
+
+			// time up: the results lead back to the map, whose tutorial ends it
+			MapView.IsTutorialEnd = false;
+			Assert.True(Engine.RunUntil(() => Active("userResultsContinue"), 70f));
+			Host.Call("BossView.OnContinueFromUserResults");
+			Assert.True(MapView.IsTutorialEnd);
+			Assert.True(Ui.SceneIs("Map"));
+			Assert.Empty(Engine.Errors);
+		}
 	}
 }
