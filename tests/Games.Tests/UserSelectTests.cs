@@ -242,5 +242,27 @@ namespace Games.Tests
 				new[] { "name", "usernum", "face", "eye", "clothes", "hat", "hatcolor" }.Select(k => form[k]));
 			Assert.Empty(Engine.Errors);
 		}
+
+		[Fact]
+		public void InTheTutorialTheNewUserCannotLeaveAndIsSelectedAtOnce()
+		{
+			Server server = TestServer.Start("NoUsers", "Base");
+			Harness.Start("UserSelect");
+			PlayerPrefs.SetString(Constants.FINISHED_TUTORIAL, "False");
+			Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "NewUser", 2f));
+			Engine.Step();
+			Assert.True(Active("tutorial"));
+			Host.TypeText("nameInput", "Mika");
+			Host.Call("NameInput.OnNameOk");
+			Engine.Step();
+			TestServer.PressBack();
+			Assert.True(Active("playerCreator"));
+
+			Host.Call("PlayerCreator.OnPlayerFinished");
+			Assert.True(Engine.RunUntil(() => PlayerPrefs.GetString(Constants.USER_TOKEN) == "user-1", 1f));
+			Assert.Equal("Mika", server.Last("users/create")["name"]);
+			Assert.Equal("NewUser", SceneManager.GetActiveScene().name);
+			Assert.Empty(Engine.Errors);
+		}
 	}
 }
