@@ -85,7 +85,8 @@ namespace Monster.IAP
 		private void Buy(Product product)
 		{
 			ProductMetadata data = product.metadata;
-			Analytics.StartCheckout(data.localizedPrice, data.isoCurrencyCode, data.localizedTitle, product.definition.type.ToString(), product.definition.id);
+			Analytics.StartCheckout(data.localizedPrice, data.isoCurrencyCode, data.localizedTitle,
+				product.definition.type.ToString(), product.definition.id);
 			controller.InitiatePurchase(product);
 		}
 
@@ -134,7 +135,8 @@ namespace Monster.IAP
 		private void LogPurchase(Product product, bool success, string failReason)
 		{
 			ProductMetadata data = product.metadata;
-			Analytics.Purchase(data.localizedPrice, data.isoCurrencyCode, success, data.localizedTitle, product.definition.type.ToString(), product.definition.id, failReason);
+			Analytics.Purchase(data.localizedPrice, data.isoCurrencyCode, success, data.localizedTitle,
+				product.definition.type.ToString(), product.definition.id, failReason);
 		}
 	}
 }
