@@ -83,10 +83,6 @@ namespace UnityEngine.EventSystems
 	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData e); }
 	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData e); }
 	public interface IDropHandler : IEventSystemHandler { void OnDrop(PointerEventData e); }
-	public interface IInitializePotentialDragHandler : IEventSystemHandler { void OnInitializePotentialDrag(PointerEventData e); }
-	public interface IScrollHandler : IEventSystemHandler { void OnScroll(PointerEventData e); }
-	public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData e); }
-	public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData e); }
 	public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData e); }
 
 	public class BaseEventData
@@ -167,10 +163,7 @@ namespace UnityEngine.EventSystems
 		}
 	}
 	public class BaseInputModule : UIBehaviour { }
-	public class StandaloneInputModule : BaseInputModule { }
 	public class BaseRaycaster : UIBehaviour { }
-	public class PhysicsRaycaster : BaseRaycaster { }
-	public class Physics2DRaycaster : BaseRaycaster { }
 
 	public static class ExecuteEvents
 	{
@@ -344,7 +337,6 @@ namespace UnityEngine.UI
 		public bool preserveAspect { get; set; }
 		public float alphaHitTestMinimumThreshold { get; set; }
 	}
-	public class RawImage : MaskableGraphic { public Texture texture { get; set; } public Rect uvRect { get; set; } }
 
 	public enum HorizontalWrapMode { Wrap, Overflow }
 	public enum VerticalWrapMode { Truncate, Overflow }
@@ -376,16 +368,7 @@ namespace UnityEngine.UI
 		public override void ModifyMesh(VertexHelper vh) { }
 	}
 	public class Outline : Shadow { }
-	public class Mask : UIBehaviour { public bool showMaskGraphic { get; set; } = true; }
-	public class RectMask2D : UIBehaviour { }
 	public class GraphicRaycaster : BaseRaycaster { }
-	public class CanvasScaler : UIBehaviour
-	{
-		public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-		public ScaleMode uiScaleMode { get; set; }
-		public Vector2 referenceResolution { get; set; } = new Vector2(1080, 1920);
-		public float matchWidthOrHeight { get; set; }
-	}
 
 	public struct ColorBlock
 	{
@@ -491,34 +474,6 @@ namespace UnityEngine.UI
 		public float normalizedValue { get { return Mathf.InverseLerp(minValue, maxValue, m_Value); } set { this.value = Mathf.Lerp(minValue, maxValue, value); } }
 		public void SetValueWithoutNotify(float v) { m_Value = Mathf.Clamp(v, minValue, maxValue); }
 	}
-	public class Scrollbar : Selectable
-	{
-		public class ScrollEvent : UnityEvent<float> { }
-		public float value { get; set; }
-		public float size { get; set; }
-		public ScrollEvent onValueChanged = new ScrollEvent();
-	}
-	public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
-	{
-		public enum MovementType { Unrestricted, Elastic, Clamped }
-		public class ScrollRectEvent : UnityEvent<Vector2> { }
-		public RectTransform content;
-		public RectTransform viewport;
-		public bool horizontal = true, vertical = true, inertia = true;
-		public MovementType movementType = MovementType.Elastic;
-		public float decelerationRate = 0.135f, scrollSensitivity = 1, elasticity = 0.1f;
-		public Scrollbar horizontalScrollbar, verticalScrollbar;
-		public ScrollRectEvent onValueChanged = new ScrollRectEvent();
-		private Vector2 normalized = new Vector2(0, 1);
-		public Vector2 normalizedPosition { get { return normalized; } set { normalized = value; onValueChanged.Invoke(value); } }
-		public float horizontalNormalizedPosition { get { return normalized.x; } set { normalizedPosition = new Vector2(value, normalized.y); } }
-		public float verticalNormalizedPosition { get { return normalized.y; } set { normalizedPosition = new Vector2(normalized.x, value); } }
-		public Vector2 velocity { get; set; }
-		public void StopMovement() { velocity = Vector2.zero; }
-		public virtual void OnBeginDrag(PointerEventData e) { }
-		public virtual void OnDrag(PointerEventData e) { if (content != null) content.anchoredPosition += new Vector2(horizontal ? e.delta.x : 0, vertical ? e.delta.y : 0); }
-		public virtual void OnEndDrag(PointerEventData e) { }
-	}
 
 	public class InputField : Selectable, IPointerClickHandler
 	{
@@ -537,7 +492,6 @@ namespace UnityEngine.UI
 		public LineType lineType;
 		public InputType inputType;
 		public CharacterValidation characterValidation;
-		public TouchScreenKeyboardType keyboardType;
 		public bool readOnly;
 		public bool shouldHideMobileInput;
 		public SubmitEvent onEndEdit = new SubmitEvent();
@@ -682,30 +636,9 @@ namespace UnityEngine.UI
 			}
 		}
 	}
-	public class ContentSizeFitter : UIBehaviour
-	{
-		public enum FitMode { Unconstrained, MinSize, PreferredSize }
-		public FitMode horizontalFit, verticalFit;
-	}
-	public class AspectRatioFitter : UIBehaviour
-	{
-		public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
-		public AspectMode aspectMode; public float aspectRatio = 1;
-	}
 	public static class LayoutRebuilder
 	{
 		public static void ForceRebuildLayoutImmediate(RectTransform rt) { foreach (LayoutGroup g in rt.GetComponentsInChildren<LayoutGroup>()) g.Arrange(); }
 		public static void MarkLayoutForRebuild(RectTransform rt) { ForceRebuildLayoutImmediate(rt); }
 	}
-	public static class LayoutUtility
-	{
-		public static float GetPreferredWidth(RectTransform rt) { return rt.sizeDelta.x; }
-		public static float GetPreferredHeight(RectTransform rt) { return rt.sizeDelta.y; }
-	}
-}
-
-namespace UnityEngine
-{
-	public enum TouchScreenKeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress }
-	public class TouchScreenKeyboard { public static bool hideInput { get; set; } public string text { get; set; } public bool active { get; set; } public static bool isSupported { get { return true; } } }
 }

@@ -32,7 +32,6 @@ namespace UnityEngine
 		public byte[] EncodeToPNG() { return new byte[0]; }
 		public void Apply() { }
 	}
-	public class RenderTexture : Texture { public RenderTexture(int w, int h, int d) { width = w; height = h; } }
 
 	public class Sprite : Object
 	{
@@ -91,7 +90,6 @@ namespace UnityEngine
 		public int vertexCount { get { return vertices.Length; } }
 		public int subMeshCount { get { return submeshes.Count; } set { while (submeshes.Count < value) submeshes.Add(new int[0]); while (submeshes.Count > value) submeshes.RemoveAt(submeshes.Count - 1); } }
 		public Bounds bounds { get; set; }
-		public string name2;
 		public int[] GetTriangles(int sub) { return submeshes[sub]; }
 		public int[] GetIndices(int sub) { return submeshes[sub]; }
 		public void SetTriangles(int[] t, int sub) { subMeshCount = Math.Max(subMeshCount, sub + 1); submeshes[sub] = t; }
@@ -147,7 +145,6 @@ namespace UnityEngine
 		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
 	}
 	public class MeshRenderer : Renderer { }
-	public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh { get; set; } }
 	public enum SpriteDrawMode { Simple, Sliced, Tiled }
 	public class SpriteRenderer : Renderer
 	{
@@ -182,7 +179,6 @@ namespace UnityEngine
 		public void SetPositions(Vector3[] p) { points = (Vector3[])p.Clone(); }
 		public int GetPositions(Vector3[] p) { Array.Copy(points, p, Math.Min(p.Length, points.Length)); return points.Length; }
 	}
-	public class TrailRenderer : Renderer { public float time { get; set; } public void Clear() { } }
 
 	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 	/// <summary>A camera that maps world to screen one to one (screen centre at the world origin for perspective-free tests).</summary>
@@ -201,7 +197,6 @@ namespace UnityEngine
 		public Color backgroundColor { get; set; } = Color.black;
 		public CameraClearFlags clearFlags { get; set; }
 		public int cullingMask { get; set; } = -1;
-		public RenderTexture targetTexture { get; set; }
 		public int pixelWidth { get { return Screen.width; } }
 		public int pixelHeight { get { return Screen.height; } }
 		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
@@ -223,8 +218,6 @@ namespace UnityEngine
 		public Ray ViewportPointToRay(Vector3 v) { return ScreenPointToRay(ViewportToScreenPoint(v)); }
 		public void Render() { }
 	}
-	public enum LightType { Spot, Directional, Point }
-	public class Light : Behaviour { public Color color { get; set; } = Color.white; public float intensity { get; set; } = 1; public LightType type { get; set; } }
 
 	// ---- physics ----
 	public class Collider : Component
@@ -352,7 +345,6 @@ namespace UnityEngine
 	public class CircleCollider2D : Collider2D { public float radius { get; set; } = 0.5f; public override Bounds bounds { get { float d = radius * 2; return new Bounds(transform.TransformPoint(offset), Vector3.Scale(transform.lossyScale, new Vector3(d, d, 1))); } } }
 	public enum CapsuleDirection2D { Vertical, Horizontal }
 	public class CapsuleCollider2D : Collider2D { public Vector2 size { get; set; } = Vector2.one; public CapsuleDirection2D direction { get; set; } public override Bounds bounds { get { return new Bounds(transform.TransformPoint(offset), Vector3.Scale(transform.lossyScale, new Vector3(size.x, size.y, 1))); } } }
-	public class PolygonCollider2D : Collider2D { public Vector2[] points { get; set; } = new Vector2[0]; }
 	public class EdgeCollider2D : Collider2D
 	{
 		public Vector2[] points { get; set; } = new Vector2[0];
@@ -421,7 +413,6 @@ namespace UnityEngine
 		public int fullPathHash { get { return hash; } }
 	}
 	public class RuntimeAnimatorController : Object { }
-	public class AnimatorOverrideController : RuntimeAnimatorController { }
 	public class AnimationClip : Object { public float length { get; set; } = 1f; }
 	/// <summary>An animator without clips: parameters are kept, a played state reaches its end after one second.</summary>
 	public class Animator : Behaviour
@@ -457,22 +448,6 @@ namespace UnityEngine
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) { return new AnimatorStateInfo { hash = state, time = (Time.time - stateStart) * speed }; }
 		public T GetBehaviour<T>() where T : StateMachineBehaviour { return null; }
 	}
-	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-	public class AnimationState { public float speed = 1; public float time; public float length = 1; public string name; public WrapMode wrapMode; }
-	public class Animation : Behaviour, System.Collections.IEnumerable
-	{
-		private string playing;
-		public AnimationClip clip { get; set; }
-		public bool isPlaying { get { return playing != null; } }
-		public WrapMode wrapMode { get; set; }
-		public bool Play() { playing = "default"; return true; }
-		public bool Play(string n) { playing = n; return true; }
-		public void Stop() { playing = null; }
-		public bool IsPlaying(string n) { return playing == n; }
-		public AnimationState this[string n] { get { return new AnimationState { name = n }; } }
-		public System.Collections.IEnumerator GetEnumerator() { yield break; }
-	}
-	public struct AnimationEvent { public string functionName; public float floatParameter; public int intParameter; public string stringParameter; }
 
 	// ---- particles ----
 	public class ParticleSystem : Component
@@ -546,7 +521,6 @@ namespace UnityEngine
 		public void UnPause() { startedAt = Time.time; }
 		public static void PlayClipAtPoint(AudioClip c, Vector3 p) { }
 	}
-	public class AudioListener : Behaviour { public static float volume { get; set; } = 1; public static bool pause { get; set; } }
 
 	// ---- GUI (never drawn) ----
 	public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8, Ignore = 11, Used = 12 }
@@ -558,21 +532,6 @@ namespace UnityEngine
 		public KeyCode keyCode { get; set; }
 		public int button { get; set; }
 		public void Use() { type = EventType.Used; }
-	}
-	public class GUIStyle { public int fontSize; public GUIStyle() { } public GUIStyle(GUIStyle o) { } }
-	public static class GUI
-	{
-		public static Color color { get; set; } = Color.white;
-		public static void Label(Rect r, string t) { }
-		public static void Label(Rect r, string t, GUIStyle s) { }
-		public static bool Button(Rect r, string t) { return false; }
-		public static void Box(Rect r, string t) { }
-		public static void DrawTexture(Rect r, Texture t) { }
-	}
-	public static class GUILayout
-	{
-		public static void Label(string t, params object[] o) { }
-		public static bool Button(string t, params object[] o) { return false; }
 	}
 	public static class Gizmos
 	{

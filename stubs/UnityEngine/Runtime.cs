@@ -282,13 +282,4 @@ namespace UnityEngine
 		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
 		public static void SetResolution(int w, int h, bool full) { width = w; height = h; }
 	}
-	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
-	public static class SystemInfo
-	{
-		public static string deviceUniqueIdentifier { get { return "device-0001"; } }
-		public static string deviceModel { get { return "Stand-in"; } }
-		public static string operatingSystem { get { return "Android OS 9"; } }
-		public static int systemMemorySize { get { return 4096; } }
-	}
-	public static class Handheld { public static void Vibrate() { } }
 }
