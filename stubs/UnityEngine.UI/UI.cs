@@ -8,10 +8,8 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 	public class Canvas : Behaviour
 	{
-		public RenderMode renderMode { get; set; }
 		public Camera worldCamera { get; set; }
 		public float scaleFactor { get; set; } = 1;
 		public int sortingOrder { get; set; }
@@ -29,7 +27,6 @@ namespace UnityEngine
 		public bool blocksRaycasts { get; set; } = true;
 		public bool ignoreParentGroups { get; set; }
 	}
-	public class CanvasRenderer : Component { public void SetAlpha(float a) { } public float GetAlpha() { return 1; } public bool cull { get; set; } }
 	public interface ICanvasRaycastFilter { bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera); }
 }
 
@@ -285,7 +282,6 @@ namespace UnityEngine.UI
 		public virtual Material materialForRendering { get { return material; } }
 		public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
 		public RectTransform rectTransform { get { return (RectTransform)transform; } }
-		public CanvasRenderer canvasRenderer { get { return GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>(); } }
 		public Texture mainTexture { get { return null; } }
 		/// <summary>The mesh of the last rebuild, which SetAllDirty or SetVerticesDirty asks for (the canvas's part).</summary>
 		public VertexHelper Mesh { get; private set; }
@@ -338,8 +334,6 @@ namespace UnityEngine.UI
 		public float alphaHitTestMinimumThreshold { get; set; }
 	}
 
-	public enum HorizontalWrapMode { Wrap, Overflow }
-	public enum VerticalWrapMode { Truncate, Overflow }
 	public class Text : MaskableGraphic
 	{
 		[SerializeField] private string m_Text = "";
@@ -353,8 +347,6 @@ namespace UnityEngine.UI
 		public int resizeTextMaxSize { get; set; } = 40;
 		public int resizeTextMinSize { get; set; } = 10;
 		public float lineSpacing { get; set; } = 1;
-		public HorizontalWrapMode horizontalOverflow { get; set; }
-		public VerticalWrapMode verticalOverflow { get; set; }
 		public float preferredWidth { get { return text.Length * fontSize * 0.6f; } }
 		public float preferredHeight { get { return (text.Count(c => c == '\n') + 1) * fontSize * 1.2f; } }
 	}
@@ -370,14 +362,7 @@ namespace UnityEngine.UI
 	public class Outline : Shadow { }
 	public class GraphicRaycaster : BaseRaycaster { }
 
-	public struct ColorBlock
-	{
-		public Color normalColor, highlightedColor, pressedColor, disabledColor, selectedColor;
-		public float colorMultiplier, fadeDuration;
-		public static ColorBlock defaultColorBlock { get { return new ColorBlock { normalColor = Color.white, highlightedColor = Color.white, pressedColor = Color.gray, disabledColor = Color.gray, colorMultiplier = 1, fadeDuration = 0.1f }; } }
-	}
 	public struct SpriteState { public Sprite highlightedSprite, pressedSprite, disabledSprite; }
-	public struct Navigation { public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 } public Mode mode; }
 
 	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
 	{
@@ -388,9 +373,7 @@ namespace UnityEngine.UI
 		public Graphic targetGraphic { get; set; }
 		public Image image { get { return targetGraphic as Image ?? GetComponent<Image>(); } set { targetGraphic = value; } }
 		public Transition transition { get; set; }
-		public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
 		public SpriteState spriteState { get; set; }
-		public Navigation navigation { get; set; }
 		public Animator animator { get { return GetComponent<Animator>(); } }
 		public virtual bool IsInteractable() { return m_Interactable && GetComponentsInParent<CanvasGroup>().All(g => g.interactable); }
 		public virtual void Select() { EventSystem.current?.SetSelectedGameObject(gameObject); }

@@ -42,11 +42,6 @@ namespace UnityEngine.Networking
 		public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
 	}
 	public class DownloadHandlerBuffer : DownloadHandler { }
-	public class DownloadHandlerTexture : DownloadHandler
-	{
-		public Texture2D texture { get { Texture2D t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
-		public static Texture2D GetContent(UnityWebRequest r) { return ((DownloadHandlerTexture)r.downloadHandler).texture; }
-	}
 	public class UploadHandler { }
 	public class UploadHandlerRaw : UploadHandler { internal byte[] data; public UploadHandlerRaw(byte[] d) { data = d; } }
 	public class UnityWebRequestAsyncOperation : AsyncOperation

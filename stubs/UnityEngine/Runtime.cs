@@ -141,10 +141,6 @@ namespace UnityEngine
 		public override string ToString() { return content; }
 	}
 
-	public class ResourceRequest : AsyncOperation
-	{
-		public Object asset { get; internal set; }
-	}
 
 	/// <summary>Resources.Load: asks the Player's prefab table (Provider); any other path is blank art of the asked type.</summary>
 	public static class Resources
@@ -185,8 +181,6 @@ namespace UnityEngine
 		public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
 		public static Object[] LoadAll(string path) { return new Object[0]; }
 		public static Object[] LoadAll(string path, Type t) { return new Object[0]; }
-		public static ResourceRequest LoadAsync(string path) { return LoadAsync<Object>(path); }
-		public static ResourceRequest LoadAsync<T>(string path) where T : Object { ResourceRequest r = new ResourceRequest { asset = Load<T>(path) }; r.Complete(); return r; }
 		public static AsyncOperation UnloadUnusedAssets() { AsyncOperation a = new AsyncOperation(); a.Complete(); return a; }
 		public static void UnloadAsset(Object o) { }
 	}
@@ -239,13 +233,9 @@ namespace UnityEngine
 		public static float GetFloat(string k, float d) { float r; return Values.ContainsKey(k) && float.TryParse(Values[k], NumberStyles.Float, CultureInfo.InvariantCulture, out r) ? r : d; }
 	}
 
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
-	public enum SystemLanguage { Japanese = 22, English = 10, Chinese = 6, Korean = 23, Unknown = 42 }
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
 	public static class Application
 	{
-		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 		public static bool isEditor { get { return false; } }
 		public static bool isMobilePlatform { get { return true; } }
 		public static bool isPlaying { get { return true; } }
@@ -256,8 +246,6 @@ namespace UnityEngine
 		public static string dataPath { get { return persistentDataPath; } }
 		public static string streamingAssetsPath { get { return persistentDataPath; } }
 		public static string temporaryCachePath { get { return Path.GetTempPath(); } }
-		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.Japanese;
-		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static int targetFrameRate { get; set; } = 60;
 		public static bool runInBackground { get; set; }
 		/// <summary>URLs the game asked the device to open (a browser or a store).</summary>
@@ -268,14 +256,12 @@ namespace UnityEngine
 		public static event Action<string, string, LogType> logMessageReceived;
 	}
 
-	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
 	public struct Resolution { public int width, height, refreshRate; }
 	public static class Screen
 	{
 		public static int width { get; set; } = 1080;
 		public static int height { get; set; } = 1920;
 		public static float dpi { get { return 326; } }
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
 		public static int sleepTimeout { get; set; }
 		public static bool fullScreen { get; set; } = true;
 		public static Rect safeArea { get { return new Rect(0, 0, width, height); } }
