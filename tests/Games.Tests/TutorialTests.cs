@@ -1,3 +1,4 @@
+using GameServer;
 using Monster.Map;
 using Monster.Utils;
 using PlayerApp;
@@ -67,7 +68,7 @@ namespace Games.Tests
 		[Fact]
 		public void TheMapTutorialLeadsToTheFirstBattleThenEndsAfterItAndIsSaved()
 		{
-			MapTests.StartMap(false, "Map");
+			Server server = MapTests.StartMap(false, "Map", "Tutorial", "Lobby", "../data");
 			Assert.Equal("WORLD-1", TextOf("bannerText"));
 			Assert.False(Active("nagivationButtons0"));
 			Host.Call("welcomeBannerEvent.OnFinish");
@@ -92,6 +93,23 @@ namespace Games.Tests
 			Assert.True(Engine.RunUntil(() => Active("lobbyTutorial/screenButton"), 3f));
 			Assert.Equal("tutorialLobby1", TextOf("lobbyTutorial/infoText"));
 			Assert.False(Active("cancelButton"));
+			// matched alone: the arrow to the game buttons (the monster's games differ), then to the weapons
+			Host.Call("LobbyTutorial.OnScreenClick");
+			Assert.False(Active("lobbyTutorial/screenButton"));
+			Assert.True(Engine.RunUntil(() => Active("lobbyTutorial/yellowArrow"), 20f));
+			Assert.Equal("tutorialLobby4", TextOf("lobbyTutorial/infoText"));
+			Host.Call("Lobby.LoadGame", "1");
+			Assert.False(Active("lobbyTutorial/yellowArrow"));
+			Assert.True(Engine.RunUntil(() => Active("weaponPopup"), 10f));
+			Assert.Equal("tutorialLobby5", TextOf("lobbyTutorial/infoText"));
+			Host.Call("Lobby.SelectWeapon");
+			Assert.True(Engine.RunUntil(() => Active("lobbyTutorial/screenButton"), 5f));
+			Assert.False(Active("weaponPopup"));
+			Assert.Equal("tutorialLobby7", TextOf("lobbyTutorial/infoText"));
+			// one more click starts the battle, which takes up the tutorial
+			Host.Call("LobbyTutorial.OnScreenClick");
+			Assert.True(Engine.RunUntil(() => Ui.SceneIs("Game") && server.Last("socket/loaded") != null, 10f));
+			Assert.True(Engine.RunUntil(() => Active("gameTutorial/popup1"), 10f));
 
 			// the tutorial's battle won, back to the map
 			TestServer.Start("DailyBonus", "Map");
