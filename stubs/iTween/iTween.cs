@@ -500,40 +500,6 @@ public class iTween : MonoBehaviour
 		case EaseType.punch:
 			return Punch(t);
 		}
-		int family = (int)type / 3, mode = (int)type % 3;
-		if (mode == 0)
-			return EaseIn(family, t);
-		if (mode == 1)
-			return 1 - EaseIn(family, 1 - t);
-		return t < 0.5f ? EaseIn(family, 2 * t) / 2 : 1 - EaseIn(family, 2 - 2 * t) / 2;
-	}
-
-	static float EaseIn(int family, float t)
-	{
-		switch (family)
-		{
-		case 0: return t * t;
-		case 1: return t * t * t;
-		case 2: return t * t * t * t;
-		case 3: return t * t * t * t * t;
-		case 4: return 1 - Mathf.Cos(t * Mathf.PI / 2);
-		case 5: return t <= 0 ? 0 : Mathf.Pow(2, 10 * (t - 1));
-		case 6: return 1 - Mathf.Sqrt(Mathf.Max(0, 1 - t * t));
-		case 7: return t * t * (2.70158f * t - 1.70158f);
-		case 8: return 1 - BounceOut(1 - t);
-		default: return t <= 0 || t >= 1 ? t : -Mathf.Pow(2, 10 * (t - 1)) * Mathf.Sin((t - 1.075f) * 2 * Mathf.PI / 0.3f);
-		}
-	}
-
-	static float BounceOut(float t)
-	{
-		const float k = 7.5625f;
-		if (t < 1 / 2.75f)
-			return k * t * t;
-		if (t < 2 / 2.75f)
-			return k * (t -= 1.5f / 2.75f) * t + 0.75f;
-		if (t < 2.5f / 2.75f)
-			return k * (t -= 2.25f / 2.75f) * t + 0.9375f;
-		return k * (t -= 2.625f / 2.75f) * t + 0.984375f;
+		return Easing.Ease(type.ToString().Substring(4), t);
 	}
 }
