@@ -15,15 +15,6 @@ namespace Games.Tests
 	/// <summary>Issue 10's games, each started as the battle does and played to a right and a wrong answer.</summary>
 	public class Issue10Tests
 	{
-		/// <summary>Plays a move and gives the change of the score once the answer has been scored.</summary>
-		private static int Answer(Action move)
-		{
-			int before = Harness.Score();
-			move();
-			Engine.Run(5);
-			return Harness.Score() - before;
-		}
-
 		/// <summary>
 		/// Two questions, "right" and "wrong", drawn in either order: the same move scores on the one and
 		/// not on the other.

@@ -12,15 +12,6 @@ namespace Games.Tests
 	/// <summary>Issue 14's games, each started as the battle does, and the shared controls through their callers.</summary>
 	public class Issue14Tests
 	{
-		/// <summary>Plays a move and gives the change of the score once the answer has been scored.</summary>
-		private static int Answer(Action move)
-		{
-			int before = Harness.Score();
-			move();
-			Engine.Run(5);
-			return Harness.Score() - before;
-		}
-
 		[Fact]
 		public void WorldCupPlaysItsGamesInTurnEachWithItsOwnPoints()
 		{

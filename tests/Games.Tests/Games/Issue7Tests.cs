@@ -17,12 +17,7 @@ namespace Games.Tests
 		/// <summary>Plays one move, waits for the score to change and the next question: +1 up, -1 down, 0 none.</summary>
 		private static int Play(Action move)
 		{
-			int before = Harness.Score();
-			move();
-			Engine.RunUntil(() => Harness.Score() != before, 10);
-			Engine.Run(2);
-			Assert.Empty(Engine.Errors);
-			return Math.Sign(Harness.Score() - before);
+			return Math.Sign(ScoreChange(move));
 		}
 
 		[Fact]

@@ -11,24 +11,13 @@ namespace Games.Tests
 	/// <summary>Issue 9's mini-games, each started as the battle does and played to a right and a wrong answer.</summary>
 	public class Issue9Tests
 	{
-		/// <summary>Plays one move, waits for the score to change and the next question to come; the change.</summary>
-		private static int Scores(System.Action move)
-		{
-			int before = Harness.Score();
-			move();
-			Engine.RunUntil(() => Harness.Score() != before, 10);
-			Engine.Run(2);
-			Assert.Empty(Engine.Errors);
-			return Harness.Score() - before;
-		}
-
 		[Fact]
 		public void ExtendLine()
 		{
 			IGameController game = Harness.StartGame("extendline");
 			int right = Get<int>(game, "answerNum");
-			Assert.Equal(10, Scores(() => Host.Call("ExtendLineController.OnClickAnswerBtn", right.ToString())));
-			Assert.Equal(-5, Scores(() => Host.Call("ExtendLineController.OnClickAnswerBtn", ((Get<int>(game, "answerNum") + 1) % 3).ToString())));
+			Assert.Equal(10, ScoreChange(() => Host.Call("ExtendLineController.OnClickAnswerBtn", right.ToString())));
+			Assert.Equal(-5, ScoreChange(() => Host.Call("ExtendLineController.OnClickAnswerBtn", ((Get<int>(game, "answerNum") + 1) % 3).ToString())));
 		}
 
 		[Fact]
@@ -36,8 +25,8 @@ namespace Games.Tests
 		{
 			Harness.StartGame("findsquare");
 			System.Action<string[]> tap = points => { foreach (string p in points) Host.Call("FindsquareController.ToggleAns", p); };
-			Assert.Equal(10, Scores(() => tap(new[] { "0", "6", "42", "48" })));
-			Assert.Equal(-5, Scores(() => tap(new[] { "0", "6", "42", "24" })));
+			Assert.Equal(10, ScoreChange(() => tap(new[] { "0", "6", "42", "48" })));
+			Assert.Equal(-5, ScoreChange(() => tap(new[] { "0", "6", "42", "24" })));
 		}
 
 		[Fact]
@@ -45,8 +34,8 @@ namespace Games.Tests
 		{
 			Harness.StartGame("findtriangle");
 			System.Action<string[]> tap = points => { foreach (string p in points) Host.Call("FindtriangleController.ToggleAns", p); };
-			Assert.Equal(10, Scores(() => tap(new[] { "0", "12", "3" })));
-			Assert.Equal(-5, Scores(() => tap(new[] { "0", "5", "3" })));
+			Assert.Equal(10, ScoreChange(() => tap(new[] { "0", "12", "3" })));
+			Assert.Equal(-5, ScoreChange(() => tap(new[] { "0", "5", "3" })));
 		}
 
 		[Fact]
@@ -60,8 +49,8 @@ namespace Games.Tests
 				return paper;
 			});
 			int right = Get<int>(game, "ansNum");
-			Assert.Equal(10, Scores(() => Host.Call("FoldPaperController.OnClickAnswerBtn", right.ToString())));
-			Assert.Equal(-5, Scores(() => Host.Call("FoldPaperController.OnClickAnswerBtn", ((Get<int>(game, "ansNum") + 1) % 3).ToString())));
+			Assert.Equal(10, ScoreChange(() => Host.Call("FoldPaperController.OnClickAnswerBtn", right.ToString())));
+			Assert.Equal(-5, ScoreChange(() => Host.Call("FoldPaperController.OnClickAnswerBtn", ((Get<int>(game, "ansNum") + 1) % 3).ToString())));
 		}
 
 		[Fact]
@@ -69,8 +58,8 @@ namespace Games.Tests
 		{
 			Harness.StartGame("fourisinvalid");
 			System.Action<string> drop = piece => PointerInput.Drag(Host.Find(piece), Vector2.zero, Host.Find("boardHolePrefab(Clone)"));
-			Assert.Equal(10, Scores(() => drop("playerMaruPrefab(Clone)")));
-			Assert.Equal(-5, Scores(() => drop("playerBatuPrefab(Clone)")));
+			Assert.Equal(10, ScoreChange(() => drop("playerMaruPrefab(Clone)")));
+			Assert.Equal(-5, ScoreChange(() => drop("playerBatuPrefab(Clone)")));
 		}
 
 		[Fact]
@@ -82,8 +71,8 @@ namespace Games.Tests
 				for (int i = 0; i < n; i++) Host.Call("CounterButtons.OnUpPressed");
 				Host.Call("CounterButtons.OnSubmitPressed");
 			};
-			Assert.Equal(10, Scores(() => count(2)));
-			Assert.Equal(-5, Scores(() => count(1)));
+			Assert.Equal(10, ScoreChange(() => count(2)));
+			Assert.Equal(-5, ScoreChange(() => count(1)));
 		}
 
 		[Fact]
@@ -95,8 +84,8 @@ namespace Games.Tests
 				for (int i = 0; i < n; i++) Host.Call("HiddenCountController.addCount", "1");
 				Host.Call("HiddenCountController.StartCount");
 			};
-			Assert.Equal(10, Scores(() => count(1)));
-			Assert.Equal(-5, Scores(() => count(2)));
+			Assert.Equal(10, ScoreChange(() => count(1)));
+			Assert.Equal(-5, ScoreChange(() => count(2)));
 		}
 
 		[Fact]
@@ -109,16 +98,16 @@ namespace Games.Tests
 				System.Array.Find(Object.FindObjectsOfType<Games.GhostMansion.GhostMansionElement>(), e => e.X == 0 && e.Y == y).OnPointerEnter();
 				Host.Call("GhostMansionAddLight.OnPointerUp");
 			};
-			Assert.Equal(10, Scores(() => light(0)));
-			Assert.Equal(-5, Scores(() => light(2)));
+			Assert.Equal(10, ScoreChange(() => light(0)));
+			Assert.Equal(-5, ScoreChange(() => light(2)));
 		}
 
 		[Fact]
 		public void IcFindSquare()
 		{
 			Harness.StartGame("icfindsquare");
-			Assert.Equal(10, Scores(() => Host.Call("ICFindsquareController.OnClickVertexBtn", "0")));
-			Assert.Equal(-5, Scores(() => Host.Call("ICFindsquareController.OnClickVertexBtn", "1")));
+			Assert.Equal(10, ScoreChange(() => Host.Call("ICFindsquareController.OnClickVertexBtn", "0")));
+			Assert.Equal(-5, ScoreChange(() => Host.Call("ICFindsquareController.OnClickVertexBtn", "1")));
 		}
 
 		[Fact]
@@ -131,8 +120,8 @@ namespace Games.Tests
 				ExecuteEvents.Execute(block, PointerInput.Data(block, Vector2.zero), ExecuteEvents.pointerEnterHandler);
 				PointerInput.Drag(Host.Find("dragBlocksParent"), Vector2.zero, Host.Find(on));
 			};
-			Assert.Equal(10, Scores(() => drop("dropFloorPrefab(Clone)")));
-			Assert.Equal(0, Scores(() => drop("boardBlockPrefab(Clone)")));
+			Assert.Equal(10, ScoreChange(() => drop("dropFloorPrefab(Clone)")));
+			Assert.Equal(0, ScoreChange(() => drop("boardBlockPrefab(Clone)")));
 		}
 
 		[Fact]
@@ -150,8 +139,8 @@ namespace Games.Tests
 				Engine.Step();
 				Host.Call("GetRichController.OnClickSubmitButton");
 			};
-			Assert.Equal(6, Scores(() => line(245)));
-			Assert.Equal(-6, Scores(() => line(0)));
+			Assert.Equal(6, ScoreChange(() => line(245)));
+			Assert.Equal(-6, ScoreChange(() => line(0)));
 		}
 
 		[Fact]
@@ -175,10 +164,10 @@ namespace Games.Tests
 				Engine.Step();
 				Input.Release(KeyCode.Mouse0);
 			};
-			Assert.Equal(0, Scores(() => hop(7)));
+			Assert.Equal(0, ScoreChange(() => hop(7)));
 			Host.Call("horseLabyrinthController.Restart");
-			Assert.Equal(10, Scores(() => hop(5)));
-			Assert.Equal(10, Scores(() => hop(5)));
+			Assert.Equal(10, ScoreChange(() => hop(5)));
+			Assert.Equal(10, ScoreChange(() => hop(5)));
 		}
 
 		/// <summary>
@@ -212,8 +201,8 @@ namespace Games.Tests
 		{
 			Harness.StartGame("fittheblocks", BlocksArt("External/GamePrefabs/fittheblocks", typeof(Games.FitTheBlocks.GridHandler), typeof(Games.FitTheBlocks.BlockMoveHandler)));
 			System.Action<string> drop = piece => PointerInput.Drag(Host.Find("Block1"), Vector2.zero, Host.Find(piece));
-			Assert.Equal(10, Scores(() => drop("Piece1")));
-			Assert.Equal(0, Scores(() => drop("Piece2")));
+			Assert.Equal(10, ScoreChange(() => drop("Piece1")));
+			Assert.Equal(0, ScoreChange(() => drop("Piece2")));
 			Assert.Equal(Vector3.zero, Host.Find("Block1").transform.localPosition);
 		}
 
@@ -223,8 +212,8 @@ namespace Games.Tests
 		{
 			Harness.StartGame("fitthecolorfulblocks", BlocksArt("External/GamePrefabs/fitthecolorfulblocks", typeof(Games.FitTheColorfulBlocks.GridHandler_Colorful), typeof(Games.FitTheColorfulBlocks.BlockMoveHandler_Colorful)));
 			System.Action<string> drop = piece => PointerInput.Drag(Host.Find("Block1"), Vector2.zero, Host.Find(piece));
-			Assert.Equal(10, Scores(() => drop("Piece1")));
-			Assert.Equal(0, Scores(() => drop("Piece2")));
+			Assert.Equal(10, ScoreChange(() => drop("Piece1")));
+			Assert.Equal(0, ScoreChange(() => drop("Piece2")));
 			Assert.Equal(Vector3.zero, Host.Find("Block1").transform.localPosition);
 		}
 	}
