@@ -16,7 +16,7 @@ namespace Games.Tests
 	{
 		private static Server StartServer()
 		{
-			Server server = TestServer.Start("Lobby", "../data");
+			Server server = TestServer.Start("Lobby", "../GameServerData");
 			Harness.Start("None");
 			PlayerPrefs.SetString(Constants.USER_TOKEN, "aki");
 			PlayerPrefs.SetString(Constants.FINISHED_TUTORIAL, "true");

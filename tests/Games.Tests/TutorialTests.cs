@@ -68,7 +68,7 @@ namespace Games.Tests
 		[Fact]
 		public void TheMapTutorialLeadsToTheFirstBattleThenEndsAfterItAndIsSaved()
 		{
-			Server server = MapTests.StartMap(false, "Map", "Tutorial", "Lobby", "../data");
+			Server server = MapTests.StartMap(false, "Map", "Tutorial", "Lobby", "../GameServerData");
 			Assert.Equal("WORLD-1", TextOf("bannerText"));
 			Assert.False(Active("nagivationButtons0"));
 			Host.Call("welcomeBannerEvent.OnFinish");
