@@ -385,7 +385,7 @@ public abstract class IGameController : MonoBehaviour {
 	/**
 	 * 回答処理。
 	 */
-	public IEnumerator SubmitAnswer(bool correct, string answerData) {
+	public IEnumerator SubmitAnswer(bool correct, string answerData = null) {
 		// This guard blocks a second submit while the score animation runs. Answering again only
 		// becomes possible after ChangeScore completes.
 		if(!canAnswer) {
@@ -398,10 +398,6 @@ public abstract class IGameController : MonoBehaviour {
 
 		canAnswer = true;
 		questionAnswered();
-	}
-
-	public IEnumerator SubmitAnswer(bool isCorrect) {
-		return SubmitAnswer(isCorrect, null);
 	}
 
 	/**

@@ -591,7 +591,7 @@ namespace Games.DoubleLaserBeam
         {
             isAnswering = true;
             yield return new WaitForSeconds(0.1f);
-            yield return SubmitAnswer(isCorrect: true);
+            yield return SubmitAnswer(true);
             StartCoroutine(SetPoint());
         }
 
@@ -599,7 +599,7 @@ namespace Games.DoubleLaserBeam
         {
             isAnswering = true;
             yield return new WaitForSeconds(0.1f);
-            yield return SubmitAnswer(isCorrect: false);
+            yield return SubmitAnswer(false);
             StartCoroutine(SetPoint());
         }
 

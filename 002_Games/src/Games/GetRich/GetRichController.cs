@@ -320,11 +320,6 @@ namespace Games.GetRich
 			yield return SubmitAnswer(true, null, this.getScore);
 		}
 
-		public void PlayCountSound()
-		{
-			Singleton<AudioManager>.Instance.PlaySE(Const.AudioName.SE_COUNTCUBE, false);
-		}
-
 		private void LastPigAnimation() {
 			if(getScore >= 10) {
 				pigImage[1].sprite = pigImages[3];

@@ -133,7 +133,7 @@ namespace Games.MonsterBomb
 		/// <summary>
 		/// 答え合わせ
 		/// </summary>
-		public void SubmitAns()
+		private void SubmitAns()
 		{
             this.OnClickAnswer();
 			submitBtn.interactable = false;
