@@ -36,9 +36,7 @@ namespace Games.Tests
 
 			Host.Call("StartMenu.OnGo");
 			Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "UserSelect", 1f));
-			// the account token saved by the login goes with each request
 			Assert.True(Engine.RunUntil(() => server.Last("user_menu") != null, 1f));
-			Assert.Equal("acc-1", server.Last("user_menu")[Constants.ACCOUNT_TOKEN]);
 			Assert.Empty(Engine.Errors);
 		}
 

@@ -9,8 +9,7 @@ namespace DataController
 	/// One game as the server describes it: {"q_type", "bgm", "best_score", "points": [normal, hint,
 	/// minus], "points_to_level": [...], "questions": [{"id", "name", "sortingnum", ...}]}, where a
 	/// question's sortingnum is its level. A mix game lists its games instead: "games": [{"q_type",
-	/// "points", "questions"}]. Start and Finish tell the server that a play begins and ends. The
-	/// members that no screen reads give no value.
+	/// "points", "questions"}]. Start and Finish tell the server that a play begins and ends.
 	/// </summary>
 	public class Game : IGame
 	{
@@ -81,10 +80,7 @@ namespace DataController
 			yield return WWWManager.Instance.SendData(new Dictionary<string, string>() { { "data", JsonUtility.ToJson(questionData) } }, "games/finish");
 		}
 
-		public IEnumerator Stop(AnswerData questionData)
-		{
-			yield return WWWManager.Instance.SendData(new Dictionary<string, string>() { { "data", JsonUtility.ToJson(questionData) } }, "games/stop");
-		}
+		public IEnumerator Stop(AnswerData questionData) { yield break; }
 
 		public IList<IMedal> Medals() { return new List<IMedal>(); }
 		public string BestRank() { return null; }

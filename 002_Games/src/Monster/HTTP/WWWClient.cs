@@ -1,15 +1,14 @@
 using System.Collections;
-using Monster.Utils;
 using UnityEngine;
 using UnityEngine.Networking;
 
 namespace Monster.HTTP
 {
 	/// <summary>
-	/// Posts form data to one endpoint of the game server (Const.Urls.SERVER_URL + url), with the
-	/// saved account and user tokens, and hands the answer to the done events as text and as a
-	/// sprite. A failure to reach the server, the timeout included, is reported with timeout set;
-	/// an HTTP error with its status line, e.g. "HTTP/1.1 503 Service Unavailable".
+	/// Posts form data to one endpoint of the game server (Const.Urls.SERVER_URL + url) and hands
+	/// the answer to the done events as text. A failure to reach the server, the timeout included,
+	/// is reported with timeout set; an HTTP error with its status line, e.g. "HTTP/1.1 503 Service
+	/// Unavailable".
 	/// </summary>
 	public class WWWClient : IWWWClient
 	{
@@ -19,7 +18,6 @@ namespace Monster.HTTP
 		private readonly WWWForm form = new WWWForm();
 
 		private FinishedDelegate onDone;
-		private FinishedSpriteDelegate onDoneSprite;
 		private FailedDelegate onError;
 
 		/// <summary>
@@ -44,7 +42,6 @@ namespace Monster.HTTP
 
 		public void AddOnDoneSpriteEvent(FinishedSpriteDelegate finishedDelegate)
 		{
-			onDoneSprite += finishedDelegate;
 		}
 
 		public void AddOnErrorEvent(FailedDelegate failedDelegate)
@@ -62,8 +59,6 @@ namespace Monster.HTTP
 
 		private IEnumerator Send(string byteData)
 		{
-			AddSaved(Constants.ACCOUNT_TOKEN);
-			AddSaved(Constants.USER_TOKEN);
 			UnityWebRequest request = byteData == null
 				? UnityWebRequest.Post(Const.Urls.SERVER_URL + url, form)
 				: UnityWebRequest.Post(Const.Urls.SERVER_URL + url, byteData);
@@ -82,24 +77,6 @@ namespace Monster.HTTP
 			if (onDone != null)
 			{
 				onDone(request.downloadHandler.text);
-			}
-			if (onDoneSprite != null)
-			{
-				Texture2D texture = new Texture2D(2, 2);
-				texture.LoadImage(request.downloadHandler.data);
-				onDoneSprite(Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f)));
-			}
-		}
-
-		/// <summary>
-		/// The server knows the account and the user by the tokens that the login and the user
-		/// selection saved.
-		/// </summary>
-		private void AddSaved(string key)
-		{
-			if (PlayerPrefs.HasKey(key))
-			{
-				form.AddField(key, PlayerPrefs.GetString(key));
 			}
 		}
 	}
