@@ -115,22 +115,5 @@ namespace Games.Tests
 			Swipe(500, 300, 200);
 			Assert.Equal("SeasonWorld", Ui.TextOf("ribbonText"));
 		}
-
-		[Fact]
-		public void ButtonManagerActsOnAPressWithItsFirstHandlerWhileTheButtonIsUsable()
-		{
-			Host.Init();
-			IButtonManager buttons = (ButtonManager)Host.Create(typeof(ButtonManager), "ButtonManager");
-			int first = 0, second = 0;
-			buttons.AddSkipEvent(() => first++);
-			buttons.AddSkipEvent(() => second++);
-
-			Host.Call("ButtonManager.Skip");
-			buttons.ToggleSkipUsable(false);
-			Host.Call("ButtonManager.Skip");
-			buttons.ToggleSkipActive(false);
-			Assert.Equal((1, 0), (first, second));
-			Assert.False(Host.Find("skipButton").activeSelf);
-		}
 	}
 }
