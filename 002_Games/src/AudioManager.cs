@@ -15,7 +15,7 @@ public class AudioManager : Singleton<AudioManager>
 	private float seVolume;
 	private Coroutine fade;
 
-	public string CurrentBgm { get; private set; }
+	private string currentBgm;
 
 	void Awake()
 	{
@@ -41,7 +41,7 @@ public class AudioManager : Singleton<AudioManager>
 	/// </summary>
 	public void PlayBGM(string name, float fadeTime = 1f)
 	{
-		if (name == CurrentBgm && bgmSource.isPlaying)
+		if (name == currentBgm && bgmSource.isPlaying)
 		{
 			return;
 		}
@@ -54,7 +54,7 @@ public class AudioManager : Singleton<AudioManager>
 
 	public IEnumerator FadeInBgm(string name, float fadeTime = 1f)
 	{
-		CurrentBgm = name;
+		currentBgm = name;
 		bgmSource.clip = Clip(Const.DirPath.BGM_DIR_PATH, name);
 		bgmSource.volume = 0;
 		bgmSource.Play();
@@ -73,7 +73,7 @@ public class AudioManager : Singleton<AudioManager>
 			StopCoroutine(fade);
 		}
 		bgmSource.Stop();
-		CurrentBgm = null;
+		currentBgm = null;
 	}
 
 	/// <summary>

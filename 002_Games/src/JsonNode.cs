@@ -80,11 +80,6 @@ public class JsonNode
 			{
 				return new JsonNode(index >= 0 && index < list.Count ? list[index] : null);
 			}
-			var dictionary = obj as Dictionary<string, object>;
-			if (dictionary != null && index >= 0 && index < dictionary.Count)
-			{
-				return new JsonNode(dictionary[GetKeys()[index]]);
-			}
 			return new JsonNode(null);
 		}
 	}

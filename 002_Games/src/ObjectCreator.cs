@@ -51,9 +51,4 @@ public static class ObjectCreator
 			Object.Destroy(child.gameObject);
 		}
 	}
-
-	public static void DestroyAllChild(Transform parent)
-	{
-		DestroyAllChild(parent.gameObject);
-	}
 }

@@ -12,8 +12,7 @@ namespace Const
         public static readonly string AMAZON_STORE_URL = "https://www.amazon.co.jp/gp/mas/dl/android?p=" + Application.identifier;
 
         /// <summary>
-        /// Taken from the environment variable GAME_SERVER_URL when it is set; Player and the tests
-        /// point it at the server stand-in on this machine.
+        /// Taken from the environment variable GAME_SERVER_URL when it is set.
         /// </summary>
         public static string SERVER_URL = System.Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "https://game-server.example/";
     }

@@ -1,7 +1,7 @@
 namespace DataController
 {
 	/// <summary>
-	/// The kind of an event (IEvent.Type). No code reads a kind yet.
+	/// The kind of an event (IEvent.Type).
 	/// </summary>
 	public enum EventType
 	{

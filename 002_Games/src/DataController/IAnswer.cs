@@ -1,7 +1,7 @@
 namespace DataController
 {
 	/// <summary>
-	/// One answer to a questionnaire question (IQuestionnaire.Reply). No code reads its members yet.
+	/// One answer to a questionnaire question (IQuestionnaire.Reply).
 	/// </summary>
 	public interface IAnswer
 	{

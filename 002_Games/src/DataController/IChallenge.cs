@@ -1,7 +1,7 @@
 namespace DataController
 {
 	/// <summary>
-	/// A challenge of an event (IEvent.Challenges). No code reads its members yet.
+	/// A challenge of an event (IEvent.Challenges).
 	/// </summary>
 	public interface IChallenge
 	{

@@ -1,7 +1,7 @@
 namespace DataController
 {
 	/// <summary>
-	/// The challengers of a mission (IMission.MissionChallengers). No code reads their members yet.
+	/// The challengers of a mission (IMission.MissionChallengers).
 	/// </summary>
 	public interface IMissionChallengers
 	{

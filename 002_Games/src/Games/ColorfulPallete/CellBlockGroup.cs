@@ -1,19 +1,12 @@
 namespace Games.ColorfulPallete
 {
     /// <summary>
-    /// The id, state and pattern that the cells of one group share.
+    /// A group of cells by the id, state and pattern that they share.
     /// </summary>
     public class CellBlockGroup
     {
-        public int groupId;
-        public CellBlockState state;
-        public CellBlockPattern pattern;
-
         public CellBlockGroup(int groupId, CellBlockState state, CellBlockPattern pattern)
         {
-            this.groupId = groupId;
-            this.state = state;
-            this.pattern = pattern;
         }
     }
 }

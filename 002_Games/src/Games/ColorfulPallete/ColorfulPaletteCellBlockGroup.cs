@@ -10,7 +10,6 @@ namespace Games.ColorfulPallete
     public class ColorfulPaletteCellBlockGroup : MonoBehaviour
     {
         private List<ColorfulPaletteCellBlock> cellBlocks = new List<ColorfulPaletteCellBlock>();
-        private CellBlockGroup groupInfo;
 
         public void AddCellBlock(ColorfulPaletteCellBlock cellBlock)
         {
@@ -30,7 +29,6 @@ namespace Games.ColorfulPallete
 
         public void SetGroupInfo(CellBlockGroup groupInfo)
         {
-            this.groupInfo = groupInfo;
         }
 
         /// <summary>
@@ -71,7 +69,6 @@ namespace Games.ColorfulPallete
 
         public void UpdateCellBlock(CellBlockData data, Sprite pattern)
         {
-            groupInfo = new CellBlockGroup(data.groupId, (CellBlockState)data.state, (CellBlockPattern)data.pattern);
             foreach (ColorfulPaletteCellBlock cellBlock in cellBlocks)
             {
                 cellBlock.UpdateBlock(data.groupId, (CellBlockState)data.state, (CellBlockPattern)data.pattern);

@@ -7,8 +7,9 @@ using UnityEngine.UI;
 namespace Games.JalroRo
 {
     /// <summary>
-    /// JalroRo制御クラス。問題の"board"から盤面（穴・風船・矢印）を作り、矢・岩・爆弾の残数を
-    /// 管理し、解答時に置かれた矢を発射して、残った風船が1つなら正解とする（IcLeftBalloonと同じ判定）。
+    /// Builds the board (traps, balloons, arrows) from the question's "board", keeps the counts of
+    /// arrows, rocks and bombs left, and on submit shoots the placed arrows: one balloon left is
+    /// right (the same rule as IcLeftBalloon).
     /// </summary>
     public class JalroRoController : IGameController
     {
@@ -31,7 +32,7 @@ namespace Games.JalroRo
         {
             base.LoadQuestion(question);
 
-            // 前の問題の盤面（置かれた矢・岩・爆弾も子として一緒に）を破棄
+            // Destroys the previous question's board, with the arrows, rocks and bombs placed on it
             foreach (var panel in panels)
             {
                 Destroy(panel);
@@ -61,8 +62,9 @@ namespace Games.JalroRo
         }
 
         /// <summary>
-        /// 盤面を作る。0は穴（"wana"、矢・岩・爆弾の置き場）、1は風船、2〜9は8方向の矢。
-        /// board[n*InitSize + m]は上からn行目・左からm列目のマス（IcLeftBalloonと同じ並び）。
+        /// Builds the board: 0 is a trap ("wana", a slot for an arrow, rock or bomb), 1 a balloon, 2 to
+        /// 9 an arrow in one of 8 directions. board[n*InitSize + m] is the cell in row n from the top
+        /// and column m from the left (the same order as IcLeftBalloon).
         /// </summary>
         void CreateBoard(List<object> board)
         {
@@ -104,7 +106,7 @@ namespace Games.JalroRo
             }
         }
 
-        /// <summary>矢の残数が0なら矢のボタンを暗くする</summary>
+        /// <summary>Dims the arrow buttons when no arrow is left.</summary>
         public void ChangeArrowActive()
         {
             foreach (var yaButton in yaButtons)
@@ -113,19 +115,19 @@ namespace Games.JalroRo
             }
         }
 
-        /// <summary>岩の残数が0なら岩のボタンを暗くする</summary>
+        /// <summary>Dims the rock button when no rock is left.</summary>
         public void ChangeIwaActive()
         {
             iwaButton.color = Count(IwaCountText) == 0 ? Color.black * 0.1f : Color.white;
         }
 
-        /// <summary>爆弾の残数が0なら爆弾のボタンを暗くする</summary>
+        /// <summary>Dims the bomb button when no bomb is left.</summary>
         public void ChangeBombActive()
         {
             bombButton.color = Count(BombCountText) == 0 ? Color.black * 0.1f : Color.white;
         }
 
-        /// <summary>矢・岩・爆弾をすべて置いたら解答ボタンを押せる</summary>
+        /// <summary>The submit button can be pressed once every arrow, rock and bomb is placed.</summary>
         public void ChangeBtnActive()
         {
             bool active = Count(YaCountText) == 0 && Count(IwaCountText) == 0 && Count(BombCountText) == 0;
@@ -138,7 +140,7 @@ namespace Games.JalroRo
             return Convert.ToInt32(countText.text);
         }
 
-        /// <summary>解答ボタン</summary>
+        /// <summary>The submit button.</summary>
         public void MyClick()
         {
             if (button.raycastTarget && !QuestionAnswerin)
@@ -150,7 +152,7 @@ namespace Games.JalroRo
             }
         }
 
-        /// <summary>置かれた矢を0.5秒おきに発射し、残った風船を数えて解答する</summary>
+        /// <summary>Shoots the placed arrows every 0.5 seconds, then answers by the balloons left.</summary>
         IEnumerator Shoot()
         {
             List<GameObject> yas = new List<GameObject>();

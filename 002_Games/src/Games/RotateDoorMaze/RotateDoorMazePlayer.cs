@@ -3,8 +3,9 @@ using UnityEngine;
 namespace Games.RotateDoorMaze
 {
     /// <summary>
-    /// プレイヤーの移動。PlayerID は今いるタイルの番号、NumI は動く向き（0:上 1:右 2:下 3:左）。
-    /// 動く前に周りの門を押して回し、ゴールのタイルに着いたら次の問題へ進む。
+    /// The player's moves. PlayerID is the number of the tile it stands on, NumI the direction of a
+    /// move (0 up, 1 right, 2 down, 3 left). A move first pushes the doors around it round; on the
+    /// goal tile the next question follows.
     /// </summary>
     public class RotateDoorMazePlayer : MonoBehaviour
     {
@@ -17,7 +18,7 @@ namespace Games.RotateDoorMaze
         private bool isMoving;
 
         /// <summary>
-        /// 盤面を読み込んだ後、どの門がプレイヤーの周りにあるかを調べ直す。
+        /// After a board is loaded, finds again which doors are around the player.
         /// </summary>
         public void CheckMove()
         {
@@ -30,7 +31,7 @@ namespace Games.RotateDoorMaze
         }
 
         /// <summary>
-        /// ボタンから呼ばれる。盤面の外と箱のあるタイルには動けない。
+        /// Called by the buttons. The player can't move off the board or onto a tile with a box.
         /// </summary>
         public void Move(int i)
         {

@@ -3,8 +3,8 @@ using UnityEngine;
 namespace Games.RotateDoorMaze
 {
     /// <summary>
-    /// 迷路のタイル。Id は盤面の左上から行ごとに数えた番号（コントローラーが設定する）。
-    /// 箱のあるタイルは名前が "box" になる。
+    /// A tile of the maze. Id is its number counted row by row from the board's top left (the
+    /// controller sets it). A tile with a box is named "box".
     /// </summary>
     public class RotateDoorMazeTile : MonoBehaviour
     {

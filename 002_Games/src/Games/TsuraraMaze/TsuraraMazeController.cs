@@ -25,7 +25,6 @@ namespace Games.TsuraraMaze
         private GameObject[,] tsuraras;
         private bool[,] fallen;
         private int maxCol;
-        private int currentFloor;
 
         public override void LoadQuestion(Dictionary<string, object> question)
         {
@@ -86,7 +85,6 @@ namespace Games.TsuraraMaze
 
         private void ShowFloor(int floor)
         {
-            currentFloor = floor;
             for (int i = 0; i < floors.Length; i++)
             {
                 floors[i].SetActive(i == floor);
