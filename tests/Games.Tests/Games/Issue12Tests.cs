@@ -75,13 +75,9 @@ namespace Games.Tests
 		[Fact]
 		public void ProgressionTakesTheButtonWithTheMissingNumber()
 		{
-			var game = Start<Games.Progression.ProgressionController>("progression", c =>
-			{
-				Set(c, "NumbersText", Cells<Text>(c, "number", 5));
-			});
+			var game = (Games.Progression.ProgressionController)Harness.StartGame("progression");
 			Func<string, Text> answer = s => UnityEngine.Object.FindObjectsOfType<Text>().First(t => t.name == "AnswersText" && t.text == s);
-			Assert.Equal("→", Harness.Find<Text>("number2").text);
-			Assert.Equal("?", Harness.Find<Text>("number5").text);
+			Assert.Equal("2 → 4 → ?", string.Join(" ", Get<Text[]>(game, "NumbersText").Select(t => t.text)));
 
 			Assert.Equal(10, Play(game, () => game.AnswerButton(answer("6"))));
 			Assert.Equal(-5, Play(game, () => game.AnswerButton(answer("7"))));
@@ -123,16 +119,7 @@ namespace Games.Tests
 		[Fact]
 		public void PuzzleJudgesThePieceDroppedInTheGap()
 		{
-			var game = Start<Games.Puzzle.PuzzleController>("puzzle", c =>
-			{
-				c.tag = "Controller";
-				var frames = Cells<Games.Puzzle.FrameHandler>(c, "Piece", 4, typeof(Image));
-				var pieces = Cells<Games.Puzzle.PuzzlePieceMoveHandler>(c, "RestPiece", 4, typeof(Image), typeof(CanvasGroup));
-				foreach (var f in frames) f.tag = "Piece";
-				foreach (var p in pieces) p.tag = "RestPiece";
-				Set(c, "Pieces", frames.Select(f => f.gameObject).ToArray());
-				Set(c, "RestPieces", pieces.Select(p => p.gameObject).ToArray());
-			});
+			var game = Harness.StartGame("puzzle");
 			Action<bool> drop = right =>
 			{
 				GameObject gap = Host.Find("Piece2");
