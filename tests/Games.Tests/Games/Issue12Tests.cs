@@ -294,13 +294,7 @@ namespace Games.Tests
 		[Fact]
 		public void RittaiIsClearedWhenThePlayerWalksOntoTheGoal()
 		{
-			var game = Start<Games.Rittai.RittaiWarpController>("rittai", c =>
-			{
-				var goal = new GameObject("Goal", typeof(BoxCollider)).GetComponent<BoxCollider>();
-				goal.isTrigger = true;
-				goal.size = new Vector3(1, 4, 1);
-				Set(c, "goal", goal.gameObject);
-			});
+			var game = Harness.StartGame("rittai");
 			var player = UnityEngine.Object.FindObjectOfType<Games.Rittai.RittaiPlayer>();
 			int before = Harness.Score();
 
