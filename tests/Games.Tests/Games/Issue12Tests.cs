@@ -166,25 +166,7 @@ namespace Games.Tests
 		[Fact]
 		public void RotateDoorMazeIsClearedAtTheGoalPastTheBoxAndTheDoor()
 		{
-			Start<Games.RotateDoorMaze.RotateDoorMazeController>("rotatedoormaze", c =>
-			{
-				GameObject maze = new GameObject("maze"), doors = new GameObject("doors");
-				maze.transform.SetParent(c.transform, false);
-				doors.transform.SetParent(c.transform, false);
-				var tiles = Cells<Games.RotateDoorMaze.RotateDoorMazeTile>(maze.transform, "tile", 9);
-				for (int i = 0; i < 9; i++) tiles[i].transform.localPosition = new Vector3(i % 3 * 100, -(i / 3) * 100, 0);
-				var walker = ((GameObject)Get(c, "player")).GetComponent<Games.RotateDoorMaze.RotateDoorMazePlayer>();
-				var ds = Cells<Games.RotateDoorMaze.RotateDoorMazeDoor>(doors.transform, "door", 4, typeof(Image));
-				for (int d = 0; d < 4; d++)
-				{
-					int tl = d / 2 * 3 + d % 2;
-					ds[d].Tile01 = tiles[tl]; ds[d].Tile02 = tiles[tl + 1]; ds[d].Tile03 = tiles[tl + 3]; ds[d].Tile04 = tiles[tl + 4];
-					ds[d].P = walker;
-				}
-				Set(c, "rMazes", new[] { maze });
-				Set(c, "rDoors", new[] { doors });
-				Set(c, "doorSprites", new Sprite[3]);
-			});
+			Harness.StartGame("rotatedoormaze");
 			var player = UnityEngine.Object.FindObjectOfType<Games.RotateDoorMaze.RotateDoorMazePlayer>();
 			int before = Harness.Score();
 			Action<int> move = i => { player.Move(i); Engine.Run(0.5f); };
