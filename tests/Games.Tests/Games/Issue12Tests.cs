@@ -135,18 +135,7 @@ namespace Games.Tests
 		[Fact]
 		public void PathGameTakesTheBoardWhenEveryFrameHoldsItsPiece()
 		{
-			var game = Start<Games.PathGameController.PathGameController>("pathgamecontroller", c =>
-			{
-				c.tag = "Controller";
-				Set(c, "canvases", Cells<Canvas>(c, "canvas", 7));
-				Set(c, "Pieces_lv1", Cells<Games.PathGameController.PathGamePieceMoveHandler>(c, "piece", 2, typeof(Image), typeof(CanvasGroup)).Select(p => p.gameObject).ToArray());
-				var frames = Cells<Games.PathGameController.PathGameFrameHandler>(c, "frame", 2);
-				foreach (var f in frames) new GameObject("Image", typeof(Image)).transform.SetParent(f.transform, false);
-				Set(c, "Frames_lv1", frames.Select(f => f.gameObject).ToArray());
-				Set(c, "Stars_lv1", Cells<Image>(c, "star", 6));
-				Set(c, "PieceImages", new Sprite[11]);
-				Set(c, "FixPieceImages", new Sprite[11]);
-			});
+			var game = Harness.StartGame("pathgamecontroller");
 			Action<bool> fill = right =>
 			{
 				var frames = UnityEngine.Object.FindObjectsOfType<Games.PathGameController.PathGameFrameHandler>();
@@ -156,7 +145,7 @@ namespace Games.Tests
 					PointerInput.Drag(piece.gameObject, frame.transform.position, frame.gameObject);
 				}
 			};
-			Assert.False(Harness.Find<Image>("star2").enabled);
+			Assert.False(Get<Image[]>(game, "Stars_lv1")[1].enabled);
 
 			Assert.Equal(10, Play(game, () => fill(true)));
 			Assert.Equal(-5, Play(game, () => fill(false)));
@@ -205,27 +194,7 @@ namespace Games.Tests
 		[Fact]
 		public void PathGameKaizenTakesTheBoardWhenEveryFrameHoldsItsPiece()
 		{
-			var game = Start<Games.PathGameKaizen.PathGameKaizenController>("pathgamekaizen", c =>
-			{
-				GameObject canvas = new GameObject("canvas"), space = new GameObject("Answer Space");
-				space.transform.SetParent(canvas.transform, false);
-				var slots = Cells<Games.PathGameKaizen.PathGameKaizenSlot>(space.transform, "slot", 2);
-				foreach (var slot in slots)
-				{
-					var piece = Filled(Cells<Games.PathGameKaizen.PathGameKaizenPiece>(slot, "piece", 1, typeof(Games.PathGameKaizen.PathGameKaizenDragHandler), typeof(Image), typeof(CanvasGroup)))[0];
-					Set(piece, "pieceImages", new Sprite[11]);
-				}
-				var frames = Cells<Games.PathGameKaizen.PathGameKaizenFrame>(canvas.transform, "frame", 2, typeof(Games.PathGameKaizen.PathGameKaizenSlot), typeof(Image));
-				var stars = Cells<Games.PathGameKaizen.PathGameKaizenStar>(canvas.transform, "star", 2, typeof(Image));
-				for (int i = 0; i < 2; i++)
-				{
-					frames[i].frameNumber = i;
-					Set(frames[i], "fixedImages", new Sprite[12]);
-					Set(stars[i], "starNumber", i);
-					Set(stars[i], "starSprites", new Sprite[2]);
-				}
-				c.canvasPrefabs = new[] { canvas };
-			});
+			var game = Harness.StartGame("pathgamekaizen");
 			Action<bool> fill = right =>
 			{
 				var frames = UnityEngine.Object.FindObjectsOfType<Games.PathGameKaizen.PathGameKaizenFrame>();
