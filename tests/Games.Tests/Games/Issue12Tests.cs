@@ -213,21 +213,7 @@ namespace Games.Tests
 		[Fact]
 		public void PittanIsClearedWhenTheAnswerLinesAndNoOthersAreDrawn()
 		{
-			var game = Start<Games.Pittan.PittanController>("pittan", c =>
-			{
-				var line = Prefab("line", typeof(Games.Pittan.PittanNodeConnection), typeof(Image));
-				foreach (string field in new[] { "nodes", "previewNodes" })
-				{
-					var nodes = Filled(Cells<Games.Pittan.PittanNode>(c, field, 2));
-					for (int i = 0; i < 2; i++)
-					{
-						Set(nodes[i], "nodeIndex", new Vector2(i, 0));
-						Set(nodes[i], "prefabConnection", line.GetComponent<Games.Pittan.PittanNodeConnection>());
-					}
-					Set(c, field, nodes);
-				}
-				c.levelColors = new Color[1];
-			});
+			var game = (Games.Pittan.PittanController)Harness.StartGame("pittan");
 			var lines = Host.Find("rootConnections").GetComponentsInChildren<Games.Pittan.PittanNodeConnection>();
 			var answer = lines.Single(l => l.IsLineAnswer());
 			var wrong = lines.First(l => l.GetSourceNode() == answer.GetSourceNode() && l.GetCurrentLineState() == Games.Pittan.ConnectionStates.Empty);
@@ -328,24 +314,7 @@ namespace Games.Tests
 		[Fact]
 		public void Pittan3DIsClearedWhenTheAnswerLinesAndNoOthersAreDrawn()
 		{
-			var game = Start<Games.Pittan3D.Pittan3DController>("pittan3d", c =>
-			{
-				var line = Prefab("line", typeof(Games.Pittan3D.Pittan3DNodeConnection)).GetComponent<Games.Pittan3D.Pittan3DNodeConnection>();
-				var nodes = Filled(Cells<Games.Pittan3D.Pittan3DNode>(c, "node", 3));
-				Vector3[] at = { Vector3.zero, new Vector3(0, 0, -1), new Vector3(1, 0, 0) };
-				for (int i = 0; i < 3; i++)
-				{
-					Set(nodes[i], "nodeIndex", at[i]);
-					Set(nodes[i], "prefabConnections", Enumerable.Repeat(line, 6).ToList());
-				}
-				Set(c, "nodes", nodes);
-				c.levelColors = new Color[1];
-				Set(c, "adjustmentScale", new float[4]);
-				Set(c, "adjustmentY", new float[4]);
-				Set(c, "prefabBlockList", new[] { new GameObject("block") });
-				Set(c, "blocksTilingAndOffset", new Quaternion[1]);
-				Set(c, "nodeIndexBlackList", new[] { new Games.Pittan3D.Pittan3DController.NodeIndexBlackList { nodeIndexes = new Vector3[0] } });
-			});
+			var game = (Games.Pittan3D.Pittan3DController)Harness.StartGame("pittan3d");
 			var lines = Host.Find("rootConnections").GetComponentsInChildren<Games.Pittan3D.Pittan3DNodeConnection>();
 			var answer = lines.First(l => l.IsConnectionAnswer() && l.GetSourceNode().GetNodeIndex() == Vector3.zero);
 			var wrong = lines.First(l => l.GetSourceNode() == answer.GetSourceNode() && l.GetNodeIndex() == new Vector3(1, 0, 0));
