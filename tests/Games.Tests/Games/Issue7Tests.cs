@@ -168,11 +168,7 @@ namespace Games.Tests
 			// A two-player game (IMultiplayerGame) is not ended by the battle's clock.
 			Engine.Run(1);
 			Assert.True(int.Parse(Harness.Find<Text>("timerLabel").text) > 60);
-			// The tray (the parameters asset): three permanent white pieces, played by the two sides in turn.
-			Get<Games.BlackWhiteTictactoe.BlackWhiteTictactoeParameters>(game, "parameters").initialPieces =
-				Enumerable.Repeat(Games.BlackWhiteTictactoe.PieceTypes.WhitePermanent, 3).ToArray();
-			Host.Call("BlackWhiteTictactoe.OnPressedRetry");
-			Engine.Run(1);
+			// The tray (the parameters asset of Player's table): three permanent white pieces, played by the two sides in turn.
 			var tiles = Get<Games.BlackWhiteTictactoe.Tile[]>(game, "tiles");
 			var tray = Get<Games.BlackWhiteTictactoe.Tile[]>(game, "choices");
 			Text result = Get<Text>(game, "gameoverText");
