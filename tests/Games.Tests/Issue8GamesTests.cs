@@ -179,8 +179,7 @@ namespace Games.Tests
 		[Fact]
 		public void DivideBlockKaizenScoresEachPieceInItsOwnColourAndWaitsOnOneColourForAll()
 		{
-			Harness.StartGame("divideblockkaizen",
-				() => SceneValue<Games.DivideBlockKaizen.DivideSameController>("divideblockkaizen", "blockColors", new[] { Color.red, Color.blue }));
+			Harness.StartGame("divideblockkaizen");
 			GameObject[] blocks = Host.Find("blocksParent").GetComponentsInChildren<Games.DivideBlockKaizen.DivideSameBlock>().Select(b => b.gameObject).ToArray();
 			Assert.Equal(0, Play(() => Stroke(blocks)));
 			PointerInput.Tap(blocks[2]);
@@ -318,15 +317,7 @@ namespace Games.Tests
 		[Fact]
 		public void CombineBlocksScoresThePieceDroppedOntoTheBoardAndNotOneHangingOffIt()
 		{
-			Harness.StartGame("combineblocks", () => Issue10Tests.Prefab("combineblocks", prefab =>
-			{
-				// The scene's sizes: a board 200 wide, pieces laid out in rows as long as the board's.
-				var game = prefab.GetComponent<Games.CombineBlocks.CombineBlocksController>();
-				Get<GameObject>(game, "board").GetComponent<RectTransform>().sizeDelta = new Vector2(200, 200);
-				GameObject piece = Get<GameObject>(game, "draggableBlocksPrefab");
-				piece.GetComponent<GridLayoutGroup>().constraint = GridLayoutGroup.Constraint.FixedColumnCount;
-				Set(piece.GetComponent<Games.CombineBlocks.CombineBlocksDrag>(), "rect", piece.transform);
-			}));
+			Harness.StartGame("combineblocks");
 			Engine.Run(1.2f);
 			// The finger on a corner block of the square piece (turned a quarter at the start).
 			GameObject block = Host.Find("block(Clone)");
