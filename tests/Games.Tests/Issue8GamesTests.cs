@@ -188,31 +188,10 @@ namespace Games.Tests
 			Assert.Empty(Engine.Errors);
 		}
 
-		/// <summary>The scene's DanmenParameters: a unit cube to cut, three answer models m0 to m2.</summary>
-		private static Games.DanmenKaizen.DanmenParameters Parameters()
-		{
-			using (Engine.AssetScope())
-			{
-				Mesh mesh = new Mesh();
-				mesh.vertices = Enumerable.Range(0, 8).Select(i => new Vector3((i & 1) - 0.5f, (i >> 1 & 1) - 0.5f, (i >> 2) - 0.5f)).ToArray();
-				mesh.triangles = new[] { 0, 2, 1, 1, 2, 3, 4, 5, 6, 5, 7, 6, 0, 1, 4, 1, 5, 4, 2, 6, 3, 3, 6, 7, 0, 4, 2, 2, 4, 6, 1, 3, 5, 3, 7, 5 };
-				GameObject cube = new GameObject("cube", typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider));
-				cube.GetComponent<MeshFilter>().mesh = mesh;
-				Games.DanmenKaizen.DanmenParameters p = ScriptableObject.CreateInstance<Games.DanmenKaizen.DanmenParameters>();
-				p.Prefabs3DObjects = new[] { cube };
-				p.ModelAnswers = new[] { new GameObject("m0"), new GameObject("m1"), new GameObject("m2") };
-				p.PrefabDot = new GameObject("dot");
-				p.PrefabLineRenderer = new GameObject("line", typeof(LineRenderer)).GetComponent<LineRenderer>();
-				p.SlicedSurfaceMaterial = new Material();
-				return p;
-			}
-		}
-
 		[Fact]
 		public void DanmenKaizenScoresTheCrossSectionOfTheCutAndDeductsAnother()
 		{
-			IGameController game = Harness.StartGame("danmenkaizen",
-				() => SceneValue<Games.DanmenKaizen.DanmenController>("danmenkaizen", "parameters", Parameters()));
+			IGameController game = Harness.StartGame("danmenkaizen");
 			// The door's and the blade's animation events.
 			Engine.Step();
 			Host.Call("Games.DanmenKaizen.DanmenDoorAnimatorCallback.OnDoorOpened");
