@@ -292,7 +292,6 @@ namespace Games.Tests
 			Assert.Empty(Engine.Errors);
 		}
 
-		/// <summary>A serialized field's value.</summary>
 		[Fact]
 		public void CombineBlocksScoresThePieceDroppedOntoTheBoardAndNotOneHangingOffIt()
 		{

@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using PlayerApp;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -44,21 +42,6 @@ namespace Games.Tests
 				g.transform.SetParent(parent.transform, false);
 				return g.GetComponent<T>();
 			}).ToArray();
-		}
-
-		/// <summary>The components' own serialized fields filled with placeholders, as Player fills a prefab's.</summary>
-		private static T[] Filled<T>(T[] cells) where T : Component
-		{
-			foreach (T c in cells) Host.Fill(c, new HashSet<Type>());
-			return cells;
-		}
-
-		/// <summary>A prefab that the game instantiates: an object with the components, their fields filled.</summary>
-		private static GameObject Prefab(string name, params Type[] parts)
-		{
-			GameObject g = new GameObject(name, parts);
-			foreach (MonoBehaviour m in g.GetComponents<MonoBehaviour>()) Host.Fill(m, new HashSet<Type>());
-			return g;
 		}
 
 		/// <summary>Makes the move, runs the frames until the score moves and the next question is loaded; returns the change.</summary>
