@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using PlayerApp;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -46,21 +44,6 @@ namespace Games.Tests
 			}).ToArray();
 		}
 
-		/// <summary>The components' own serialized fields filled with placeholders, as Player fills a prefab's.</summary>
-		private static T[] Filled<T>(T[] cells) where T : Component
-		{
-			foreach (T c in cells) Host.Fill(c, new HashSet<Type>());
-			return cells;
-		}
-
-		/// <summary>A prefab that the game instantiates: an object with the components, their fields filled.</summary>
-		private static GameObject Prefab(string name, params Type[] parts)
-		{
-			GameObject g = new GameObject(name, parts);
-			foreach (MonoBehaviour m in g.GetComponents<MonoBehaviour>()) Host.Fill(m, new HashSet<Type>());
-			return g;
-		}
-
 		/// <summary>Makes the move, runs the frames until the score moves and the next question is loaded; returns the change.</summary>
 		private static int Play(IGameController game, Action move)
 		{
@@ -75,13 +58,9 @@ namespace Games.Tests
 		[Fact]
 		public void ProgressionTakesTheButtonWithTheMissingNumber()
 		{
-			var game = Start<Games.Progression.ProgressionController>("progression", c =>
-			{
-				Set(c, "NumbersText", Cells<Text>(c, "number", 5));
-			});
+			var game = (Games.Progression.ProgressionController)Harness.StartGame("progression");
 			Func<string, Text> answer = s => UnityEngine.Object.FindObjectsOfType<Text>().First(t => t.name == "AnswersText" && t.text == s);
-			Assert.Equal("→", Harness.Find<Text>("number2").text);
-			Assert.Equal("?", Harness.Find<Text>("number5").text);
+			Assert.Equal("2 → 4 → ?", string.Join(" ", Get<Text[]>(game, "NumbersText").Select(t => t.text)));
 
 			Assert.Equal(10, Play(game, () => game.AnswerButton(answer("6"))));
 			Assert.Equal(-5, Play(game, () => game.AnswerButton(answer("7"))));
@@ -123,16 +102,7 @@ namespace Games.Tests
 		[Fact]
 		public void PuzzleJudgesThePieceDroppedInTheGap()
 		{
-			var game = Start<Games.Puzzle.PuzzleController>("puzzle", c =>
-			{
-				c.tag = "Controller";
-				var frames = Cells<Games.Puzzle.FrameHandler>(c, "Piece", 4, typeof(Image));
-				var pieces = Cells<Games.Puzzle.PuzzlePieceMoveHandler>(c, "RestPiece", 4, typeof(Image), typeof(CanvasGroup));
-				foreach (var f in frames) f.tag = "Piece";
-				foreach (var p in pieces) p.tag = "RestPiece";
-				Set(c, "Pieces", frames.Select(f => f.gameObject).ToArray());
-				Set(c, "RestPieces", pieces.Select(p => p.gameObject).ToArray());
-			});
+			var game = Harness.StartGame("puzzle");
 			Action<bool> drop = right =>
 			{
 				GameObject gap = Host.Find("Piece2");
@@ -148,18 +118,7 @@ namespace Games.Tests
 		[Fact]
 		public void PathGameTakesTheBoardWhenEveryFrameHoldsItsPiece()
 		{
-			var game = Start<Games.PathGameController.PathGameController>("pathgamecontroller", c =>
-			{
-				c.tag = "Controller";
-				Set(c, "canvases", Cells<Canvas>(c, "canvas", 7));
-				Set(c, "Pieces_lv1", Cells<Games.PathGameController.PathGamePieceMoveHandler>(c, "piece", 2, typeof(Image), typeof(CanvasGroup)).Select(p => p.gameObject).ToArray());
-				var frames = Cells<Games.PathGameController.PathGameFrameHandler>(c, "frame", 2);
-				foreach (var f in frames) new GameObject("Image", typeof(Image)).transform.SetParent(f.transform, false);
-				Set(c, "Frames_lv1", frames.Select(f => f.gameObject).ToArray());
-				Set(c, "Stars_lv1", Cells<Image>(c, "star", 6));
-				Set(c, "PieceImages", new Sprite[11]);
-				Set(c, "FixPieceImages", new Sprite[11]);
-			});
+			var game = Harness.StartGame("pathgamecontroller");
 			Action<bool> fill = right =>
 			{
 				var frames = UnityEngine.Object.FindObjectsOfType<Games.PathGameController.PathGameFrameHandler>();
@@ -169,7 +128,7 @@ namespace Games.Tests
 					PointerInput.Drag(piece.gameObject, frame.transform.position, frame.gameObject);
 				}
 			};
-			Assert.False(Harness.Find<Image>("star2").enabled);
+			Assert.False(Get<Image[]>(game, "Stars_lv1")[1].enabled);
 
 			Assert.Equal(10, Play(game, () => fill(true)));
 			Assert.Equal(-5, Play(game, () => fill(false)));
@@ -179,25 +138,7 @@ namespace Games.Tests
 		[Fact]
 		public void RotateDoorMazeIsClearedAtTheGoalPastTheBoxAndTheDoor()
 		{
-			Start<Games.RotateDoorMaze.RotateDoorMazeController>("rotatedoormaze", c =>
-			{
-				GameObject maze = new GameObject("maze"), doors = new GameObject("doors");
-				maze.transform.SetParent(c.transform, false);
-				doors.transform.SetParent(c.transform, false);
-				var tiles = Cells<Games.RotateDoorMaze.RotateDoorMazeTile>(maze.transform, "tile", 9);
-				for (int i = 0; i < 9; i++) tiles[i].transform.localPosition = new Vector3(i % 3 * 100, -(i / 3) * 100, 0);
-				var walker = ((GameObject)Get(c, "player")).GetComponent<Games.RotateDoorMaze.RotateDoorMazePlayer>();
-				var ds = Cells<Games.RotateDoorMaze.RotateDoorMazeDoor>(doors.transform, "door", 4, typeof(Image));
-				for (int d = 0; d < 4; d++)
-				{
-					int tl = d / 2 * 3 + d % 2;
-					ds[d].Tile01 = tiles[tl]; ds[d].Tile02 = tiles[tl + 1]; ds[d].Tile03 = tiles[tl + 3]; ds[d].Tile04 = tiles[tl + 4];
-					ds[d].P = walker;
-				}
-				Set(c, "rMazes", new[] { maze });
-				Set(c, "rDoors", new[] { doors });
-				Set(c, "doorSprites", new Sprite[3]);
-			});
+			Harness.StartGame("rotatedoormaze");
 			var player = UnityEngine.Object.FindObjectOfType<Games.RotateDoorMaze.RotateDoorMazePlayer>();
 			int before = Harness.Score();
 			Action<int> move = i => { player.Move(i); Engine.Run(0.5f); };
@@ -236,27 +177,7 @@ namespace Games.Tests
 		[Fact]
 		public void PathGameKaizenTakesTheBoardWhenEveryFrameHoldsItsPiece()
 		{
-			var game = Start<Games.PathGameKaizen.PathGameKaizenController>("pathgamekaizen", c =>
-			{
-				GameObject canvas = new GameObject("canvas"), space = new GameObject("Answer Space");
-				space.transform.SetParent(canvas.transform, false);
-				var slots = Cells<Games.PathGameKaizen.PathGameKaizenSlot>(space.transform, "slot", 2);
-				foreach (var slot in slots)
-				{
-					var piece = Filled(Cells<Games.PathGameKaizen.PathGameKaizenPiece>(slot, "piece", 1, typeof(Games.PathGameKaizen.PathGameKaizenDragHandler), typeof(Image), typeof(CanvasGroup)))[0];
-					Set(piece, "pieceImages", new Sprite[11]);
-				}
-				var frames = Cells<Games.PathGameKaizen.PathGameKaizenFrame>(canvas.transform, "frame", 2, typeof(Games.PathGameKaizen.PathGameKaizenSlot), typeof(Image));
-				var stars = Cells<Games.PathGameKaizen.PathGameKaizenStar>(canvas.transform, "star", 2, typeof(Image));
-				for (int i = 0; i < 2; i++)
-				{
-					frames[i].frameNumber = i;
-					Set(frames[i], "fixedImages", new Sprite[12]);
-					Set(stars[i], "starNumber", i);
-					Set(stars[i], "starSprites", new Sprite[2]);
-				}
-				c.canvasPrefabs = new[] { canvas };
-			});
+			var game = Harness.StartGame("pathgamekaizen");
 			Action<bool> fill = right =>
 			{
 				var frames = UnityEngine.Object.FindObjectsOfType<Games.PathGameKaizen.PathGameKaizenFrame>();
@@ -275,21 +196,7 @@ namespace Games.Tests
 		[Fact]
 		public void PittanIsClearedWhenTheAnswerLinesAndNoOthersAreDrawn()
 		{
-			var game = Start<Games.Pittan.PittanController>("pittan", c =>
-			{
-				var line = Prefab("line", typeof(Games.Pittan.PittanNodeConnection), typeof(Image));
-				foreach (string field in new[] { "nodes", "previewNodes" })
-				{
-					var nodes = Filled(Cells<Games.Pittan.PittanNode>(c, field, 2));
-					for (int i = 0; i < 2; i++)
-					{
-						Set(nodes[i], "nodeIndex", new Vector2(i, 0));
-						Set(nodes[i], "prefabConnection", line.GetComponent<Games.Pittan.PittanNodeConnection>());
-					}
-					Set(c, field, nodes);
-				}
-				c.levelColors = new Color[1];
-			});
+			var game = (Games.Pittan.PittanController)Harness.StartGame("pittan");
 			var lines = Host.Find("rootConnections").GetComponentsInChildren<Games.Pittan.PittanNodeConnection>();
 			var answer = lines.Single(l => l.IsLineAnswer());
 			var wrong = lines.First(l => l.GetSourceNode() == answer.GetSourceNode() && l.GetCurrentLineState() == Games.Pittan.ConnectionStates.Empty);
@@ -307,13 +214,7 @@ namespace Games.Tests
 		[Fact]
 		public void RittaiIsClearedWhenThePlayerWalksOntoTheGoal()
 		{
-			var game = Start<Games.Rittai.RittaiWarpController>("rittai", c =>
-			{
-				var goal = new GameObject("Goal", typeof(BoxCollider)).GetComponent<BoxCollider>();
-				goal.isTrigger = true;
-				goal.size = new Vector3(1, 4, 1);
-				Set(c, "goal", goal.gameObject);
-			});
+			var game = Harness.StartGame("rittai");
 			var player = UnityEngine.Object.FindObjectOfType<Games.Rittai.RittaiPlayer>();
 			int before = Harness.Score();
 
@@ -396,24 +297,7 @@ namespace Games.Tests
 		[Fact]
 		public void Pittan3DIsClearedWhenTheAnswerLinesAndNoOthersAreDrawn()
 		{
-			var game = Start<Games.Pittan3D.Pittan3DController>("pittan3d", c =>
-			{
-				var line = Prefab("line", typeof(Games.Pittan3D.Pittan3DNodeConnection)).GetComponent<Games.Pittan3D.Pittan3DNodeConnection>();
-				var nodes = Filled(Cells<Games.Pittan3D.Pittan3DNode>(c, "node", 3));
-				Vector3[] at = { Vector3.zero, new Vector3(0, 0, -1), new Vector3(1, 0, 0) };
-				for (int i = 0; i < 3; i++)
-				{
-					Set(nodes[i], "nodeIndex", at[i]);
-					Set(nodes[i], "prefabConnections", Enumerable.Repeat(line, 6).ToList());
-				}
-				Set(c, "nodes", nodes);
-				c.levelColors = new Color[1];
-				Set(c, "adjustmentScale", new float[4]);
-				Set(c, "adjustmentY", new float[4]);
-				Set(c, "prefabBlockList", new[] { new GameObject("block") });
-				Set(c, "blocksTilingAndOffset", new Quaternion[1]);
-				Set(c, "nodeIndexBlackList", new[] { new Games.Pittan3D.Pittan3DController.NodeIndexBlackList { nodeIndexes = new Vector3[0] } });
-			});
+			var game = (Games.Pittan3D.Pittan3DController)Harness.StartGame("pittan3d");
 			var lines = Host.Find("rootConnections").GetComponentsInChildren<Games.Pittan3D.Pittan3DNodeConnection>();
 			var answer = lines.First(l => l.IsConnectionAnswer() && l.GetSourceNode().GetNodeIndex() == Vector3.zero);
 			var wrong = lines.First(l => l.GetSourceNode() == answer.GetSourceNode() && l.GetNodeIndex() == new Vector3(1, 0, 0));
