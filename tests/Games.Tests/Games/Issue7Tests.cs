@@ -204,42 +204,20 @@ namespace Games.Tests
 		}
 
 		/// <summary>
-		/// The bomb mazes: their prefab as Player's table makes it, completed with what the scene says (the
-		/// player object named Player, the goal and fence prefabs' tags and colliders); a 20x20 level, the
-		/// player at (1, 1) and the goal at (3, 1). The engine stand-in has no physics, so the test gives the
-		/// contacts: the goal's trigger is a right answer, a fence's sends the player back.
+		/// The bomb mazes as the program holds them (Player's prefab line, the level q1 beside it): a step down
+		/// into the fence (bomb) or the wall (bomb2nd) sends the player back; two steps right reach the goal.
 		/// </summary>
 		[Theory]
-		[InlineData("bomb", "Bomb", "Player", "player")]
-		[InlineData("bomb2nd", "Bomb2nd", "player", "player/player")]
-		public void BombMaze(string qtype, string folder, string mover, string named)
+		[InlineData("bomb", "BombPlayer")]
+		[InlineData("bomb2nd", "Bomb2ndPlayer")]
+		public void BombMaze(string qtype, string mover)
 		{
-			string path = "External/GamePrefabs/" + qtype;
-			Harness.StartGame(qtype, () =>
-			{
-				Host.Assets[path] = () =>
-				{
-					Host.Assets.Remove(path);
-					GameObject prefab = Resources.Load<GameObject>(path);
-					prefab.transform.Find(named).name = "Player";
-					foreach (Component c in prefab.GetComponentsInChildren<Games.Bomb.BombPlayer>())
-						c.GetType().GetField("controller", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(c, prefab);
-					GameObject[] prefabs = Get<GameObject[]>(prefab.GetComponent<IGameController>(), "prefabs");
-					foreach (var tag in new[] { (2, "Finish"), (3, "fence") })
-					{
-						prefabs[tag.Item1].tag = tag.Item2;
-						prefabs[tag.Item1].AddComponent<BoxCollider>();
-					}
-					return prefab;
-				};
-				string[] level = Enumerable.Repeat(string.Join(",", Enumerable.Repeat("1", 20)), 20).ToArray();
-				level[1] = "1,P,1,G" + string.Concat(Enumerable.Repeat(",1", 16));
-				Host.Assets["External/Games/" + folder + "/q1"] = () => new TextAsset(string.Join("\n", level));
-			});
-			GameObject player = Host.Find(mover);
-			Action<string> contact = tag => player.SendMessage("OnTriggerEnter", GameObject.FindGameObjectWithTag(tag).GetComponent<Collider>());
-			Assert.Equal(1, Play(() => contact("Finish")));
-			Assert.Equal(0, Play(() => contact("fence")));
+			Harness.StartGame(qtype);
+			Transform player = Host.Find("Player").transform;
+			Vector3 start = player.position;
+			Assert.Equal(0, Play(() => { Host.Call(mover + ".Move", "2"); Engine.Run(1); }));
+			Assert.Equal(start, player.position);
+			Assert.Equal(1, Play(() => { Host.Call(mover + ".Move", "1"); Engine.Run(1); Host.Call(mover + ".Move", "1"); }));
 		}
 	}
 }
