@@ -281,34 +281,14 @@ namespace Games.Tests
 			Assert.Empty(Engine.Errors);
 		}
 
-		/// <summary>A trigger collider with that tag on the object.</summary>
-		private static void Trigger(GameObject g, string tag)
-		{
-			g.tag = tag;
-			g.AddComponent<BoxCollider>().isTrigger = true;
-		}
-
 		[Fact]
 		public void CrocodileScoresTheStepOntoTheGoalAndSendsThePlayerBackFromTheCrocodile()
 		{
-			Harness.StartGame("crocodile", () =>
-			{
-				Issue10Tests.Prefab("crocodile", prefab =>
-				{
-					var game = prefab.GetComponent<Games.Crocodile.CrocodileController>();
-					GameObject[] prefabs = Get<GameObject[]>(game, "prefabs");
-					Trigger(prefabs[2], "crocodile");
-					Trigger(prefabs[5], "Finish");
-					Transform player = prefab.transform.Find("player");
-					player.name = "Player";
-					Set(player.GetComponent<Games.Crocodile.CrocodilePlayer>(), "dev", prefab);
-				});
-				// A crocodile facing west, the player and the goal in a row.
-				Host.Assets["External/Games/Crocodile/q1"] = () => Issue10Tests.Level(20, "0", 0, 1, "W", 1, 1, "P", 2, 1, "G");
-			});
+			// The level q1: a crocodile facing west, the player and the goal in a row.
+			Harness.StartGame("crocodile");
 			Transform player = Host.Find("Player").transform;
 			Vector3 start = player.position;
-			Assert.Equal(0, Play(() => Host.Call("CrocodilePlayer.Move", "3")));
+			Assert.Equal(0, Play(() => { Host.Call("CrocodilePlayer.Move", "3"); Engine.Run(1); }));
 			Assert.Equal(start, player.position);
 			Assert.Equal(10, Play(() => Host.Call("CrocodilePlayer.Move", "1")));
 			Assert.Empty(Engine.Errors);

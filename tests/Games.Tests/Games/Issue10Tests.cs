@@ -150,11 +150,8 @@ namespace Games.Tests
 		[Fact]
 		public void InOrderReachesTheGoalOnlyWithTheKeysInOrder()
 		{
-			Harness.StartGame("inorder", () =>
-			{
-				Prefab("inorder", prefab => new GameObject("Boole_5").transform.SetParent(prefab.transform.Find("prefabs10")));
-				Host.Assets["External/Games/InOrder/q1"] = () => Level(14, " ", 1, 1, "S", 2, 1, "1", 1, 2, "0", 1, 3, "G");
-			});
+			// The level q1: the start, key 1 to its right, key 0 below it and the goal below that.
+			Harness.StartGame("inorder");
 			Assert.Equal(0, Answer(() => Host.Call("InOrderPlayer.Move", "3")));
 			Assert.Equal(0, Answer(() => Host.Call("InOrderPlayer.Move", "2")));
 			Assert.True(Answer(() => Host.Call("InOrderPlayer.Move", "2")) > 0);
@@ -223,33 +220,22 @@ namespace Games.Tests
 		}
 
 		/// <summary>
-		/// The ice mazes: the player slides on from the start and the goal's trigger (physics, which the engine
-		/// stand-in does not simulate, so the test gives the contact) loads the next maze as a right answer.
+		/// The ice mazes as the program holds them (the level q1: the player two cells left of the goal): the
+		/// player slides on from the start and the goal's trigger loads the next maze as a right answer. The
+		/// engine stand-in does not move a body by its velocity, so the test gives the contact.
 		/// </summary>
 		[Theory]
-		[InlineData("icefloor", "IceFloor", 3)]
-		[InlineData("icefloor2nd", "IceFloor2nd", 2)]
-		public void IceFloorScoresWhenThePlayerSlidesIntoTheGoal(string qtype, string folder, int goal)
+		[InlineData("icefloor")]
+		[InlineData("icefloor2nd")]
+		public void IceFloorScoresWhenThePlayerSlidesIntoTheGoal(string qtype)
 		{
-			Harness.StartGame(qtype, () =>
-			{
-				Prefab(qtype, prefab =>
-				{
-					Transform player = prefab.transform.Find("player");
-					player.name = "Player";
-					Set(player.GetComponent<Games.IceFloor.IcePlayer>(), "gameController", prefab);
-					GameObject flag = prefab.transform.Find("prefabs" + goal).gameObject;
-					flag.tag = "Finish";
-					flag.AddComponent<BoxCollider>();
-				});
-				Host.Assets["External/Games/" + folder + "/q1"] = () => Level(20, "1", 1, 1, "P", 3, 1, "G");
-			});
+			Harness.StartGame(qtype);
 			GameObject player = Host.Find("Player");
 			Assert.True(Answer(() =>
 			{
 				Host.Call("IcePlayer.Move", "1");
 				Engine.Run(0.2f);
-				player.SendMessage("OnTriggerEnter", Host.Find("prefabs" + goal + "(Clone)").GetComponent<Collider>());
+				player.SendMessage("OnTriggerEnter", GameObject.FindGameObjectWithTag("Finish").GetComponent<Collider>());
 			}) > 0);
 			Assert.Empty(Engine.Errors);
 		}
