@@ -66,35 +66,11 @@ namespace Games.Tests
 			Assert.Equal(-1, Play(() => Host.Call("ArrangeWatermelonController.Decide", "true")));
 		}
 
-		/// <summary>An object with children at the given paths ("a/b"), each path's last child carrying the components.</summary>
-		private static GameObject Prefab(string name, params (string path, Type[] parts)[] children)
-		{
-			GameObject root = new GameObject(name);
-			foreach (var child in children)
-			{
-				Transform parent = root.transform;
-				foreach (string part in child.path.Split('/', StringSplitOptions.RemoveEmptyEntries))
-				{
-					Transform t = parent.Find(part) ?? new GameObject(part).transform;
-					t.SetParent(parent, false);
-					parent = t;
-				}
-				foreach (Type c in child.parts) parent.gameObject.AddComponent(c);
-			}
-			return root;
-		}
-
 		[Fact]
 		public void BlockOverlap()
 		{
-			const string prefabs = "External/Games/BlockOverlap/Prefabs/";
-			Harness.StartGame("blockoverlap", () =>
-			{
-				Host.Assets["External/Jsons/block"] = () => new TextAsset("[{\"type\": \"bar\", \"array\": [[1, 1]]}]");
-				Host.Assets[prefabs + "blockpanel"] = () => new GameObject("blockpanel");
-				Host.Assets[prefabs + "blockunit"] = () => Prefab("blockunit", ("", new[] { typeof(BoxCollider) }), ("sprite", new[] { typeof(SpriteRenderer) }), ("bgwhite", new Type[0]),
-					("outline/up", new Type[0]), ("outline/right", new Type[0]), ("outline/down", new Type[0]), ("outline/left", new Type[0]));
-			});
+			// The shapes of Player's Jsons/block and the question's front and back.
+			Harness.StartGame("blockoverlap");
 			// The cells where both shapes are filled: the first one only.
 			Host.Tap("unit0_0");
 			Assert.Equal(1, Play(() => Host.Call("BlockOverlapController.Submit")));
