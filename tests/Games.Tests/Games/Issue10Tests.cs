@@ -158,24 +158,11 @@ namespace Games.Tests
 			Assert.Empty(Engine.Errors);
 		}
 
-		/// <summary>Gives a part of the prefab N children.</summary>
-		private static Transform Children(Transform parent, int count)
-		{
-			for (int i = 0; i < count; i++) new GameObject(parent.name + i).transform.SetParent(parent);
-			return parent;
-		}
-
 		[Fact]
 		public void KaidanMazeReachesTheGoalPastItsWalls()
 		{
-			Harness.StartGame("kaidanmaze", () => Prefab("kaidanmaze", prefab =>
-			{
-				// a floor of 2 x 2 tiles, its mark on the map, the goal's closed and open looks
-				Transform tiles = Children(prefab.transform.Find("allMaze0"), 1).GetChild(0);
-				for (int i = 0; i < 4; i++) Host.Create(typeof(Games.KaidanMaze.KaidanMazeTileController), "tile", tiles);
-				Children(Children(prefab.transform.Find("map"), 1).GetChild(0), 3);
-				Children(prefab.transform.Find("goal"), 2);
-			}));
+			// The question's floor of 2 x 2 tiles, on the 4-tile maze of Player's prefab line.
+			Harness.StartGame("kaidanmaze");
 			Assert.Equal(0, Answer(() => Host.Call("KaidanMazePlayer.LongPressMove", "3")));
 			Assert.True(Answer(() => Host.Call("KaidanMazePlayer.LongPressMove", "0")) > 0);
 			Assert.Empty(Engine.Errors);
