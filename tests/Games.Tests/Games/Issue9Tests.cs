@@ -146,16 +146,8 @@ namespace Games.Tests
 		[Fact]
 		public void HorseLabyrinth()
 		{
-			// The 3x3 squares as the board's art lays them out, a knight's step (2.73) apart.
-			const string path = "External/GamePrefabs/horselabyrinth";
-			IGameController game = Harness.StartGame("horselabyrinth", () => Host.Assets[path] = () =>
-			{
-				Host.Assets.Remove(path);
-				GameObject prefab = Resources.Load<GameObject>(path);
-				GameObject[] board = Get<GameObject[]>(prefab.GetComponent<IGameController>(), "masues3x3");
-				for (int i = 0; i < 9; i++) board[i].transform.position = new Vector3((i % 3 - 1) * 2.73f, (1 - i / 3) * 2.73f, 0);
-				return prefab;
-			});
+			// The 3x3 squares as Player's prefab line lays them out, a knight's step (2.73) apart.
+			IGameController game = Harness.StartGame("horselabyrinth");
 			GameObject[] squares = Get<GameObject[]>(game, "masues3x3");
 			System.Action<int> hop = i =>
 			{
