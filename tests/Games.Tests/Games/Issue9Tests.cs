@@ -162,36 +162,11 @@ namespace Games.Tests
 			Assert.Equal(10, ScoreChange(() => hop(5)));
 		}
 
-		/// <summary>
-		/// The 3x3 art of the block games, on the prefab that the table builds: Piece1..9 on the board, 100 apart;
-		/// Block1..9 and their backs ("Block1 (1)") on the block set; the rotate and flip buttons.
-		/// </summary>
-		private static System.Action BlocksArt(string path, System.Type cell, System.Type block)
-		{
-			return () => Host.Assets[path] = () =>
-			{
-				Host.Assets.Remove(path);
-				GameObject prefab = Resources.Load<GameObject>(path);
-				IGameController game = prefab.GetComponent<IGameController>();
-				foreach (string button in new[] { "RotateButtonLeft", "RotateButtonRight", "FlipButton" })
-					new GameObject(button, typeof(UnityEngine.UI.Button)).transform.SetParent(prefab.transform);
-				for (int i = 1; i <= 9; i++)
-				{
-					GameObject piece = new GameObject("Piece" + i, cell, typeof(UnityEngine.UI.Image)) { tag = "Piece" };
-					piece.transform.SetParent(Get<GameObject>(game, "nineBoard").transform);
-					piece.transform.localPosition = new Vector3((i - 1) % 3 * 100, (i - 1) / 3 * -100);
-					foreach (string name in new[] { "Block" + i, "Block" + i + " (1)" })
-						new GameObject(name, block, typeof(UnityEngine.UI.Image)) { tag = "block" }.transform.SetParent(Get<GameObject>(game, "nineBlock").transform);
-				}
-				return prefab;
-			};
-		}
-
 		/// <summary>The shape's one block dropped on an open cell fits; on a blocked cell it goes back.</summary>
 		[Fact]
 		public void FitTheBlocks()
 		{
-			Harness.StartGame("fittheblocks", BlocksArt("External/GamePrefabs/fittheblocks", typeof(Games.FitTheBlocks.GridHandler), typeof(Games.FitTheBlocks.BlockMoveHandler)));
+			Harness.StartGame("fittheblocks");
 			System.Action<string> drop = piece => PointerInput.Drag(Host.Find("Block1"), Vector2.zero, Host.Find(piece));
 			Assert.Equal(10, ScoreChange(() => drop("Piece1")));
 			Assert.Equal(0, ScoreChange(() => drop("Piece2")));
@@ -202,7 +177,7 @@ namespace Games.Tests
 		[Fact]
 		public void FitTheColorfulBlocks()
 		{
-			Harness.StartGame("fitthecolorfulblocks", BlocksArt("External/GamePrefabs/fitthecolorfulblocks", typeof(Games.FitTheColorfulBlocks.GridHandler_Colorful), typeof(Games.FitTheColorfulBlocks.BlockMoveHandler_Colorful)));
+			Harness.StartGame("fitthecolorfulblocks");
 			System.Action<string> drop = piece => PointerInput.Drag(Host.Find("Block1"), Vector2.zero, Host.Find(piece));
 			Assert.Equal(10, ScoreChange(() => drop("Piece1")));
 			Assert.Equal(0, ScoreChange(() => drop("Piece2")));
