@@ -147,26 +147,8 @@ namespace Games.Tests
 		[Fact]
 		public void DivideBlockScoresTheGridSplitIntoItsPiecesAndWaitsOnAWrongSplit()
 		{
-			Harness.StartGame("divideblock", () =>
-			{
-				SceneObject("hintImage");
-				Host.Assets["External/Games/DivideSame/Prefabs/q1"] = () =>
-				{
-					GameObject q = new GameObject("q1");
-					for (int p = 0; p < 2; p++)
-					{
-						Transform piece = new GameObject("correctblocks_" + (p + 1)).transform;
-						piece.SetParent(q.transform, false);
-						for (int k = 0; k < 2; k++)
-						{
-							GameObject b = new GameObject("b" + p + k, typeof(BoxCollider), typeof(MeshRenderer), typeof(Games.DivideBlock.DivideBlock));
-							b.GetComponent<Games.DivideBlock.DivideBlock>().pos = new Vector2(k, p);
-							b.transform.SetParent(piece, false);
-						}
-					}
-					return q;
-				};
-			});
+			// The question q1 of Player's table: pieces correctblocks_1 (b00, b01) and correctblocks_2 (b10, b11).
+			Harness.StartGame("divideblock");
 			Stroke(Host.Find("b00"), Host.Find("b10"));
 			Assert.Equal(0, Play(() => Stroke(Host.Find("b01"), Host.Find("b11"))));
 			Host.Call("Games.DivideBlock.DivideSameController.Restart");
