@@ -234,27 +234,8 @@ namespace Games.Tests
 		[Fact]
 		public void DoubleLaserBeamScoresTheBeamMirroredIntoItsGoalAndDeductsOneTurnedAway()
 		{
-			IGameController game = Harness.StartGame("doublelaserbeam", () =>
-			{
-				SceneValue<Games.DoubleLaserBeam.DoubleLaserBeamController>("doublelaserbeam", "canvasSize", 300f);
-				Host.Assets["External/Games/DoubleLaserBeam/Prefabs/Goal"] = () =>
-				{
-					GameObject goal = new GameObject("Goal", typeof(BoxCollider));
-					new GameObject("Goal", typeof(Image)).transform.SetParent(goal.transform, false);
-					new GameObject("ShiningGoal", typeof(Image)).transform.SetParent(goal.transform, false);
-					return goal;
-				};
-				Host.Assets["External/Games/DoubleLaserBeam/Prefabs/WallContainer"] = () =>
-				{
-					// The mirror's face, just before its pivot (where the beam turns).
-					Component wall = Host.Create(typeof(Games.DoubleLaserBeam.DoubleLaserBeamAnimateController), "WallContainer");
-					Transform pivot = new GameObject("mirror").transform, face = new GameObject("Wall", typeof(BoxCollider)).transform;
-					pivot.SetParent(wall.transform, false);
-					face.SetParent(pivot, false);
-					face.localPosition = new Vector3(-1, 0, 0);
-					return wall.gameObject;
-				};
-			});
+			// The question's board: a beamer, a mirror that starts turned and the goal (Player's prefab lines).
+			IGameController game = Harness.StartGame("doublelaserbeam");
 			// The mirror starts turned (a "1"): the beam goes right, then down into its goal.
 			Assert.Equal(10, PlayRight(game, () => Host.Call("Games.DoubleLaserBeam.DoubleLaserBeamController.Submit")));
 			Host.Tap("WallContainer(Clone)");
