@@ -168,26 +168,6 @@ namespace Games.Tests
 			Assert.Empty(Engine.Errors);
 		}
 
-		/// <summary>A sky with the plane at (0, 4) and checkpoints 1 at (-3, 8) and 2, the goal, at (1.2, 4).</summary>
-		private static GameObject Sky()
-		{
-			GameObject sky = new GameObject("sky");
-			GameObject plane = new GameObject("pointer-2");
-			plane.transform.SetParent(sky.transform);
-			plane.transform.position = new Vector3(0, 4, 0);
-			new GameObject("look").transform.SetParent(plane.transform);
-			new GameObject("lineColliders").transform.SetParent(sky.transform);
-			GameObject checkPoints = new GameObject("checkPoints");
-			checkPoints.transform.SetParent(sky.transform);
-			foreach (Vector3 at in new[] { new Vector3(-3, 8, 0), new Vector3(1.2f, 4, 0) })
-			{
-				GameObject point = new GameObject((checkPoints.transform.childCount + 1).ToString(), typeof(BoxCollider), typeof(SpriteRenderer));
-				point.transform.SetParent(checkPoints.transform);
-				point.transform.position = at;
-			}
-			return sky;
-		}
-
 		/// <summary>The finger is held on the screen over that point of the world.</summary>
 		private static void Finger(float x, float y)
 		{
@@ -198,7 +178,8 @@ namespace Games.Tests
 		[Fact]
 		public void JunbanPlaneReachesTheGoalThroughTheCheckpointsInOrder()
 		{
-			Harness.StartGame("junbanplane", () => Host.Assets["External/Games/JunbanPlane/Prefabs/q1"] = Sky);
+			// The question q1 of Player's table: the plane at (0, 4), checkpoint 1 at (-3, 8) and 2, the goal, at (1.2, 4).
+			Harness.StartGame("junbanplane");
 			Engine.Run(1);
 			Input.TouchList.Add(new Touch());
 			Assert.Equal(0, Answer(() => Finger(1.2f, 4)));

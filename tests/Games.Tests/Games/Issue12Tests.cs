@@ -359,19 +359,8 @@ namespace Games.Tests
 		[Fact]
 		public void PlanesIsClearedWhenThePlaneIsFlownToItsGoal()
 		{
-			Start<Games.Planes.PlanesController>("planes", c => { },
-				("External/Games/Planes/Prefabs/q1", () =>
-				{
-					GameObject q = new GameObject("q1"), planes = new GameObject("planes"), plane = new GameObject("1");
-					GameObject goal = new GameObject("1", typeof(BoxCollider), typeof(SpriteRenderer));
-					planes.transform.SetParent(q.transform, false);
-					plane.transform.SetParent(planes.transform, false);
-					new GameObject("plane").transform.SetParent(plane.transform, false);
-					new GameObject("lineColliders").transform.SetParent(q.transform, false);
-					goal.transform.SetParent(q.transform, false);
-					goal.transform.localPosition = new Vector3(3, 0, 0);
-					return q;
-				}));
+			// The question q1 of Player's table: plane 1 at the origin, its goal 3 to the right.
+			Harness.StartGame("planes");
 			var flown = UnityEngine.Object.FindObjectOfType<Games.Planes.PlaneObject>();
 			int before = Harness.Score();
 			Action<float> point = x => { Input.mousePosition = Camera.main.WorldToScreenPoint(new Vector3(x, 0, 0)); Engine.Run(0.2f); };
