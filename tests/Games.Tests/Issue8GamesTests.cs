@@ -147,26 +147,8 @@ namespace Games.Tests
 		[Fact]
 		public void DivideBlockScoresTheGridSplitIntoItsPiecesAndWaitsOnAWrongSplit()
 		{
-			Harness.StartGame("divideblock", () =>
-			{
-				SceneObject("hintImage");
-				Host.Assets["External/Games/DivideSame/Prefabs/q1"] = () =>
-				{
-					GameObject q = new GameObject("q1");
-					for (int p = 0; p < 2; p++)
-					{
-						Transform piece = new GameObject("correctblocks_" + (p + 1)).transform;
-						piece.SetParent(q.transform, false);
-						for (int k = 0; k < 2; k++)
-						{
-							GameObject b = new GameObject("b" + p + k, typeof(BoxCollider), typeof(MeshRenderer), typeof(Games.DivideBlock.DivideBlock));
-							b.GetComponent<Games.DivideBlock.DivideBlock>().pos = new Vector2(k, p);
-							b.transform.SetParent(piece, false);
-						}
-					}
-					return q;
-				};
-			});
+			// The question q1 of Player's table: pieces correctblocks_1 (b00, b01) and correctblocks_2 (b10, b11).
+			Harness.StartGame("divideblock");
 			Stroke(Host.Find("b00"), Host.Find("b10"));
 			Assert.Equal(0, Play(() => Stroke(Host.Find("b01"), Host.Find("b11"))));
 			Host.Call("Games.DivideBlock.DivideSameController.Restart");
@@ -230,27 +212,8 @@ namespace Games.Tests
 		[Fact]
 		public void DoubleLaserBeamScoresTheBeamMirroredIntoItsGoalAndDeductsOneTurnedAway()
 		{
-			IGameController game = Harness.StartGame("doublelaserbeam", () =>
-			{
-				SceneValue<Games.DoubleLaserBeam.DoubleLaserBeamController>("doublelaserbeam", "canvasSize", 300f);
-				Host.Assets["External/Games/DoubleLaserBeam/Prefabs/Goal"] = () =>
-				{
-					GameObject goal = new GameObject("Goal", typeof(BoxCollider));
-					new GameObject("Goal", typeof(Image)).transform.SetParent(goal.transform, false);
-					new GameObject("ShiningGoal", typeof(Image)).transform.SetParent(goal.transform, false);
-					return goal;
-				};
-				Host.Assets["External/Games/DoubleLaserBeam/Prefabs/WallContainer"] = () =>
-				{
-					// The mirror's face, just before its pivot (where the beam turns).
-					Component wall = Host.Create(typeof(Games.DoubleLaserBeam.DoubleLaserBeamAnimateController), "WallContainer");
-					Transform pivot = new GameObject("mirror").transform, face = new GameObject("Wall", typeof(BoxCollider)).transform;
-					pivot.SetParent(wall.transform, false);
-					face.SetParent(pivot, false);
-					face.localPosition = new Vector3(-1, 0, 0);
-					return wall.gameObject;
-				};
-			});
+			// The question's board: a beamer, a mirror that starts turned and the goal (Player's prefab lines).
+			IGameController game = Harness.StartGame("doublelaserbeam");
 			// The mirror starts turned (a "1"): the beam goes right, then down into its goal.
 			Assert.Equal(10, PlayRight(game, () => Host.Call("Games.DoubleLaserBeam.DoubleLaserBeamController.Submit")));
 			Host.Tap("WallContainer(Clone)");
@@ -259,34 +222,14 @@ namespace Games.Tests
 			Assert.Empty(Engine.Errors);
 		}
 
-		/// <summary>A trigger collider with that tag on the object.</summary>
-		private static void Trigger(GameObject g, string tag)
-		{
-			g.tag = tag;
-			g.AddComponent<BoxCollider>().isTrigger = true;
-		}
-
 		[Fact]
 		public void CrocodileScoresTheStepOntoTheGoalAndSendsThePlayerBackFromTheCrocodile()
 		{
-			Harness.StartGame("crocodile", () =>
-			{
-				Issue10Tests.Prefab("crocodile", prefab =>
-				{
-					var game = prefab.GetComponent<Games.Crocodile.CrocodileController>();
-					GameObject[] prefabs = Get<GameObject[]>(game, "prefabs");
-					Trigger(prefabs[2], "crocodile");
-					Trigger(prefabs[5], "Finish");
-					Transform player = prefab.transform.Find("player");
-					player.name = "Player";
-					Set(player.GetComponent<Games.Crocodile.CrocodilePlayer>(), "dev", prefab);
-				});
-				// A crocodile facing west, the player and the goal in a row.
-				Host.Assets["External/Games/Crocodile/q1"] = () => Issue10Tests.Level(20, "0", 0, 1, "W", 1, 1, "P", 2, 1, "G");
-			});
+			// The level q1: a crocodile facing west, the player and the goal in a row.
+			Harness.StartGame("crocodile");
 			Transform player = Host.Find("Player").transform;
 			Vector3 start = player.position;
-			Assert.Equal(0, Play(() => Host.Call("CrocodilePlayer.Move", "3")));
+			Assert.Equal(0, Play(() => { Host.Call("CrocodilePlayer.Move", "3"); Engine.Run(1); }));
 			Assert.Equal(start, player.position);
 			Assert.Equal(10, Play(() => Host.Call("CrocodilePlayer.Move", "1")));
 			Assert.Empty(Engine.Errors);

@@ -150,58 +150,22 @@ namespace Games.Tests
 		[Fact]
 		public void InOrderReachesTheGoalOnlyWithTheKeysInOrder()
 		{
-			Harness.StartGame("inorder", () =>
-			{
-				Prefab("inorder", prefab => new GameObject("Boole_5").transform.SetParent(prefab.transform.Find("prefabs10")));
-				Host.Assets["External/Games/InOrder/q1"] = () => Level(14, " ", 1, 1, "S", 2, 1, "1", 1, 2, "0", 1, 3, "G");
-			});
+			// The level q1: the start, key 1 to its right, key 0 below it and the goal below that.
+			Harness.StartGame("inorder");
 			Assert.Equal(0, Answer(() => Host.Call("InOrderPlayer.Move", "3")));
 			Assert.Equal(0, Answer(() => Host.Call("InOrderPlayer.Move", "2")));
 			Assert.True(Answer(() => Host.Call("InOrderPlayer.Move", "2")) > 0);
 			Assert.Empty(Engine.Errors);
 		}
 
-		/// <summary>Gives a part of the prefab N children.</summary>
-		private static Transform Children(Transform parent, int count)
-		{
-			for (int i = 0; i < count; i++) new GameObject(parent.name + i).transform.SetParent(parent);
-			return parent;
-		}
-
 		[Fact]
 		public void KaidanMazeReachesTheGoalPastItsWalls()
 		{
-			Harness.StartGame("kaidanmaze", () => Prefab("kaidanmaze", prefab =>
-			{
-				// a floor of 2 x 2 tiles, its mark on the map, the goal's closed and open looks
-				Transform tiles = Children(prefab.transform.Find("allMaze0"), 1).GetChild(0);
-				for (int i = 0; i < 4; i++) Host.Create(typeof(Games.KaidanMaze.KaidanMazeTileController), "tile", tiles);
-				Children(Children(prefab.transform.Find("map"), 1).GetChild(0), 3);
-				Children(prefab.transform.Find("goal"), 2);
-			}));
+			// The question's floor of 2 x 2 tiles, on the 4-tile maze of Player's prefab line.
+			Harness.StartGame("kaidanmaze");
 			Assert.Equal(0, Answer(() => Host.Call("KaidanMazePlayer.LongPressMove", "3")));
 			Assert.True(Answer(() => Host.Call("KaidanMazePlayer.LongPressMove", "0")) > 0);
 			Assert.Empty(Engine.Errors);
-		}
-
-		/// <summary>A sky with the plane at (0, 4) and checkpoints 1 at (-3, 8) and 2, the goal, at (1.2, 4).</summary>
-		private static GameObject Sky()
-		{
-			GameObject sky = new GameObject("sky");
-			GameObject plane = new GameObject("pointer-2");
-			plane.transform.SetParent(sky.transform);
-			plane.transform.position = new Vector3(0, 4, 0);
-			new GameObject("look").transform.SetParent(plane.transform);
-			new GameObject("lineColliders").transform.SetParent(sky.transform);
-			GameObject checkPoints = new GameObject("checkPoints");
-			checkPoints.transform.SetParent(sky.transform);
-			foreach (Vector3 at in new[] { new Vector3(-3, 8, 0), new Vector3(1.2f, 4, 0) })
-			{
-				GameObject point = new GameObject((checkPoints.transform.childCount + 1).ToString(), typeof(BoxCollider), typeof(SpriteRenderer));
-				point.transform.SetParent(checkPoints.transform);
-				point.transform.position = at;
-			}
-			return sky;
 		}
 
 		/// <summary>The finger is held on the screen over that point of the world.</summary>
@@ -214,7 +178,8 @@ namespace Games.Tests
 		[Fact]
 		public void JunbanPlaneReachesTheGoalThroughTheCheckpointsInOrder()
 		{
-			Harness.StartGame("junbanplane", () => Host.Assets["External/Games/JunbanPlane/Prefabs/q1"] = Sky);
+			// The question q1 of Player's table: the plane at (0, 4), checkpoint 1 at (-3, 8) and 2, the goal, at (1.2, 4).
+			Harness.StartGame("junbanplane");
 			Engine.Run(1);
 			Input.TouchList.Add(new Touch());
 			Assert.Equal(0, Answer(() => Finger(1.2f, 4)));
@@ -223,33 +188,22 @@ namespace Games.Tests
 		}
 
 		/// <summary>
-		/// The ice mazes: the player slides on from the start and the goal's trigger (physics, which the engine
-		/// stand-in does not simulate, so the test gives the contact) loads the next maze as a right answer.
+		/// The ice mazes as the program holds them (the level q1: the player two cells left of the goal): the
+		/// player slides on from the start and the goal's trigger loads the next maze as a right answer. The
+		/// engine stand-in does not move a body by its velocity, so the test gives the contact.
 		/// </summary>
 		[Theory]
-		[InlineData("icefloor", "IceFloor", 3)]
-		[InlineData("icefloor2nd", "IceFloor2nd", 2)]
-		public void IceFloorScoresWhenThePlayerSlidesIntoTheGoal(string qtype, string folder, int goal)
+		[InlineData("icefloor")]
+		[InlineData("icefloor2nd")]
+		public void IceFloorScoresWhenThePlayerSlidesIntoTheGoal(string qtype)
 		{
-			Harness.StartGame(qtype, () =>
-			{
-				Prefab(qtype, prefab =>
-				{
-					Transform player = prefab.transform.Find("player");
-					player.name = "Player";
-					Set(player.GetComponent<Games.IceFloor.IcePlayer>(), "gameController", prefab);
-					GameObject flag = prefab.transform.Find("prefabs" + goal).gameObject;
-					flag.tag = "Finish";
-					flag.AddComponent<BoxCollider>();
-				});
-				Host.Assets["External/Games/" + folder + "/q1"] = () => Level(20, "1", 1, 1, "P", 3, 1, "G");
-			});
+			Harness.StartGame(qtype);
 			GameObject player = Host.Find("Player");
 			Assert.True(Answer(() =>
 			{
 				Host.Call("IcePlayer.Move", "1");
 				Engine.Run(0.2f);
-				player.SendMessage("OnTriggerEnter", Host.Find("prefabs" + goal + "(Clone)").GetComponent<Collider>());
+				player.SendMessage("OnTriggerEnter", GameObject.FindGameObjectWithTag("Finish").GetComponent<Collider>());
 			}) > 0);
 			Assert.Empty(Engine.Errors);
 		}
