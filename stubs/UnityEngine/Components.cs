@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): rendering, camera, physics, animation and audio components as plain
-// data. Nothing is drawn; a ray hits the colliders that lie under it, and touching 2D colliders get trigger messages.
+// data. Nothing is drawn; a ray hits the colliders that lie under it (not one that it starts inside), and touching 2D colliders get trigger messages.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -296,6 +296,7 @@ namespace UnityEngine
 			hit = default(RaycastHit);
 			if (!c.enabled || !c.gameObject.activeInHierarchy) return false;
 			Bounds b = c.bounds;
+			if (Enumerable.Range(0, 3).All(i => b.min[i] < ray.origin[i] && ray.origin[i] < b.max[i])) return false; // a ray does not see the collider that it starts inside
 			float tmin = 0, tmax = max;
 			for (int i = 0; i < 3; i++)
 			{

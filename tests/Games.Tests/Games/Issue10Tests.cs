@@ -41,22 +41,14 @@ namespace Games.Tests
 		[Fact]
 		public void IcLeftBalloonIsRightWhenOneBalloonIsLeft()
 		{
-			IGameController game = Harness.StartGame("icleftballoon", () => Prefab("icleftballoon", prefab =>
-			{
-				foreach (Transform arrow in prefab.transform) if (arrow.name.StartsWith("baseYas")) arrow.gameObject.AddComponent<Image>();
-			}));
+			IGameController game = Harness.StartGame("icleftballoon");
 			RightAndWrong(game, () => Host.Call("icLeftballoonController.MyClick"));
 		}
 
 		[Fact]
 		public void KillBalloonIsRightWhenNoBalloonIsLeft()
 		{
-			IGameController game = Harness.StartGame("killballoon", () => Prefab("killballoon", prefab =>
-			{
-				GameObject go = prefab.transform.Find("goBtnImg").gameObject;
-				go.AddComponent<Animator>();
-				go.AddComponent<EventTrigger>();
-			}));
+			IGameController game = Harness.StartGame("killballoon");
 			RightAndWrong(game, () => Host.Call("KillBalloonController.OnClickAnswerBtn"));
 		}
 
@@ -128,13 +120,7 @@ namespace Games.Tests
 		[Fact]
 		public void LaserBeamIsRightWhenTheBeamReachesTheGoal()
 		{
-			IGameController game = Harness.StartGame("laserbeam", () => Prefab("laserbeam", prefab =>
-			{
-				Set(prefab.GetComponent<Games.LaserBeam.LaserBeamController>(), "canvasSize", 600f);
-				GameObject goal = prefab.transform.Find("goal").gameObject;
-				goal.name = "Goal";
-				goal.AddComponent<BoxCollider>();
-			}));
+			IGameController game = Harness.StartGame("laserbeam");
 			RightAndWrong(game, () => Host.Call("LaserBeamController.Submit"));
 		}
 
@@ -254,21 +240,16 @@ namespace Games.Tests
 			Assert.Empty(Engine.Errors);
 		}
 
-		/// <summary>The maze turns under the ladybug, and the goal's trigger (given by the test, as above) is a right answer.</summary>
+		/// <summary>
+		/// The maze turns under the ladybug: tilted so that the goal's pillar stands up from her corner, she
+		/// climbs it into the goal; tilted the other way, no pillar stands up and she stays.
+		/// </summary>
 		[Fact]
 		public void LadybugMazeScoresWhenTheLadybugReachesTheGoal()
 		{
-			Harness.StartGame("ladybugmaze", () => Prefab("ladybugmaze", prefab =>
-			{
-				prefab.transform.Find("goalObject").tag = "Finish";
-				prefab.transform.Find("player").gameObject.AddComponent<Rigidbody>();
-			}));
-			Assert.True(Answer(() =>
-			{
-				Host.Call("LadybugMazePlayer.Move", "0");
-				Engine.Run(1);
-				Host.Find("player").SendMessage("OnTriggerEnter", Host.Find("goal").GetComponent<Collider>());
-			}) > 0);
+			Harness.StartGame("ladybugmaze");
+			Assert.True(Answer(() => Host.Call("LadybugMazePlayer.Move", "1")) > 0);
+			Assert.Equal(0, Answer(() => Host.Call("LadybugMazePlayer.Move", "0")));
 			Assert.Empty(Engine.Errors);
 		}
 	}
