@@ -337,18 +337,6 @@ namespace Games.Tests
 			Assert.Empty(Engine.Errors);
 		}
 
-		/// <summary>The game's drawing panel where the scene holds it, as DrawPanel under the canvas of that name.</summary>
-		private static void DrawPanel(string qtype, string canvas)
-		{
-			Issue10Tests.Prefab(qtype, prefab =>
-			{
-				Transform panel = prefab.transform.Find("DrawCanvasPanel"), parent = new GameObject(canvas).transform;
-				parent.SetParent(prefab.transform, false);
-				panel.SetParent(parent, false);
-				panel.name = "DrawPanel";
-			});
-		}
-
 		/// <summary>A stroke of the finger over the drawing panel, through the named nodes.</summary>
 		private static void Draw(params string[] nodes)
 		{
@@ -367,7 +355,7 @@ namespace Games.Tests
 		[Fact]
 		public void ConnectInOrderScoresTheLineThroughThePointsInOrderAndNotAPartOfIt()
 		{
-			Harness.StartGame("connectinorder", () => DrawPanel("connectinorder", "CanvasDraw"));
+			Harness.StartGame("connectinorder");
 			Assert.Equal(0, Play(() => Draw("Node0-0", "Node0-1")));
 			Assert.Equal(10, Play(() => Draw("Node0-1", "Node0-2")));
 			Assert.Empty(Engine.Errors);
@@ -376,7 +364,7 @@ namespace Games.Tests
 		[Fact]
 		public void ConnectMarkScoresTheLineJoiningTheMarksAndNotAPartOfIt()
 		{
-			Harness.StartGame("connectmark", () => DrawPanel("connectmark", "GameCanvas"));
+			Harness.StartGame("connectmark");
 			Assert.Equal(0, Play(() => Draw("Node0-0", "Node0-1")));
 			Assert.Equal(10, Play(() => Draw("Node0-1", "Node0-2")));
 			Assert.Empty(Engine.Errors);

@@ -183,27 +183,21 @@ namespace Games.Tests
 		[Fact]
 		public void WaterMazeGoalReachedIsRight()
 		{
-			// the player walks by its arrow buttons; the physics engine's part, the trigger message of
-			// what the player runs into, is delivered by the test: the crystal raises the water, the goal scores
+			// the player walks by its arrow buttons: up onto the crystal, which raises the water, on and right
+			// into the goal, which scores; on the next maze a walk away from the goal scores nothing
 			Harness.StartGame("watermaze");
-			var player = Object.FindObjectOfType<Games.WaterMaze.WaterMazePlayer>();
-			Vector3 start = player.transform.position;
-			Host.Call("WaterMazePlayer.PointerEnter", "1");
-			Engine.Run(0.5f);
-			Host.Call("WaterMazePlayer.PointerExit", "1");
-			Assert.True(player.transform.position.x > start.x + 1);
-			RunInto(player, "Crystal");
+			Walk(0, 0.2f);
 			Assert.True(Host.Find("Water").activeSelf);
-			Assert.Equal(0, Harness.Score());
-			RunInto(player, "Goal");
-			Assert.True(Engine.RunUntil(() => Harness.Score() == 10, 10));
+			Assert.Equal(10, Harness.Answer(() => { Walk(0, 0.2f); Walk(1, 0.4f); }));
+			Assert.Equal(0, Harness.Answer(() => Walk(3, 0.4f)));
 			Assert.Empty(Engine.Errors);
 		}
 
-		private static void RunInto(Component player, string trigger)
+		private static void Walk(int direction, float seconds)
 		{
-			player.SendMessage("OnTriggerEnter", Host.Find(trigger).GetComponent<Collider>());
-			Engine.Run(1);
+			Host.Call("WaterMazePlayer.PointerEnter", direction.ToString());
+			Engine.Run(seconds);
+			Host.Call("WaterMazePlayer.PointerExit", direction.ToString());
 		}
 
 		[Fact]

@@ -41,18 +41,10 @@ namespace Games.Tests
 			Assert.Empty(Engine.Errors);
 		}
 
-		/// <summary>
-		/// The stamp rolled onto the goal: the engine stand-in has no physics step, so the test
-		/// delivers the trigger as it would, while the cube rolls.
-		/// </summary>
+		/// <summary>The stamp rolled right, onto the goal: its face's trigger touches the goal's floor.</summary>
 		private static int RollOntoTheGoal()
 		{
-			return Answer(() =>
-			{
-				Host.Call("CubeStampController.PressDirectionButton", "2");
-				Engine.Run(0.2f);
-				UnityEngine.Object.FindObjectOfType<CubeStamp.CubeStampCollisionController>().SendMessage("OnTriggerEnter", Host.Find("floorPrefabsGoal(Clone)").GetComponent<Collider>());
-			});
+			return Answer(() => Host.Call("CubeStampController.PressDirectionButton", "2"));
 		}
 
 		[Fact]

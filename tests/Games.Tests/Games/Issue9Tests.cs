@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Reflection;
 using PlayerApp;
 using UnityEngine;
@@ -113,15 +114,22 @@ namespace Games.Tests
 		[Fact]
 		public void FitTheBlocksKaizen()
 		{
-			Harness.StartGame("fittheblockskaizen");
-			System.Action<string> drop = on =>
+			IGameController game = Harness.StartGame("fittheblockskaizen");
+			// the shape comes turned: turned back upright, its upper block is picked and dropped on a free cell
+			while (Get<int>(game, "blockRotationZ") != 0)
 			{
-				GameObject block = Host.Find("dragBlockPrefab(Clone)");
-				ExecuteEvents.Execute(block, PointerInput.Data(block, Vector2.zero), ExecuteEvents.pointerEnterHandler);
-				PointerInput.Drag(Host.Find("dragBlocksParent"), Vector2.zero, Host.Find(on));
+				Host.Call("FitTheBlocksController.Rotate", "true");
+				Engine.Run(1);
+			}
+			Vector3[] cells = Host.Find("boardBlocksRect").GetComponentsInChildren<Games.FitTheBlocksKaizen.FitTheBlocksDrop>().Select(c => c.transform.position).ToArray();
+			System.Action<Vector3> drop = at =>
+			{
+				Host.Tap("dragBlockPrefab(Clone)");
+				Host.Drag("dragBlocksParent", at.x, at.y);
 			};
-			Assert.Equal(10, ScoreChange(() => drop("dropFloorPrefab(Clone)")));
-			Assert.Equal(0, ScoreChange(() => drop("boardBlockPrefab(Clone)")));
+			// on the lower cell the lower block hangs off the board; on the upper one the shape fills both cells
+			Assert.Equal(0, Answer(() => drop(cells[1])));
+			Assert.Equal(10, ScoreChange(() => drop(cells[0])));
 		}
 
 		[Fact]
