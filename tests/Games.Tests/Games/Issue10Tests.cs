@@ -4,8 +4,6 @@ using System.Linq;
 using System.Reflection;
 using PlayerApp;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.UI;
 using Xunit;
 
 using static Games.Tests.Harness;
