@@ -10,20 +10,6 @@ namespace Games.Tests
 {
 	public class BattleTests
 	{
-		/// <summary>A stack of three cubes and one block that is not counted.</summary>
-		internal static Object Stack()
-		{
-			GameObject stack = new GameObject("stack3");
-			for (int i = 0; i < 4; i++)
-			{
-				GameObject cube = new GameObject("cube" + i);
-				cube.tag = i < 3 ? "Cube" : "Untagged";
-				cube.transform.SetParent(stack.transform);
-				cube.transform.localPosition = new Vector3(0, i, 0);
-			}
-			return stack;
-		}
-
 		/// <summary>Counts up when the counter takes taps again (the next question is shown), then submits.</summary>
 		internal static void Answer(int count)
 		{
@@ -35,7 +21,7 @@ namespace Games.Tests
 		[Fact]
 		public void CountIsAnsweredRightWrongAndSkippedUntilTimeIsUpAndTheMapReturns()
 		{
-			IGameController game = Harness.StartGame("count", () => Host.Assets["External/Games/Count/Prefabs/stack3"] = Stack);
+			IGameController game = Harness.StartGame("count");
 			Assert.IsType<CountController>(game);
 
 			Answer(3);

@@ -36,26 +36,6 @@ namespace Games.Tests
 			return score;
 		}
 
-		/// <summary>A question's art: an object with the named children (a/b for a grandchild), each with a renderer.</summary>
-		private static void Art(string path, params string[] children)
-		{
-			Host.Assets["External/Games/" + path] = () =>
-			{
-				GameObject g = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
-				foreach (string c in children)
-				{
-					Transform t = g.transform;
-					foreach (string part in c.Split('/'))
-					{
-						Transform n = t.Find(part) ?? new GameObject(part, typeof(MeshRenderer)).transform;
-						n.SetParent(t, false);
-						t = n;
-					}
-				}
-				return g;
-			};
-		}
-
 		/// <summary>An object that the game's scene holds by name.</summary>
 		private static void SceneObject(string name)
 		{
@@ -104,11 +84,7 @@ namespace Games.Tests
 		[Fact]
 		public void CubeAttachScoresTheCubeThatFitsAndDeductsAnother()
 		{
-			IGameController game = Harness.StartGame("cubeattach", () =>
-			{
-				Art("CubeAttach/Prefabs/Questions/q1-1", "Cube1/Sprite");
-				Art("CubeAttach/Prefabs/Questions/q1-2", "Cube1/Sprite");
-			});
+			IGameController game = Harness.StartGame("cubeattach");
 			Assert.Equal(10, PlayRight(game, () => Host.Call("Games.CubeAttach.CubeAttachController.OnClickChoice", Slot(i => UnityEngine.Object.FindObjectOfType<GameAnsBtnManager>().ansBtns[i].gameObject, "q1-true", true))));
 			Assert.Equal(5, Play(() => Host.Call("Games.CubeAttach.CubeAttachController.OnClickChoice", Slot(i => UnityEngine.Object.FindObjectOfType<GameAnsBtnManager>().ansBtns[i].gameObject, "q1-true", false))));
 			Assert.Empty(Engine.Errors);
@@ -117,7 +93,7 @@ namespace Games.Tests
 		[Fact]
 		public void CubeCubeScoresThePairThatMakesTheShapeAndDeductsAWrongPair()
 		{
-			IGameController game = Harness.StartGame("cubecube", () => Art("CubeCube/Prefabs/Questions/q1", "left/a", "right/b"));
+			IGameController game = Harness.StartGame("cubecube");
 			string odd = Slot(i => Entries("ansBtnImages")[i], "q1-false", true);
 			Assert.Equal(10, PlayRight(game, () =>
 			{
@@ -133,12 +109,7 @@ namespace Games.Tests
 		[Fact]
 		public void CubeCombinationScoresThePieceThatCompletesTheShapeAndDeductsAnother()
 		{
-			IGameController game = Harness.StartGame("cubecombination", () =>
-			{
-				SceneObject("1"); SceneObject("2"); SceneObject("3");
-				Art("CubeCombination/Prefabs/Questions/q1-1", "a");
-				Art("CubeCombination/Prefabs/Questions/q1-2", "b");
-			});
+			IGameController game = Harness.StartGame("cubecombination");
 			Assert.Equal(10, PlayRight(game, () => Host.Call("Games.CubeCombination.CubeCombinationController.OnClickChoice", Slot(i => Host.Find((i + 1).ToString()), "q1-true", true))));
 			Assert.Equal(5, Play(() => Host.Call("Games.CubeCombination.CubeCombinationController.OnClickChoice", Slot(i => Host.Find((i + 1).ToString()), "q1-true", false))));
 			Assert.Empty(Engine.Errors);

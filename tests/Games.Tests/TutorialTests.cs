@@ -138,7 +138,7 @@ namespace Games.Tests
 		[Fact]
 		public void TheTutorialsBattleTeachesSavingAttackingAndTheBossAttackThenEndsIt()
 		{
-			Harness.StartGame("count", () => Host.Assets["External/Games/Count/Prefabs/stack3"] = BattleTests.Stack, true);
+			Harness.StartGame("count", null, true);
 			Assert.True(Engine.RunUntil(() => Active("gameTutorial/popup1"), 2f));
 			// a wrong answer with no gem stored: the mistake box, which one click closes
 			BattleTests.Answer(2);

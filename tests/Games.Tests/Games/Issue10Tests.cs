@@ -60,27 +60,10 @@ namespace Games.Tests
 			RightAndWrong(game, () => Host.Call("KillBalloonController.OnClickAnswerBtn"));
 		}
 
-		/// <summary>A question's balloons: balloon_1 … balloon_N, each with its picture.</summary>
-		private static GameObject Balloons(int count)
-		{
-			GameObject frame = new GameObject("balloons");
-			for (int i = 1; i <= count; i++)
-			{
-				GameObject balloon = new GameObject("balloon_" + i);
-				balloon.transform.SetParent(frame.transform);
-				new GameObject("picture", typeof(SpriteRenderer)).transform.SetParent(balloon.transform);
-			}
-			return frame;
-		}
-
 		[Fact]
 		public void LeftBalloonIsRightWhenTheBalloonNoArrowHitsIsPicked()
 		{
-			IGameController game = Harness.StartGame("leftballoon", () =>
-			{
-				Host.Assets["External/Games/LeftBalloon/Prefabs/right"] = () => Balloons(1);
-				Host.Assets["External/Games/LeftBalloon/Prefabs/wrong"] = () => Balloons(2);
-			});
+			IGameController game = Harness.StartGame("leftballoon");
 			RightAndWrong(game, () => Host.Call("Games.LeftBalloon.Balloon.OnMouseUpAsButton"));
 		}
 
@@ -106,11 +89,7 @@ namespace Games.Tests
 		[Fact]
 		public void JunbanLineIsRightWhenTheChoiceJoiningThePiecesInOrderIsPicked()
 		{
-			IGameController game = Harness.StartGame("junbanline", () => Prefab("junbanline", prefab =>
-			{
-				// the pieces, found by their numbers
-				for (int i = 1; i <= 3; i++) new GameObject(i.ToString()).transform.SetParent(prefab.transform.Find("piecesGroup"));
-			}));
+			IGameController game = Harness.StartGame("junbanline");
 			Assert.True(Answer(() => Host.Call("JunbanLineController.OnClickChoice", Field(game, "ansNum").ToString())) > 0);
 			Assert.True(Answer(() => Host.Call("JunbanLineController.OnClickChoice", (Field(game, "ansNum") + 1) % 3 + "")) < 0);
 			Assert.Empty(Engine.Errors);

@@ -75,14 +75,7 @@ namespace Games.Tests
 		[Fact]
 		public void MoreMelonCountOfTheMelonsLeftOverIsRight()
 		{
-			// the question's art: two melons, one melon struck out against one watermelon
-			Harness.StartGame("moremelon", () => Host.Assets["External/Games/MoreMelon/Prefabs/q1"] = () =>
-			{
-				GameObject q = new GameObject("q1");
-				foreach (string tag in new[] { "melon", "melon", "melontodelete", "wmelon" })
-					new GameObject(tag, typeof(SpriteRenderer)) { tag = tag }.transform.SetParent(q.transform);
-				return q;
-			});
+			Harness.StartGame("moremelon");
 			RightThenWrong(() => Count("up", "up"), () => Count("up"));
 		}
 

@@ -91,13 +91,7 @@ namespace Games.Tests
 		[Fact]
 		public void ProjectionJudgesTheChoiceByTheShapesTag()
 		{
-			var game = Start<Games.Projection.ProjectionController>("projection", c => { },
-				("External/Games/Projection/Prefabs/q1", () =>
-				{
-					GameObject shape = new GameObject("q1");
-					new GameObject("Cubes", typeof(Rigidbody)) { tag = "RightCube" }.transform.SetParent(shape.transform, false);
-					return shape;
-				}));
+			var game = (Games.Projection.ProjectionController)Harness.StartGame("projection");
 
 			Assert.Equal(10, Play(game, () => game.OnClick(1)));
 			Assert.Equal(-5, Play(game, () => game.OnClick(0)));
@@ -215,16 +209,7 @@ namespace Games.Tests
 		[Fact]
 		public void SimplePuzzleTakesTheChoiceThatShowsTheSpunShape()
 		{
-			string spin = "External/Games/SpinSpin/Prefabs/Questions/";
-			var game = Start<Games.SimplePuzzle.SpinSpinController>("simplepuzzle", c => { },
-				(spin + "q1", () =>
-				{
-					GameObject shape = new GameObject("q1");
-					new GameObject("ansObject").transform.SetParent(shape.transform, false);
-					new GameObject("parts").transform.SetParent(shape.transform, false);
-					return shape;
-				}),
-				(spin + "fa", () => new GameObject("fa")), (spin + "fb", () => new GameObject("fb")));
+			var game = (Games.SimplePuzzle.SpinSpinController)Harness.StartGame("simplepuzzle");
 			var choices = ((GameAnsBtnManager)Get(game, "gameAnsBtnManager")).ansBtns;
 			Func<bool, int> choice = right => Array.FindIndex(choices, b => (b.transform.GetChild(0).name == "ansObject(Clone)") == right);
 
@@ -345,10 +330,7 @@ namespace Games.Tests
 		[Fact]
 		public void SeeAboveTakesTheMapOfTheMazeFlownThrough()
 		{
-			var game = Start<Games.SeeAbove.SeeAboveController>("seeabove", c =>
-			{
-				foreach (var map in Cells<Transform>(c, "map", 3)) map.name = map.name.Substring(3);
-			});
+			var game = (Games.SeeAbove.SeeAboveController)Harness.StartGame("seeabove");
 			Func<bool, int> map = right => Enumerable.Range(1, 3).First(i => (Host.Find(i.ToString()).transform.Find("answerMaze(Clone)") != null) == right) - 1;
 
 			Assert.Equal(10, Play(game, () => game.ShowAnswer(map(true))));

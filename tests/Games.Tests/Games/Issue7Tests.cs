@@ -38,32 +38,17 @@ namespace Games.Tests
 			Assert.Equal(-1, Play(() => Host.Call("BackViewController.ToggleAnsButton", choice(false))));
 		}
 
-		/// <summary>A group of melons that a question's prefab holds: children of one tag.</summary>
-		private static GameObject Group(string tag, int count)
-		{
-			GameObject group = new GameObject(tag);
-			for (int i = 0; i < count; i++)
-			{
-				GameObject item = new GameObject(tag + i, typeof(SpriteRenderer));
-				item.tag = tag;
-				item.transform.SetParent(group.transform, false);
-			}
-			return group;
-		}
-
 		[Fact]
 		public void ArrangeWatermelon()
 		{
-			Harness.StartGame("arrangewatermelon");
-			// The first question's groups are blank (as many melons as watermelons: none); the next one's are not.
-			foreach (string q in new[] { "q1", "q2" })
-			{
-				Host.Assets["External/Games/ArrangeWatermelon/melon/" + q + "_melon"] = () => Group("melon", 2);
-				Host.Assets["External/Games/ArrangeWatermelon/wmelon/" + q + "_wmelon"] = () => Group("wmelon", 1);
-			}
+			IGameController game = Harness.StartGame("arrangewatermelon");
+			// q1 holds two melons against one watermelon, q2 two against two.
+			Func<bool> equal = () => (string)Get<Dictionary<string, object>>(game, "nextQuestion")["name"] == "q2";
 			Engine.Run(2);
-			Assert.Equal(1, Play(() => Host.Call("ArrangeWatermelonController.Decide", "true")));
-			Assert.Equal(-1, Play(() => Host.Call("ArrangeWatermelonController.Decide", "true")));
+			bool first = equal();
+			Assert.Equal(1, Play(() => Host.Call("ArrangeWatermelonController.Decide", first.ToString())));
+			bool second = equal();
+			Assert.Equal(-1, Play(() => Host.Call("ArrangeWatermelonController.Decide", (!second).ToString())));
 		}
 
 		/// <summary>An object with children at the given paths ("a/b"), each path's last child carrying the components.</summary>

@@ -41,13 +41,7 @@ namespace Games.Tests
 		[Fact]
 		public void Foldpaper()
 		{
-			IGameController game = Harness.StartGame("foldpaper", () => Host.Assets["External/Games/Foldpaper/Prefabs/Questions/q1"] = () =>
-			{
-				GameObject paper = new GameObject("q1");
-				new GameObject("Plane").transform.SetParent(paper.transform);
-				new GameObject("Line").transform.SetParent(paper.transform);
-				return paper;
-			});
+			IGameController game = Harness.StartGame("foldpaper");
 			int right = Get<int>(game, "ansNum");
 			Assert.Equal(10, ScoreChange(() => Host.Call("FoldPaperController.OnClickAnswerBtn", right.ToString())));
 			Assert.Equal(-5, ScoreChange(() => Host.Call("FoldPaperController.OnClickAnswerBtn", ((Get<int>(game, "ansNum") + 1) % 3).ToString())));
