@@ -150,8 +150,7 @@ namespace Games.Tests
 		[Fact]
 		public void DivideBlockKaizenScoresEachPieceInItsOwnColourAndWaitsOnOneColourForAll()
 		{
-			Harness.StartGame("divideblockkaizen",
-				() => SceneValue<Games.DivideBlockKaizen.DivideSameController>("divideblockkaizen", "blockColors", new[] { Color.red, Color.blue }));
+			Harness.StartGame("divideblockkaizen");
 			GameObject[] blocks = Host.Find("blocksParent").GetComponentsInChildren<Games.DivideBlockKaizen.DivideSameBlock>().Select(b => b.gameObject).ToArray();
 			Assert.Equal(0, Play(() => Stroke(blocks)));
 			PointerInput.Tap(blocks[2]);
@@ -160,31 +159,10 @@ namespace Games.Tests
 			Assert.Empty(Engine.Errors);
 		}
 
-		/// <summary>The scene's DanmenParameters: a unit cube to cut, three answer models m0 to m2.</summary>
-		private static Games.DanmenKaizen.DanmenParameters Parameters()
-		{
-			using (Engine.AssetScope())
-			{
-				Mesh mesh = new Mesh();
-				mesh.vertices = Enumerable.Range(0, 8).Select(i => new Vector3((i & 1) - 0.5f, (i >> 1 & 1) - 0.5f, (i >> 2) - 0.5f)).ToArray();
-				mesh.triangles = new[] { 0, 2, 1, 1, 2, 3, 4, 5, 6, 5, 7, 6, 0, 1, 4, 1, 5, 4, 2, 6, 3, 3, 6, 7, 0, 4, 2, 2, 4, 6, 1, 3, 5, 3, 7, 5 };
-				GameObject cube = new GameObject("cube", typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider));
-				cube.GetComponent<MeshFilter>().mesh = mesh;
-				Games.DanmenKaizen.DanmenParameters p = ScriptableObject.CreateInstance<Games.DanmenKaizen.DanmenParameters>();
-				p.Prefabs3DObjects = new[] { cube };
-				p.ModelAnswers = new[] { new GameObject("m0"), new GameObject("m1"), new GameObject("m2") };
-				p.PrefabDot = new GameObject("dot");
-				p.PrefabLineRenderer = new GameObject("line", typeof(LineRenderer)).GetComponent<LineRenderer>();
-				p.SlicedSurfaceMaterial = new Material();
-				return p;
-			}
-		}
-
 		[Fact]
 		public void DanmenKaizenScoresTheCrossSectionOfTheCutAndDeductsAnother()
 		{
-			IGameController game = Harness.StartGame("danmenkaizen",
-				() => SceneValue<Games.DanmenKaizen.DanmenController>("danmenkaizen", "parameters", Parameters()));
+			IGameController game = Harness.StartGame("danmenkaizen");
 			// The door's and the blade's animation events.
 			Engine.Step();
 			Host.Call("Games.DanmenKaizen.DanmenDoorAnimatorCallback.OnDoorOpened");
@@ -285,19 +263,10 @@ namespace Games.Tests
 			Assert.Empty(Engine.Errors);
 		}
 
-		/// <summary>A serialized field's value.</summary>
 		[Fact]
 		public void CombineBlocksScoresThePieceDroppedOntoTheBoardAndNotOneHangingOffIt()
 		{
-			Harness.StartGame("combineblocks", () => Issue10Tests.Prefab("combineblocks", prefab =>
-			{
-				// The scene's sizes: a board 200 wide, pieces laid out in rows as long as the board's.
-				var game = prefab.GetComponent<Games.CombineBlocks.CombineBlocksController>();
-				Get<GameObject>(game, "board").GetComponent<RectTransform>().sizeDelta = new Vector2(200, 200);
-				GameObject piece = Get<GameObject>(game, "draggableBlocksPrefab");
-				piece.GetComponent<GridLayoutGroup>().constraint = GridLayoutGroup.Constraint.FixedColumnCount;
-				Set(piece.GetComponent<Games.CombineBlocks.CombineBlocksDrag>(), "rect", piece.transform);
-			}));
+			Harness.StartGame("combineblocks");
 			Engine.Run(1.2f);
 			// The finger on a corner block of the square piece (turned a quarter at the start).
 			GameObject block = Host.Find("block(Clone)");
