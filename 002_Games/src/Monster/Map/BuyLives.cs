@@ -64,8 +64,7 @@ namespace Monster.Map
             yield return manager.SendData(null, "payments/life_options");
             if (manager.Cancelled())
             {
-                // On a cancelled request the loading overlay is left for the request manager to
-                // handle; nothing is shown.
+                MonsterSceneLoader.Instance.LoadingSub(false);
                 yield break;
             }
 
