@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK for Unity (Facebook.Unity): initialises at once and logs nobody in (the login comes back cancelled) unless a test sets FB.TestUserId; callbacks run in the frame loop.
+// Stand-in for the Facebook SDK for Unity (Facebook.Unity): initialises at once and logs nobody in (the login comes back cancelled) unless the environment variable SNS_ACCOUNT names the account; callbacks run in the frame loop.
 using System.Collections.Generic;
 using SdkStandIns;
 
@@ -23,9 +23,6 @@ namespace Facebook.Unity
 
 	public static class FB
 	{
-		// Only tests set this: login then succeeds as this user.
-		public static string TestUserId;
-
 		public static bool IsInitialized { get; private set; }
 		public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
 
@@ -40,7 +37,7 @@ namespace Facebook.Unity
 
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
 		{
-			string userId = TestUserId;
+			string userId = System.Environment.GetEnvironmentVariable("SNS_ACCOUNT");
 			FrameQueue.Post(() =>
 			{
 				AccessToken.CurrentAccessToken = userId == null ? null : new AccessToken(userId);

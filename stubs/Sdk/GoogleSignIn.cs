@@ -1,4 +1,4 @@
-// Stand-in for Google Sign-In for Unity (namespace Google): signs nobody in (the task comes back cancelled) unless a test sets GoogleSignIn.TestUserId; ContinueWith runs in the frame loop.
+// Stand-in for Google Sign-In for Unity (namespace Google): signs nobody in (the task comes back cancelled) unless the environment variable SNS_ACCOUNT names the account; ContinueWith runs in the frame loop.
 using System;
 using System.Threading;
 using System.Threading.Tasks;
@@ -23,13 +23,14 @@ namespace Google
 
 	public class GoogleSignIn
 	{
-		// Only tests set this: sign-in then succeeds as this user.
-		public static string TestUserId;
-
 		public static GoogleSignInConfiguration Configuration { get; set; }
 		public static GoogleSignIn DefaultInstance { get; } = new GoogleSignIn();
 
-		public SignInTask SignIn() { return new SignInTask(TestUserId == null ? null : new GoogleSignInUser(TestUserId)); }
+		public SignInTask SignIn()
+		{
+			string account = Environment.GetEnvironmentVariable("SNS_ACCOUNT");
+			return new SignInTask(account == null ? null : new GoogleSignInUser(account));
+		}
 	}
 
 	// A finished sign-in: completed with the user, or cancelled when there is none.

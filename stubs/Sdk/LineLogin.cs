@@ -1,4 +1,4 @@
-// Stand-in for the LINE login plugin (LineLogin): logs nobody in (the callback reports cancelled) unless a test sets LineLogin.TestUserId, which then comes back as the content; the callback runs in the frame loop.
+// Stand-in for the LINE login plugin (LineLogin): logs nobody in (the callback reports cancelled) unless the environment variable SNS_ACCOUNT names the account, which then comes back as the content; the callback runs in the frame loop.
 using UnityEngine;
 using SdkStandIns;
 
@@ -6,12 +6,9 @@ public class LineLogin : MonoBehaviour
 {
 	public delegate void OnLoginFinished(bool error, bool cancelled, string content);
 
-	// Only tests set this: login then succeeds as this user.
-	public static string TestUserId;
-
 	public void StartLogin(OnLoginFinished onLoginFinished)
 	{
-		string userId = TestUserId;
+		string userId = System.Environment.GetEnvironmentVariable("SNS_ACCOUNT");
 		FrameQueue.Post(() => onLoginFinished(false, userId == null, userId));
 	}
 }

@@ -1,7 +1,7 @@
+using System;
 using System.Linq;
 using Fabric.Answers;
 using GameServer;
-using Google;
 using Monster.Utils;
 using PlayerApp;
 using UnityEngine;
@@ -106,13 +106,13 @@ namespace Games.Tests
 			Assert.Null(server.Last("accounts/register"));
 			Assert.Contains(Answers.Events, e => e.Name == "SignUp" && (string)e.Attributes["method"] == "facebook" && !(bool)e.Attributes["success"]);
 
-			GoogleSignIn.TestUserId = "g-7";
+			Environment.SetEnvironmentVariable("SNS_ACCOUNT", "g-7");
 			try
 			{
 				Host.Call("StartMenu.OnGoogle");
 				Assert.True(Engine.RunUntil(() => !Active("loginPanel"), 1f));
 			}
-			finally { GoogleSignIn.TestUserId = null; }
+			finally { Environment.SetEnvironmentVariable("SNS_ACCOUNT", null); }
 			Assert.Equal("g-7", server.Last("accounts/register")["token"]);
 			Assert.Equal("google", server.Last("accounts/register")["type"]);
 		}
@@ -122,13 +122,13 @@ namespace Games.Tests
 		{
 			Server server = StartScreen("Refused", "Base");
 			Assert.True(Engine.RunUntil(() => Active("loginPanel"), 1f));
-			LineLogin.TestUserId = "line-3";
+			Environment.SetEnvironmentVariable("SNS_ACCOUNT", "line-3");
 			try
 			{
 				Host.Call("StartMenu.OnLine");
 				Assert.True(Engine.RunUntil(() => Active("errorPopup"), 1f));
 			}
-			finally { LineLogin.TestUserId = null; }
+			finally { Environment.SetEnvironmentVariable("SNS_ACCOUNT", null); }
 			Assert.Equal("loginHasAccount", TextOf("errorText"));
 			Assert.True(Active("continueWithAccountButton"));
 

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Fabric.Answers;
 using GameServer;
@@ -96,13 +97,13 @@ namespace Games.Tests
 			Host.Call("UserSelect.OnSettings");
 			Engine.Step();
 			Assert.True(Active("snsActiveIcons1"));
-			LineLogin.TestUserId = "line-5";
+			Environment.SetEnvironmentVariable("SNS_ACCOUNT", "line-5");
 			try
 			{
 				Host.Call("GeneralSettings.OnLine");
 				Assert.True(Engine.RunUntil(() => Active("snsActiveIcons2"), 1f));
 			}
-			finally { LineLogin.TestUserId = null; }
+			finally { Environment.SetEnvironmentVariable("SNS_ACCOUNT", null); }
 			Assert.Equal("line-5", server.Last("accounts/add_sns")["token"]);
 
 			Host.Call("GeneralSettings.OnGoogle");
