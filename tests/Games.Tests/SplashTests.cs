@@ -25,5 +25,14 @@ namespace Games.Tests
 			Assert.Equal(new[] { "PreStart", "Null", "Start" }, SceneManager.History);
 			Assert.Empty(Engine.Errors);
 		}
+
+		[Fact]
+		public void TheDeviceTokenIsRegisteredAtStart()
+		{
+			GameServer.Server server = TestServer.Start("Base");
+			Harness.Start("PreStart");
+			Assert.True(Engine.RunUntil(() => server.Last("register_push") != null, 1f));
+			Assert.Equal(UTNotifications.Manager.DeviceToken, server.Last("register_push")["token"]);
+		}
 	}
 }
