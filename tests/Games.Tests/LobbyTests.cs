@@ -56,6 +56,9 @@ namespace Games.Tests
 			ken = new Peer("ken", "GameChannel", room);
 			ken.Send("login");
 			Assert.Equal(0L, ken.Await("usersready")["aki"].Get<long>());
+			// The monster's stat pips: its hp of 1500 shows seven.
+			Assert.True(Engine.RunUntil(() => Host.Find("monsterHp6").activeSelf, 5f));
+			Assert.False(Host.Find("monsterHp7").activeSelf);
 			ken.Send("animation_ready");
 			ken.Send("select_game", "game_num", 1);
 

@@ -177,9 +177,12 @@ namespace Games.Tests
 		}
 
 		[Fact]
-		public void TheContactFormRefusesABadAddressAndSendsAGoodOne()
+		public void TheContactFormRefusesABadAddressSendsAGoodOneAndIsEmptyWhenReopened()
 		{
 			Server server = StartUserSelect();
+			Host.Call("UserSelect.OnSettings");
+			Host.Call("GeneralSettings.ToggleContact");
+			Engine.Step();
 			Host.TypeText("nameField", "Aki");
 			Host.TypeText("emailField", "aki at example");
 			Find("typeDropdown").GetComponent<Dropdown>().value = 1;
@@ -192,6 +195,11 @@ namespace Games.Tests
 			Assert.True(Engine.RunUntil(() => Active("InquiryController/donePopup"), 1f));
 			Assert.Equal("aki@example.jp", server.Last("contact")["mail"]);
 			Assert.Equal("その他", server.Last("contact")["kind"]);
+
+			Host.Call("GeneralSettings.ToggleContact");
+			Host.Call("GeneralSettings.ToggleContact");
+			Assert.Equal("", Find("emailField").GetComponent<InputField>().text);
+			Assert.False(Active("InquiryController/donePopup"));
 		}
 
 		[Fact]
