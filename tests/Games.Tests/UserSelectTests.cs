@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Fabric.Answers;
 using GameServer;
@@ -96,13 +97,13 @@ namespace Games.Tests
 			Host.Call("UserSelect.OnSettings");
 			Engine.Step();
 			Assert.True(Active("snsActiveIcons1"));
-			LineLogin.TestUserId = "line-5";
+			Environment.SetEnvironmentVariable("SNS_ACCOUNT", "line-5");
 			try
 			{
 				Host.Call("GeneralSettings.OnLine");
 				Assert.True(Engine.RunUntil(() => Active("snsActiveIcons2"), 1f));
 			}
-			finally { LineLogin.TestUserId = null; }
+			finally { Environment.SetEnvironmentVariable("SNS_ACCOUNT", null); }
 			Assert.Equal("line-5", server.Last("accounts/add_sns")["token"]);
 
 			Host.Call("GeneralSettings.OnGoogle");
@@ -176,9 +177,12 @@ namespace Games.Tests
 		}
 
 		[Fact]
-		public void TheContactFormRefusesABadAddressAndSendsAGoodOne()
+		public void TheContactFormRefusesABadAddressSendsAGoodOneAndIsEmptyWhenReopened()
 		{
 			Server server = StartUserSelect();
+			Host.Call("UserSelect.OnSettings");
+			Host.Call("GeneralSettings.ToggleContact");
+			Engine.Step();
 			Host.TypeText("nameField", "Aki");
 			Host.TypeText("emailField", "aki at example");
 			Find("typeDropdown").GetComponent<Dropdown>().value = 1;
@@ -191,6 +195,11 @@ namespace Games.Tests
 			Assert.True(Engine.RunUntil(() => Active("InquiryController/donePopup"), 1f));
 			Assert.Equal("aki@example.jp", server.Last("contact")["mail"]);
 			Assert.Equal("その他", server.Last("contact")["kind"]);
+
+			Host.Call("GeneralSettings.ToggleContact");
+			Host.Call("GeneralSettings.ToggleContact");
+			Assert.Equal("", Find("emailField").GetComponent<InputField>().text);
+			Assert.False(Active("InquiryController/donePopup"));
 		}
 
 		[Fact]
