@@ -53,5 +53,18 @@ namespace Games.Tests
 			Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Map", 70f));
 			Assert.Empty(Engine.Errors);
 		}
+
+		[Fact]
+		public void TheLoadingScreenOfTheMapsPractiseButtonHidesForTheCountdown()
+		{
+			MapTests.StartMap(true, "../GameServerData");
+			Host.Call("MapView.StartPractise", "maketrees");
+			Assert.True(Ui.Active("GameLoader(Clone)"));
+
+			// the first of the countdown's numbers has been shown
+			Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Game" && !Ui.Active("numbers0"), 15f));
+			CanvasGroup loading = Harness.Find<CanvasGroup>("GameLoader(Clone)");
+			Assert.True(!loading.gameObject.activeSelf || loading.alpha == 0);
+		}
 	}
 }

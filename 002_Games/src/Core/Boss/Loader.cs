@@ -112,7 +112,7 @@ namespace Core.Boss
             if(factory.Cancelled())
             {
                 error = true;
-                MonsterSceneLoader.Instance.LoadingMain();
+                MonsterSceneLoader.Instance.LoadingMain(false);
 
                 yield break;
             }
@@ -126,7 +126,7 @@ namespace Core.Boss
         /// </summary>
         private IEnumerator OnStart()
         {
-            MonsterSceneLoader.Instance.LoadingMain();
+            MonsterSceneLoader.Instance.LoadingMain(false);
 
             GestureHint gestureHint = gameController.GetComponentInChildren<GestureHint>();
 
