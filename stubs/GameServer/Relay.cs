@@ -6,7 +6,12 @@
 // plainly as the messages imply: two players in one matchmaking room make a match (waiting, ready; the
 // TUTORIAL room, where a new player can neither wait nor leave, matches the one player alone); in
 // the match's room it lists the users on login and moves on once every player has sent the same step
-// (usersready, animationsfinished, selectweapon, start, go, timeup), echoing each choice to all. The
+// (usersready, animationsfinished, selectweapon, start, go, timeup), echoing each choice to all. In the
+// battle it keeps the points that each player's right answers save (save_attack: saveattack with the
+// gem count; reset_attack: resetattack), takes them off the monster's hp on an attack (damage: "hp" the
+// damage in percent of the monster's hp, "bossdead" once its hp is gone) and answers the boss's attack
+// (boss_attack: teamdamage, the monster's attack in percent of the team's hp, 100 a player). A player
+// who leaves a match's room is dropped from it: the others go on without them and get the users left. The
 // match's contents come from the data folders: lobby/users.json (the profiles by token),
 // lobby/usersready.json (the monster; a DEBUG room takes "id,hp,attack,speed" from the master's
 // extraData), lobby/selectweapon.json (the weapons offered) and lobby/start.json (the battle).
@@ -41,7 +46,10 @@ namespace GameServer
 			public readonly Dictionary<string, HashSet<string>> Done = new Dictionary<string, HashSet<string>>();
 			public readonly Dictionary<string, int> Games = new Dictionary<string, int>();
 			public readonly Dictionary<string, string> Weapons = new Dictionary<string, string>();
+			// The points that each player's right answers have saved for their next attack.
+			public readonly Dictionary<string, List<int>> Saved = new Dictionary<string, List<int>>();
 			public JsonObject Monster;
+			public double Damage;
 		}
 
 		private readonly Server server;
@@ -73,7 +81,20 @@ namespace GameServer
 				await c.Socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None);
 			}
 			catch (Exception) { }
-			lock (clients) clients.Remove(c);
+			lock (clients)
+			{
+				clients.Remove(c);
+				Leave(c);
+			}
+		}
+
+		/// <summary>A player who leaves a match: the others go on without them and get the list of who is left.</summary>
+		private void Leave(Client c)
+		{
+			Match m;
+			if (c.Room == null || !matches.TryGetValue(c.Room, out m) || !m.Users.Remove(c.Token)) return;
+			List<Client> room = clients.Where(q => q.Channel == c.Channel && q.Room == c.Room).ToList();
+			To(room, "users", new JsonObject { ["users"] = new JsonArray(room.Select(q => Profile(q.Token)).ToArray()) });
 		}
 
 		private async Task Ping(Client c)
@@ -159,6 +180,20 @@ namespace GameServer
 				case "time_up":
 					if (All(m, message, c.Token)) To(room, "timeup", new JsonObject { ["results"] = new JsonArray() });
 					break;
+				case "save_attack":
+					Saved(m, c.Token).Add((int)data["damage"]);
+					To(room, "saveattack", new JsonObject { ["user"] = c.Token, ["gemcount"] = Saved(m, c.Token).Count });
+					break;
+				case "reset_attack":
+					Saved(m, c.Token).Clear();
+					To(room, "resetattack", new JsonObject { ["user"] = c.Token });
+					break;
+				case "damage":
+					To(room, "damage", Attack(m, c.Token));
+					break;
+				case "boss_attack":
+					To(room, "teamdamage", new JsonObject { ["damage"] = Number(m.Monster["attack"]) / m.Users.Count });
+					break;
 				default:
 					data["type"] = message;
 					data["user"] = c.Token;
@@ -189,6 +224,33 @@ namespace GameServer
 			}
 			for (int i = 0; i < m.Users.Count; i++) ready[m.Users[i]] = i;
 			return ready;
+		}
+
+		private static List<int> Saved(Match m, string token)
+		{
+			if (!m.Saved.ContainsKey(token)) m.Saved[token] = new List<int>();
+			return m.Saved[token];
+		}
+
+		/// <summary>
+		/// The attacker's saved points taken off the monster's hp: "hp" is that damage in percent of
+		/// the monster's full hp (the share of the boss's gauge), and the boss is dead at 0.
+		/// </summary>
+		private static JsonObject Attack(Match m, string token)
+		{
+			double hp = Number(m.Monster["hp"]), damage = Saved(m, token).Sum();
+			Saved(m, token).Clear();
+			m.Damage += damage;
+			return new JsonObject
+			{
+				["user"] = token, ["hp"] = damage * 100 / hp, ["blocks"] = 0, ["bossdead"] = m.Damage >= hp,
+				["results"] = new JsonObject { ["results"] = new JsonArray() }
+			};
+		}
+
+		private static double Number(JsonNode value)
+		{
+			return double.Parse(value.ToString(), System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		private JsonObject Weapons(Match m)

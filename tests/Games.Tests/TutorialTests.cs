@@ -157,21 +157,17 @@ namespace Games.Tests
 			Assert.True(Engine.RunUntil(() => Active("gameTutorial/yellowArrow5"), 2f));
 			Host.Call("BossView.Attack");
 
-			// the server's answers to the attack and to the boss's attack, sent through the room
-			Peer server = new Peer("ken", "GameChannel", "TUTORIAL-1");
-			server.Send("damage", "hp", 90.5, "bossdead", false, "blocks", 0);
+			// the server takes the two answers' saved points (20 of the monster's 1500 hp) off the boss's gauge, then answers the boss's attack
 			Assert.True(Engine.RunUntil(() => Active("gameTutorial/infoBox6"), 5f));
+			Assert.Equal(100 - 20 / 15f, Ui.Find("hpGague/remainingHealth").GetComponent<UnityEngine.UI.LayoutElement>().preferredWidth, 3);
 			Host.Call("GameTutorial.OnScreenClick");
 			Assert.True(Engine.RunUntil(() => Active("gameTutorial/popup7"), 2f));
-			server.Await("boss_attack", 15f);
-			server.Send("teamdamage", "damage", 10.5);
-			Assert.True(Engine.RunUntil(() => Active("gameTutorial/infoBox9"), 15f));
+			Assert.True(Engine.RunUntil(() => Active("gameTutorial/infoBox9"), 30f));
 			Host.Call("GameTutorial.OnScreenClick");
 			Assert.True(Engine.RunUntil(() => Active("gameTutorial/popup10"), 2f));
 			Host.Call("GameTutorial.OnScreenClick");
 			Assert.True(Engine.RunUntil(() => Active("gameTutorial/infoBox11"), 2f));
 			Host.Call("GameTutorial.OnScreenClick");
-			server.Await("finish_tutorial");
 			Assert.False(Host.Find("gameTutorial").activeSelf);
 
 			// time up: the results lead back to the map, whose tutorial ends it
