@@ -10,11 +10,11 @@
 // battle it keeps the points that each player's right answers save (save_attack: saveattack with the
 // gem count; reset_attack: resetattack), takes them off the monster's hp on an attack (damage: "hp" the
 // damage in percent of the monster's hp, "bossdead" once its hp is gone) and answers the boss's attack
-// (boss_attack: teamdamage, the monster's attack in percent of the team's hp, 100 a player). A player
-// who leaves a match's room is dropped from it: the others go on without them and get the users left. The
-// match's contents come from the data folders: lobby/users.json (the profiles by token),
-// lobby/usersready.json (the monster; a DEBUG room takes "id,hp,attack,speed" from the master's
-// extraData), lobby/selectweapon.json (the weapons offered) and lobby/start.json (the battle).
+// (boss_attack, once for each attack's number: teamdamage, the monster's attack in percent of the team's
+// hp, 100 a player). A player who leaves a match's room is dropped from it: the others go on without
+// them and get the users left. The match's contents come from the data folders: lobby/users.json (the
+// profiles by token), lobby/usersready.json (the monster; a DEBUG room takes "id,hp,attack,speed" from
+// the master's extraData), lobby/selectweapon.json (the weapons offered) and lobby/start.json (the battle).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -50,6 +50,7 @@ namespace GameServer
 			public readonly Dictionary<string, List<int>> Saved = new Dictionary<string, List<int>>();
 			public JsonObject Monster;
 			public double Damage;
+			public int BossAttacks;
 		}
 
 		private readonly Server server;
@@ -192,6 +193,9 @@ namespace GameServer
 					To(room, "damage", Attack(m, c.Token));
 					break;
 				case "boss_attack":
+					// each player's meter sends the boss's attack: it strikes once for its number
+					if ((int)data["attacknum"] <= m.BossAttacks) break;
+					m.BossAttacks = (int)data["attacknum"];
 					To(room, "teamdamage", new JsonObject { ["damage"] = Number(m.Monster["attack"]) / m.Users.Count });
 					break;
 				default:

@@ -157,9 +157,9 @@ namespace Games.Tests
 			Assert.True(Engine.RunUntil(() => Active("gameTutorial/yellowArrow5"), 2f));
 			Host.Call("BossView.Attack");
 
-			// the server takes the two answers' saved points (20 of the monster's 1500 hp) off the boss's gauge, then answers the boss's attack
+			// the server takes the two answers' saved points (20 of the monster's 100 hp) off the boss's gauge, then answers the boss's attack
 			Assert.True(Engine.RunUntil(() => Active("gameTutorial/infoBox6"), 5f));
-			Assert.Equal(100 - 20 / 15f, Ui.Find("hpGague/remainingHealth").GetComponent<UnityEngine.UI.LayoutElement>().preferredWidth, 3);
+			Assert.Equal(80, Ui.Find("hpGague/remainingHealth").GetComponent<UnityEngine.UI.LayoutElement>().preferredWidth, 3);
 			Host.Call("GameTutorial.OnScreenClick");
 			Assert.True(Engine.RunUntil(() => Active("gameTutorial/popup7"), 2f));
 			Assert.True(Engine.RunUntil(() => Active("gameTutorial/infoBox9"), 30f));
