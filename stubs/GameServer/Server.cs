@@ -1,10 +1,13 @@
 // Stand-in for the game's server: a plain HTTP server on a free loopback port. It answers each endpoint
-// from the file of that path in its data folders ("users/select_user" -> users/select_user.json; the
-// first folder that holds the file answers, "{server}" in it reads as the server's own address; a
-// path with no file is 404) and records each request with its form fields, for the tests. WebSocket
-// requests go to the battle socket's relay (Relay.cs), which records each message as "socket/<message>".
+// from the file of that path in its data folders ("users/select_user" -> users/select_user.json; a
+// value of the request's query or form picks its own file where one is there: "map?world=SeasonWorld"
+// -> map.SeasonWorld.json, usernum=1 -> users/select_user.1.json; the first folder that holds a file
+// answers, "{server}" in it reads as the server's own address; a path with no file is 404) and
+// records each request with its form fields, for the tests. WebSocket requests go to the battle
+// socket's relay (Relay.cs), which records each message as "socket/<message>".
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -78,9 +81,10 @@ namespace GameServer
 				return;
 			}
 			string path = context.Request.Url.AbsolutePath.Trim('/');
-			string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-			Record(path, ParseForm(body));
-			Answer(context.Response, path);
+			Dictionary<string, string> form = ParseForm(new StreamReader(context.Request.InputStream).ReadToEnd());
+			Record(path, form);
+			NameValueCollection query = context.Request.QueryString;
+			Answer(context.Response, path, query.AllKeys.Select(k => query[k]).Concat(form.Values));
 		}
 
 		internal void Record(string path, Dictionary<string, string> form)
@@ -95,9 +99,11 @@ namespace GameServer
 			return file == null ? null : File.ReadAllText(file).Replace("{server}", Url);
 		}
 
-		private void Answer(HttpListenerResponse response, string path)
+		/// <summary>Answers from the file of one of the request's values (path.VALUE.json) where there is one, else from the path's own.</summary>
+		private void Answer(HttpListenerResponse response, string path, IEnumerable<string> values)
 		{
-			string file = folders.SelectMany(f => new[] { Path.Combine(f, path + ".json"), Path.Combine(f, path) }).FirstOrDefault(File.Exists);
+			string file = folders.SelectMany(f => values.Select(v => Path.Combine(f, path + "." + v + ".json"))
+				.Concat(new[] { Path.Combine(f, path + ".json"), Path.Combine(f, path) })).FirstOrDefault(File.Exists);
 			byte[] answer = file == null ? new byte[0]
 				: file.EndsWith(".json") ? Encoding.UTF8.GetBytes(File.ReadAllText(file).Replace("{server}", Url))
 				: File.ReadAllBytes(file);
