@@ -1,13 +1,15 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 namespace PlayerApp
 {
 	/// <summary>
 	/// Starts the game at the PreStart scene and reads the player's commands from standard input or
-	/// from a script file: call Type.Method [args], tap NAME, drag NAME X Y, type NAME TEXT,
+	/// from a script file: call Type.Method [args], tap NAME, drag NAME X Y, type NAME TEXT (NAME#N: the Nth of that
+	/// name; a name with spaces in quotes),
 	/// wait SECONDS, tree, quit. One frame runs after each command. The game talks to the server named by
 	/// GAME_SERVER_URL, else to the server stand-in, started here with the data beside the program.
 	/// </summary>
@@ -26,7 +28,8 @@ namespace PlayerApp
 			string line;
 			while ((line = input.ReadLine()) != null)
 			{
-				string[] w = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+				// a name with spaces in quotes: tap "0 , 1"
+				string[] w = Regex.Matches(line, "(?:\"[^\"]*\"|\\S)+").Select(m => m.Value.Replace("\"", "")).ToArray();
 				if (w.Length == 0 || w[0].StartsWith("#")) continue;
 				Console.WriteLine("> " + line.Trim());
 				try

@@ -38,7 +38,11 @@ namespace UnityEngine.Events
 	public delegate void UnityAction<T0, T1, T2>(T0 a, T1 b, T2 c);
 	public abstract class UnityEventBase
 	{
-		public int GetPersistentEventCount() { return 0; }
+		/// <summary>The calls that the scene wires (kept by a copy, unlike listeners added at run time): a method by name on an object's scripts.</summary>
+		internal readonly List<KeyValuePair<GameObject, string>> persistent = new List<KeyValuePair<GameObject, string>>();
+		public int GetPersistentEventCount() { return persistent.Count; }
+		public void AddPersistentListener(GameObject target, string method) { persistent.Add(new KeyValuePair<GameObject, string>(target, method)); }
+		protected void InvokePersistent(object arg) { foreach (var p in persistent.ToList()) p.Key.SendMessage(p.Value, arg, SendMessageOptions.DontRequireReceiver); }
 	}
 	public class UnityEvent : UnityEventBase
 	{
@@ -55,7 +59,7 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction<T0> a) { calls.Add(a); }
 		public void RemoveListener(UnityAction<T0> a) { calls.Remove(a); }
 		public void RemoveAllListeners() { calls.Clear(); }
-		public void Invoke(T0 v) { foreach (UnityAction<T0> a in calls.ToList()) a(v); }
+		public void Invoke(T0 v) { InvokePersistent(v); foreach (UnityAction<T0> a in calls.ToList()) a(v); }
 	}
 	public class UnityEvent<T0, T1> : UnityEventBase
 	{
@@ -224,7 +228,10 @@ namespace UnityEngine.EventSystems
 		public virtual void OnDrop(PointerEventData e) { Fire(EventTriggerType.Drop, e); }
 	}
 
-	/// <summary>The player's finger: taps and drags on a named object, delivered as Unity's input module does.</summary>
+	/// <summary>
+	/// The player's finger: taps and drags on a named object, delivered as Unity's input module does, with the
+	/// pointer that Input reports (the mouse position, button 0 and one touch) pressed and released over the frames.
+	/// </summary>
 	public static class PointerInput
 	{
 		public static PointerEventData Data(GameObject target, Vector2 pos)
@@ -233,37 +240,90 @@ namespace UnityEngine.EventSystems
 			return new PointerEventData { position = pos, pressPosition = pos, worldPosition = pos, pointerCurrentRaycast = r, pointerPressRaycast = r, pointerEnter = target, pointerPress = target, rawPointerPress = target, clickTime = Time.unscaledTime };
 		}
 		private static Vector2 PositionOf(GameObject g) { return g.transform.position; }
-		/// <summary>Down, up and click on the object (or the nearest parent that handles each).</summary>
+		/// <summary>The finger on the screen over a world point: where a UI object is (the stand-in's canvas is the screen), else through the main camera.</summary>
+		private static Vector2 ScreenOf(GameObject g, Vector2 world)
+		{
+			bool ui = g.GetComponentInParent<Canvas>() != null || g.GetComponentInParent<UnityEngine.UI.Graphic>() != null;
+			return ui || Camera.main == null ? world : (Vector2)Camera.main.WorldToScreenPoint(world);
+		}
+		/// <summary>What Input reports for the next frame: the mouse at that point and one touch there.</summary>
+		private static void Finger(Vector2 screen, TouchPhase phase, Vector2 delta)
+		{
+			Input.mousePosition = screen;
+			Input.TouchList.Clear();
+			Input.TouchList.Add(new Touch { position = screen, deltaPosition = delta, phase = phase, tapCount = 1 });
+		}
+		/// <summary>The active UI object that lies on top at a world point (its rectangle holds it) and takes T, else null.</summary>
+		public static GameObject At<T>(Vector2 p, GameObject except = null) where T : IEventSystemHandler
+		{
+			return Engine.Roots().SelectMany(r => r.GetComponentsInChildren<RectTransform>())
+				.Where(r => r.gameObject != except && ExecuteEvents.CanHandleEvent<T>(r.gameObject) && r.rect.Contains((Vector2)r.InverseTransformPoint(p)))
+				.Select(r => r.gameObject).LastOrDefault();
+		}
+		/// <summary>Down, up and click on the object (or the nearest parent that handles each); OnMouseDown, OnMouseUp and OnMouseUpAsButton on an object with a collider.</summary>
 		public static void Tap(GameObject target)
 		{
-			PointerEventData e = Data(target, PositionOf(target));
+			Vector2 at = PositionOf(target), screen = ScreenOf(target, at);
+			bool collider = target.GetComponent<Collider>() != null || target.GetComponent<Collider2D>() != null;
+			PointerEventData e = Data(target, at);
+			Finger(screen, TouchPhase.Began, Vector2.zero);
+			Input.Press(KeyCode.Mouse0);
 			ExecuteEvents.ExecuteHierarchy(target, e, ExecuteEvents.pointerEnterHandler);
 			ExecuteEvents.ExecuteHierarchy(target, e, ExecuteEvents.pointerDownHandler);
+			if (collider) target.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+			Engine.Step();
+			Finger(screen, TouchPhase.Ended, Vector2.zero);
+			Input.Release(KeyCode.Mouse0);
 			ExecuteEvents.ExecuteHierarchy(target, e, ExecuteEvents.pointerUpHandler);
 			ExecuteEvents.ExecuteHierarchy(target, e, ExecuteEvents.pointerClickHandler);
 			ExecuteEvents.ExecuteHierarchy(target, e, ExecuteEvents.pointerExitHandler);
+			if (collider && target.activeInHierarchy) { target.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver); target.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver); }
+			Engine.Step();
+			Input.TouchList.Clear();
 		}
-		/// <summary>Drags the object to a world position in a few steps, then drops it on whatever lies there.</summary>
+		/// <summary>
+		/// Drags the object to a world position in a few steps, a frame each: pointer-enter and pointer-exit to
+		/// what the finger passes over, then drops it on whatever lies there.
+		/// </summary>
 		public static void Drag(GameObject target, Vector2 to, GameObject dropOn = null, int steps = 4)
 		{
 			Vector2 from = PositionOf(target);
 			PointerEventData e = Data(target, from);
+			Finger(ScreenOf(target, from), TouchPhase.Began, Vector2.zero);
+			Input.Press(KeyCode.Mouse0);
+			GameObject over = ExecuteEvents.ExecuteHierarchy(target, e, ExecuteEvents.pointerEnterHandler);
 			ExecuteEvents.ExecuteHierarchy(target, e, ExecuteEvents.pointerDownHandler);
 			GameObject dragged = ExecuteEvents.GetEventHandler<IDragHandler>(target) ?? target;
 			e.pointerDrag = dragged; e.dragging = true;
 			ExecuteEvents.Execute(dragged, e, ExecuteEvents.beginDragHandler);
+			Engine.Step();
 			Vector2 last = from;
 			for (int i = 1; i <= steps; i++)
 			{
 				Vector2 p = Vector2.Lerp(from, to, i / (float)steps);
 				e.delta = p - last; e.position = p; e.worldPosition = p; last = p;
 				e.pointerCurrentRaycast = new RaycastResult { gameObject = dropOn, screenPosition = p, worldPosition = p };
+				Finger(ScreenOf(target, p), TouchPhase.Moved, ScreenOf(target, p) - ScreenOf(target, p - e.delta));
+				GameObject now = ExecuteEvents.GetEventHandler<IPointerEnterHandler>(At<IPointerEnterHandler>(p, dragged == target ? target : null));
+				if (now != over)
+				{
+					ExecuteEvents.Execute(over, e, ExecuteEvents.pointerExitHandler);
+					e.pointerEnter = now;
+					ExecuteEvents.Execute(now, e, ExecuteEvents.pointerEnterHandler);
+					over = now;
+				}
 				ExecuteEvents.Execute(dragged, e, ExecuteEvents.dragHandler);
+				Engine.Step();
 			}
-			if (dropOn != null) ExecuteEvents.ExecuteHierarchy(dropOn, e, ExecuteEvents.dropHandler);
+			Finger(ScreenOf(target, to), TouchPhase.Ended, Vector2.zero);
+			Input.Release(KeyCode.Mouse0);
 			ExecuteEvents.ExecuteHierarchy(target, e, ExecuteEvents.pointerUpHandler);
+			if (dropOn != null) ExecuteEvents.ExecuteHierarchy(dropOn, e, ExecuteEvents.dropHandler);
 			e.dragging = false;
 			ExecuteEvents.Execute(dragged, e, ExecuteEvents.endDragHandler);
+			ExecuteEvents.Execute(over, e, ExecuteEvents.pointerExitHandler);
+			Engine.Step();
+			Input.TouchList.Clear();
 		}
 	}
 }

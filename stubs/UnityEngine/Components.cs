@@ -421,10 +421,12 @@ namespace UnityEngine
 		public bool isInitialized { get { return true; } }
 		public static int StringToHash(string name) { unchecked { int h = 17; foreach (char c in name ?? "") h = h * 31 + c; return h; } }
 		public readonly List<string> Triggers = new List<string>();
-		public void SetTrigger(string n) { Triggers.Add(n); parameters[StringToHash(n)] = true; }
+		/// <summary>Told of each state played, trigger set or bool set true: Player calls the events of that state's clip (its table's words).</summary>
+		public static Action<Animator, string> Playing;
+		public void SetTrigger(string n) { Triggers.Add(n); parameters[StringToHash(n)] = true; Playing?.Invoke(this, n); }
 		public void SetTrigger(int id) { parameters[id] = true; }
 		public void ResetTrigger(string n) { parameters.Remove(StringToHash(n)); }
-		public void SetBool(string n, bool v) { parameters[StringToHash(n)] = v; }
+		public void SetBool(string n, bool v) { bool was = GetBool(n); parameters[StringToHash(n)] = v; if (v && !was) Playing?.Invoke(this, n); }
 		public void SetBool(int id, bool v) { parameters[id] = v; }
 		public bool GetBool(string n) { object v; return parameters.TryGetValue(StringToHash(n), out v) && v is bool && (bool)v; }
 		public void SetInteger(string n, int v) { parameters[StringToHash(n)] = v; }
@@ -433,7 +435,7 @@ namespace UnityEngine
 		public void SetFloat(string n, float v) { parameters[StringToHash(n)] = v; }
 		public void SetFloat(int id, float v) { parameters[id] = v; }
 		public float GetFloat(string n) { object v; return parameters.TryGetValue(StringToHash(n), out v) && v is float ? (float)v : 0; }
-		public void Play(string s) { Play(StringToHash(s)); }
+		public void Play(string s) { Play(StringToHash(s)); Playing?.Invoke(this, s); }
 		public void Play(string s, int layer) { Play(s); }
 		public void Play(string s, int layer, float t) { Play(s); }
 		public void Play(int h) { state = h; stateStart = Time.time; }

@@ -439,8 +439,16 @@ namespace UnityEngine
 			if (v == null) return null;
 			Object o = v as Object;
 			if (o != null) { Object m; return map.TryGetValue(o, out m) ? m : o; }
-			// Listeners added at run time are not serialized: a clone's event starts without them.
-			if (v is Events.UnityEventBase) return Activator.CreateInstance(v.GetType());
+			// Listeners added at run time are not serialized: a clone's event keeps only the persistent calls.
+			Events.UnityEventBase ev = v as Events.UnityEventBase;
+			if (ev != null)
+			{
+				Events.UnityEventBase copy = (Events.UnityEventBase)Activator.CreateInstance(v.GetType());
+				foreach (var p in ev.persistent) copy.AddPersistentListener((GameObject)Remap(p.Key, map), p.Value);
+				return copy;
+			}
+			EventSystems.EventTrigger.Entry entry = v as EventSystems.EventTrigger.Entry;
+			if (entry != null) return new EventSystems.EventTrigger.Entry { eventID = entry.eventID, callback = (EventSystems.EventTrigger.TriggerEvent)Remap(entry.callback, map) };
 			Array a = v as Array;
 			if (a != null)
 			{

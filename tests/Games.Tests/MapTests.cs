@@ -48,11 +48,10 @@ namespace Games.Tests
 			return server;
 		}
 
-		/// <summary>The buttons' opening animation ends: its event shows the monsters.</summary>
+		/// <summary>The buttons' opening animation ends: its clip's event (showButtonEvent, Player's scene table) shows the monsters.</summary>
 		private static void ButtonsOpened()
 		{
-			Host.Call("showButtonEvent.OnFinish");
-			Engine.Run(0.1f);
+			Engine.Run(1.1f);
 		}
 
 		[Fact]

@@ -117,7 +117,6 @@ namespace Games.Tests
 			MonsterSceneLoader.Instance.Replace(Monster.Utils.Scene.Map);
 			Engine.Step();
 			Assert.True(Engine.RunUntil(() => TextOf("worldName") != "", 2f));
-			Host.Call("showButtonEvent.OnFinish");
 			Assert.True(Engine.RunUntil(() => Active("mapTutorial/screenButton"), 2f));
 			Assert.Equal("tutorialLast1", TextOf("infoText"));
 			Host.Call("MapTutorial.OnScreenClick");
