@@ -95,7 +95,9 @@ namespace Games.Tests
 		public void ConnectImagesScoresTheCorrectPictureAndDeductsADummy()
 		{
 			IGameController game = Harness.StartGame("connectimages");
-			Func<bool, string> slot = correct => Enumerable.Range(0, 3).First(i => (Entries("choiceImages")[i].GetComponent<Image>().sprite.name == "q1_correct") == correct).ToString();
+			// The player tells the pictures apart by the sprite names that the tree shows.
+			Func<bool, string> slot = correct => Host.Tree().Split('\n').Where(l => l.Contains("choiceImages")).Select((l, i) => new { l, i })
+				.First(x => x.l.Contains("sprite=q1_correct") == correct).i.ToString();
 			Assert.Equal(10, PlayRight(game, () => Host.Call("Games.ConnectImages.ConnectimagesController.OnClickAnswerBtn", slot(true))));
 			Assert.Equal(5, Play(() => Host.Call("Games.ConnectImages.ConnectimagesController.OnClickAnswerBtn", slot(false))));
 			Assert.Empty(Engine.Errors);
@@ -214,23 +216,16 @@ namespace Games.Tests
 		{
 			IGameController game = Harness.StartGame("danmenkaizen",
 				() => SceneValue<Games.DanmenKaizen.DanmenController>("danmenkaizen", "parameters", Parameters()));
-			// The door's and the blade's animation events.
-			Engine.Step();
-			Host.Call("Games.DanmenKaizen.DanmenDoorAnimatorCallback.OnDoorOpened");
+			// The door's and the blade's animation events come at the ends of their clips (Player's table).
+			Engine.Run(1.1f);
 			Assert.Equal(10, PlayRight(game, () =>
 			{
 				Host.Call("Games.DanmenKaizen.DanmenController.OnAnswerSelected", Slot(i => Host.Find("transAnswerChoices" + i), "m0", true));
-				Engine.Run(0.5f);
-				Host.Call("Games.DanmenKaizen.DanmenBladeAnimatorCallback.OnBladeCutDone");
 			}));
-			Host.Call("Games.DanmenKaizen.DanmenDoorAnimatorCallback.OnDoorClosed");
-			Engine.Step();
-			Host.Call("Games.DanmenKaizen.DanmenDoorAnimatorCallback.OnDoorOpened");
+			Engine.Run(2.2f);
 			Assert.Equal(5, Play(() =>
 			{
 				Host.Call("Games.DanmenKaizen.DanmenController.OnAnswerSelected", Slot(i => Host.Find("transAnswerChoices" + i), "m0", false));
-				Engine.Run(0.5f);
-				Host.Call("Games.DanmenKaizen.DanmenBladeAnimatorCallback.OnBladeCutDone");
 			}));
 			Assert.Equal(16, Games.DanmenKaizen.BLINDED_AM_ME.MeshCut._new_vertices.Count);
 			Assert.Empty(Engine.Errors);

@@ -97,7 +97,7 @@ namespace Games.Tests
 		public void NumberLinkLinesThatGiveEachNumberItsCountAreRight()
 		{
 			Harness.StartGame("numberlink");
-			Link(0, 2);
+			Assert.Contains("numberCirclePrefab(Clone) pos=(250.0,0.0,-0.2)", Host.Tree()); // where to aim
 			Link(0, 1);
 			Assert.Equal(0, Harness.Score());
 			Link(1, 2);
@@ -105,17 +105,11 @@ namespace Games.Tests
 			Assert.Empty(Engine.Errors);
 		}
 
-		/// <summary>Draws a line from one number circle to another, as a finger drags it.</summary>
+		/// <summary>Draws a line from one number circle to another: a finger drags from the one (NAME#N) and enters the other.</summary>
 		private static void Link(int from, int to)
 		{
-			var board = Object.FindObjectOfType<Games.NumberLink.NumberLinkBoard>();
-			var circles = board.GetComponentsInChildren<Games.NumberLink.NumberLinkNumberCircle>();
-			circles[from].OnPointerDown(null);
-			board.OnBeginDrag(null);
-			circles[to].OnPointerEnter(null);
-			board.OnEndDrag(null);
-			circles[from].OnPointerUp(null);
-			Engine.Step();
+			Vector3 at = Host.Find("numberCirclePrefab(Clone)#" + (to + 1)).transform.position;
+			Host.Drag("numberCirclePrefab(Clone)#" + (from + 1), at.x, at.y);
 		}
 
 		[Fact]
@@ -159,7 +153,7 @@ namespace Games.Tests
 
 		private static void Put(string cell)
 		{
-			Host.Find(cell).GetComponent<Games.Othello.OthelloCellHandler>().OnPointerClick();
+			Host.Call(cell + ".OnPointerClick"); // call "2 , 0".OnPointerClick
 		}
 
 		[Fact]

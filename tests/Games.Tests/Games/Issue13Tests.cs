@@ -168,7 +168,7 @@ namespace Games.Tests
 		[Fact]
 		public void SixSightViewFromTheCameraIsRight()
 		{
-			// the answer is submitted when the camera's shutter animation ends (its clip's event)
+			// the answer is submitted when the camera's shutter animation ends (its clip's event, Player's table)
 			Harness.StartGame("sixsight");
 			RightThenWrong(() => Snap("1"), () => Snap("0"));
 		}
@@ -177,7 +177,6 @@ namespace Games.Tests
 		{
 			Host.Call("Games.SixSight.SixSightController.OnAnswerClicked", choice);
 			Engine.Run(1.5f);
-			Host.Call("cameraShutterAnimation.OnAnimationEnded");
 		}
 
 		[Fact]

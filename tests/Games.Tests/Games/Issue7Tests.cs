@@ -125,14 +125,10 @@ namespace Games.Tests
 		{
 			var game = (Games.ColorfulPallete.ColorfulPaletteController)Harness.StartGame("colorfulpallete");
 			Engine.Run(1);
-			GameObject ketchup = Host.Find("PaletteKetchup");
-			// Drags the ketchup from the palette and lets go at a point; the splash's animation then ends.
+			// Drags the ketchup from the palette (its EventTrigger, Player's table) and lets go at a point; the splash's animation then ends.
 			Action<Vector3> drop = at =>
 			{
-				var e = new UnityEngine.EventSystems.PointerEventData { pointerEnter = ketchup, position = at };
-				game.OnPointerDown(e);
-				game.OnDragPalette(e);
-				game.OnPointerUp(e);
+				Host.Drag("PaletteKetchup", at.x, at.y);
 				foreach (var splash in UnityEngine.Object.FindObjectsOfType<Games.ColorfulPallete.ColorfulPaletteSplashPaletteAnimation>())
 					splash.OnSplashAnimationEnded();
 			};
@@ -146,8 +142,9 @@ namespace Games.Tests
 		{
 			Harness.StartGame("balloonsbombs");
 			// One balloon and nothing to pop it: it is picked. Then (the next level) two balloons, of which one is picked.
-			Assert.Equal(1, Play(() => Host.Find("balloon_1").SendMessage("OnMouseUpAsButton")));
-			Assert.Equal(-1, Play(() => Host.Find("balloon_1").SendMessage("OnMouseUpAsButton")));
+			// A tap on a balloon's collider sends it OnMouseUpAsButton.
+			Assert.Equal(1, Play(() => Host.Tap("balloon_1")));
+			Assert.Equal(-1, Play(() => Host.Tap("balloon_1")));
 		}
 
 		[Fact]
@@ -173,14 +170,13 @@ namespace Games.Tests
 				Enumerable.Repeat(Games.BlackWhiteTictactoe.PieceTypes.WhitePermanent, 3).ToArray();
 			Host.Call("BlackWhiteTictactoe.OnPressedRetry");
 			Engine.Run(1);
-			var tiles = Get<Games.BlackWhiteTictactoe.Tile[]>(game, "tiles");
-			var tray = Get<Games.BlackWhiteTictactoe.Tile[]>(game, "choices");
 			Text result = Get<Text>(game, "gameoverText");
 			for (int i = 0; i < 3; i++)
 			{
 				Assert.Equal("", result.text);
-				UnityEngine.EventSystems.PointerInput.Tap(tray[i].gameObject);
-				UnityEngine.EventSystems.PointerInput.Tap(tiles[i].gameObject);
+				// the Nth tile of that name, as the tree lists them
+				Host.Tap("prefabTile(Clone)#" + (i + 1));
+				Host.Tap("tiles#" + (i + 1));
 			}
 			// The top row is white: white wins.
 			Assert.Contains("White</color> Wins!", result.text);

@@ -156,14 +156,9 @@ namespace Games.Tests
 				for (int i = 0; i < 9; i++) board[i].transform.position = new Vector3((i % 3 - 1) * 2.73f, (1 - i / 3) * 2.73f, 0);
 				return prefab;
 			});
+			// A tap on a square: the game reads the pointer (its position and button) from Input.
 			GameObject[] squares = Get<GameObject[]>(game, "masues3x3");
-			System.Action<int> hop = i =>
-			{
-				Input.mousePosition = Camera.main.WorldToScreenPoint(squares[i].transform.position);
-				Input.Press(KeyCode.Mouse0);
-				Engine.Step();
-				Input.Release(KeyCode.Mouse0);
-			};
+			System.Action<int> hop = i => UnityEngine.EventSystems.PointerInput.Tap(squares[i]);
 			Assert.Equal(0, ScoreChange(() => hop(7)));
 			Host.Call("horseLabyrinthController.Restart");
 			Assert.Equal(10, ScoreChange(() => hop(5)));
