@@ -313,7 +313,7 @@ namespace UnityEngine.EventSystems
 					over = now;
 				}
 				ExecuteEvents.Execute(dragged, e, ExecuteEvents.dragHandler);
-				Engine.Step();
+				Engine.Run(2 * Engine.FrameTime); // the finger moves over two frames a step
 			}
 			Finger(ScreenOf(target, to), TouchPhase.Ended, Vector2.zero);
 			Input.Release(KeyCode.Mouse0);

@@ -184,10 +184,12 @@ namespace Games.Tests
 			Harness.StartGame("divideblockkaizen",
 				() => SceneValue<Games.DivideBlockKaizen.DivideSameController>("divideblockkaizen", "blockColors", new[] { Color.red, Color.blue }));
 			GameObject[] blocks = Host.Find("blocksParent").GetComponentsInChildren<Games.DivideBlockKaizen.DivideSameBlock>().Select(b => b.gameObject).ToArray();
-			Assert.Equal(0, Play(() => Stroke(blocks)));
+			// A stroke: the finger drags from one block to another and enters what lies between (a coloured block keeps its colour).
+			Action<int, int> stroke = (from, to) => PointerInput.Drag(blocks[from], blocks[to].transform.position);
+			Assert.Equal(0, Play(() => { stroke(0, 1); stroke(1, 3); stroke(3, 2); }));
 			PointerInput.Tap(blocks[2]);
 			PointerInput.Tap(blocks[3]);
-			Assert.Equal(10, Play(() => Stroke(blocks[2], blocks[3])));
+			Assert.Equal(10, Play(() => stroke(2, 3)));
 			Assert.Empty(Engine.Errors);
 		}
 

@@ -204,10 +204,10 @@ namespace Games.Tests
 			return sky;
 		}
 
-		/// <summary>The finger is held on the screen over that point of the world.</summary>
+		/// <summary>The finger drags the plane to that point of the world (the game follows the pointer that Input reports).</summary>
 		private static void Finger(float x, float y)
 		{
-			Input.mousePosition = Camera.main.WorldToScreenPoint(new Vector3(x, y, 0));
+			Host.Drag("pointer-2", x, y);
 			Engine.Run(1);
 		}
 
@@ -216,7 +216,6 @@ namespace Games.Tests
 		{
 			Harness.StartGame("junbanplane", () => Host.Assets["External/Games/JunbanPlane/Prefabs/q1"] = Sky);
 			Engine.Run(1);
-			Input.TouchList.Add(new Touch());
 			Assert.Equal(0, Answer(() => Finger(1.2f, 4)));
 			Assert.True(Answer(() => { Finger(-3, 8); Finger(2, 8); Finger(1.2f, 4); }) > 0);
 			Assert.Empty(Engine.Errors);

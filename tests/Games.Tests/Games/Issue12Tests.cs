@@ -388,7 +388,7 @@ namespace Games.Tests
 			drag(-3, -1);
 			Assert.Equal(0, flown.transform.position.x);
 			Assert.Equal(before, Harness.Score());
-			drag(0, 3);
+			Host.Drag("plane", 3, 0); // the finger on the plane (the game reads it from Input)
 			Assert.True(Engine.RunUntil(() => Harness.Score() == before + 10, 10));
 			Assert.Empty(Engine.Errors);
 		}

@@ -128,19 +128,14 @@ namespace Games.Tests
 		public void GetRich()
 		{
 			Harness.StartGame("getrich");
-			System.Action<float> line = y =>
+			// A line drawn by a finger from a cell of the left column (cells 0, 3, 6; the grid's EventTrigger, Player's table) to the right.
+			System.Action<string, float> line = (cell, y) =>
 			{
-				foreach (float x in new[] { -245f, 245f })
-				{
-					Input.mousePosition = new Vector3(x, y);
-					Host.Call("GetRichController.OnPointerDown");
-					Host.Call("GetRichController.OnPointerUp");
-				}
-				Engine.Step();
+				Host.Drag(cell, 245, y);
 				Host.Call("GetRichController.OnClickSubmitButton");
 			};
-			Assert.Equal(6, ScoreChange(() => line(245)));
-			Assert.Equal(-6, ScoreChange(() => line(0)));
+			Assert.Equal(6, ScoreChange(() => line("0", 245)));
+			Assert.Equal(-6, ScoreChange(() => line("3", 0)));
 		}
 
 		[Fact]
