@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's UI (UnityEngine.UI, UnityEngine.EventSystems, UnityEngine.Events): UI components
-// as data, button clicks and pointer events delivered to the handler interfaces, layout groups that place children.
+// as data, button clicks and pointer events delivered to the handler interfaces (the finger's taps and drags, with
+// Input's pointer over the frames), an event's persistent calls, layout groups that place children.
 using System;
 using System.Collections.Generic;
 using System.Linq;

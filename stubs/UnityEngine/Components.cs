@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): rendering, camera, physics, animation and audio components as plain
-// data. Nothing is drawn; a ray hits the colliders that lie under it, and touching 2D colliders get trigger messages.
+// data. Nothing is drawn; a ray hits the colliders that lie under it, and touching 2D colliders get trigger messages;
+// an Animator tells Player (Animator.Playing) of each state it plays, for the events of that state's clip.
 using System;
 using System.Collections.Generic;
 using System.Linq;
