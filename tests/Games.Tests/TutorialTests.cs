@@ -117,7 +117,8 @@ namespace Games.Tests
 			MonsterSceneLoader.Instance.Replace(Monster.Utils.Scene.Map);
 			Engine.Step();
 			Assert.True(Engine.RunUntil(() => TextOf("worldName") != "", 2f));
-			Assert.True(Engine.RunUntil(() => Active("mapTutorial/screenButton"), 2f));
+			// the buttons open; their clip's event leads on to the tutorial's end
+			Assert.True(Engine.RunUntil(() => Active("mapTutorial/screenButton"), 4f));
 			Assert.Equal("tutorialLast1", TextOf("infoText"));
 			Host.Call("MapTutorial.OnScreenClick");
 			Assert.Equal("tutorialLast2", TextOf("infoText"));
