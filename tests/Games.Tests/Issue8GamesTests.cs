@@ -75,7 +75,9 @@ namespace Games.Tests
 		public void ConnectImagesScoresTheCorrectPictureAndDeductsADummy()
 		{
 			IGameController game = Harness.StartGame("connectimages");
-			Func<bool, string> slot = correct => Enumerable.Range(0, 3).First(i => (Entries("choiceImages")[i].GetComponent<Image>().sprite.name == "q1_correct") == correct).ToString();
+			// The player tells the pictures apart by the sprite names that the tree shows.
+			Func<bool, string> slot = correct => Host.Tree().Split('\n').Where(l => l.Contains("choiceImages")).Select((l, i) => new { l, i })
+				.First(x => x.l.Contains("sprite=q1_correct") == correct).i.ToString();
 			Assert.Equal(10, PlayRight(game, () => Host.Call("Games.ConnectImages.ConnectimagesController.OnClickAnswerBtn", slot(true))));
 			Assert.Equal(5, Play(() => Host.Call("Games.ConnectImages.ConnectimagesController.OnClickAnswerBtn", slot(false))));
 			Assert.Empty(Engine.Errors);
@@ -134,10 +136,12 @@ namespace Games.Tests
 		{
 			Harness.StartGame("divideblockkaizen");
 			GameObject[] blocks = Host.Find("blocksParent").GetComponentsInChildren<Games.DivideBlockKaizen.DivideSameBlock>().Select(b => b.gameObject).ToArray();
-			Assert.Equal(0, Play(() => Stroke(blocks)));
+			// A stroke: the finger drags from one block to another and enters what lies between (a coloured block keeps its colour).
+			Action<int, int> stroke = (from, to) => PointerInput.Drag(blocks[from], blocks[to].transform.position);
+			Assert.Equal(0, Play(() => { stroke(0, 1); stroke(1, 3); stroke(3, 2); }));
 			PointerInput.Tap(blocks[2]);
 			PointerInput.Tap(blocks[3]);
-			Assert.Equal(10, Play(() => Stroke(blocks[2], blocks[3])));
+			Assert.Equal(10, Play(() => stroke(2, 3)));
 			Assert.Empty(Engine.Errors);
 		}
 
@@ -145,23 +149,16 @@ namespace Games.Tests
 		public void DanmenKaizenScoresTheCrossSectionOfTheCutAndDeductsAnother()
 		{
 			IGameController game = Harness.StartGame("danmenkaizen");
-			// The door's and the blade's animation events.
-			Engine.Step();
-			Host.Call("Games.DanmenKaizen.DanmenDoorAnimatorCallback.OnDoorOpened");
+			// The door's and the blade's animation events come at the ends of their clips (Player's table).
+			Engine.Run(1.1f);
 			Assert.Equal(10, PlayRight(game, () =>
 			{
 				Host.Call("Games.DanmenKaizen.DanmenController.OnAnswerSelected", Slot(i => Host.Find("transAnswerChoices" + i), "m0", true));
-				Engine.Run(0.5f);
-				Host.Call("Games.DanmenKaizen.DanmenBladeAnimatorCallback.OnBladeCutDone");
 			}));
-			Host.Call("Games.DanmenKaizen.DanmenDoorAnimatorCallback.OnDoorClosed");
-			Engine.Step();
-			Host.Call("Games.DanmenKaizen.DanmenDoorAnimatorCallback.OnDoorOpened");
+			Engine.Run(2.2f);
 			Assert.Equal(5, Play(() =>
 			{
 				Host.Call("Games.DanmenKaizen.DanmenController.OnAnswerSelected", Slot(i => Host.Find("transAnswerChoices" + i), "m0", false));
-				Engine.Run(0.5f);
-				Host.Call("Games.DanmenKaizen.DanmenBladeAnimatorCallback.OnBladeCutDone");
 			}));
 			Assert.Equal(16, Games.DanmenKaizen.BLINDED_AM_ME.MeshCut._new_vertices.Count);
 			Assert.Empty(Engine.Errors);

@@ -131,10 +131,10 @@ namespace Games.Tests
 			Assert.Empty(Engine.Errors);
 		}
 
-		/// <summary>The finger is held on the screen over that point of the world.</summary>
+		/// <summary>The finger drags the plane to that point of the world (the game follows the pointer that Input reports).</summary>
 		private static void Finger(float x, float y)
 		{
-			Input.mousePosition = Camera.main.WorldToScreenPoint(new Vector3(x, y, 0));
+			Host.Drag("pointer-2", x, y);
 			Engine.Run(1);
 		}
 
@@ -144,7 +144,6 @@ namespace Games.Tests
 			// The question q1 of Player's table: the plane at (0, 4), checkpoint 1 at (-3, 8) and 2, the goal, at (1.2, 4).
 			Harness.StartGame("junbanplane");
 			Engine.Run(1);
-			Input.TouchList.Add(new Touch());
 			Assert.Equal(0, Answer(() => Finger(1.2f, 4)));
 			Assert.True(Answer(() => { Finger(-3, 8); Finger(2, 8); Finger(1.2f, 4); }) > 0);
 			Assert.Empty(Engine.Errors);

@@ -130,19 +130,14 @@ namespace Games.Tests
 		public void GetRich()
 		{
 			Harness.StartGame("getrich");
-			System.Action<float> line = y =>
+			// A line drawn by a finger from a cell of the left column (cells 0, 3, 6; the grid's EventTrigger, Player's table) to the right.
+			System.Action<string, float> line = (cell, y) =>
 			{
-				foreach (float x in new[] { -245f, 245f })
-				{
-					Input.mousePosition = new Vector3(x, y);
-					Host.Call("GetRichController.OnPointerDown");
-					Host.Call("GetRichController.OnPointerUp");
-				}
-				Engine.Step();
+				Host.Drag(cell, 245, y);
 				Host.Call("GetRichController.OnClickSubmitButton");
 			};
-			Assert.Equal(6, ScoreChange(() => line(245)));
-			Assert.Equal(-6, ScoreChange(() => line(0)));
+			Assert.Equal(6, ScoreChange(() => line("0", 245)));
+			Assert.Equal(-6, ScoreChange(() => line("3", 0)));
 		}
 
 		[Fact]
@@ -150,14 +145,9 @@ namespace Games.Tests
 		{
 			// The 3x3 squares as Player's prefab line lays them out, a knight's step (2.73) apart.
 			IGameController game = Harness.StartGame("horselabyrinth");
+			// A tap on a square: the game reads the pointer (its position and button) from Input.
 			GameObject[] squares = Get<GameObject[]>(game, "masues3x3");
-			System.Action<int> hop = i =>
-			{
-				Input.mousePosition = Camera.main.WorldToScreenPoint(squares[i].transform.position);
-				Input.Press(KeyCode.Mouse0);
-				Engine.Step();
-				Input.Release(KeyCode.Mouse0);
-			};
+			System.Action<int> hop = i => UnityEngine.EventSystems.PointerInput.Tap(squares[i]);
 			Assert.Equal(0, ScoreChange(() => hop(7)));
 			Host.Call("horseLabyrinthController.Restart");
 			Assert.Equal(10, ScoreChange(() => hop(5)));
