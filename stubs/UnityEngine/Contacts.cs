@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine): trigger and collision messages, without motion. Each frame the enabled
+// Stand-in for the Unity engine (UnityEngine): trigger and collision messages (bodies move in the
+// frame loop, by their velocity only; nothing is pushed apart). Each frame the enabled
 // colliders of active objects whose bounds overlap (3D with 3D, 2D with 2D) touch when one of the two has a rigidbody
 // (a CharacterController counts as a kinematic one) and the two are not parts of the same body. A new contact sends
 // OnTriggerEnter(2D) (one of them a trigger) or, where one body is not kinematic, OnCollisionEnter(2D) to both

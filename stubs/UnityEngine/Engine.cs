@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): the frame loop that Unity runs. Messages (Awake, OnEnable, Start,
-// FixedUpdate, Update, trigger and collision contacts, LateUpdate, OnDisable, OnDestroy), coroutines, Invoke, deferred
-// Destroy and Instantiate as a deep clone. Player and the tests drive it with Step/Run/RunUntil.
+// FixedUpdate, Update, trigger and collision contacts, LateUpdate, OnDisable, OnDestroy), a rigidbody's motion by its
+// velocity, coroutines, Invoke, deferred Destroy and Instantiate as a deep clone. Player and the tests drive it with Step/Run/RunUntil.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -302,6 +302,8 @@ namespace UnityEngine
 				if (!i.owner.destroyed && i.owner.isActiveAndEnabled) Invoke(i.owner, i.name, null, false);
 			}
 			RunCoroutines(false);
+			foreach (Rigidbody rb in Object.FindObjectsOfType<Rigidbody>())
+				if (!rb.isKinematic) rb.position += rb.velocity * Time.deltaTime; // the physics step: a body moves by its velocity (no gravity, no pushing apart), then the contacts
 			Contacts.Step();
 			foreach (MonoBehaviour b in behaviours.ToList())
 				if (b.started && b.isActiveAndEnabled) Call(b, "LateUpdate");

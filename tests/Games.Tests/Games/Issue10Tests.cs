@@ -151,9 +151,9 @@ namespace Games.Tests
 		}
 
 		/// <summary>
-		/// The ice mazes as the program holds them (the level q1: the player two cells left of the goal): the
-		/// player slides on from the start and the goal's trigger loads the next maze as a right answer. The
-		/// engine stand-in does not move a body by its velocity, so the test gives the contact.
+		/// The ice mazes as the program holds them (the level q1: the player two cells left of the goal): slid to
+		/// the right, the player reaches the goal, whose trigger loads the next maze as a right answer; slid to
+		/// the left, it meets no goal and nothing is scored.
 		/// </summary>
 		[Theory]
 		[InlineData("icefloor")]
@@ -161,13 +161,8 @@ namespace Games.Tests
 		public void IceFloorScoresWhenThePlayerSlidesIntoTheGoal(string qtype)
 		{
 			Harness.StartGame(qtype);
-			GameObject player = Host.Find("Player");
-			Assert.True(Answer(() =>
-			{
-				Host.Call("IcePlayer.Move", "1");
-				Engine.Run(0.2f);
-				player.SendMessage("OnTriggerEnter", GameObject.FindGameObjectWithTag("Finish").GetComponent<Collider>());
-			}) > 0);
+			Assert.True(Answer(() => Host.Call("IcePlayer.Move", "1")) > 0);
+			Assert.Equal(0, Answer(() => Host.Call("IcePlayer.Move", "3")));
 			Assert.Empty(Engine.Errors);
 		}
 
