@@ -164,19 +164,6 @@ namespace Games.Tests
 			Assert.Empty(Engine.Errors);
 		}
 
-		/// <summary>The scene's value of a serialized field of the game's prefab, set as the prefab loads.</summary>
-		private static void SceneValue<T>(string qtype, string field, object value)
-		{
-			Func<string, Type, UnityEngine.Object> table = Resources.Provider;
-			Resources.Provider = (path, type) =>
-			{
-				UnityEngine.Object prefab = table(path, type);
-				if (path == "External/GamePrefabs/" + qtype)
-					typeof(T).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(((GameObject)prefab).GetComponent<T>(), value);
-				return prefab;
-			};
-		}
-
 		[Fact]
 		public void DoubleLaserBeamScoresTheBeamMirroredIntoItsGoalAndDeductsOneTurnedAway()
 		{

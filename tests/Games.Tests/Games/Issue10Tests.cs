@@ -54,26 +54,13 @@ namespace Games.Tests
 		public void LeftBalloonIsRightWhenTheBalloonNoArrowHitsIsPicked()
 		{
 			IGameController game = Harness.StartGame("leftballoon");
-			RightAndWrong(game, () => Host.Call("Games.LeftBalloon.Balloon.OnMouseUpAsButton"));
+			RightAndWrong(game, () => Host.Tap("balloon_1"));
 		}
 
 		/// <summary>The right choice that the game holds (the player reads it from the picture).</summary>
 		private static int Field(IGameController game, string name)
 		{
 			return (int)game.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
-		}
-
-		/// <summary>The game's prefab as Player's table makes it, completed with what the table can't say (names, sizes, parts).</summary>
-		internal static void Prefab(string qtype, Action<GameObject> complete)
-		{
-			string path = "External/GamePrefabs/" + qtype;
-			Host.Assets[path] = () =>
-			{
-				Host.Assets.Remove(path);
-				GameObject prefab = Resources.Load<GameObject>(path);
-				complete(prefab);
-				return prefab;
-			};
 		}
 
 		[Fact]

@@ -13,26 +13,6 @@ namespace Games.Tests
 	/// <summary>Issue 12's games, each started as the battle does and played to a right and a wrong answer.</summary>
 	public class Issue12Tests
 	{
-		/// <summary>
-		/// Starts the game on the prefab of Player's table plus what its scene sets beyond the
-		/// placeholders (arrays of cells, tags): scene(controller) adds it; arts are the art it loads.
-		/// </summary>
-		private static T Start<T>(string qtype, Action<T> scene, params (string path, Func<GameObject> art)[] arts) where T : IGameController
-		{
-			string path = "External/GamePrefabs/" + qtype;
-			return (T)Harness.StartGame(qtype, () =>
-			{
-				foreach (var a in arts) Host.Assets[a.path] = a.art;
-				Host.Assets[path] = () =>
-				{
-					Host.Assets.Remove(path);
-					T c = (T)Resources.Provider(path, typeof(T));
-					scene(c);
-					return c.gameObject;
-				};
-			});
-		}
-
 		/// <summary>Makes the move, runs the frames until the score moves and the next question is loaded; returns the change.</summary>
 		private static int Play(IGameController game, Action move)
 		{
@@ -69,7 +49,7 @@ namespace Games.Tests
 		[Fact]
 		public void PuzzleKaizenJudgesThePieceDroppedInTheGap()
 		{
-			var game = Start<Games.PuzzleKaizen.PuzzleController>("puzzlekaizen", c => { });
+			var game = Harness.StartGame("puzzlekaizen");
 			Action<bool> drop = right =>
 			{
 				var gap = UnityEngine.Object.FindObjectsOfType<Games.PuzzleKaizen.PuzzleDrop>().Single(d => d.enabled);
@@ -203,7 +183,7 @@ namespace Games.Tests
 		[Fact]
 		public void RotateDoorIsClearedAtTheGoalAroundTheStone()
 		{
-			Start<Games.RotateDoor.RotateDoorController>("rotatedoor", c => { });
+			Harness.StartGame("rotatedoor");
 			var player = UnityEngine.Object.FindObjectOfType<Games.RotateDoor.RotateDoorPlayer>();
 			int before = Harness.Score();
 			Action<int> move = i => { player.Move(i); Engine.Run(0.5f); };
