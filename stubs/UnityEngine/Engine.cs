@@ -113,6 +113,8 @@ namespace UnityEngine
 			if (active)
 			{
 				foreach (MonoBehaviour b in list) if (b.owner.activeInHierarchy) { Awaken(b); if (b.enabled) Enable(b); }
+				// An Animator that is shown plays its default state (the state "" of Player's clip events).
+				foreach (Animator a in GameObject.Walk(g, true).Where(x => x.activeInHierarchy).SelectMany(x => x.components.OfType<Animator>())) Animator.Playing?.Invoke(a, "");
 			}
 			else foreach (MonoBehaviour b in list) Disable(b);
 		}

@@ -272,7 +272,6 @@ namespace Games.Tests
 			Assert.True(Engine.RunUntil(() => TextOf("worldName") != "", 2f));
 			// the world's number is announced before the buttons open
 			Assert.Equal("WORLD-1", TextOf("bannerText"));
-			Host.Call("welcomeBannerEvent.OnFinish");
 			ButtonsOpened();
 			Assert.True(Engine.RunUntil(() => Active("selectUnlockableTutorial"), 2f));
 			Host.Call("NewWorld.OnContinueUnlockables");

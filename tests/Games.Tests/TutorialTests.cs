@@ -71,8 +71,7 @@ namespace Games.Tests
 			Server server = MapTests.StartMap(false, "Map", "Tutorial", "Lobby", "../GameServerData");
 			Assert.Equal("WORLD-1", TextOf("bannerText"));
 			Assert.False(Active("nagivationButtons0"));
-			Host.Call("welcomeBannerEvent.OnFinish");
-			Assert.True(Engine.RunUntil(() => Active("mapTutorial/screenButton"), 3f));
+			Assert.True(Engine.RunUntil(() => Active("mapTutorial/screenButton"), 5f));
 			Assert.Equal("tutorialMap1", TextOf("infoText"));
 			Host.Call("MapTutorial.OnScreenClick");
 			Assert.True(Engine.RunUntil(() => Active("mapTutorial/yellowArrow"), 1f));

@@ -86,13 +86,8 @@ namespace Games.Tests
 		{
 			var game = (Games.ColorfulPallete.ColorfulPaletteController)Harness.StartGame("colorfulpallete");
 			Engine.Run(1);
-			// Drags the ketchup from the palette (its EventTrigger, Player's table) and lets go at a point; the splash's animation then ends.
-			Action<Vector3> drop = at =>
-			{
-				Host.Drag("PaletteKetchup", at.x, at.y);
-				foreach (var splash in UnityEngine.Object.FindObjectsOfType<Games.ColorfulPallete.ColorfulPaletteSplashPaletteAnimation>())
-					splash.OnSplashAnimationEnded();
-			};
+			// Drags the ketchup from the palette (its EventTrigger, Player's table) and lets go at a point; the splash's clip then ends.
+			Action<Vector3> drop = at => Host.Drag("PaletteKetchup", at.x, at.y);
 			Vector3 cell = Get<Games.ColorfulPallete.ColorfulPaletteCellBlock[]>(game, "cellBlocks")[0].transform.position;
 			Assert.Equal(1, Play(() => drop(cell)));
 			Assert.Equal(0, Play(() => drop(cell + new Vector3(5000, 0, 0))));
