@@ -12,21 +12,14 @@ namespace UnityEngine
 	public class Canvas : Behaviour
 	{
 		public Camera worldCamera { get; set; }
-		public float scaleFactor { get; set; } = 1;
 		public int sortingOrder { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
 		public bool overrideSorting { get; set; }
-		public float planeDistance { get; set; } = 100;
-		public Canvas rootCanvas { get { Canvas c = this; foreach (Canvas p in GetComponentsInParent<Canvas>()) c = p; return c; } }
-		public bool isRootCanvas { get { return rootCanvas == this; } }
-		public static void ForceUpdateCanvases() { }
 	}
 	public class CanvasGroup : Behaviour
 	{
 		public float alpha { get; set; } = 1;
 		public bool interactable { get; set; } = true;
 		public bool blocksRaycasts { get; set; } = true;
-		public bool ignoreParentGroups { get; set; }
 	}
 	public interface ICanvasRaycastFilter { bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera); }
 }
@@ -35,13 +28,10 @@ namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 a);
-	public delegate void UnityAction<T0, T1>(T0 a, T1 b);
-	public delegate void UnityAction<T0, T1, T2>(T0 a, T1 b, T2 c);
 	public abstract class UnityEventBase
 	{
 		/// <summary>The calls that the scene wires (kept by a copy, unlike listeners added at run time): a method by name on an object's scripts.</summary>
 		internal readonly List<KeyValuePair<GameObject, string>> persistent = new List<KeyValuePair<GameObject, string>>();
-		public int GetPersistentEventCount() { return persistent.Count; }
 		public void AddPersistentListener(GameObject target, string method) { persistent.Add(new KeyValuePair<GameObject, string>(target, method)); }
 		protected void InvokePersistent(object arg) { foreach (var p in persistent.ToList()) p.Key.SendMessage(p.Value, arg, SendMessageOptions.DontRequireReceiver); }
 	}
@@ -49,26 +39,15 @@ namespace UnityEngine.Events
 	{
 		private readonly List<UnityAction> calls = new List<UnityAction>();
 		public void AddListener(UnityAction a) { calls.Add(a); }
-		public void RemoveListener(UnityAction a) { calls.Remove(a); }
 		public void RemoveAllListeners() { calls.Clear(); }
-		public int ListenerCount { get { return calls.Count; } }
 		public void Invoke() { foreach (UnityAction a in calls.ToList()) a(); }
 	}
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		private readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
 		public void AddListener(UnityAction<T0> a) { calls.Add(a); }
-		public void RemoveListener(UnityAction<T0> a) { calls.Remove(a); }
 		public void RemoveAllListeners() { calls.Clear(); }
 		public void Invoke(T0 v) { InvokePersistent(v); foreach (UnityAction<T0> a in calls.ToList()) a(v); }
-	}
-	public class UnityEvent<T0, T1> : UnityEventBase
-	{
-		private readonly List<UnityAction<T0, T1>> calls = new List<UnityAction<T0, T1>>();
-		public void AddListener(UnityAction<T0, T1> a) { calls.Add(a); }
-		public void RemoveListener(UnityAction<T0, T1> a) { calls.Remove(a); }
-		public void RemoveAllListeners() { calls.Clear(); }
-		public void Invoke(T0 v, T1 w) { foreach (UnityAction<T0, T1> a in calls.ToList()) a(v, w); }
 	}
 }
 
@@ -91,17 +70,12 @@ namespace UnityEngine.EventSystems
 	{
 		public BaseEventData() { }
 		public BaseEventData(EventSystem es) { }
-		public bool used { get; private set; }
-		public void Use() { used = true; }
-		public GameObject selectedObject { get; set; }
 	}
 	public struct RaycastResult
 	{
 		public GameObject gameObject;
-		public float distance;
 		public Vector3 worldPosition;
 		public Vector2 screenPosition;
-		public bool isValid { get { return gameObject != null; } }
 	}
 	public class PointerEventData : BaseEventData
 	{
@@ -113,22 +87,16 @@ namespace UnityEngine.EventSystems
 		public Vector2 pressPosition { get; set; }
 		public Vector3 worldPosition { get; set; }
 		public int pointerId { get; set; }
-		public int clickCount { get; set; } = 1;
 		public float clickTime { get; set; }
 		public InputButton button { get; set; }
 		public bool dragging { get; set; }
-		public bool eligibleForClick { get; set; } = true;
 		public GameObject pointerEnter { get; set; }
 		public GameObject pointerPress { get; set; }
 		public GameObject rawPointerPress { get; set; }
 		public GameObject pointerDrag { get; set; }
-		public GameObject lastPress { get; set; }
 		public RaycastResult pointerCurrentRaycast { get; set; }
 		public RaycastResult pointerPressRaycast { get; set; }
-		public Camera enterEventCamera { get; set; }
-		public Camera pressEventCamera { get; set; }
 		public List<GameObject> hovered = new List<GameObject>();
-		public bool IsPointerMoving() { return delta.sqrMagnitude > 0; }
 	}
 
 	public class UIBehaviour : MonoBehaviour
@@ -146,12 +114,7 @@ namespace UnityEngine.EventSystems
 		private static EventSystem cur;
 		public static EventSystem current { get { if (cur == null) cur = FindObjectOfType<EventSystem>(); return cur; } set { cur = value; } }
 		public GameObject currentSelectedGameObject { get; private set; }
-		public bool sendNavigationEvents { get; set; } = true;
-		public int pixelDragThreshold { get; set; } = 10;
-		public void SetSelectedGameObject(GameObject g) { currentSelectedGameObject = g; }
 		public void SetSelectedGameObject(GameObject g, BaseEventData e) { currentSelectedGameObject = g; }
-		public bool IsPointerOverGameObject() { return false; }
-		public bool IsPointerOverGameObject(int id) { return false; }
 		/// <summary>The UI under the pointer: each active raycast target whose rectangle holds the position, the last drawn first.</summary>
 		public void RaycastAll(PointerEventData e, List<RaycastResult> results)
 		{
@@ -164,7 +127,6 @@ namespace UnityEngine.EventSystems
 			}
 		}
 	}
-	public class BaseInputModule : UIBehaviour { }
 	public class BaseRaycaster : UIBehaviour { }
 
 	public static class ExecuteEvents
@@ -216,7 +178,6 @@ namespace UnityEngine.EventSystems
 		public class TriggerEvent : UnityEvent<BaseEventData> { }
 		public class Entry { public EventTriggerType eventID = EventTriggerType.PointerClick; public TriggerEvent callback = new TriggerEvent(); }
 		public List<Entry> triggers = new List<Entry>();
-		public List<Entry> delegates { get { return triggers; } set { triggers = value; } }
 		private void Fire(EventTriggerType id, BaseEventData e) { foreach (Entry en in triggers.ToList()) if (en.eventID == id) en.callback.Invoke(e); }
 		public virtual void OnPointerClick(PointerEventData e) { Fire(EventTriggerType.PointerClick, e); }
 		public virtual void OnPointerDown(PointerEventData e) { Fire(EventTriggerType.PointerDown, e); }
@@ -340,104 +301,68 @@ namespace UnityEngine.UI
 		private static Material s_DefaultGraphicMaterial;
 		public Material material { get { return m_Material ?? defaultGraphicMaterial; } set { m_Material = value; } }
 		public static Material defaultGraphicMaterial { get { return s_DefaultGraphicMaterial ?? (s_DefaultGraphicMaterial = new Material()); } }
-		public virtual Material materialForRendering { get { return material; } }
 		public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
 		public RectTransform rectTransform { get { return (RectTransform)transform; } }
-		public Texture mainTexture { get { return null; } }
 		/// <summary>The mesh of the last rebuild, which SetAllDirty or SetVerticesDirty asks for (the canvas's part).</summary>
 		public VertexHelper Mesh { get; private set; }
 		public virtual void SetAllDirty() { SetVerticesDirty(); }
 		public virtual void SetVerticesDirty() { Mesh = new VertexHelper(); OnPopulateMesh(Mesh); }
-		public virtual void SetMaterialDirty() { }
-		public virtual void SetLayoutDirty() { }
 		public void CrossFadeAlpha(float a, float d, bool ignoreTimeScale) { Color c = color; c.a = a; color = c; }
-		public void CrossFadeColor(Color c, float d, bool ignoreTimeScale, bool useAlpha) { color = c; }
 		public virtual void SetNativeSize() { }
 		protected virtual void OnPopulateMesh(VertexHelper vh) { }
 	}
-	public abstract class MaskableGraphic : Graphic { public bool maskable { get; set; } = true; }
+	public abstract class MaskableGraphic : Graphic { }
 	public class VertexHelper : IDisposable
 	{
 		public readonly List<UIVertex> Vertices = new List<UIVertex>();
 		public readonly List<int> Indices = new List<int>();
 		public int currentVertCount { get { return Vertices.Count; } }
 		public void Clear() { Vertices.Clear(); Indices.Clear(); }
-		public void AddVert(UIVertex v) { Vertices.Add(v); }
 		public void AddVert(Vector3 p, Color32 c, Vector2 uv) { Vertices.Add(new UIVertex { position = p, color = c, uv0 = uv }); }
 		public void AddTriangle(int a, int b, int c) { Indices.Add(a); Indices.Add(b); Indices.Add(c); }
-		public void AddUIVertexQuad(UIVertex[] q) { int s = Vertices.Count; Vertices.AddRange(q); AddTriangle(s, s + 1, s + 2); AddTriangle(s + 2, s + 3, s); }
 		public void Dispose() { }
 	}
 	public struct UIVertex
 	{
-		public Vector3 position; public Vector3 normal; public Color32 color; public Vector2 uv0; public Vector2 uv1;
-		public static UIVertex simpleVert { get { return new UIVertex { color = Color.white }; } }
+		public Vector3 position; public Vector3 normal; public Color32 color; public Vector2 uv0;
 	}
 
 	public class Image : MaskableGraphic
 	{
 		public enum Type { Simple, Sliced, Tiled, Filled }
-		public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-		public enum OriginHorizontal { Left, Right }
-		public enum OriginVertical { Bottom, Top }
-		public enum Origin90 { BottomLeft, TopLeft, TopRight, BottomRight }
-		public enum Origin180 { Bottom, Left, Top, Right }
-		public enum Origin360 { Bottom, Right, Top, Left }
 		[SerializeField] private Sprite m_Sprite;
 		public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-		public Sprite overrideSprite { get { return m_Sprite; } set { m_Sprite = value; } }
 		public Type type { get; set; }
-		public FillMethod fillMethod { get; set; }
-		public int fillOrigin { get; set; }
-		public bool fillClockwise { get; set; } = true;
 		public float fillAmount { get; set; } = 1;
-		public bool preserveAspect { get; set; }
-		public float alphaHitTestMinimumThreshold { get; set; }
 	}
 
 	public class Text : MaskableGraphic
 	{
 		[SerializeField] private string m_Text = "";
 		public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
-		public Font font { get; set; }
 		public int fontSize { get; set; } = 14;
-		public FontStyle fontStyle { get; set; }
-		public TextAnchor alignment { get; set; }
-		public bool supportRichText { get; set; } = true;
-		public bool resizeTextForBestFit { get; set; }
-		public int resizeTextMaxSize { get; set; } = 40;
-		public int resizeTextMinSize { get; set; } = 10;
-		public float lineSpacing { get; set; } = 1;
-		public float preferredWidth { get { return text.Length * fontSize * 0.6f; } }
-		public float preferredHeight { get { return (text.Count(c => c == '\n') + 1) * fontSize * 1.2f; } }
 	}
 
-	public abstract class BaseMeshEffect : UIBehaviour { public abstract void ModifyMesh(VertexHelper vh); }
+	public abstract class BaseMeshEffect : UIBehaviour { }
 	public class Shadow : BaseMeshEffect
 	{
 		public Color effectColor { get; set; } = new Color(0, 0, 0, 0.5f);
-		public Vector2 effectDistance { get; set; } = new Vector2(1, -1);
-		public bool useGraphicAlpha { get; set; } = true;
-		public override void ModifyMesh(VertexHelper vh) { }
 	}
 	public class Outline : Shadow { }
 	public class GraphicRaycaster : BaseRaycaster { }
 
-	public struct SpriteState { public Sprite highlightedSprite, pressedSprite, disabledSprite; }
+	public struct SpriteState { public Sprite pressedSprite; }
 
 	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
 	{
-		public enum Transition { None, ColorTint, SpriteSwap, Animation }
 		public static List<Selectable> allSelectables { get { return FindObjectsOfType<Selectable>().ToList(); } }
 		[SerializeField] private bool m_Interactable = true;
 		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
 		public Graphic targetGraphic { get; set; }
 		public Image image { get { return targetGraphic as Image ?? GetComponent<Image>(); } set { targetGraphic = value; } }
-		public Transition transition { get; set; }
 		public SpriteState spriteState { get; set; }
 		public Animator animator { get { return GetComponent<Animator>(); } }
 		public virtual bool IsInteractable() { return m_Interactable && GetComponentsInParent<CanvasGroup>().All(g => g.interactable); }
-		public virtual void Select() { EventSystem.current?.SetSelectedGameObject(gameObject); }
 		/// <summary>The nearest selectable to the right (Unity's automatic navigation), else null.</summary>
 		public Selectable FindSelectableOnRight()
 		{
@@ -462,16 +387,13 @@ namespace UnityEngine.UI
 
 	public class Toggle : Selectable, IPointerClickHandler
 	{
-		public enum ToggleTransition { None, Fade }
 		public class ToggleEvent : UnityEvent<bool> { }
 		[SerializeField] private bool m_IsOn;
 		public ToggleEvent onValueChanged = new ToggleEvent();
 		public Graphic graphic;
-		public ToggleTransition toggleTransition;
 		[SerializeField] private ToggleGroup m_Group;
 		public ToggleGroup group { get { return m_Group; } set { m_Group = value; if (value != null) value.RegisterToggle(this); } }
 		public bool isOn { get { return m_IsOn; } set { Set(value, true); } }
-		public void SetIsOnWithoutNotify(bool v) { Set(v, false); }
 		private void Set(bool v, bool notify)
 		{
 			if (m_IsOn == v) return;
@@ -485,24 +407,16 @@ namespace UnityEngine.UI
 	public class ToggleGroup : UIBehaviour
 	{
 		private readonly List<Toggle> toggles = new List<Toggle>();
-		public bool allowSwitchOff { get; set; }
 		internal void RegisterToggle(Toggle t) { if (!toggles.Contains(t)) toggles.Add(t); }
-		public void UnregisterToggle(Toggle t) { toggles.Remove(t); }
 		public void NotifyToggleOn(Toggle t) { foreach (Toggle o in toggles.ToList()) if (o != t) o.isOn = false; }
-		public bool AnyTogglesOn() { return toggles.Any(t => t.isOn); }
-		public IEnumerable<Toggle> ActiveToggles() { return toggles.Where(t => t.isOn); }
-		public void SetAllTogglesOff() { foreach (Toggle t in toggles.ToList()) t.isOn = false; }
 	}
 
 	public class Slider : Selectable
 	{
-		public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
 		public class SliderEvent : UnityEvent<float> { }
 		[SerializeField] private float m_Value;
 		public float minValue = 0, maxValue = 1;
 		public bool wholeNumbers;
-		public Direction direction;
-		public RectTransform fillRect, handleRect;
 		public SliderEvent onValueChanged = new SliderEvent();
 		public float value
 		{
@@ -515,16 +429,12 @@ namespace UnityEngine.UI
 				m_Value = v; onValueChanged.Invoke(v);
 			}
 		}
-		public float normalizedValue { get { return Mathf.InverseLerp(minValue, maxValue, m_Value); } set { this.value = Mathf.Lerp(minValue, maxValue, value); } }
-		public void SetValueWithoutNotify(float v) { m_Value = Mathf.Clamp(v, minValue, maxValue); }
 	}
 
 	public class InputField : Selectable, IPointerClickHandler
 	{
 		public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
 		public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
-		public enum InputType { Standard, AutoCorrect, Password }
-		public enum CharacterValidation { None, Integer, Decimal, Alphanumeric, Name, EmailAddress }
 		public class SubmitEvent : UnityEvent<string> { }
 		public class OnChangeEvent : UnityEvent<string> { }
 		public delegate char OnValidateInput(string text, int charIndex, char addedChar);
@@ -534,16 +444,10 @@ namespace UnityEngine.UI
 		public int characterLimit;
 		public ContentType contentType;
 		public LineType lineType;
-		public InputType inputType;
-		public CharacterValidation characterValidation;
-		public bool readOnly;
-		public bool shouldHideMobileInput;
 		public SubmitEvent onEndEdit = new SubmitEvent();
 		public OnChangeEvent onValueChanged = new OnChangeEvent();
-		public OnChangeEvent onValueChange { get { return onValueChanged; } }
 		public OnValidateInput onValidateInput;
 		public bool isFocused { get; private set; }
-		public int caretPosition { get; set; }
 		public string text
 		{
 			get { return m_Text; }
@@ -557,7 +461,6 @@ namespace UnityEngine.UI
 				onValueChanged.Invoke(v);
 			}
 		}
-		public void SetTextWithoutNotify(string v) { m_Text = v ?? ""; }
 		/// <summary>The player types: each character goes through onValidateInput, then the edit ends.</summary>
 		public void Type(string typed)
 		{
@@ -573,29 +476,22 @@ namespace UnityEngine.UI
 			onEndEdit.Invoke(m_Text);
 		}
 		public void ActivateInputField() { isFocused = true; }
-		public void DeactivateInputField() { isFocused = false; }
-		public void ForceLabelUpdate() { }
-		public void MoveTextEnd(bool shift) { }
 		public virtual void OnPointerClick(PointerEventData e) { ActivateInputField(); }
 	}
 
 	public class Dropdown : Selectable, IPointerClickHandler
 	{
-		public class OptionData { public string text; public Sprite image; public OptionData() { } public OptionData(string t) { text = t; } public OptionData(Sprite i) { image = i; } public OptionData(string t, Sprite i) { text = t; image = i; } }
+		public class OptionData { public string text; public Sprite image; public OptionData() { } public OptionData(string t) { text = t; } public OptionData(string t, Sprite i) { text = t; image = i; } }
 		public class DropdownEvent : UnityEvent<int> { }
 		[SerializeField] private int m_Value;
 		public List<OptionData> options = new List<OptionData>();
-		public Text captionText, itemText;
-		public Image captionImage;
-		public RectTransform template;
+		public Text captionText;
 		public DropdownEvent onValueChanged = new DropdownEvent();
 		public int value { get { return m_Value; } set { if (m_Value == value) return; m_Value = value; RefreshShownValue(); onValueChanged.Invoke(value); } }
 		public void AddOptions(List<string> o) { options.AddRange(o.Select(s => new OptionData(s))); RefreshShownValue(); }
 		public void AddOptions(List<OptionData> o) { options.AddRange(o); RefreshShownValue(); }
-		public void AddOptions(List<Sprite> o) { options.AddRange(o.Select(s => new OptionData(s))); }
 		public void ClearOptions() { options.Clear(); m_Value = 0; }
 		public void RefreshShownValue() { if (captionText != null && m_Value >= 0 && m_Value < options.Count) captionText.text = options[m_Value].text; }
-		public void SetValueWithoutNotify(int v) { m_Value = v; RefreshShownValue(); }
 		public void Show() { }
 		public void Hide() { }
 		public virtual void OnPointerClick(PointerEventData e) { }
@@ -612,7 +508,6 @@ namespace UnityEngine.UI
 	public abstract class LayoutGroup : UIBehaviour, ILayoutController
 	{
 		public RectOffset padding = new RectOffset();
-		public TextAnchor childAlignment;
 		protected IEnumerable<RectTransform> Children
 		{
 			get
@@ -629,15 +524,11 @@ namespace UnityEngine.UI
 		/// <summary>Places the active children (Unity does this before each frame is drawn).</summary>
 		public abstract void Arrange();
 		protected virtual void LateUpdate() { Arrange(); }
-		public virtual void SetLayoutHorizontal() { Arrange(); }
-		public virtual void SetLayoutVertical() { Arrange(); }
-		public virtual void CalculateLayoutInputHorizontal() { }
-		public virtual void CalculateLayoutInputVertical() { }
 	}
 	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
 	{
 		public float spacing;
-		public bool childForceExpandWidth = true, childForceExpandHeight = true, childControlWidth, childControlHeight, childScaleWidth, childScaleHeight, reverseArrangement;
+		public bool childForceExpandWidth = true, childForceExpandHeight = true;
 		protected void Line(bool horizontal)
 		{
 			float at = horizontal ? padding.left : -padding.top;
@@ -653,12 +544,10 @@ namespace UnityEngine.UI
 	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { public override void Arrange() { Line(false); } }
 	public class GridLayoutGroup : LayoutGroup
 	{
-		public enum Corner { UpperLeft, UpperRight, LowerLeft, LowerRight }
 		public enum Axis { Horizontal, Vertical }
 		public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
 		public Vector2 cellSize = new Vector2(100, 100);
 		public Vector2 spacing;
-		public Corner startCorner;
 		public Axis startAxis;
 		public Constraint constraint;
 		public int constraintCount = 2;
@@ -683,6 +572,5 @@ namespace UnityEngine.UI
 	public static class LayoutRebuilder
 	{
 		public static void ForceRebuildLayoutImmediate(RectTransform rt) { foreach (LayoutGroup g in rt.GetComponentsInChildren<LayoutGroup>()) g.Arrange(); }
-		public static void MarkLayoutForRebuild(RectTransform rt) { ForceRebuildLayoutImmediate(rt); }
 	}
 }
