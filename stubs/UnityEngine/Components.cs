@@ -12,11 +12,7 @@ namespace UnityEngine
 	{
 		public int width { get; set; } = 2;
 		public int height { get; set; } = 2;
-		public FilterMode filterMode { get; set; }
-		public TextureWrapMode wrapMode { get; set; }
 	}
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp, Mirror }
 	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 	public class Texture2D : Texture
 	{
@@ -24,14 +20,8 @@ namespace UnityEngine
 		public Texture2D() : this(2, 2) { }
 		public Texture2D(int w, int h) { width = w; height = h; pixels = new Color[w * h]; }
 		public Texture2D(int w, int h, TextureFormat f, bool mipmap) : this(w, h) { }
-		public static Texture2D whiteTexture { get { return new Texture2D(4, 4); } }
-		public static Texture2D blackTexture { get { return new Texture2D(4, 4); } }
 		public Color GetPixel(int x, int y) { return pixels[Math.Max(0, Math.Min(pixels.Length - 1, y * width + x))]; }
-		public void SetPixel(int x, int y, Color c) { int i = y * width + x; if (i >= 0 && i < pixels.Length) pixels[i] = c; }
-		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
-		public void SetPixels(Color[] c) { pixels = (Color[])c.Clone(); }
 		public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
-		public byte[] EncodeToPNG() { return new byte[0]; }
 		public void Apply() { }
 	}
 
@@ -52,7 +42,6 @@ namespace UnityEngine
 	public class Shader : Object
 	{
 		public static Shader Find(string name) { return new Shader { name = name }; }
-		public static int PropertyToID(string name) { return name.GetHashCode(); }
 	}
 	public class Material : Object
 	{
@@ -61,24 +50,11 @@ namespace UnityEngine
 		public Texture mainTexture { get; set; }
 		public Vector2 mainTextureOffset { get; set; }
 		public Vector2 mainTextureScale { get; set; } = Vector2.one;
-		public int renderQueue { get; set; }
 		public Material() { }
-		public Material(Shader s) { shader = s; }
 		public Material(Material m) { shader = m.shader; color = m.color; mainTexture = m.mainTexture; foreach (var kv in m.props) props[kv.Key] = kv.Value; }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-		public bool HasProperty(string n) { return true; }
 		public void SetColor(string n, Color c) { props[n] = c; }
 		public Color GetColor(string n) { object v; return props.TryGetValue(n, out v) ? (Color)v : Color.white; }
-		public void SetFloat(string n, float f) { props[n] = f; }
-		public float GetFloat(string n) { object v; return props.TryGetValue(n, out v) ? (float)v : 0; }
-		public void SetInt(string n, int i) { props[n] = (float)i; }
-		public int GetInt(string n) { return (int)GetFloat(n); }
-		public void SetTexture(string n, Texture t) { props[n] = t; }
-		public Texture GetTexture(string n) { object v; return props.TryGetValue(n, out v) ? v as Texture : null; }
-		public void SetVector(string n, Vector4 v) { props[n] = v; }
-		public void SetTextureOffset(string n, Vector2 v) { mainTextureOffset = v; }
-		public void EnableKeyword(string k) { }
-		public void DisableKeyword(string k) { }
 	}
 
 	public class Mesh : Object
@@ -87,18 +63,12 @@ namespace UnityEngine
 		public Vector3[] vertices { get; set; } = new Vector3[0];
 		public Vector3[] normals { get; set; } = new Vector3[0];
 		public Vector2[] uv { get; set; } = new Vector2[0];
-		public Color[] colors { get; set; } = new Color[0];
 		public int[] triangles { get { return submeshes.SelectMany(s => s).ToArray(); } set { submeshes = new List<int[]> { value ?? new int[0] }; } }
-		public int vertexCount { get { return vertices.Length; } }
 		public int subMeshCount { get { return submeshes.Count; } set { while (submeshes.Count < value) submeshes.Add(new int[0]); while (submeshes.Count > value) submeshes.RemoveAt(submeshes.Count - 1); } }
 		public Bounds bounds { get; set; }
 		public int[] GetTriangles(int sub) { return submeshes[sub]; }
-		public int[] GetIndices(int sub) { return submeshes[sub]; }
 		public void SetTriangles(int[] t, int sub) { subMeshCount = Math.Max(subMeshCount, sub + 1); submeshes[sub] = t; }
 		public void SetTriangles(List<int> t, int sub) { SetTriangles(t.ToArray(), sub); }
-		public void SetVertices(List<Vector3> v) { vertices = v.ToArray(); }
-		public void SetNormals(List<Vector3> v) { normals = v.ToArray(); }
-		public void SetUVs(int ch, List<Vector2> v) { uv = v.ToArray(); }
 		public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; submeshes = new List<int[]> { new int[0] }; }
 		public void RecalculateNormals() { normals = new Vector3[vertices.Length]; }
 		public void RecalculateBounds()
@@ -108,8 +78,6 @@ namespace UnityEngine
 			foreach (Vector3 v in vertices) b.Encapsulate(v);
 			bounds = b;
 		}
-		public void RecalculateTangents() { }
-		public void MarkDynamic() { }
 		/// <summary>Joins the meshes into this one, each moved by its transform.</summary>
 		public void CombineMeshes(CombineInstance[] combine)
 		{
@@ -124,7 +92,7 @@ namespace UnityEngine
 			vertices = v.ToArray(); triangles = t.ToArray();
 		}
 	}
-	public struct CombineInstance { public Mesh mesh; public int subMeshIndex; public Matrix4x4 transform; }
+	public struct CombineInstance { public Mesh mesh; public Matrix4x4 transform; }
 	public class MeshFilter : Component
 	{
 		public Mesh mesh { get; set; } = new Mesh();
@@ -135,72 +103,39 @@ namespace UnityEngine
 	{
 		private Material[] mats = { new Material() };
 		public bool enabled { get; set; } = true;
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 		public Material material { get { return mats[0]; } set { mats[0] = value; } }
-		public Material sharedMaterial { get { return mats[0]; } set { mats[0] = value; } }
 		public Material[] materials { get { return mats; } set { mats = value != null && value.Length > 0 ? value : new[] { new Material() }; } }
-		public Material[] sharedMaterials { get { return materials; } set { materials = value; } }
 		public int sortingOrder { get; set; }
-		public int sortingLayerID { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
-		public bool receiveShadows { get; set; }
 		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
 	}
 	public class MeshRenderer : Renderer { }
-	public enum SpriteDrawMode { Simple, Sliced, Tiled }
 	public class SpriteRenderer : Renderer
 	{
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
-		public bool flipX { get; set; }
-		public bool flipY { get; set; }
 		public Vector2 size { get; set; } = Vector2.one;
-		public SpriteDrawMode drawMode { get; set; }
 	}
-	public enum LineTextureMode { Stretch, Tile }
 	public class LineRenderer : Renderer
 	{
 		private Vector3[] points = new Vector3[2];
 		public int positionCount { get { return points.Length; } set { Array.Resize(ref points, Math.Max(0, value)); } }
-		public int numPositions { get { return positionCount; } set { positionCount = value; } }
-		public void SetVertexCount(int n) { positionCount = n; }
 		public float startWidth { get; set; } = 1;
 		public float endWidth { get; set; } = 1;
 		public float widthMultiplier { get; set; } = 1;
-		public Color startColor { get; set; } = Color.white;
-		public Color endColor { get; set; } = Color.white;
 		public bool useWorldSpace { get; set; } = true;
 		public bool loop { get; set; }
-		public LineTextureMode textureMode { get; set; }
-		public int numCapVertices { get; set; }
-		public int numCornerVertices { get; set; }
-		public void SetWidth(float a, float b) { startWidth = a; endWidth = b; }
-		public void SetColors(Color a, Color b) { startColor = a; endColor = b; }
 		public void SetPosition(int i, Vector3 p) { points[i] = p; }
 		public Vector3 GetPosition(int i) { return points[i]; }
 		public void SetPositions(Vector3[] p) { points = (Vector3[])p.Clone(); }
-		public int GetPositions(Vector3[] p) { Array.Copy(points, p, Math.Min(p.Length, points.Length)); return points.Length; }
 	}
-
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 	/// <summary>A camera that maps world to screen one to one (screen centre at the world origin for perspective-free tests).</summary>
 	public class Camera : Behaviour
 	{
 		public static Camera main { get { return Engine.AllObjects().Where(g => g.activeInHierarchy && g.CompareTag("MainCamera")).Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null) ?? FindObjectOfType<Camera>(); } }
 		public static Camera current { get { return main; } }
-		public static Camera[] allCameras { get { return FindObjectsOfType<Camera>(); } }
-		public bool orthographic { get; set; } = true;
 		public float orthographicSize { get; set; } = 5;
 		public float fieldOfView { get; set; } = 60;
-		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000;
 		public float depth { get; set; }
-		public float aspect { get { return (float)Screen.width / Screen.height; } }
-		public Color backgroundColor { get; set; } = Color.black;
-		public CameraClearFlags clearFlags { get; set; }
-		public int cullingMask { get; set; } = -1;
-		public int pixelWidth { get { return Screen.width; } }
-		public int pixelHeight { get { return Screen.height; } }
 		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 		private float Scale { get { return Screen.height / (2f * orthographicSize); } }
 		public Vector3 WorldToScreenPoint(Vector3 p)
@@ -213,12 +148,7 @@ namespace UnityEngine
 			return transform.TransformPoint(new Vector3((s.x - Screen.width / 2f) / Scale, (s.y - Screen.height / 2f) / Scale, s.z));
 		}
 		public Vector3 WorldToViewportPoint(Vector3 p) { Vector3 s = WorldToScreenPoint(p); return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
-		public Vector3 ViewportToWorldPoint(Vector3 v) { return ScreenToWorldPoint(new Vector3(v.x * Screen.width, v.y * Screen.height, v.z)); }
-		public Vector3 ScreenToViewportPoint(Vector3 s) { return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
-		public Vector3 ViewportToScreenPoint(Vector3 v) { return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z); }
 		public Ray ScreenPointToRay(Vector3 s) { return new Ray(ScreenToWorldPoint(new Vector3(s.x, s.y, 0)), transform.forward); }
-		public Ray ViewportPointToRay(Vector3 v) { return ScreenPointToRay(ViewportToScreenPoint(v)); }
-		public void Render() { }
 	}
 
 	// ---- physics ----
@@ -226,10 +156,7 @@ namespace UnityEngine
 	{
 		public bool enabled { get; set; } = true;
 		public bool isTrigger { get; set; }
-		public Rigidbody attachedRigidbody { get { return GetComponent<Rigidbody>(); } }
 		public virtual Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
-		public Vector3 ClosestPoint(Vector3 p) { return bounds.Contains(p) ? p : bounds.center; }
-		public bool Raycast(Ray ray, out RaycastHit hit, float max) { return Physics.Hit(this, ray, max, out hit); }
 	}
 	public class BoxCollider : Collider
 	{
@@ -239,10 +166,9 @@ namespace UnityEngine
 	}
 	public class SphereCollider : Collider { public Vector3 center { get; set; } public float radius { get; set; } = 0.5f; }
 	public class CapsuleCollider : Collider { public Vector3 center { get; set; } public float radius { get; set; } = 0.5f; public float height { get; set; } = 2; public int direction { get; set; } = 1; }
-	public class MeshCollider : Collider { public Mesh sharedMesh { get; set; } public bool convex { get; set; } }
+	public class MeshCollider : Collider { }
 	public class CharacterController : Collider
 	{
-		public bool isGrounded { get { return true; } }
 		public Vector3 velocity { get; private set; }
 		/// <summary>Moves without collisions (the frame's contacts send the trigger messages).</summary>
 		public CollisionFlags Move(Vector3 motion)
@@ -258,7 +184,6 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity { get; set; }
-		public Vector3 angularVelocity { get; set; }
 		public bool isKinematic { get; set; }
 		public bool useGravity { get; set; } = true;
 		public float mass { get; set; } = 1;
@@ -267,18 +192,12 @@ namespace UnityEngine
 		public CollisionDetectionMode collisionDetectionMode { get; set; }
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public void AddForce(Vector3 f) { velocity += f / mass * Time.fixedDeltaTime; }
-		public void AddTorque(Vector3 t) { }
-		public void MovePosition(Vector3 p) { transform.position = p; }
-		public void MoveRotation(Quaternion r) { transform.rotation = r; }
-		public void Sleep() { velocity = Vector3.zero; }
 		public void WakeUp() { }
 	}
 	public class Collision
 	{
 		public GameObject gameObject { get; set; }
 		public Collider collider { get; set; }
-		public Transform transform { get { return gameObject.transform; } }
-		public Vector3 relativeVelocity { get; set; }
 	}
 	public struct RaycastHit
 	{
@@ -287,11 +206,9 @@ namespace UnityEngine
 		public float distance { get; set; }
 		public Collider collider { get; set; }
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 	}
 	public static class Physics
 	{
-		public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
 		public const int DefaultRaycastLayers = -5;
 		internal static bool Hit(Collider c, Ray ray, float max, out RaycastHit hit)
 		{
@@ -318,18 +235,10 @@ namespace UnityEngine
 			foreach (Collider c in Object.FindObjectsOfType<Collider>()) { RaycastHit h; if (Hit(c, ray, max, out h)) hits.Add(h); }
 			return hits.OrderBy(h => h.distance).ToArray();
 		}
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 dir, float max = float.PositiveInfinity, int mask = -1) { return RaycastAll(new Ray(origin, dir), max, mask); }
 		public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray, out hit, float.PositiveInfinity); }
 		public static bool Raycast(Ray ray, out RaycastHit hit, float max) { return Raycast(ray, out hit, max, -1); }
 		public static bool Raycast(Ray ray, out RaycastHit hit, float max, int mask) { RaycastHit[] a = RaycastAll(ray, max, mask); hit = a.FirstOrDefault(); return a.Length > 0; }
-		public static bool Raycast(Vector3 origin, Vector3 dir) { return RaycastAll(origin, dir).Length > 0; }
-		public static bool Raycast(Vector3 origin, Vector3 dir, float max) { return RaycastAll(origin, dir, max).Length > 0; }
 		public static bool Raycast(Vector3 origin, Vector3 dir, out RaycastHit hit) { return Raycast(new Ray(origin, dir), out hit); }
-		public static bool Raycast(Vector3 origin, Vector3 dir, out RaycastHit hit, float max) { return Raycast(new Ray(origin, dir), out hit, max); }
-		public static bool Raycast(Vector3 origin, Vector3 dir, out RaycastHit hit, float max, int mask) { return Raycast(new Ray(origin, dir), out hit, max, mask); }
-		public static Collider[] OverlapSphere(Vector3 p, float r) { return Object.FindObjectsOfType<Collider>().Where(c => c.gameObject.activeInHierarchy && (c.bounds.center - p).magnitude <= r + c.bounds.extents.magnitude).ToArray(); }
-		public static Collider[] OverlapBox(Vector3 p, Vector3 half) { return Object.FindObjectsOfType<Collider>().Where(c => c.gameObject.activeInHierarchy && c.bounds.Intersects(new Bounds(p, half * 2))).ToArray(); }
-		public static bool CheckSphere(Vector3 p, float r) { return OverlapSphere(p, r).Length > 0; }
 	}
 
 	public class Collider2D : Component
@@ -342,8 +251,7 @@ namespace UnityEngine
 	}
 	public class BoxCollider2D : Collider2D { public Vector2 size { get; set; } = Vector2.one; public override Bounds bounds { get { return new Bounds(transform.TransformPoint(offset), Vector3.Scale(transform.lossyScale, new Vector3(size.x, size.y, 1))); } } }
 	public class CircleCollider2D : Collider2D { public float radius { get; set; } = 0.5f; public override Bounds bounds { get { float d = radius * 2; return new Bounds(transform.TransformPoint(offset), Vector3.Scale(transform.lossyScale, new Vector3(d, d, 1))); } } }
-	public enum CapsuleDirection2D { Vertical, Horizontal }
-	public class CapsuleCollider2D : Collider2D { public Vector2 size { get; set; } = Vector2.one; public CapsuleDirection2D direction { get; set; } public override Bounds bounds { get { return new Bounds(transform.TransformPoint(offset), Vector3.Scale(transform.lossyScale, new Vector3(size.x, size.y, 1))); } } }
+	public class CapsuleCollider2D : Collider2D { public Vector2 size { get; set; } = Vector2.one; public override Bounds bounds { get { return new Bounds(transform.TransformPoint(offset), Vector3.Scale(transform.lossyScale, new Vector3(size.x, size.y, 1))); } } }
 	public class EdgeCollider2D : Collider2D
 	{
 		public Vector2[] points { get; set; } = new Vector2[0];
@@ -362,165 +270,90 @@ namespace UnityEngine
 	public class Rigidbody2D : Component
 	{
 		public Vector2 velocity { get; set; }
-		public float angularVelocity { get; set; }
 		public float gravityScale { get; set; } = 1;
 		public bool isKinematic { get; set; }
 		public bool simulated { get; set; } = true;
 		public RigidbodyType2D bodyType { get; set; }
 		public float mass { get; set; } = 1;
 		public void AddForce(Vector2 f) { velocity += f / mass * Time.fixedDeltaTime; }
-		public void MovePosition(Vector2 p) { transform.position = p; }
 	}
-	public class Collision2D { public GameObject gameObject { get; set; } public Collider2D collider { get; set; } public Transform transform { get { return gameObject.transform; } } }
+	public class Collision2D { public GameObject gameObject { get; set; } public Collider2D collider { get; set; } }
 	public struct RaycastHit2D
 	{
 		public Collider2D collider { get; set; }
 		public Vector2 point { get; set; }
-		public float distance { get; set; }
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
 		public static implicit operator bool(RaycastHit2D h) { return h.collider != null; }
 	}
 	public static class Physics2D
 	{
 		public static Collider2D OverlapPoint(Vector2 p) { return Object.FindObjectsOfType<Collider2D>().FirstOrDefault(c => c.OverlapPoint(p)); }
-		public static Collider2D[] OverlapPointAll(Vector2 p) { return Object.FindObjectsOfType<Collider2D>().Where(c => c.OverlapPoint(p)).ToArray(); }
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 dir) { return Raycast(origin, dir, float.PositiveInfinity); }
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 dir, float distance, int mask = -1)
 		{
 			Collider2D c = OverlapPoint(origin);
 			return c != null ? new RaycastHit2D { collider = c, point = origin } : default(RaycastHit2D);
 		}
-		public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 dir, float distance = float.PositiveInfinity, int mask = -1) { return OverlapPointAll(origin).Select(c => new RaycastHit2D { collider = c, point = origin }).ToArray(); }
 	}
 	public struct LayerMask
 	{
 		public int value;
-		public static implicit operator int(LayerMask m) { return m.value; }
-		public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
-		public static int GetMask(params string[] names) { return -1; }
 		public static int NameToLayer(string name) { return 0; }
 	}
 
 	// ---- animation ----
-	public struct AnimatorStateInfo
-	{
-		internal int hash; internal float time;
-		public float normalizedTime { get { return time; } }
-		public float length { get { return 1f; } }
-		public bool IsName(string name) { return Animator.StringToHash(name) == hash; }
-		public int shortNameHash { get { return hash; } }
-		public int fullPathHash { get { return hash; } }
-	}
-	public class RuntimeAnimatorController : Object { }
-	public class AnimationClip : Object { public float length { get; set; } = 1f; }
-	/// <summary>An animator without clips: parameters are kept, a played state reaches its end after one second.</summary>
+	/// <summary>An animator without clips: parameters are kept.</summary>
 	public class Animator : Behaviour
 	{
 		private readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
-		private int state; private float stateStart;
 		public float speed { get; set; } = 1;
-		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-		public bool applyRootMotion { get; set; }
-		public bool isInitialized { get { return true; } }
 		public static int StringToHash(string name) { unchecked { int h = 17; foreach (char c in name ?? "") h = h * 31 + c; return h; } }
 		public readonly List<string> Triggers = new List<string>();
 		/// <summary>Told of each state played, trigger set or bool set true: Player calls the events of that state's clip (its table's words).</summary>
 		public static Action<Animator, string> Playing;
 		public void SetTrigger(string n) { Triggers.Add(n); parameters[StringToHash(n)] = true; Playing?.Invoke(this, n); }
-		public void SetTrigger(int id) { parameters[id] = true; }
 		public void ResetTrigger(string n) { parameters.Remove(StringToHash(n)); }
 		public void SetBool(string n, bool v) { bool was = GetBool(n); parameters[StringToHash(n)] = v; if (v && !was) Playing?.Invoke(this, n); }
-		public void SetBool(int id, bool v) { parameters[id] = v; }
 		public bool GetBool(string n) { object v; return parameters.TryGetValue(StringToHash(n), out v) && v is bool && (bool)v; }
 		public void SetInteger(string n, int v) { parameters[StringToHash(n)] = v; }
-		public void SetInteger(int id, int v) { parameters[id] = v; }
-		public int GetInteger(string n) { object v; return parameters.TryGetValue(StringToHash(n), out v) && v is int ? (int)v : 0; }
-		public void SetFloat(string n, float v) { parameters[StringToHash(n)] = v; }
-		public void SetFloat(int id, float v) { parameters[id] = v; }
-		public float GetFloat(string n) { object v; return parameters.TryGetValue(StringToHash(n), out v) && v is float ? (float)v : 0; }
-		public void Play(string s) { Play(StringToHash(s)); Playing?.Invoke(this, s); }
+		public void Play(string s) { Playing?.Invoke(this, s); }
 		public void Play(string s, int layer) { Play(s); }
 		public void Play(string s, int layer, float t) { Play(s); }
-		public void Play(int h) { state = h; stateStart = Time.time; }
-		public void Play(int h, int layer, float t) { Play(h); }
-		public void CrossFade(string s, float t) { Play(s); }
+		public void Play(int h) { }
+		public void Play(int h, int layer, float t) { }
 		public void Rebind() { }
 		public void Update(float dt) { }
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) { return new AnimatorStateInfo { hash = state, time = (Time.time - stateStart) * speed }; }
-		public T GetBehaviour<T>() where T : StateMachineBehaviour { return null; }
 	}
 
 	// ---- particles ----
 	public class ParticleSystem : Component
 	{
-		public struct MainModule
-		{
-			internal ParticleSystem ps;
-			public float duration { get; set; }
-			public bool loop { get; set; }
-			public MinMaxGradient startColor { get { return ps.color; } set { ps.color = value; } }
-			public MinMaxCurve startSize { get; set; }
-			public MinMaxCurve startSpeed { get; set; }
-			public MinMaxCurve startLifetime { get; set; }
-			public float simulationSpeed { get; set; }
-		}
-		public struct EmissionModule { public bool enabled { get; set; } public MinMaxCurve rateOverTime { get; set; } }
-		public struct MinMaxCurve { public float constant; public MinMaxCurve(float c) { constant = c; } public static implicit operator MinMaxCurve(float c) { return new MinMaxCurve(c); } }
-		public struct MinMaxGradient { public Color color; public MinMaxGradient(Color c) { color = c; } public static implicit operator MinMaxGradient(Color c) { return new MinMaxGradient(c); } }
-		internal MinMaxGradient color = new MinMaxGradient(Color.white);
-		private bool playing;
-		public bool isPlaying { get { return playing; } }
-		public bool isStopped { get { return !playing; } }
-		public bool isEmitting { get { return playing; } }
-		public bool loop { get; set; }
-		public Color startColor { get { return color.color; } set { color = value; } }
 		public float startLifetime { get; set; } = 5;
-		public float duration { get { return 1f; } }
-		public int particleCount { get { return 0; } }
-		public MainModule main { get { return new MainModule { ps = this }; } }
-		public EmissionModule emission { get { return new EmissionModule(); } }
-		public void Play() { playing = true; }
-		public void Play(bool children) { playing = true; }
-		public void Stop() { playing = false; }
-		public void Stop(bool children) { playing = false; }
+		public void Play() { }
+		public void Play(bool children) { }
+		public void Stop() { }
+		public void Stop(bool children) { }
 		public void Pause() { }
-		public void Clear() { }
-		public void Emit(int n) { }
 		public void Simulate(float t) { }
-		public bool IsAlive() { return playing; }
-		public bool IsAlive(bool children) { return playing; }
 	}
 
 	// ---- audio ----
 	public class AudioClip : Object
 	{
 		public float length { get; set; } = 1f;
-		public int samples { get { return 44100; } }
-		public int frequency { get { return 44100; } }
-		public int channels { get { return 1; } }
 	}
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1;
-		public float pitch { get; set; } = 1;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
-		public bool playOnAwake { get; set; } = true;
 		public float time { get; set; }
-		public float spatialBlend { get; set; }
-		public int priority { get; set; }
 		private float startedAt = -1;
 		public bool isPlaying { get { return clip != null && startedAt >= 0 && (loop || Time.time - startedAt < clip.length); } }
 		public void Play() { startedAt = Time.time; }
 		public void Play(ulong delay) { Play(); }
-		public void PlayDelayed(float d) { startedAt = Time.time + d; }
-		public void PlayOneShot(AudioClip c) { }
-		public void PlayOneShot(AudioClip c, float v) { }
 		public void Stop() { startedAt = -1; }
 		public void Pause() { startedAt = -1; }
-		public void UnPause() { startedAt = Time.time; }
-		public static void PlayClipAtPoint(AudioClip c, Vector3 p) { }
 	}
 
 	// ---- GUI (never drawn) ----
@@ -530,27 +363,17 @@ namespace UnityEngine
 		public static Event current { get; set; } = new Event { type = EventType.Ignore };
 		public EventType type { get; set; }
 		public Vector2 mousePosition { get; set; }
-		public KeyCode keyCode { get; set; }
 		public int button { get; set; }
-		public void Use() { type = EventType.Used; }
 	}
 	public static class Gizmos
 	{
 		public static Color color { get; set; }
 		public static void DrawLine(Vector3 a, Vector3 b) { }
-		public static void DrawWireCube(Vector3 c, Vector3 s) { }
-		public static void DrawWireSphere(Vector3 c, float r) { }
-		public static void DrawSphere(Vector3 c, float r) { }
-		public static void DrawCube(Vector3 c, Vector3 s) { }
 	}
-	public class Font : Object { }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 	public class RectOffset
 	{
 		public int left, right, top, bottom;
 		public RectOffset() { }
-		public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
 		public int horizontal { get { return left + right; } }
 		public int vertical { get { return top + bottom; } }
 	}
@@ -559,10 +382,6 @@ namespace UnityEngine
 		public readonly List<KeyValuePair<string, string>> Fields = new List<KeyValuePair<string, string>>();
 		public readonly List<KeyValuePair<string, byte[]>> Binary = new List<KeyValuePair<string, byte[]>>();
 		public void AddField(string k, string v) { Fields.Add(new KeyValuePair<string, string>(k, v ?? "")); }
-		public void AddField(string k, int v) { AddField(k, v.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
-		public void AddBinaryData(string k, byte[] data) { Binary.Add(new KeyValuePair<string, byte[]>(k, data)); }
-		public void AddBinaryData(string k, byte[] data, string file, string mime) { AddBinaryData(k, data); }
-		public Dictionary<string, string> headers { get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; } }
 		public byte[] data { get { return System.Text.Encoding.UTF8.GetBytes(string.Join("&", Fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value)))); } }
 	}
 }
