@@ -168,7 +168,7 @@ namespace UnityEngine
 				Disable(b);
 				if (b.awoken) Call(b, "OnDestroy");
 				StopAllCoroutines(b);
-				CancelInvoke(b, null);
+				CancelInvoke(b);
 				behaviours.Remove(b);
 			}
 			c.destroyed = true;
@@ -278,10 +278,9 @@ namespace UnityEngine
 		}
 
 		// ---- Invoke ----
-		private class InvokeEntry { public MonoBehaviour owner; public string name; public float at; public float repeat; }
-		internal static void AddInvoke(MonoBehaviour b, string name, float t, float repeat) { invokes.Add(new InvokeEntry { owner = b, name = name, at = Time.time + t, repeat = repeat }); }
-		internal static void CancelInvoke(MonoBehaviour b, string name) { invokes.RemoveAll(i => i.owner == b && (name == null || i.name == name)); }
-		internal static bool IsInvoking(MonoBehaviour b, string name) { return invokes.Any(i => i.owner == b && (name == null || i.name == name)); }
+		private class InvokeEntry { public MonoBehaviour owner; public string name; public float at; }
+		internal static void AddInvoke(MonoBehaviour b, string name, float t) { invokes.Add(new InvokeEntry { owner = b, name = name, at = Time.time + t }); }
+		internal static void CancelInvoke(MonoBehaviour b) { invokes.RemoveAll(i => i.owner == b); }
 
 		// ---- the frame ----
 		public static void Step() { Step(FrameTime); }
@@ -298,7 +297,7 @@ namespace UnityEngine
 				if (b.started && b.isActiveAndEnabled) Call(b, "Update");
 			foreach (InvokeEntry i in invokes.Where(i => Time.time >= i.at).ToList())
 			{
-				if (i.repeat >= 0) i.at += Math.Max(i.repeat, 1e-4f); else invokes.Remove(i);
+				invokes.Remove(i);
 				if (!i.owner.destroyed && i.owner.isActiveAndEnabled) Invoke(i.owner, i.name, null, false);
 			}
 			RunCoroutines(false);
@@ -498,7 +497,6 @@ namespace UnityEngine
 	{
 		public float waitTime;
 		private float until = -1;
-		public WaitForSecondsRealtime(float time) { waitTime = time; }
 		public override bool keepWaiting { get { if (until < 0) until = Time.realtimeSinceStartup + waitTime; return Time.realtimeSinceStartup < until; } }
 	}
 	public sealed class WaitUntil : CustomYieldInstruction
@@ -507,19 +505,11 @@ namespace UnityEngine
 		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
 		public override bool keepWaiting { get { return !predicate(); } }
 	}
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		private readonly Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return predicate(); } }
-	}
 	public class AsyncOperation : YieldInstruction
 	{
 		public virtual bool isDone { get; internal set; }
 		public virtual float progress { get { return isDone ? 1f : 0f; } }
 		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
-		public event Action<AsyncOperation> completed;
-		internal void Complete() { isDone = true; completed?.Invoke(this); }
+		internal void Complete() { isDone = true; }
 	}
 }

@@ -241,7 +241,7 @@ namespace UnityEngine
 		public void StopCoroutine(IEnumerator routine) { if (routine != null) Engine.StopCoroutine(this, routine); }
 		public void StopCoroutine(string methodName) { Engine.StopCoroutine(this, methodName); }
 		public void StopAllCoroutines() { Engine.StopAllCoroutines(this); }
-		public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1); }
+		public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time); }
 		public static void print(object message) { Debug.Log(message); }
 	}
 
