@@ -53,7 +53,6 @@ namespace UnityEngine.Networking
 	public class UnityWebRequest : IDisposable
 	{
 		private static readonly HttpClient client = new HttpClient();
-		private readonly Dictionary<string, string> headers = new Dictionary<string, string>();
 		private WWWForm form;
 		public string url { get; set; }
 		public string method { get; set; } = "GET";
@@ -65,17 +64,12 @@ namespace UnityEngine.Networking
 		public bool isDone { get; private set; }
 		public bool isNetworkError { get; private set; }
 		public bool isHttpError { get { return responseCode >= 400; } }
-		public Result result { get { return !isDone ? Result.InProgress : isNetworkError ? Result.ConnectionError : isHttpError ? Result.ProtocolError : Result.Success; } }
-		public float downloadProgress { get { return isDone ? 1 : 0; } }
-		public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
 
 		public UnityWebRequest() { }
 		public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
 		public static UnityWebRequest Get(string url) { return new UnityWebRequest(url, "GET"); }
 		public static UnityWebRequest Post(string url, WWWForm form) { return new UnityWebRequest(url, "POST") { form = form }; }
 		public static UnityWebRequest Post(string url, string data) { return new UnityWebRequest(url, "POST") { uploadHandler = new UploadHandlerRaw(System.Text.Encoding.UTF8.GetBytes(data ?? "")) }; }
-		public void SetRequestHeader(string k, string v) { headers[k] = v; }
-		public string GetResponseHeader(string k) { return null; }
 
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
@@ -83,7 +77,6 @@ namespace UnityEngine.Networking
 			HttpRequestMessage msg = new HttpRequestMessage(new HttpMethod(method), url);
 			if (form != null) msg.Content = new FormUrlEncodedContent(form.Fields);
 			else if (uploadHandler is UploadHandlerRaw) msg.Content = new ByteArrayContent(((UploadHandlerRaw)uploadHandler).data);
-			foreach (var h in headers) if (!msg.Headers.TryAddWithoutValidation(h.Key, h.Value) && msg.Content != null) msg.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
 			var cts = new System.Threading.CancellationTokenSource(timeout > 0 ? TimeSpan.FromSeconds(timeout) : TimeSpan.FromSeconds(60));
 			Task t = Task.Run(async () =>
 			{
@@ -105,7 +98,6 @@ namespace UnityEngine.Networking
 		{
 			if (t.IsCompleted) op.Complete(); else Engine.AtEndOfFrame(() => Poll(op, t));
 		}
-		public void Abort() { }
 		public void Dispose() { }
 	}
 }
@@ -162,7 +154,6 @@ namespace UnityEngine
 		private readonly Networking.UnityWebRequest request;
 		public WWW(string url) { request = Networking.UnityWebRequest.Get(url); request.SendWebRequest(); }
 		public override bool keepWaiting { get { return !request.isDone; } }
-		public bool isDone { get { return request.isDone; } }
 		public string error { get { return request.error; } }
 		public string text { get { return request.downloadHandler.text; } }
 		public byte[] bytes { get { return request.downloadHandler.data; } }

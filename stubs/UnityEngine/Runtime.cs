@@ -16,9 +16,6 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get; private set; }
 		public static float timeScale { get; set; } = 1f;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime { get { return time; } }
-		public static float smoothDeltaTime { get { return deltaTime; } }
-		public static float maximumDeltaTime { get; set; } = 0.3333f;
 		public static int frameCount { get; private set; }
 		public static float realtimeSinceStartup { get { return unscaledTime; } }
 		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
@@ -46,29 +43,11 @@ namespace UnityEngine
 			lock (Lines) { Lines.Add(s); if (Lines.Count > 2000) Lines.RemoveAt(0); }
 			Sink?.Invoke(t, s);
 		}
-		public static bool isDebugBuild { get { return true; } }
 		public static void Log(object m) { Write(LogType.Log, m); }
-		public static void Log(object m, Object context) { Write(LogType.Log, m); }
-		public static void LogFormat(string f, params object[] a) { Write(LogType.Log, string.Format(f, a)); }
 		public static void LogWarning(object m) { Write(LogType.Warning, m); }
-		public static void LogWarning(object m, Object context) { Write(LogType.Warning, m); }
-		public static void LogWarningFormat(string f, params object[] a) { Write(LogType.Warning, string.Format(f, a)); }
 		public static void LogError(object m) { Write(LogType.Error, m); }
-		public static void LogError(object m, Object context) { Write(LogType.Error, m); }
-		public static void LogErrorFormat(string f, params object[] a) { Write(LogType.Error, string.Format(f, a)); }
 		public static void LogException(Exception e) { Write(LogType.Exception, e); }
-		public static void LogException(Exception e, Object context) { Write(LogType.Exception, e); }
-		public static void Assert(bool c) { if (!c) Write(LogType.Assert, "Assertion failed"); }
-		public static void Assert(bool c, object m) { if (!c) Write(LogType.Assert, m); }
-		public static void DrawLine(Vector3 a, Vector3 b) { }
-		public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
-		public static void DrawLine(Vector3 a, Vector3 b, Color c, float d) { }
-		public static void DrawRay(Vector3 a, Vector3 b) { }
-		public static void DrawRay(Vector3 a, Vector3 b, Color c) { }
-		public static void DrawRay(Vector3 a, Vector3 b, Color c, float d) { }
 		public static void DrawRay(Vector3 a, Vector3 b, Color c, float d, bool depthTest) { }
-		public static void DrawLine(Vector3 a, Vector3 b, Color c, float d, bool depthTest) { }
-		public static void Break() { }
 	}
 
 	public enum KeyCode
@@ -81,7 +60,6 @@ namespace UnityEngine
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 	public struct Touch
 	{
-		public int fingerId;
 		public Vector2 position;
 		public Vector2 deltaPosition;
 		public TouchPhase phase;
@@ -98,12 +76,7 @@ namespace UnityEngine
 		public static readonly List<Touch> TouchList = new List<Touch>();
 		public static Touch[] touches { get { return TouchList.ToArray(); } }
 		public static bool multiTouchEnabled { get; set; } = true;
-		public static bool touchSupported { get { return true; } }
 		public static int touchCount { get { return TouchList.Count; } }
-		public static Touch GetTouch(int i) { return TouchList[i]; }
-		public static bool anyKey { get { return held.Count > 0; } }
-		public static bool anyKeyDown { get { return down.Count > 0; } }
-		public static Vector3 acceleration { get { return Vector3.zero; } }
 
 		/// <summary>Presses a key (or mouse button) from the next frame on.</summary>
 		public static void Press(KeyCode k) { pendingDown.Add(k); }
@@ -120,15 +93,9 @@ namespace UnityEngine
 
 		public static bool GetKey(KeyCode k) { return held.Contains(k); }
 		public static bool GetKeyDown(KeyCode k) { return down.Contains(k); }
-		public static bool GetKeyUp(KeyCode k) { return up.Contains(k); }
-		public static bool GetKey(string k) { return false; }
-		public static bool GetKeyDown(string k) { return false; }
 		public static bool GetMouseButton(int b) { return held.Contains(KeyCode.Mouse0 + b); }
 		public static bool GetMouseButtonDown(int b) { return down.Contains(KeyCode.Mouse0 + b); }
 		public static bool GetMouseButtonUp(int b) { return up.Contains(KeyCode.Mouse0 + b); }
-		public static float GetAxis(string a) { return 0; }
-		public static float GetAxisRaw(string a) { return 0; }
-		public static bool GetButtonDown(string b) { return false; }
 	}
 
 	public class TextAsset : Object
@@ -137,7 +104,6 @@ namespace UnityEngine
 		public TextAsset() : this("") { }
 		public TextAsset(string text) { content = text ?? ""; }
 		public string text { get { return content; } }
-		public byte[] bytes { get { return Encoding.UTF8.GetBytes(content); } }
 		public override string ToString() { return content; }
 	}
 
@@ -178,11 +144,7 @@ namespace UnityEngine
 			if (b != null) b.name = name;
 			return b;
 		}
-		public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
-		public static Object[] LoadAll(string path) { return new Object[0]; }
-		public static Object[] LoadAll(string path, Type t) { return new Object[0]; }
 		public static AsyncOperation UnloadUnusedAssets() { AsyncOperation a = new AsyncOperation(); a.Complete(); return a; }
-		public static void UnloadAsset(Object o) { }
 	}
 
 	/// <summary>PlayerPrefs kept in a file (PlayerPrefs.FilePath; Player and tests may point it elsewhere).</summary>
@@ -220,15 +182,11 @@ namespace UnityEngine
 		public static void Reload() { values = null; }
 		public static void Save() { File.WriteAllLines(FilePath, Values.Select(kv => Escape(kv.Key) + "\t" + Escape(kv.Value))); }
 		public static bool HasKey(string k) { return Values.ContainsKey(k); }
-		public static void DeleteKey(string k) { Values.Remove(k); Save(); }
 		public static void DeleteAll() { Values.Clear(); Save(); }
 		public static void SetString(string k, string v) { Values[k] = v ?? ""; Save(); }
-		public static void SetInt(string k, int v) { SetString(k, v.ToString(CultureInfo.InvariantCulture)); }
 		public static void SetFloat(string k, float v) { SetString(k, v.ToString("R", CultureInfo.InvariantCulture)); }
 		public static string GetString(string k) { return GetString(k, ""); }
 		public static string GetString(string k, string d) { string v; return Values.TryGetValue(k, out v) ? v : d; }
-		public static int GetInt(string k) { return GetInt(k, 0); }
-		public static int GetInt(string k, int d) { int r; return Values.ContainsKey(k) && int.TryParse(Values[k], NumberStyles.Integer, CultureInfo.InvariantCulture, out r) ? r : d; }
 		public static float GetFloat(string k) { return GetFloat(k, 0); }
 		public static float GetFloat(string k, float d) { float r; return Values.ContainsKey(k) && float.TryParse(Values[k], NumberStyles.Float, CultureInfo.InvariantCulture, out r) ? r : d; }
 	}
@@ -237,35 +195,18 @@ namespace UnityEngine
 	public static class Application
 	{
 		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return true; } }
 		public static bool isPlaying { get { return true; } }
-		public static string version { get; set; } = "1.0.0";
 		public static string identifier { get; set; } = "jp.games.monster";
-		public static string productName { get; set; } = "Games";
-		public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "games-data");
-		public static string dataPath { get { return persistentDataPath; } }
-		public static string streamingAssetsPath { get { return persistentDataPath; } }
-		public static string temporaryCachePath { get { return Path.GetTempPath(); } }
-		public static int targetFrameRate { get; set; } = 60;
 		public static bool runInBackground { get; set; }
 		/// <summary>URLs the game asked the device to open (a browser or a store).</summary>
 		public static readonly List<string> OpenedUrls = new List<string>();
 		public static bool QuitRequested;
 		public static void OpenURL(string url) { OpenedUrls.Add(url); Debug.Log("OpenURL " + url); }
 		public static void Quit() { QuitRequested = true; Debug.Log("Application.Quit"); }
-		public static event Action<string, string, LogType> logMessageReceived;
 	}
-
-	public struct Resolution { public int width, height, refreshRate; }
 	public static class Screen
 	{
 		public static int width { get; set; } = 1080;
 		public static int height { get; set; } = 1920;
-		public static float dpi { get { return 326; } }
-		public static int sleepTimeout { get; set; }
-		public static bool fullScreen { get; set; } = true;
-		public static Rect safeArea { get { return new Rect(0, 0, width, height); } }
-		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
-		public static void SetResolution(int w, int h, bool full) { width = w; height = h; }
 	}
 }

@@ -13,7 +13,6 @@ namespace UnityEngine.SceneManagement
 		internal static readonly Scene DontDestroy = new Scene { name = "DontDestroyOnLoad", handle = -1 };
 		internal int handle;
 		public string name { get; internal set; }
-		public int buildIndex { get { return handle; } }
 		public bool isLoaded { get { int h = handle; return name != null && (h < 0 || SceneManager.loaded.Any(s => s.handle == h)); } }
 		public bool IsValid() { return name != null; }
 		public GameObject[] GetRootGameObjects() { Scene me = this; return Engine.Roots().Where(g => g.scene.handle == me.handle).ToArray(); }
@@ -30,18 +29,12 @@ namespace UnityEngine.SceneManagement
 		internal static readonly List<Scene> loaded = new List<Scene>();
 		private static Scene active = new Scene { name = "", handle = 0 };
 		private static int nextHandle = 1;
-		public static event Action<Scene, LoadSceneMode> sceneLoaded;
-		public static event Action<Scene> sceneUnloaded;
-		public static event Action<Scene, Scene> activeSceneChanged;
 		/// <summary>The names of the scenes loaded so far, in order (what a run shows).</summary>
 		public static readonly List<string> History = new List<string>();
 
 		internal static void Reset() { loaded.Clear(); active = new Scene { name = "", handle = 0 }; History.Clear(); }
-		public static int sceneCount { get { return loaded.Count; } }
 		public static Scene GetActiveScene() { return active; }
-		public static bool SetActiveScene(Scene s) { active = s; return true; }
 		public static Scene GetSceneByName(string name) { return loaded.FirstOrDefault(s => s.name == name); }
-		public static Scene GetSceneAt(int i) { return loaded[i]; }
 
 		public static void LoadScene(string name) { LoadScene(name, LoadSceneMode.Single); }
 		public static void LoadScene(int index) { LoadScene(index.ToString(), LoadSceneMode.Single); }
@@ -62,7 +55,6 @@ namespace UnityEngine.SceneManagement
 			LoadNow(name, mode);
 			op.Complete();
 		}
-		public static AsyncOperation UnloadSceneAsync(string name) { UnloadScene(name); AsyncOperation op = new AsyncOperation(); op.Complete(); return op; }
 		public static bool UnloadScene(string name)
 		{
 			Scene s = GetSceneByName(name);
@@ -70,7 +62,6 @@ namespace UnityEngine.SceneManagement
 			foreach (GameObject g in s.GetRootGameObjects()) Engine.DestroyNow(g);
 			loaded.Remove(s);
 			if (active == s) active = loaded.LastOrDefault();
-			sceneUnloaded?.Invoke(s);
 			return true;
 		}
 
@@ -79,12 +70,10 @@ namespace UnityEngine.SceneManagement
 			if (mode == LoadSceneMode.Single)
 			{
 				foreach (GameObject g in Engine.Roots()) if (g.scene.handle >= 0) Engine.DestroyNow(g);
-				foreach (Scene s in loaded.ToList()) sceneUnloaded?.Invoke(s);
 				loaded.Clear();
 			}
 			Scene scene = new Scene { name = name, handle = nextHandle++ };
 			loaded.Add(scene);
-			Scene previous = active;
 			if (mode == LoadSceneMode.Single) { active = scene; Time.LevelLoaded(); }
 			History.Add(name);
 			Debug.Log("Scene loaded: " + name);
@@ -92,8 +81,6 @@ namespace UnityEngine.SceneManagement
 			active = scene;
 			SceneFactory?.Invoke(name);
 			active = keep;
-			if (mode == LoadSceneMode.Single) activeSceneChanged?.Invoke(previous, scene);
-			sceneLoaded?.Invoke(scene, mode);
 		}
 	}
 }
