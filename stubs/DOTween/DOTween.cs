@@ -7,7 +7,6 @@ using UnityEngine.UI;
 namespace DG.Tweening
 {
 	public delegate void TweenCallback();
-	public delegate void TweenCallback<in T>(T value);
 	public delegate T DOGetter<out T>();
 	public delegate void DOSetter<in T>(T pNewValue);
 
@@ -27,9 +26,7 @@ namespace DG.Tweening
 		InBounce, OutBounce, InOutBounce
 	}
 
-	public enum LoopType { Restart, Yoyo, Incremental }
 	public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
-	public enum PathType { Linear, CatmullRom }
 
 	/// <summary>
 	/// A tween or a sequence: a timeline of duration × loops that Goto moves along, firing the
@@ -37,21 +34,20 @@ namespace DG.Tweening
 	/// </summary>
 	public abstract class Tween
 	{
-		internal float duration, delay, delayLeft, position, startTime;
+		internal float duration, position, startTime;
 		internal int loops = 1, completedLoops;
-		internal LoopType loopType;
 		internal Ease ease = Ease.OutQuad;
-		internal bool active = true, playing = true, started, complete, autoKill = true, relative, unscaled;
-		internal object target, id;
+		internal bool active = true, playing = true, started, complete, relative;
+		internal object target;
 		internal Sequence parent;
-		internal TweenCallback onStart, onUpdate, onComplete, onStepComplete, onKill;
+		internal TweenCallback onComplete;
 
 		internal Tween() { DOTween.Add(this); }
 
 		internal float Full { get { return loops < 0 ? float.PositiveInfinity : duration * loops; } }
 		internal bool TargetGone { get { return target is UnityEngine.Object && (UnityEngine.Object)target == null; } }
 		internal virtual void Startup() { }
-		internal abstract void Render(float t, int loop);
+		internal abstract void Render(float t);
 		internal virtual void Rewind() { position = 0; completedLoops = 0; complete = false; }
 		internal virtual void NextLoop() { }
 		internal virtual void Killed() { }
@@ -65,25 +61,21 @@ namespace DG.Tweening
 			{
 				started = true;
 				Startup();
-				if (onStart != null) onStart();
 			}
 			while (duration <= 0 || position >= (completedLoops + 1) * duration)
 			{
-				Render(duration, completedLoops);
+				Render(duration);
 				completedLoops++;
-				if (onStepComplete != null) onStepComplete();
 				if (duration <= 0 || (loops >= 0 && completedLoops >= loops))
 				{
 					complete = true;
-					if (onUpdate != null) onUpdate();
 					if (onComplete != null) onComplete();
-					if (autoKill && parent == null) KillTween(false);
+					if (parent == null) KillTween(false);
 					return;
 				}
 				NextLoop();
 			}
-			Render(position - completedLoops * duration, completedLoops);
-			if (onUpdate != null) onUpdate();
+			Render(position - completedLoops * duration);
 		}
 
 		internal void KillTween(bool complete)
@@ -98,26 +90,15 @@ namespace DG.Tweening
 			}
 			active = false;
 			Killed();
-			if (onKill != null) onKill();
-		}
-
-		public void Complete()
-		{
-			if (active && loops >= 0)
-				Goto(Full);
 		}
 
 		public void Restart()
 		{
 			Rewind();
-			delayLeft = delay;
 			playing = true;
 			if (started)
-				Render(0, 0);
+				Render(0);
 		}
-
-		public bool IsActive() { return active; }
-		public bool IsPlaying() { return active && playing && !complete; }
 		public CustomYieldInstruction WaitForCompletion() { return new WaitForTween(this); }
 
 		sealed class WaitForTween : CustomYieldInstruction
@@ -138,11 +119,9 @@ namespace DG.Tweening
 
 		internal override void Startup() { if (startup != null) startup(); }
 
-		internal override void Render(float t, int loop)
+		internal override void Render(float t)
 		{
 			float f = duration > 0 ? t / duration : 1;
-			if (loopType == LoopType.Yoyo && loop % 2 == 1)
-				f = 1 - f;
 			apply(DOTween.EaseValue(ease, f));
 		}
 	}
@@ -156,24 +135,19 @@ namespace DG.Tweening
 
 		public Sequence Append(Tween t) { return Insert(duration, t); }
 		public Sequence Join(Tween t) { return Insert(lastStart, t); }
-		public Sequence AppendInterval(float interval) { duration += interval; return this; }
-		public Sequence AppendCallback(TweenCallback callback) { return InsertCallback(duration, callback); }
-		public Sequence InsertCallback(float atPosition, TweenCallback callback) { return Insert(atPosition, new Callback { onComplete = callback }); }
 
 		public Sequence Insert(float atPosition, Tween t)
 		{
 			t.parent = this;
-			t.startTime = atPosition + t.delay;
+			t.startTime = atPosition;
 			lastStart = atPosition;
 			items.Add(t);
 			duration = Math.Max(duration, t.startTime + t.Full);
 			return this;
 		}
 
-		internal override void Render(float t, int loop)
+		internal override void Render(float t)
 		{
-			if (loopType == LoopType.Yoyo && loop % 2 == 1)
-				t = duration - t;
 			foreach (Tween item in items)
 			{
 				if (!item.active || item.complete || t < item.startTime)
@@ -188,11 +162,6 @@ namespace DG.Tweening
 		internal override void Rewind() { base.Rewind(); NextLoop(); }
 		internal override void NextLoop() { foreach (Tween item in items) item.Rewind(); }
 		internal override void Killed() { foreach (Tween item in items) item.active = false; }
-
-		sealed class Callback : Tween
-		{
-			internal override void Render(float t, int loop) { }
-		}
 	}
 
 	public static class DOTween
@@ -202,34 +171,6 @@ namespace DG.Tweening
 
 		public static Sequence Sequence() { return new Sequence(); }
 		public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration) { return Make(null, getter, setter, endValue, duration, Mathf.LerpUnclamped, (a, b) => a + b); }
-		public static Tweener To(DOGetter<Vector2> getter, DOSetter<Vector2> setter, Vector2 endValue, float duration) { return Make(null, getter, setter, endValue, duration, Vector2.LerpUnclamped, (a, b) => a + b); }
-		public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration) { return Make(null, getter, setter, endValue, duration, Vector3.LerpUnclamped, (a, b) => a + b); }
-		public static Tweener To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration) { return Make(null, getter, setter, endValue, duration, LerpColor, (a, b) => a + b); }
-
-		/// <summary>Kills the running tweens whose target or id is targetOrId; returns how many.</summary>
-		public static int Kill(object targetOrId, bool complete = false)
-		{
-			int n = 0;
-			foreach (Tween t in tweens.ToArray())
-				if (t.active && t.parent == null && (Equals(t.target, targetOrId) || Equals(t.id, targetOrId)))
-				{
-					t.Kill(complete);
-					n++;
-				}
-			return n;
-		}
-
-		public static int KillAll(bool complete = false)
-		{
-			int n = 0;
-			foreach (Tween t in tweens.ToArray())
-				if (t.active && t.parent == null)
-				{
-					t.Kill(complete);
-					n++;
-				}
-			return n;
-		}
 
 		/// <summary>
 		/// A new tween starts the runner when there is none; a runner found destroyed means a new
@@ -263,16 +204,7 @@ namespace DG.Tweening
 				}
 				if (!t.playing || t.complete)
 					continue;
-				float dt = t.unscaled ? Time.unscaledDeltaTime : Time.deltaTime;
-				if (t.delayLeft > 0)
-				{
-					t.delayLeft -= dt;
-					if (t.delayLeft > 0)
-						continue;
-					dt = -t.delayLeft;
-					t.delayLeft = 0;
-				}
-				t.Goto(t.position + dt);
+				t.Goto(t.position + Time.deltaTime);
 			}
 			tweens.RemoveAll(t => !t.active || t.parent != null);
 		}
@@ -320,18 +252,9 @@ namespace DG.Tweening
 	public static class TweenSettingsExtensions
 	{
 		public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
-		public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = t.delayLeft = delay; return t; }
 		public static T SetLoops<T>(this T t, int loops) where T : Tween { t.loops = loops == 0 ? 1 : loops; return t; }
-		public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween { t.loopType = loopType; return t.SetLoops(loops); }
 		public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween { t.relative = isRelative; return t; }
-		public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween { t.autoKill = autoKillOnCompletion; return t; }
-		public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { t.unscaled = isIndependentUpdate; return t; }
-		public static T SetId<T>(this T t, object id) where T : Tween { t.id = id; return t; }
-		public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { t.onStart = action; return t; }
-		public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }
 		public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
-		public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween { t.onStepComplete = action; return t; }
-		public static T OnKill<T>(this T t, TweenCallback action) where T : Tween { t.onKill = action; return t; }
 		public static T Play<T>(this T t) where T : Tween { t.playing = true; return t; }
 		public static T Pause<T>(this T t) where T : Tween { t.playing = false; return t; }
 	}

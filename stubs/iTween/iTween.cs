@@ -46,48 +46,25 @@ public class iTween : MonoBehaviour
 	public static void ValueTo(GameObject target, Hashtable args) { Launch(target, "valueto", args); }
 	public static void MoveTo(GameObject target, Hashtable args) { Launch(target, "moveto", args); }
 	public static void MoveTo(GameObject target, Vector3 position, float time) { MoveTo(target, Hash("position", position, "time", time)); }
-	public static void MoveFrom(GameObject target, Hashtable args) { From(target, "moveto", args); }
-	public static void MoveFrom(GameObject target, Vector3 position, float time) { MoveFrom(target, Hash("position", position, "time", time)); }
 	public static void MoveBy(GameObject target, Hashtable args) { Launch(target, "moveby", args); }
 	public static void MoveBy(GameObject target, Vector3 amount, float time) { MoveBy(target, Hash("amount", amount, "time", time)); }
-	public static void MoveAdd(GameObject target, Hashtable args) { Launch(target, "moveadd", args); }
-	public static void MoveAdd(GameObject target, Vector3 amount, float time) { MoveAdd(target, Hash("amount", amount, "time", time)); }
 	public static void RotateTo(GameObject target, Hashtable args) { Launch(target, "rotateto", args); }
 	public static void RotateTo(GameObject target, Vector3 rotation, float time) { RotateTo(target, Hash("rotation", rotation, "time", time)); }
-	public static void RotateFrom(GameObject target, Hashtable args) { From(target, "rotateto", args); }
-	public static void RotateFrom(GameObject target, Vector3 rotation, float time) { RotateFrom(target, Hash("rotation", rotation, "time", time)); }
 	public static void RotateBy(GameObject target, Hashtable args) { Launch(target, "rotateby", args); }
-	public static void RotateBy(GameObject target, Vector3 amount, float time) { RotateBy(target, Hash("amount", amount, "time", time)); }
 	public static void RotateAdd(GameObject target, Hashtable args) { Launch(target, "rotateadd", args); }
 	public static void RotateAdd(GameObject target, Vector3 amount, float time) { RotateAdd(target, Hash("amount", amount, "time", time)); }
 	public static void ScaleTo(GameObject target, Hashtable args) { Launch(target, "scaleto", args); }
 	public static void ScaleTo(GameObject target, Vector3 scale, float time) { ScaleTo(target, Hash("scale", scale, "time", time)); }
 	public static void ScaleFrom(GameObject target, Hashtable args) { From(target, "scaleto", args); }
-	public static void ScaleFrom(GameObject target, Vector3 scale, float time) { ScaleFrom(target, Hash("scale", scale, "time", time)); }
-	public static void ScaleBy(GameObject target, Hashtable args) { Launch(target, "scaleby", args); }
-	public static void ScaleBy(GameObject target, Vector3 amount, float time) { ScaleBy(target, Hash("amount", amount, "time", time)); }
-	public static void ScaleAdd(GameObject target, Hashtable args) { Launch(target, "scaleadd", args); }
-	public static void ScaleAdd(GameObject target, Vector3 amount, float time) { ScaleAdd(target, Hash("amount", amount, "time", time)); }
 	public static void ColorTo(GameObject target, Hashtable args) { Launch(target, "colorto", args); }
 	public static void ColorTo(GameObject target, Color color, float time) { ColorTo(target, Hash("color", color, "time", time)); }
 	public static void ColorFrom(GameObject target, Hashtable args) { From(target, "colorto", args); }
 	public static void ColorFrom(GameObject target, Color color, float time) { ColorFrom(target, Hash("color", color, "time", time)); }
-	public static void FadeTo(GameObject target, Hashtable args) { Launch(target, "colorto", args); }
-	public static void FadeTo(GameObject target, float alpha, float time) { FadeTo(target, Hash("alpha", alpha, "time", time)); }
-	public static void FadeFrom(GameObject target, Hashtable args) { From(target, "colorto", args); }
-	public static void FadeFrom(GameObject target, float alpha, float time) { FadeFrom(target, Hash("alpha", alpha, "time", time)); }
 	public static void ShakePosition(GameObject target, Hashtable args) { Launch(target, "shakeposition", args); }
 	public static void ShakePosition(GameObject target, Vector3 amount, float time) { ShakePosition(target, Hash("amount", amount, "time", time)); }
-	public static void ShakeRotation(GameObject target, Hashtable args) { Launch(target, "shakerotation", args); }
-	public static void ShakeRotation(GameObject target, Vector3 amount, float time) { ShakeRotation(target, Hash("amount", amount, "time", time)); }
-	public static void ShakeScale(GameObject target, Hashtable args) { Launch(target, "shakescale", args); }
-	public static void ShakeScale(GameObject target, Vector3 amount, float time) { ShakeScale(target, Hash("amount", amount, "time", time)); }
 	public static void PunchPosition(GameObject target, Hashtable args) { Launch(target, "punchposition", args); }
-	public static void PunchPosition(GameObject target, Vector3 amount, float time) { PunchPosition(target, Hash("amount", amount, "time", time)); }
 	public static void PunchRotation(GameObject target, Hashtable args) { Launch(target, "punchrotation", args); }
-	public static void PunchRotation(GameObject target, Vector3 amount, float time) { PunchRotation(target, Hash("amount", amount, "time", time)); }
 	public static void PunchScale(GameObject target, Hashtable args) { Launch(target, "punchscale", args); }
-	public static void PunchScale(GameObject target, Vector3 amount, float time) { PunchScale(target, Hash("amount", amount, "time", time)); }
 
 	/// <summary>Stops every running tween.</summary>
 	public static void Stop()
@@ -250,7 +227,6 @@ public class iTween : MonoBehaviour
 			break;
 		}
 		case "moveby":
-		case "moveadd":
 		{
 			Vector3 amount = Vec("amount", Vector3.zero, false);
 			Speed(amount.magnitude);
@@ -285,13 +261,9 @@ public class iTween : MonoBehaviour
 			break;
 		}
 		case "scaleto":
-		case "scaleby":
-		case "scaleadd":
 		{
 			Vector3 start = tr.localScale;
-			Vector3 end = kind == "scaleto" ? Vec("scale", start, false)
-				: kind == "scaleby" ? Vector3.Scale(start, Vec("amount", Vector3.one, false))
-				: start + Vec("amount", Vector3.zero, false);
+			Vector3 end = Vec("scale", start, false);
 			apply = p => tr.localScale = Vector3.LerpUnclamped(start, end, p);
 			break;
 		}
@@ -308,7 +280,7 @@ public class iTween : MonoBehaviour
 				ends[i].r = Num("r", ends[i].r);
 				ends[i].g = Num("g", ends[i].g);
 				ends[i].b = Num("b", ends[i].b);
-				ends[i].a = Num("a", Num("alpha", ends[i].a));
+				ends[i].a = Num("a", ends[i].a);
 			}
 			apply = p =>
 			{
