@@ -9,8 +9,6 @@ namespace Facebook.Unity
 
 	public interface ILoginResult
 	{
-		AccessToken AccessToken { get; }
-		bool Cancelled { get; }
 		string Error { get; }
 	}
 
@@ -41,16 +39,13 @@ namespace Facebook.Unity
 			FrameQueue.Post(() =>
 			{
 				AccessToken.CurrentAccessToken = userId == null ? null : new AccessToken(userId);
-				if (callback != null) callback(new LoginResult(AccessToken.CurrentAccessToken));
+				if (callback != null) callback(new LoginResult());
 			});
 		}
 
 		class LoginResult : ILoginResult
 		{
-			public AccessToken AccessToken { get; }
-			public bool Cancelled { get { return AccessToken == null; } }
 			public string Error { get { return null; } }
-			public LoginResult(AccessToken token) { AccessToken = token; }
 		}
 	}
 }

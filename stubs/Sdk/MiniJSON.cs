@@ -1,4 +1,5 @@
-// Stand-in for MiniJSON (MiniJSON.Json, also named LOLSDK.MiniJSON.Json): hands on to System.Text.Json; objects read as Dictionary<string, object>, arrays as List<object>, numbers as long or double.
+// Stand-in for MiniJSON (MiniJSON.Json): hands on to System.Text.Json; objects read as Dictionary<string, object>, arrays as List<object>, numbers as long or double.
+// LOLSDK.MiniJSON only holds the namespace that a game file's using names.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -87,9 +88,5 @@ namespace MiniJSON
 
 namespace LOLSDK.MiniJSON
 {
-	public static class Json
-	{
-		public static object Deserialize(string json) { return global::MiniJSON.Json.Deserialize(json); }
-		public static string Serialize(object obj) { return global::MiniJSON.Json.Serialize(obj); }
-	}
+	public static class Json { }
 }

@@ -23,13 +23,11 @@ namespace UnityEngine.Purchasing
 	{
 		ProductCollection products { get; }
 		void InitiatePurchase(Product product);
-		void InitiatePurchase(string productId);
-		void ConfirmPendingPurchase(Product product);
 	}
 
 	public interface IStoreExtension { }
-	public interface IAppleExtensions : IStoreExtension { void RestoreTransactions(Action<bool> callback); }
-	public interface IExtensionProvider { T GetExtension<T>() where T : IStoreExtension; }
+	public interface IAppleExtensions : IStoreExtension { }
+	public interface IExtensionProvider { }
 	public interface IPurchasingModule { }
 
 	public class StandardPurchasingModule : IPurchasingModule
@@ -53,9 +51,8 @@ namespace UnityEngine.Purchasing
 	public class ProductDefinition
 	{
 		public string id { get; }
-		public string storeSpecificId { get; }
 		public ProductType type { get; }
-		public ProductDefinition(string id, ProductType type) { this.id = id; storeSpecificId = id; this.type = type; }
+		public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
 	}
 
 	// Unpaid: every product is priced 0 yen and titled with its id.
@@ -63,7 +60,6 @@ namespace UnityEngine.Purchasing
 	{
 		public string localizedPriceString { get; } = "¥0";
 		public string localizedTitle { get; }
-		public string localizedDescription { get; } = "";
 		public string isoCurrencyCode { get; } = "JPY";
 		public decimal localizedPrice { get; } = 0m;
 		internal ProductMetadata(string title) { localizedTitle = title; }
@@ -73,8 +69,6 @@ namespace UnityEngine.Purchasing
 	{
 		public ProductDefinition definition { get; }
 		public ProductMetadata metadata { get; }
-		public bool availableToPurchase { get { return true; } }
-		public bool hasReceipt { get { return receipt != null; } }
 		public string receipt { get; internal set; }
 		public string transactionID { get; internal set; }
 		internal Product(ProductDefinition definition) { this.definition = definition; metadata = new ProductMetadata(definition.id); }
@@ -115,7 +109,6 @@ namespace UnityEngine.Purchasing
 		public ProductCollection products { get; }
 		public Store(IStoreListener listener, ProductCollection products) { this.listener = listener; this.products = products; }
 
-		public void InitiatePurchase(string productId) { InitiatePurchase(products.WithID(productId)); }
 		public void InitiatePurchase(Product product)
 		{
 			bool approved = UnityPurchasing.TestApproves;
@@ -131,10 +124,5 @@ namespace UnityEngine.Purchasing
 				}
 			});
 		}
-		public void ConfirmPendingPurchase(Product product) { }
-
-		public T GetExtension<T>() where T : IStoreExtension { return this is T ? (T)(object)this : default(T); }
-		// Nothing was ever bought, so the restore finds nothing and succeeds.
-		public void RestoreTransactions(Action<bool> callback) { FrameQueue.Post(() => callback(true)); }
 	}
 }
