@@ -324,7 +324,7 @@ namespace UnityEngine.UI
 	}
 	public struct UIVertex
 	{
-		public Vector3 position; public Vector3 normal; public Color32 color; public Vector2 uv0;
+		public Vector3 position; public Color32 color; public Vector2 uv0;
 	}
 
 	public class Image : MaskableGraphic
@@ -391,24 +391,18 @@ namespace UnityEngine.UI
 		[SerializeField] private bool m_IsOn;
 		public ToggleEvent onValueChanged = new ToggleEvent();
 		public Graphic graphic;
-		[SerializeField] private ToggleGroup m_Group;
-		public ToggleGroup group { get { return m_Group; } set { m_Group = value; if (value != null) value.RegisterToggle(this); } }
-		public bool isOn { get { return m_IsOn; } set { Set(value, true); } }
-		private void Set(bool v, bool notify)
+		public bool isOn
 		{
-			if (m_IsOn == v) return;
-			m_IsOn = v;
-			if (v && m_Group != null) m_Group.NotifyToggleOn(this);
-			if (graphic != null) graphic.CrossFadeAlpha(v ? 1 : 0, 0, true);
-			if (notify) onValueChanged.Invoke(v);
+			get { return m_IsOn; }
+			set
+			{
+				if (m_IsOn == value) return;
+				m_IsOn = value;
+				if (graphic != null) graphic.CrossFadeAlpha(value ? 1 : 0, 0, true);
+				onValueChanged.Invoke(value);
+			}
 		}
 		public virtual void OnPointerClick(PointerEventData e) { if (IsActive() && IsInteractable()) isOn = !isOn; }
-	}
-	public class ToggleGroup : UIBehaviour
-	{
-		private readonly List<Toggle> toggles = new List<Toggle>();
-		internal void RegisterToggle(Toggle t) { if (!toggles.Contains(t)) toggles.Add(t); }
-		public void NotifyToggleOn(Toggle t) { foreach (Toggle o in toggles.ToList()) if (o != t) o.isOn = false; }
 	}
 
 	public class Slider : Selectable
@@ -492,8 +486,6 @@ namespace UnityEngine.UI
 		public void AddOptions(List<OptionData> o) { options.AddRange(o); RefreshShownValue(); }
 		public void ClearOptions() { options.Clear(); m_Value = 0; }
 		public void RefreshShownValue() { if (captionText != null && m_Value >= 0 && m_Value < options.Count) captionText.text = options[m_Value].text; }
-		public void Show() { }
-		public void Hide() { }
 		public virtual void OnPointerClick(PointerEventData e) { }
 	}
 

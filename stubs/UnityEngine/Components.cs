@@ -22,7 +22,6 @@ namespace UnityEngine
 		public Texture2D(int w, int h, TextureFormat f, bool mipmap) : this(w, h) { }
 		public Color GetPixel(int x, int y) { return pixels[Math.Max(0, Math.Min(pixels.Length - 1, y * width + x))]; }
 		public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
-		public void Apply() { }
 	}
 
 	public class Sprite : Object
@@ -32,7 +31,6 @@ namespace UnityEngine
 		public Rect textureRect { get { return rect; } }
 		public Vector2 pivot { get; private set; }
 		public float pixelsPerUnit { get; private set; } = 100;
-		public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0)); } }
 		public Vector4 border { get { return Vector4.zero; } }
 		public Vector2[] vertices { get { return new Vector2[0]; } }
 		public static Sprite Create(Texture2D t, Rect r, Vector2 pivot) { return Create(t, r, pivot, 100); }
@@ -132,7 +130,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public static Camera main { get { return Engine.AllObjects().Where(g => g.activeInHierarchy && g.CompareTag("MainCamera")).Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null) ?? FindObjectOfType<Camera>(); } }
-		public static Camera current { get { return main; } }
 		public float orthographicSize { get; set; } = 5;
 		public float fieldOfView { get; set; } = 60;
 		public float depth { get; set; }
@@ -306,7 +303,6 @@ namespace UnityEngine
 	public class Animator : Behaviour
 	{
 		private readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
-		public float speed { get; set; } = 1;
 		public static int StringToHash(string name) { unchecked { int h = 17; foreach (char c in name ?? "") h = h * 31 + c; return h; } }
 		public readonly List<string> Triggers = new List<string>();
 		/// <summary>Told of each state played, trigger set or bool set true: Player calls the events of that state's clip (its table's words).</summary>
@@ -331,10 +327,6 @@ namespace UnityEngine
 		public float startLifetime { get; set; } = 5;
 		public void Play() { }
 		public void Play(bool children) { }
-		public void Stop() { }
-		public void Stop(bool children) { }
-		public void Pause() { }
-		public void Simulate(float t) { }
 	}
 
 	// ---- audio ----
@@ -353,7 +345,6 @@ namespace UnityEngine
 		public void Play() { startedAt = Time.time; }
 		public void Play(ulong delay) { Play(); }
 		public void Stop() { startedAt = -1; }
-		public void Pause() { startedAt = -1; }
 	}
 
 	// ---- GUI (never drawn) ----
@@ -375,7 +366,6 @@ namespace UnityEngine
 		public int left, right, top, bottom;
 		public RectOffset() { }
 		public int horizontal { get { return left + right; } }
-		public int vertical { get { return top + bottom; } }
 	}
 	public class WWWForm
 	{
