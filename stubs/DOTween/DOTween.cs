@@ -37,7 +37,7 @@ namespace DG.Tweening
 		internal float duration, position, startTime;
 		internal int loops = 1, completedLoops;
 		internal Ease ease = Ease.OutQuad;
-		internal bool active = true, playing = true, started, complete, relative;
+		internal bool active = true, started, complete, relative;
 		internal object target;
 		internal Sequence parent;
 		internal TweenCallback onComplete;
@@ -90,14 +90,6 @@ namespace DG.Tweening
 			}
 			active = false;
 			Killed();
-		}
-
-		public void Restart()
-		{
-			Rewind();
-			playing = true;
-			if (started)
-				Render(0);
 		}
 		public CustomYieldInstruction WaitForCompletion() { return new WaitForTween(this); }
 
@@ -202,7 +194,7 @@ namespace DG.Tweening
 					t.active = false;
 					continue;
 				}
-				if (!t.playing || t.complete)
+				if (t.complete)
 					continue;
 				t.Goto(t.position + Time.deltaTime);
 			}
@@ -255,8 +247,7 @@ namespace DG.Tweening
 		public static T SetLoops<T>(this T t, int loops) where T : Tween { t.loops = loops == 0 ? 1 : loops; return t; }
 		public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween { t.relative = isRelative; return t; }
 		public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
-		public static T Play<T>(this T t) where T : Tween { t.playing = true; return t; }
-		public static T Pause<T>(this T t) where T : Tween { t.playing = false; return t; }
+		public static T Play<T>(this T t) where T : Tween { return t; }
 	}
 
 	/// <summary>The DO… shortcuts on Unity components that the game calls.</summary>

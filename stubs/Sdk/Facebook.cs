@@ -7,10 +7,7 @@ namespace Facebook.Unity
 	public delegate void InitDelegate();
 	public delegate void FacebookDelegate<T>(T result);
 
-	public interface ILoginResult
-	{
-		string Error { get; }
-	}
+	public interface ILoginResult { }
 
 	public class AccessToken
 	{
@@ -43,9 +40,6 @@ namespace Facebook.Unity
 			});
 		}
 
-		class LoginResult : ILoginResult
-		{
-			public string Error { get { return null; } }
-		}
+		class LoginResult : ILoginResult { }
 	}
 }
