@@ -7,12 +7,7 @@ namespace Facebook.Unity
 	public delegate void InitDelegate();
 	public delegate void FacebookDelegate<T>(T result);
 
-	public interface ILoginResult
-	{
-		AccessToken AccessToken { get; }
-		bool Cancelled { get; }
-		string Error { get; }
-	}
+	public interface ILoginResult { }
 
 	public class AccessToken
 	{
@@ -41,16 +36,10 @@ namespace Facebook.Unity
 			FrameQueue.Post(() =>
 			{
 				AccessToken.CurrentAccessToken = userId == null ? null : new AccessToken(userId);
-				if (callback != null) callback(new LoginResult(AccessToken.CurrentAccessToken));
+				if (callback != null) callback(new LoginResult());
 			});
 		}
 
-		class LoginResult : ILoginResult
-		{
-			public AccessToken AccessToken { get; }
-			public bool Cancelled { get { return AccessToken == null; } }
-			public string Error { get { return null; } }
-			public LoginResult(AccessToken token) { AccessToken = token; }
-		}
+		class LoginResult : ILoginResult { }
 	}
 }
