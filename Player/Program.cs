@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using UnityEngine;
 
 namespace PlayerApp
@@ -28,8 +27,7 @@ namespace PlayerApp
 			string line;
 			while ((line = input.ReadLine()) != null)
 			{
-				// a name with spaces in quotes: tap "0 , 1"
-				string[] w = Regex.Matches(line, "(?:\"[^\"]*\"|\\S)+").Select(m => m.Value.Replace("\"", "")).ToArray();
+				string[] w = Host.Words(line); // a name with spaces in quotes: tap "0 , 1"
 				if (w.Length == 0 || w[0].StartsWith("#")) continue;
 				Console.WriteLine("> " + line.Trim());
 				try
