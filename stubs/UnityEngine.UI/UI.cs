@@ -30,17 +30,17 @@ namespace UnityEngine.Events
 	public delegate void UnityAction<T0>(T0 a);
 	public abstract class UnityEventBase
 	{
-		/// <summary>The calls that the scene wires (kept by a copy, unlike listeners added at run time): a method by name on an object's scripts.</summary>
-		internal readonly List<KeyValuePair<GameObject, string>> persistent = new List<KeyValuePair<GameObject, string>>();
-		public void AddPersistentListener(GameObject target, string method) { persistent.Add(new KeyValuePair<GameObject, string>(target, method)); }
-		protected void InvokePersistent(object arg) { foreach (var p in persistent.ToList()) p.Key.SendMessage(p.Value, arg, SendMessageOptions.DontRequireReceiver); }
+		/// <summary>The calls that the scene wires (kept by a copy, unlike listeners added at run time): a method by name on an object's scripts, with the argument that the call holds, else the event's.</summary>
+		internal readonly List<Tuple<GameObject, string, object>> persistent = new List<Tuple<GameObject, string, object>>();
+		public void AddPersistentListener(GameObject target, string method, object arg = null) { persistent.Add(Tuple.Create(target, method, arg)); }
+		protected void InvokePersistent(object arg) { foreach (var p in persistent.ToList()) p.Item1.SendMessage(p.Item2, p.Item3 ?? arg, SendMessageOptions.DontRequireReceiver); }
 	}
 	public class UnityEvent : UnityEventBase
 	{
 		private readonly List<UnityAction> calls = new List<UnityAction>();
 		public void AddListener(UnityAction a) { calls.Add(a); }
 		public void RemoveAllListeners() { calls.Clear(); }
-		public void Invoke() { foreach (UnityAction a in calls.ToList()) a(); }
+		public void Invoke() { InvokePersistent(null); foreach (UnityAction a in calls.ToList()) a(); }
 	}
 	public class UnityEvent<T0> : UnityEventBase
 	{

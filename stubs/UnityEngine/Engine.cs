@@ -447,7 +447,7 @@ namespace UnityEngine
 			if (ev != null)
 			{
 				Events.UnityEventBase copy = (Events.UnityEventBase)Activator.CreateInstance(v.GetType());
-				foreach (var p in ev.persistent) copy.AddPersistentListener((GameObject)Remap(p.Key, map), p.Value);
+				foreach (var p in ev.persistent) copy.AddPersistentListener((GameObject)Remap(p.Item1, map), p.Item2, p.Item3);
 				return copy;
 			}
 			EventSystems.EventTrigger.Entry entry = v as EventSystems.EventTrigger.Entry;

@@ -82,6 +82,21 @@ namespace Games.Tests
 		}
 
 		[Fact]
+		public void MakeCubeShufflesTheSlotOfTheRightPiece()
+		{
+			UnityEngine.Random.InitState(1); // the same slots each run
+			Harness.StartGame("makecube");
+			var slots = new List<int>();
+			for (int round = 0; round < 4; round++)
+			{
+				// the right piece's cubes are named by their places, the others' are plain clones
+				slots.Add(Enumerable.Range(0, 3).First(i => Host.Find("choiceParents" + i).GetComponentsInChildren<Transform>().Any(t => t.name.StartsWith("("))));
+				Assert.Equal(10, Answer(() => Host.Call("MakeCubeController.OnClickAnswerBtn", slots.Last().ToString())));
+			}
+			Assert.Contains(slots, s => s != 0);
+		}
+
+		[Fact]
 		public void LaserBeamIsRightWhenTheBeamReachesTheGoal()
 		{
 			IGameController game = Harness.StartGame("laserbeam");

@@ -94,12 +94,6 @@ namespace Games.Tests
 		public void ASwipeOnTheWorldMapPastTheThresholdTurnsToTheNextWorld()
 		{
 			WorldMapTests.StartWorldMap("SeasonWorld", "Worlds");
-			var swipe = UnityEngine.Object.FindObjectOfType<SwipeInput>();
-			var map = UnityEngine.Object.FindObjectOfType<Monster.WorldMap.WorldMap>();
-			// the scene's wiring of the swipe's events
-			((UnityEngine.Events.UnityEvent)Get(swipe, "OnSwipeLeft")).AddListener(() => map.MoveToWorld(true));
-			((UnityEngine.Events.UnityEvent)Get(swipe, "OnSwipeRight")).AddListener(() => map.MoveToWorld(false));
-
 			Swipe(400, 450, 500);
 			Assert.Equal("SeasonWorld", Ui.TextOf("ribbonText"));
 			Swipe(200, 500);
