@@ -167,12 +167,13 @@ namespace Games.Tests
 		[Fact]
 		public void DoubleLaserBeamScoresTheBeamMirroredIntoItsGoalAndDeductsOneTurnedAway()
 		{
-			// The question's board: a beamer, a mirror that starts turned and the goal (Player's prefab lines).
+			// The question's board: a beamer firing right at a mirror (its face Wall up and right of it: the beam
+			// goes up) above the goal (Player's prefab lines).
 			IGameController game = Harness.StartGame("doublelaserbeam");
-			// The mirror starts turned (a "1"): the beam goes right, then down into its goal.
-			Assert.Equal(10, PlayRight(game, () => Host.Call("Games.DoubleLaserBeam.DoubleLaserBeamController.Submit")));
+			// Turned by a tap, the mirror sends the beam down into its goal; untouched, the next one sends it away.
 			Host.Tap("WallContainer(Clone)");
 			Engine.Run(0.6f);
+			Assert.Equal(10, PlayRight(game, () => Host.Call("Games.DoubleLaserBeam.DoubleLaserBeamController.Submit")));
 			Assert.Equal(5, Play(() => Host.Call("Games.DoubleLaserBeam.DoubleLaserBeamController.Submit")));
 			Assert.Empty(Engine.Errors);
 		}

@@ -66,10 +66,23 @@ namespace Games.Tests
 		[Fact]
 		public void JunbanLineIsRightWhenTheChoiceJoiningThePiecesInOrderIsPicked()
 		{
-			IGameController game = Harness.StartGame("junbanline");
-			Assert.True(Answer(() => Host.Call("JunbanLineController.OnClickChoice", Field(game, "ansNum").ToString())) > 0);
-			Assert.True(Answer(() => Host.Call("JunbanLineController.OnClickChoice", (Field(game, "ansNum") + 1) % 3 + "")) < 0);
+			// Pieces 1, 2, 3 apart on the board; each choice's picture draws its lines over a copy of them.
+			Harness.StartGame("junbanline");
+			Assert.True(Answer(() => Host.Call("JunbanLineController.OnClickChoice", Lines(true))) > 0);
+			Assert.True(Answer(() => Host.Call("JunbanLineController.OnClickChoice", Lines(false))) < 0);
 			Assert.Empty(Engine.Errors);
+		}
+
+		/// <summary>The choice whose lines join its picture's pieces 1, 2, 3 in order (or one whose lines don't).</summary>
+		private static string Lines(bool inOrder)
+		{
+			return Enumerable.Range(0, 3).First(k =>
+			{
+				Transform picture = Host.Find("choiceButtons" + k).transform.GetChild(0);
+				Vector3[] pieces = new[] { "1", "2", "2", "3" }.Select(n => picture.Find(n).position).ToArray();
+				return UnityEngine.Object.FindObjectsOfType<LineRenderer>().Where(l => l.name == "ChoiceLineObject" + (k + 1))
+					.SelectMany(l => new[] { l.GetPosition(0), l.GetPosition(1) }).SequenceEqual(pieces) == inOrder;
+			}).ToString();
 		}
 
 		[Fact]
@@ -84,8 +97,14 @@ namespace Games.Tests
 		[Fact]
 		public void LaserBeamIsRightWhenTheBeamReachesTheGoal()
 		{
-			IGameController game = Harness.StartGame("laserbeam");
-			RightAndWrong(game, () => Host.Call("LaserBeamController.Submit"));
+			// The level: the beamer firing right at a mirror (its face Wall up and right of it: the beam goes up)
+			// above the goal. Turned by a tap, the mirror sends the beam down into the goal; untouched, away.
+			Harness.StartGame("laserbeam");
+			Host.Tap("WallContainer(Clone)");
+			Engine.Run(1);
+			Assert.True(Answer(() => Host.Call("LaserBeamController.Submit")) > 0);
+			Assert.True(Answer(() => Host.Call("LaserBeamController.Submit")) < 0);
+			Assert.Empty(Engine.Errors);
 		}
 
 		/// <summary>A level of size x size cells, all blank but the given ones (column, row, cell).</summary>

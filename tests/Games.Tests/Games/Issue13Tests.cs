@@ -168,9 +168,19 @@ namespace Games.Tests
 		[Fact]
 		public void SixSightViewFromTheCameraIsRight()
 		{
-			// the answer is submitted when the camera's shutter animation ends (its clip's event, Player's table)
+			// the two cubes lie side by side; of the three pictures (five tiles a row, white where a cube shows) the
+			// right one is two tiles side by side. The answer is submitted when the camera's shutter animation ends
+			// (its clip's event, Player's table)
 			Harness.StartGame("sixsight");
-			RightThenWrong(() => Snap("1"), () => Snap("0"));
+			RightThenWrong(() => Snap(Picture(true)), () => Snap(Picture(false)));
+		}
+
+		/// <summary>The choice whose picture is (or is not) two white tiles side by side.</summary>
+		private static string Picture(bool sideBySide)
+		{
+			var tiles = Object.FindObjectOfType<Games.SixSight.SixSightController>().GetComponentsInChildren<UnityEngine.UI.Image>();
+			return Enumerable.Range(1, 3).Select(k => tiles.Where(i => i.name == "answerTiles" + k).Select((i, n) => i.color == Color.white ? n : -1).Where(n => n >= 0).ToList())
+				.ToList().FindIndex(w => (w.Count == 2 && w[1] == w[0] + 1) == sideBySide).ToString();
 		}
 
 		private static void Snap(string choice)

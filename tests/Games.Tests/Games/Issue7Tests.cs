@@ -84,13 +84,15 @@ namespace Games.Tests
 		[Fact]
 		public void ColorfulPallete()
 		{
-			var game = (Games.ColorfulPallete.ColorfulPaletteController)Harness.StartGame("colorfulpallete");
+			Harness.StartGame("colorfulpallete");
 			Engine.Run(1);
-			// Drags the ketchup from the palette (its EventTrigger, Player's table) and lets go at a point; the splash's clip then ends.
-			Action<Vector3> drop = at => Host.Drag("PaletteKetchup", at.x, at.y);
-			Vector3 cell = Get<Games.ColorfulPallete.ColorfulPaletteCellBlock[]>(game, "cellBlocks")[0].transform.position;
-			Assert.Equal(1, Play(() => drop(cell)));
-			Assert.Equal(0, Play(() => drop(cell + new Vector3(5000, 0, 0))));
+			// Two cells side by side: the one filled with ketchup (its sprite pattern_ketchup) and the empty one, which
+			// takes a colour unlike its neighbour's. A colour is dragged from the palette (its EventTrigger, Player's
+			// table) and let go on the cell; the splash's clip then ends.
+			Vector3 cell = UnityEngine.Object.FindObjectsOfType<Games.ColorfulPallete.ColorfulPaletteCellBlock>()
+				.First(c => c.gameObject.activeInHierarchy && c.transform.Find("patternImage").GetComponent<Image>().sprite == null).transform.position;
+			Assert.Equal(0, Play(() => Host.Drag("PaletteKetchup", cell.x, cell.y)));
+			Assert.Equal(1, Play(() => Host.Drag("PaletteMayonnaise", cell.x, cell.y)));
 		}
 
 		[Fact]
@@ -117,21 +119,25 @@ namespace Games.Tests
 		[Fact]
 		public void BlackWhiteTictactoe()
 		{
-			var game = (Games.BlackWhiteTictactoe.BlackWhiteTictactoe)Harness.StartGame("blackwhitetictactoe");
+			Harness.StartGame("blackwhitetictactoe");
 			// A two-player game (IMultiplayerGame) is not ended by the battle's clock.
 			Engine.Run(1);
 			Assert.True(int.Parse(Harness.Find<Text>("timerLabel").text) > 60);
-			// The tray (the parameters asset of Player's table): three permanent white pieces, played by the two sides in turn.
-			Text result = Get<Text>(game, "gameoverText");
-			for (int i = 0; i < 3; i++)
-			{
-				Assert.Equal("", result.text);
-				// the Nth tile of that name, as the tree lists them
-				Host.Tap("prefabTile(Clone)#" + (i + 1));
-				Host.Tap("tiles#" + (i + 1));
-			}
-			// The top row is white: white wins.
-			Assert.Contains("White</color> Wins!", result.text);
+			// The tray (the parameters asset of Player's table): normal pieces, shown in the colour of the side to move,
+			// and a permanent one of each colour. The first side takes tiles 1 and 2 (of nine, in rows), the second 4
+			// and 5; the first then misses with 9, and the second makes the middle row: the second side's colour wins.
+			Text result = Harness.Find<Text>("gameoverText");
+			Func<string> toMove = () => Host.Find("prefabTile(Clone)").GetComponentInChildren<Image>().color == Color.white ? "White" : "Black";
+			// the Nth object of that name, as the tree lists them
+			Action<int, int> place = (piece, tile) => { Host.Tap("prefabTile(Clone)#" + piece); Host.Tap("tiles#" + tile); };
+			string first = toMove();
+			int n = 0;
+			foreach (int tile in new[] { 1, 4, 2, 5, 9 }) place(++n, tile);
+			Assert.Equal("", result.text);
+			string second = toMove();
+			Assert.NotEqual(first, second);
+			place(6, 6);
+			Assert.Contains(second + "</color> Wins!", result.text);
 			Assert.Empty(Engine.Errors);
 		}
 
