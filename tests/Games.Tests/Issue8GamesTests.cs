@@ -59,18 +59,6 @@ namespace Games.Tests
 			ExecuteEvents.Execute(g, PointerInput.Data(g, g.transform.position), f);
 		}
 
-		/// <summary>A stroke of the finger: pressed on the first block, moved over the others, let go.</summary>
-		private static void Stroke(params GameObject[] blocks)
-		{
-			Input.Press(KeyCode.Mouse0);
-			Engine.Step();
-			Pointer(blocks[0], ExecuteEvents.pointerDownHandler);
-			foreach (GameObject b in blocks) Pointer(b, ExecuteEvents.pointerEnterHandler);
-			Pointer(blocks[blocks.Length - 1], ExecuteEvents.pointerUpHandler);
-			Input.Release(KeyCode.Mouse0);
-			Engine.Step();
-		}
-
 		[Fact]
 		public void ConnectImagesScoresTheCorrectPictureAndDeductsADummy()
 		{
@@ -120,14 +108,16 @@ namespace Games.Tests
 		[Fact]
 		public void DivideBlockScoresTheGridSplitIntoItsPiecesAndWaitsOnAWrongSplit()
 		{
-			// The question q1 of Player's table: pieces correctblocks_1 (b00, b01) and correctblocks_2 (b10, b11).
+			// The question q1 of Player's table: a grid of two rows, b00 b01 over b10 b11; the hint's piece is two blocks side by side.
 			Harness.StartGame("divideblock");
-			Stroke(Host.Find("b00"), Host.Find("b10"));
-			Assert.Equal(0, Play(() => Stroke(Host.Find("b01"), Host.Find("b11"))));
+			// A stroke: the finger drags from one block onto the next.
+			Action<string, string> stroke = (from, to) => Host.Drag(from, Host.Find(to).transform.position.x, Host.Find(to).transform.position.y);
+			stroke("b00", "b10");
+			Assert.Equal(0, Play(() => stroke("b01", "b11")));
 			Host.Call("Games.DivideBlock.DivideSameController.Restart");
 			Engine.Step();
-			Stroke(Host.Find("b00"), Host.Find("b01"));
-			Assert.Equal(10, Play(() => Stroke(Host.Find("b10"), Host.Find("b11"))));
+			stroke("b00", "b01");
+			Assert.Equal(10, Play(() => stroke("b10", "b11")));
 			Assert.Empty(Engine.Errors);
 		}
 

@@ -24,6 +24,26 @@ namespace Games.Tests
 			return Harness.Score() - before;
 		}
 
+		/// <summary>NAME#N (as Player's commands take it) of the first object of that name that is as asked, in tree order.</summary>
+		private static string Nth(string name, Func<Transform, bool> which)
+		{
+			var all = Engine.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>(true)).Where(t => t.name == name).ToList();
+			return name + "#" + (all.FindIndex(t => which(t)) + 1);
+		}
+
+		/// <summary>
+		/// The board of q1 (its contents' ans: 3, 4) takes piece 3 in the left frame and piece 4 in the right; a piece shows
+		/// its kind by its sprite (NAME3, NAME4). The right fill, or each piece in the other frame.
+		/// </summary>
+		private static void Fill(string piece, string sprite, string frame, bool right)
+		{
+			foreach (int kind in new[] { 3, 4 })
+			{
+				Vector3 at = Host.Find(frame + ((kind == 3) == right ? "#1" : "#2")).transform.position;
+				Host.Drag(Nth(piece, t => t.GetComponent<Image>().sprite.name == sprite + kind), at.x, at.y);
+			}
+		}
+
 		[Fact]
 		public void ProgressionTakesTheButtonWithTheMissingNumber()
 		{
@@ -82,19 +102,10 @@ namespace Games.Tests
 		public void PathGameTakesTheBoardWhenEveryFrameHoldsItsPiece()
 		{
 			var game = Harness.StartGame("pathgamecontroller");
-			Action<bool> fill = right =>
-			{
-				var frames = UnityEngine.Object.FindObjectsOfType<Games.PathGameController.PathGameFrameHandler>();
-				foreach (var piece in UnityEngine.Object.FindObjectsOfType<Games.PathGameController.PathGamePieceMoveHandler>())
-				{
-					var frame = frames.First(f => (f.nowFrameNum == piece.nowPieceNum) == right);
-					PointerInput.Drag(piece.gameObject, frame.transform.position, frame.gameObject);
-				}
-			};
 			Assert.False(Get<Image[]>(game, "Stars_lv1")[1].enabled);
 
-			Assert.Equal(10, Play(game, () => fill(true)));
-			Assert.Equal(-5, Play(game, () => fill(false)));
+			Assert.Equal(10, Play(game, () => Fill("Pieces_lv1", "PieceImages", "Frames_lv1", true)));
+			Assert.Equal(-5, Play(game, () => Fill("Pieces_lv1", "PieceImages", "Frames_lv1", false)));
 			Assert.Empty(Engine.Errors);
 		}
 
@@ -132,30 +143,23 @@ namespace Games.Tests
 		public void PathGameKaizenTakesTheBoardWhenEveryFrameHoldsItsPiece()
 		{
 			var game = Harness.StartGame("pathgamekaizen");
-			Action<bool> fill = right =>
-			{
-				var frames = UnityEngine.Object.FindObjectsOfType<Games.PathGameKaizen.PathGameKaizenFrame>();
-				foreach (var piece in UnityEngine.Object.FindObjectsOfType<Games.PathGameKaizen.PathGameKaizenPiece>())
-				{
-					var frame = frames.First(f => (new[] { 3, 4 }[f.frameNumber] == piece.GetPieceType()) == right);
-					PointerInput.Drag(piece.gameObject, frame.transform.position, frame.gameObject);
-				}
-			};
 
-			Assert.Equal(10, Play(game, () => fill(true)));
-			Assert.Equal(-5, Play(game, () => fill(false)));
+			Assert.Equal(10, Play(game, () => Fill("piece", "pieceImages", "frame", true)));
+			Assert.Equal(-5, Play(game, () => Fill("piece", "pieceImages", "frame", false)));
 			Assert.Empty(Engine.Errors);
 		}
 
 		[Fact]
 		public void PittanIsClearedWhenTheAnswerLinesAndNoOthersAreDrawn()
 		{
-			var game = (Games.Pittan.PittanController)Harness.StartGame("pittan");
+			var game = Harness.StartGame("pittan");
+			// The preview shows the line to draw (its image drawn); the board's line of that name, "(0.0, 0.0) → (1.0, 0.0) …", is it.
+			string drawn = Host.Find("rootPreviewConnections").GetComponentsInChildren<Games.Pittan.PittanNodeConnection>().Single(l => l.transform.Find("image").GetComponent<Image>().color.a > 0).name;
 			var lines = Host.Find("rootConnections").GetComponentsInChildren<Games.Pittan.PittanNodeConnection>();
-			var answer = lines.Single(l => l.IsLineAnswer());
-			var wrong = lines.First(l => l.GetSourceNode() == answer.GetSourceNode() && l.GetCurrentLineState() == Games.Pittan.ConnectionStates.Empty);
+			var answer = lines.First(l => l.name == drawn);
+			var wrong = lines.First(l => l != answer);
 			int before = Harness.Score();
-			Action<Games.Pittan.PittanNodeConnection> tap = l => game.OnPointerClick(PointerInput.Data(l.gameObject, l.transform.position));
+			Action<Games.Pittan.PittanNodeConnection> tap = l => Host.Tap(l.name);
 
 			tap(wrong);
 			tap(answer);
@@ -237,20 +241,21 @@ namespace Games.Tests
 		[Fact]
 		public void Pittan3DIsClearedWhenTheAnswerLinesAndNoOthersAreDrawn()
 		{
-			var game = (Games.Pittan3D.Pittan3DController)Harness.StartGame("pittan3d");
-			var lines = Host.Find("rootConnections").GetComponentsInChildren<Games.Pittan3D.Pittan3DNodeConnection>();
-			var answer = lines.First(l => l.IsConnectionAnswer() && l.GetSourceNode().GetNodeIndex() == Vector3.zero);
-			var wrong = lines.First(l => l.GetSourceNode() == answer.GetSourceNode() && l.GetNodeIndex() == new Vector3(1, 0, 0));
+			var game = Harness.StartGame("pittan3d");
+			// q1's block is drawn by the line between nodes (0,0,0) and (0,0,-1) (its contents' line), the first two of
+			// Player's table; a line lies midway between its nodes.
+			Func<string, string> line = to => Nth("prefabConnections(Clone)", t => t.parent.name == "rootConnections" && t.position == (Host.Find("nodes#1").transform.position + Host.Find(to).transform.position) / 2);
+			string answer = line("nodes#2"), wrong = line("nodes#3");
+			var answerLine = Host.Find(answer).GetComponent<Games.Pittan3D.Pittan3DNodeConnection>();
 			int before = Harness.Score();
-			Action<Games.Pittan3D.Pittan3DNodeConnection> tap = l => game.OnPointerClick(PointerInput.Data(l.gameObject, l.transform.position));
 
-			tap(wrong);
-			tap(answer);
+			Host.Tap(wrong);
+			Host.Tap(answer);
 			Engine.Run(1);
 			Assert.Equal(before, Harness.Score());
-			Assert.Equal(10, Play(game, () => tap(wrong)));
+			Assert.Equal(10, Play(game, () => Host.Tap(wrong)));
 			// the other question, q2 in the old form (z one step higher), has the same line
-			Assert.True(answer.IsConnectionAnswer());
+			Assert.True(answerLine.IsConnectionAnswer());
 			Assert.Empty(Engine.Errors);
 		}
 	}
