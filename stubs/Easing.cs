@@ -28,7 +28,6 @@ internal static class Easing
 		case "Quint": return t * t * t * t * t;
 		case "Expo": return t <= 0 ? 0 : Mathf.Pow(2, 10 * (t - 1));
 		case "Circ": return 1 - Mathf.Sqrt(Mathf.Max(0, 1 - t * t));
-		case "Elastic": return t <= 0 || t >= 1 ? t : -Mathf.Pow(2, 10 * (t - 1)) * Mathf.Sin((t - 1.075f) * 2 * Mathf.PI / 0.3f);
 		case "Back": return t * t * (2.70158f * t - 1.70158f);
 		default: return 1 - BounceOut(1 - t);
 		}

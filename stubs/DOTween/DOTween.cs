@@ -10,21 +10,7 @@ namespace DG.Tweening
 	public delegate T DOGetter<out T>();
 	public delegate void DOSetter<in T>(T pNewValue);
 
-	// After Unset and Linear, grouped by three (In, Out, InOut) so that the family and mode follow from the value.
-	public enum Ease
-	{
-		Unset, Linear,
-		InSine, OutSine, InOutSine,
-		InQuad, OutQuad, InOutQuad,
-		InCubic, OutCubic, InOutCubic,
-		InQuart, OutQuart, InOutQuart,
-		InQuint, OutQuint, InOutQuint,
-		InExpo, OutExpo, InOutExpo,
-		InCirc, OutCirc, InOutCirc,
-		InElastic, OutElastic, InOutElastic,
-		InBack, OutBack, InOutBack,
-		InBounce, OutBounce, InOutBounce
-	}
+	public enum Ease { Linear, OutQuad, OutCubic, InOutBack }
 
 	public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
 
@@ -222,8 +208,6 @@ namespace DG.Tweening
 		/// <summary>Progress 0..1 to eased progress 0..1.</summary>
 		internal static float EaseValue(Ease e, float t)
 		{
-			if (e == Ease.Unset)
-				e = Ease.OutQuad;
 			if (e == Ease.Linear)
 				return t;
 			return Easing.Ease(e.ToString(), t);

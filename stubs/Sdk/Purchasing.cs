@@ -1,5 +1,4 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): answers unpaid; initialisation succeeds with the configured products, a purchase fails as cancelled by the user unless a test sets UnityPurchasing.TestApproves; the listener is called back in the frame loop.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using SdkStandIns;
@@ -69,8 +68,6 @@ namespace UnityEngine.Purchasing
 	{
 		public ProductDefinition definition { get; }
 		public ProductMetadata metadata { get; }
-		public string receipt { get; internal set; }
-		public string transactionID { get; internal set; }
 		internal Product(ProductDefinition definition) { this.definition = definition; metadata = new ProductMetadata(definition.id); }
 	}
 
@@ -89,7 +86,7 @@ namespace UnityEngine.Purchasing
 
 	public static class UnityPurchasing
 	{
-		// Only tests set this: purchases then succeed with a receipt.
+		// Only tests set this: purchases then succeed.
 		public static bool TestApproves;
 
 		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
@@ -116,12 +113,7 @@ namespace UnityEngine.Purchasing
 			{
 				if (product == null || !products.all.Contains(product)) listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable);
 				else if (!approved) listener.OnPurchaseFailed(product, PurchaseFailureReason.UserCancelled);
-				else
-				{
-					product.transactionID = Guid.NewGuid().ToString("N");
-					product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"" + product.definition.id + "\"}";
-					listener.ProcessPurchase(new PurchaseEventArgs(product));
-				}
+				else listener.ProcessPurchase(new PurchaseEventArgs(product));
 			});
 		}
 	}

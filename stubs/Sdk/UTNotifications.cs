@@ -1,4 +1,4 @@
-// Stand-in for UTNotifications (UTNotifications.Manager): keeps the initialised state and the badge in memory; no notification ever arrives; once initialised it reports a device token through OnSendRegistrationId in the frame loop.
+// Stand-in for UTNotifications (UTNotifications.Manager): keeps the badge in memory; no notification ever arrives; once initialised it reports a device token through OnSendRegistrationId in the frame loop.
 using System.Collections.Generic;
 using SdkStandIns;
 
@@ -21,13 +21,11 @@ namespace UTNotifications
 		public event OnNotificationClickedHandler OnNotificationClicked;
 		public event OnNotificationsReceivedHandler OnNotificationsReceived;
 
-		public bool Initialized { get; private set; }
 		int badge;
 
 		// Registers when asked to enable at start; the token goes to the handlers subscribed by the next frame.
 		public bool Initialize(bool enableOnStartup, int showPermissionsDialog, bool openFirstNotificationOnLaunch)
 		{
-			Initialized = true;
 			if (enableOnStartup)
 			{
 				FrameQueue.Post(() =>

@@ -79,7 +79,6 @@ namespace UnityEngine.EventSystems
 	}
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton { Left, Right, Middle }
 		public PointerEventData() { }
 		public PointerEventData(EventSystem es) { }
 		public Vector2 position { get; set; }
@@ -88,7 +87,6 @@ namespace UnityEngine.EventSystems
 		public Vector3 worldPosition { get; set; }
 		public int pointerId { get; set; }
 		public float clickTime { get; set; }
-		public InputButton button { get; set; }
 		public bool dragging { get; set; }
 		public GameObject pointerEnter { get; set; }
 		public GameObject pointerPress { get; set; }
@@ -96,7 +94,6 @@ namespace UnityEngine.EventSystems
 		public GameObject pointerDrag { get; set; }
 		public RaycastResult pointerCurrentRaycast { get; set; }
 		public RaycastResult pointerPressRaycast { get; set; }
-		public List<GameObject> hovered = new List<GameObject>();
 	}
 
 	public class UIBehaviour : MonoBehaviour
@@ -141,7 +138,6 @@ namespace UnityEngine.EventSystems
 		public static readonly EventFunction<IDragHandler> dragHandler = (h, e) => h.OnDrag((PointerEventData)e);
 		public static readonly EventFunction<IEndDragHandler> endDragHandler = (h, e) => h.OnEndDrag((PointerEventData)e);
 		public static readonly EventFunction<IDropHandler> dropHandler = (h, e) => h.OnDrop((PointerEventData)e);
-		public static readonly EventFunction<ISubmitHandler> submitHandler = (h, e) => h.OnSubmit(e);
 		/// <summary>Calls the handler interface T on every enabled component of the object; returns whether any took it.</summary>
 		public static bool Execute<T>(GameObject target, BaseEventData data, EventFunction<T> f) where T : IEventSystemHandler
 		{
@@ -301,7 +297,6 @@ namespace UnityEngine.UI
 		private static Material s_DefaultGraphicMaterial;
 		public Material material { get { return m_Material ?? defaultGraphicMaterial; } set { m_Material = value; } }
 		public static Material defaultGraphicMaterial { get { return s_DefaultGraphicMaterial ?? (s_DefaultGraphicMaterial = new Material()); } }
-		public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
 		public RectTransform rectTransform { get { return (RectTransform)transform; } }
 		/// <summary>The mesh of the last rebuild, which SetAllDirty or SetVerticesDirty asks for (the canvas's part).</summary>
 		public VertexHelper Mesh { get; private set; }
@@ -361,7 +356,6 @@ namespace UnityEngine.UI
 		public Graphic targetGraphic { get; set; }
 		public Image image { get { return targetGraphic as Image ?? GetComponent<Image>(); } set { targetGraphic = value; } }
 		public SpriteState spriteState { get; set; }
-		public Animator animator { get { return GetComponent<Animator>(); } }
 		public virtual bool IsInteractable() { return m_Interactable && GetComponentsInParent<CanvasGroup>().All(g => g.interactable); }
 		/// <summary>The nearest selectable to the right (Unity's automatic navigation), else null.</summary>
 		public Selectable FindSelectableOnRight()
@@ -434,7 +428,6 @@ namespace UnityEngine.UI
 		public delegate char OnValidateInput(string text, int charIndex, char addedChar);
 		[SerializeField] private string m_Text = "";
 		public Text textComponent;
-		public Graphic placeholder;
 		public int characterLimit;
 		public ContentType contentType;
 		public LineType lineType;
@@ -494,8 +487,7 @@ namespace UnityEngine.UI
 	public class LayoutElement : UIBehaviour, ILayoutElement
 	{
 		public bool ignoreLayout;
-		public float minWidth = -1, minHeight = -1, preferredWidth = -1, preferredHeight = -1, flexibleWidth = -1, flexibleHeight = -1;
-		public int layoutPriority = 1;
+		public float minWidth = -1, preferredWidth = -1;
 	}
 	public abstract class LayoutGroup : UIBehaviour, ILayoutController
 	{
@@ -520,7 +512,6 @@ namespace UnityEngine.UI
 	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
 	{
 		public float spacing;
-		public bool childForceExpandWidth = true, childForceExpandHeight = true;
 		protected void Line(bool horizontal)
 		{
 			float at = horizontal ? padding.left : -padding.top;

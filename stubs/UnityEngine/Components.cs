@@ -184,7 +184,6 @@ namespace UnityEngine
 		public bool isKinematic { get; set; }
 		public bool useGravity { get; set; } = true;
 		public float mass { get; set; } = 1;
-		public float drag { get; set; }
 		public RigidbodyInterpolation interpolation { get; set; }
 		public CollisionDetectionMode collisionDetectionMode { get; set; }
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
@@ -206,7 +205,6 @@ namespace UnityEngine
 	}
 	public static class Physics
 	{
-		public const int DefaultRaycastLayers = -5;
 		internal static bool Hit(Collider c, Ray ray, float max, out RaycastHit hit)
 		{
 			hit = default(RaycastHit);
@@ -304,21 +302,17 @@ namespace UnityEngine
 	{
 		private readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
 		public static int StringToHash(string name) { unchecked { int h = 17; foreach (char c in name ?? "") h = h * 31 + c; return h; } }
-		public readonly List<string> Triggers = new List<string>();
 		/// <summary>Told of each state played, trigger set or bool set true: Player calls the events of that state's clip (its table's words).</summary>
 		public static Action<Animator, string> Playing;
-		public void SetTrigger(string n) { Triggers.Add(n); parameters[StringToHash(n)] = true; Playing?.Invoke(this, n); }
+		public void SetTrigger(string n) { parameters[StringToHash(n)] = true; Playing?.Invoke(this, n); }
 		public void ResetTrigger(string n) { parameters.Remove(StringToHash(n)); }
 		public void SetBool(string n, bool v) { bool was = GetBool(n); parameters[StringToHash(n)] = v; if (v && !was) Playing?.Invoke(this, n); }
 		public bool GetBool(string n) { object v; return parameters.TryGetValue(StringToHash(n), out v) && v is bool && (bool)v; }
 		public void SetInteger(string n, int v) { parameters[StringToHash(n)] = v; }
 		public void Play(string s) { Playing?.Invoke(this, s); }
-		public void Play(string s, int layer) { Play(s); }
 		public void Play(string s, int layer, float t) { Play(s); }
 		public void Play(int h) { }
-		public void Play(int h, int layer, float t) { }
 		public void Rebind() { }
-		public void Update(float dt) { }
 	}
 
 	// ---- particles ----
@@ -326,7 +320,6 @@ namespace UnityEngine
 	{
 		public float startLifetime { get; set; } = 5;
 		public void Play() { }
-		public void Play(bool children) { }
 	}
 
 	// ---- audio ----
@@ -343,18 +336,16 @@ namespace UnityEngine
 		private float startedAt = -1;
 		public bool isPlaying { get { return clip != null && startedAt >= 0 && (loop || Time.time - startedAt < clip.length); } }
 		public void Play() { startedAt = Time.time; }
-		public void Play(ulong delay) { Play(); }
 		public void Stop() { startedAt = -1; }
 	}
 
 	// ---- GUI (never drawn) ----
-	public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8, Ignore = 11, Used = 12 }
+	public enum EventType { MouseDown = 0, MouseDrag = 3, Ignore = 11 }
 	public class Event
 	{
 		public static Event current { get; set; } = new Event { type = EventType.Ignore };
 		public EventType type { get; set; }
 		public Vector2 mousePosition { get; set; }
-		public int button { get; set; }
 	}
 	public static class Gizmos
 	{
@@ -370,7 +361,6 @@ namespace UnityEngine
 	public class WWWForm
 	{
 		public readonly List<KeyValuePair<string, string>> Fields = new List<KeyValuePair<string, string>>();
-		public readonly List<KeyValuePair<string, byte[]>> Binary = new List<KeyValuePair<string, byte[]>>();
 		public void AddField(string k, string v) { Fields.Add(new KeyValuePair<string, string>(k, v ?? "")); }
 		public byte[] data { get { return System.Text.Encoding.UTF8.GetBytes(string.Join("&", Fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value)))); } }
 	}

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: UnityEngine.U2D (SpriteAtlas), UnityEngine.Networking (UnityWebRequest over
 // HttpClient), the old UnityEngine.WWW (a GET by UnityWebRequest), UnityEngine.Serialization,
-// UnityEngine.SocialPlatforms and UnityEngine.Experimental.UIElements.
+// UnityEngine.SocialPlatforms and UnityEngine.Experimental.UIElements. UnityEngine.Serialization only holds the
+// namespace that a game file's using names.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,11 +25,7 @@ namespace UnityEngine.U2D
 	}
 }
 
-namespace UnityEngine.Serialization
-{
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-	public class FormerlySerializedAsAttribute : Attribute { public FormerlySerializedAsAttribute(string oldName) { } }
-}
+namespace UnityEngine.Serialization { public class FormerlySerializedAsAttribute : Attribute { } }
 
 namespace UnityEngine.SocialPlatforms { public interface ILocalUser { } }
 namespace UnityEngine.Experimental.UIElements { public class VisualElement { } }

@@ -7,20 +7,18 @@ using UnityEngine.UI;
 
 public class iTween : MonoBehaviour
 {
-	// Grouped by three (In, Out, InOut) so that Ease can tell the family and the mode from the value.
 	public enum EaseType
 	{
-		easeInQuad, easeOutQuad, easeInOutQuad,
+		easeOutQuad, easeInOutQuad,
 		easeInCubic, easeOutCubic, easeInOutCubic,
-		easeInQuart, easeOutQuart, easeInOutQuart,
-		easeInQuint, easeOutQuint, easeInOutQuint,
-		easeInSine, easeOutSine, easeInOutSine,
-		easeInExpo, easeOutExpo, easeInOutExpo,
-		easeInCirc, easeOutCirc, easeInOutCirc,
+		easeInQuart, easeOutQuart,
+		easeInQuint,
+		easeOutSine, easeInOutSine,
+		easeInExpo, easeOutExpo,
+		easeInCirc, easeOutCirc,
 		easeInBack, easeOutBack, easeInOutBack,
-		easeInBounce, easeOutBounce, easeInOutBounce,
-		easeInElastic, easeOutElastic, easeInOutElastic,
-		linear, spring, punch
+		easeOutBounce,
+		linear
 	}
 
 	public enum LoopType { none, loop, pingPong }
@@ -460,18 +458,11 @@ public class iTween : MonoBehaviour
 		return (1 - t) * (1 - t) * Mathf.Sin(t * Mathf.PI * 5) * 1.25f;
 	}
 
-	/// <summary>Progress 0..1 to eased progress (0 at 0, 1 at 1, except punch, which ends at 0).</summary>
+	/// <summary>Progress 0..1 to eased progress (0 at 0, 1 at 1).</summary>
 	static float Ease(EaseType type, float t)
 	{
-		switch (type)
-		{
-		case EaseType.linear:
+		if (type == EaseType.linear)
 			return t;
-		case EaseType.spring:
-			return 1 - (1 - t) * (1 - t) * Mathf.Cos(t * Mathf.PI * 2.5f);
-		case EaseType.punch:
-			return Punch(t);
-		}
 		return Easing.Ease(type.ToString().Substring(4), t);
 	}
 }

@@ -36,12 +36,6 @@ namespace Games.Tests
 			return score;
 		}
 
-		/// <summary>An object that the game's scene holds by name.</summary>
-		private static void SceneObject(string name)
-		{
-			UnityEngine.Object.DontDestroyOnLoad(new GameObject(name));
-		}
-
 		/// <summary>The placeholders of an array field, in order (they share its name).</summary>
 		private static GameObject[] Entries(string field)
 		{

@@ -137,7 +137,7 @@ namespace Games.Tests
 		[Fact]
 		public void TheTutorialsBattleTeachesSavingAttackingAndTheBossAttackThenEndsIt()
 		{
-			Harness.StartGame("count", null, true);
+			Harness.StartGame("count", true);
 			Assert.True(Engine.RunUntil(() => Active("gameTutorial/popup1"), 2f));
 			// a wrong answer with no gem stored: the mistake box, which one click closes
 			BattleTests.Answer(2);

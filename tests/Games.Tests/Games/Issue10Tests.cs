@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using PlayerApp;
 using UnityEngine;
@@ -57,18 +56,12 @@ namespace Games.Tests
 			RightAndWrong(game, () => Host.Tap("balloon_1"));
 		}
 
-		/// <summary>The right choice that the game holds (the player reads it from the picture).</summary>
-		private static int Field(IGameController game, string name)
-		{
-			return (int)game.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
-		}
-
 		[Fact]
 		public void JunbanLineIsRightWhenTheChoiceJoiningThePiecesInOrderIsPicked()
 		{
 			IGameController game = Harness.StartGame("junbanline");
-			Assert.True(Answer(() => Host.Call("JunbanLineController.OnClickChoice", Field(game, "ansNum").ToString())) > 0);
-			Assert.True(Answer(() => Host.Call("JunbanLineController.OnClickChoice", (Field(game, "ansNum") + 1) % 3 + "")) < 0);
+			Assert.True(Answer(() => Host.Call("JunbanLineController.OnClickChoice", Get<int>(game, "ansNum").ToString())) > 0);
+			Assert.True(Answer(() => Host.Call("JunbanLineController.OnClickChoice", (Get<int>(game, "ansNum") + 1) % 3 + "")) < 0);
 			Assert.Empty(Engine.Errors);
 		}
 
@@ -76,8 +69,8 @@ namespace Games.Tests
 		public void MakeCubeIsRightWhenThePieceThatCompletesTheCubeIsPicked()
 		{
 			IGameController game = Harness.StartGame("makecube");
-			Assert.True(Answer(() => Host.Call("MakeCubeController.OnClickAnswerBtn", Field(game, "ansNum").ToString())) > 0);
-			Assert.True(Answer(() => Host.Call("MakeCubeController.OnClickAnswerBtn", (Field(game, "ansNum") + 1) % 3 + "")) < 0);
+			Assert.True(Answer(() => Host.Call("MakeCubeController.OnClickAnswerBtn", Get<int>(game, "ansNum").ToString())) > 0);
+			Assert.True(Answer(() => Host.Call("MakeCubeController.OnClickAnswerBtn", (Get<int>(game, "ansNum") + 1) % 3 + "")) < 0);
 			Assert.Empty(Engine.Errors);
 		}
 
@@ -86,15 +79,6 @@ namespace Games.Tests
 		{
 			IGameController game = Harness.StartGame("laserbeam");
 			RightAndWrong(game, () => Host.Call("LaserBeamController.Submit"));
-		}
-
-		/// <summary>A level of size x size cells, all blank but the given ones (column, row, cell).</summary>
-		internal static TextAsset Level(int size, string blank, params object[] cells)
-		{
-			string[,] grid = new string[size, size];
-			for (int i = 0; i < cells.Length; i += 3) grid[(int)cells[i], (int)cells[i + 1]] = (string)cells[i + 2];
-			return new TextAsset(string.Join("\n", Enumerable.Range(0, size).Select(row =>
-				string.Join(",", Enumerable.Range(0, size).Select(column => grid[column, row] ?? blank)))));
 		}
 
 		[Fact]

@@ -68,7 +68,6 @@ namespace Core.Boss
             }
 
             var questionManager = gameData.Questions();
-            // A mix game plays its games' questions in turn, each with its own points.
             var mixQuestionManager = questionManager as MixQuestionManager;
 
             int[][] points = mixQuestionManager != null ? mixQuestionManager.Points() : new[] { new[]

@@ -191,7 +191,6 @@ namespace Games.WindMaze
             if (!playerController.IsMoving && tileController[playerPos].IsMovable(toTile))
             {
                 playerController.MovePlayer(toTile);
-                // MovePlayer turns away a move against the wind: then the player stays where it is.
                 if (!playerController.IsMoving)
                 {
                     return;
