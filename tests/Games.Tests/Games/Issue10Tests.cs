@@ -57,12 +57,6 @@ namespace Games.Tests
 			RightAndWrong(game, () => Host.Tap("balloon_1"));
 		}
 
-		/// <summary>The right choice that the game holds (the player reads it from the picture).</summary>
-		private static int Field(IGameController game, string name)
-		{
-			return (int)game.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
-		}
-
 		[Fact]
 		public void JunbanLineIsRightWhenTheChoiceJoiningThePiecesInOrderIsPicked()
 		{
@@ -89,8 +83,8 @@ namespace Games.Tests
 		public void MakeCubeIsRightWhenThePieceThatCompletesTheCubeIsPicked()
 		{
 			IGameController game = Harness.StartGame("makecube");
-			Assert.True(Answer(() => Host.Call("MakeCubeController.OnClickAnswerBtn", Field(game, "ansNum").ToString())) > 0);
-			Assert.True(Answer(() => Host.Call("MakeCubeController.OnClickAnswerBtn", (Field(game, "ansNum") + 1) % 3 + "")) < 0);
+			Assert.True(Answer(() => Host.Call("MakeCubeController.OnClickAnswerBtn", Get<int>(game, "ansNum").ToString())) > 0);
+			Assert.True(Answer(() => Host.Call("MakeCubeController.OnClickAnswerBtn", (Get<int>(game, "ansNum") + 1) % 3 + "")) < 0);
 			Assert.Empty(Engine.Errors);
 		}
 
@@ -120,15 +114,6 @@ namespace Games.Tests
 			Assert.True(Answer(() => Host.Call("LaserBeamController.Submit")) > 0);
 			Assert.True(Answer(() => Host.Call("LaserBeamController.Submit")) < 0);
 			Assert.Empty(Engine.Errors);
-		}
-
-		/// <summary>A level of size x size cells, all blank but the given ones (column, row, cell).</summary>
-		internal static TextAsset Level(int size, string blank, params object[] cells)
-		{
-			string[,] grid = new string[size, size];
-			for (int i = 0; i < cells.Length; i += 3) grid[(int)cells[i], (int)cells[i + 1]] = (string)cells[i + 2];
-			return new TextAsset(string.Join("\n", Enumerable.Range(0, size).Select(row =>
-				string.Join(",", Enumerable.Range(0, size).Select(column => grid[column, row] ?? blank)))));
 		}
 
 		[Fact]
