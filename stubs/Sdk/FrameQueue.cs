@@ -19,7 +19,6 @@ namespace SdkStandIns
 			if (runner == null)
 			{
 				GameObject go = new GameObject("SdkCallbacks");
-				go.hideFlags = HideFlags.HideAndDontSave;
 				DontDestroyOnLoad(go);
 				runner = go.AddComponent<FrameQueue>();
 			}

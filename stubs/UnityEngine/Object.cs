@@ -7,7 +7,6 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public enum HideFlags { HideAndDontSave = 61 }
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 	public enum Space { World, Self }
 
@@ -18,7 +17,6 @@ namespace UnityEngine
 		internal bool destroyed;
 		private string objectName = "";
 		public virtual string name { get { return objectName; } set { objectName = value ?? ""; } }
-		public HideFlags hideFlags { get; set; }
 		public int GetInstanceID() { return instanceId; }
 
 		private static bool Alive(Object o) { return !ReferenceEquals(o, null) && !o.destroyed; }
