@@ -162,7 +162,22 @@ namespace UnityEngine
 		public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), Vector3.Scale(transform.lossyScale, size)); } }
 	}
 	public class SphereCollider : Collider { public Vector3 center { get; set; } public float radius { get; set; } = 0.5f; }
-	public class CapsuleCollider : Collider { public Vector3 center { get; set; } public float radius { get; set; } = 0.5f; public float height { get; set; } = 2; public int direction { get; set; } = 1; }
+	public class CapsuleCollider : Collider
+	{
+		public Vector3 center { get; set; } public float radius { get; set; } = 0.5f; public float height { get; set; } = 2; public int direction { get; set; } = 1;
+		/// <summary>As Unity sizes it: the radius by the larger scale across its axis, the height (at least the width) by the scale along it.</summary>
+		public override Bounds bounds
+		{
+			get
+			{
+				Vector3 s = transform.lossyScale, size;
+				float d = 2 * radius * Math.Max(Math.Abs(s[(direction + 1) % 3]), Math.Abs(s[(direction + 2) % 3]));
+				size = new Vector3(d, d, d);
+				size[direction] = Math.Max(height * Math.Abs(s[direction]), d);
+				return new Bounds(transform.TransformPoint(center), size);
+			}
+		}
+	}
 	public class MeshCollider : Collider { }
 	public class CharacterController : Collider
 	{

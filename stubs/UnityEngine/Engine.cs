@@ -305,6 +305,8 @@ namespace UnityEngine
 			RunCoroutines(false);
 			foreach (Rigidbody rb in Object.FindObjectsOfType<Rigidbody>())
 				if (!rb.isKinematic) rb.position += rb.velocity * Time.deltaTime; // the physics step: a body moves by its velocity (no gravity, no pushing apart), then the contacts
+			foreach (Rigidbody2D rb in Object.FindObjectsOfType<Rigidbody2D>())
+				if (!rb.isKinematic) rb.transform.position += (Vector3)(rb.velocity * Time.deltaTime);
 			Contacts.Step();
 			foreach (MonoBehaviour b in behaviours.ToList())
 				if (b.started && b.isActiveAndEnabled) Call(b, "LateUpdate");

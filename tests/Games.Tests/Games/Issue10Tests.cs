@@ -29,32 +29,83 @@ namespace Games.Tests
 			Assert.Empty(Engine.Errors);
 		}
 
+		/// <summary>On the first level, the wrong move scores nothing, then the right one scores its points.</summary>
+		internal static void WrongThenRight(Action<bool> move)
+		{
+			Assert.Equal(0, Answer(() => move(false)));
+			Assert.Equal(10, Answer(() => move(true)));
+			Assert.Empty(Engine.Errors);
+		}
+
+		private static List<Transform> All()
+		{
+			return Engine.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>()).ToList();
+		}
+
+		/// <summary>Whether the direction from the point leads straight to an object of that name.</summary>
+		private static bool Ahead(Vector3 from, Vector3 direction, string name)
+		{
+			return All().Any(t => t.name == name && Vector3.Angle(direction, t.position - from) < 1);
+		}
+
+		/// <summary>Taps a balloon (balloon_N) that an arrow (arrow_N, drawn pointing along its right) aims at, or one that none does.</summary>
+		internal static void TapBalloon(bool aimed)
+		{
+			List<Transform> arrows = All().Where(t => t.name.StartsWith("arrow_")).ToList();
+			Host.Tap(All().First(b => b.name.StartsWith("balloon_") && arrows.Any(a => Ahead(a.position, a.right, b.name)) == aimed).name);
+		}
+
+		/// <summary>Takes an arrow from its button, drags it onto a free cell (wana) from which it points at a balloon, or at none, and submits.</summary>
+		internal static void PlaceArrow(string button, bool aimed, string submit)
+		{
+			Host.Call(button);
+			Engine.Step();
+			Vector3 direction = Host.Find("ya").transform.right;
+			Transform cell = All().First(w => w.name == "wana" && Ahead(w.position, direction, "balloon") == aimed);
+			Host.Drag("ya", cell.position.x, cell.position.y);
+			Host.Call(submit);
+		}
+
+		/// <summary>
+		/// Picks up the palette's arrow (NAME#i) that flies from the cell at the balloon's cell, or one that does not
+		/// (its rotation turns an arrow drawn pointing left), drops it on the cell and presses go.
+		/// </summary>
+		internal static void Shoot(string palette, string rotation, string cell, string balloon, bool aimed, Action go)
+		{
+			Vector3 to = Host.Find(balloon).transform.position - Host.Find(cell).transform.position;
+			int i = Enumerable.Range(1, 8).First(n => (Vector3.Angle(Quaternion.Euler(0, 0, (float)Get(Host.Find(palette + "#" + n).GetComponent<MonoBehaviour>(), rotation)) * Vector3.left, to) < 1) == aimed);
+			Host.Call(palette + "#" + i + ".OnPointerDown");
+			Host.Call(cell + ".OnPointerClick");
+			go();
+		}
+
 		[Fact]
 		public void JalroRoIsRightWhenOneBalloonIsLeft()
 		{
-			IGameController game = Harness.StartGame("jalroro");
-			RightAndWrong(game, () => Host.Call("JalroRoController.MyClick"));
+			Harness.StartGame("jalroro");
+			WrongThenRight(right => PlaceArrow("JalroRoAddYa.clickUI", right, "JalroRoController.MyClick"));
 		}
 
 		[Fact]
 		public void IcLeftBalloonIsRightWhenOneBalloonIsLeft()
 		{
-			IGameController game = Harness.StartGame("icleftballoon");
-			RightAndWrong(game, () => Host.Call("icLeftballoonController.MyClick"));
+			Harness.StartGame("icleftballoon");
+			WrongThenRight(right => PlaceArrow("addYa.clickUI", right, "icLeftballoonController.MyClick"));
 		}
 
 		[Fact]
 		public void KillBalloonIsRightWhenNoBalloonIsLeft()
 		{
-			IGameController game = Harness.StartGame("killballoon");
-			RightAndWrong(game, () => Host.Call("KillBalloonController.OnClickAnswerBtn"));
+			// an arrow on cell 17, under the balloon of cell 12, flies at it or past it
+			Harness.StartGame("killballoon");
+			WrongThenRight(right => Shoot("arrowElement", "Rotation", "17", "12", right, () => Host.Tap("goBtnImg")));
 		}
 
 		[Fact]
 		public void LeftBalloonIsRightWhenTheBalloonNoArrowHitsIsPicked()
 		{
-			IGameController game = Harness.StartGame("leftballoon");
-			RightAndWrong(game, () => Host.Tap("balloon_1"));
+			Harness.StartGame("leftballoon");
+			WrongThenRight(right => TapBalloon(!right));
 		}
 
 		/// <summary>The right choice that the game holds (the player reads it from the picture).</summary>

@@ -165,19 +165,11 @@ namespace Games.Tests
 		}
 
 		[Fact]
-		public void NumberBalloonArrowsThatSpareTheGoodBalloonAndBreakTheOthersAreRight()
+		public void NumberBalloonArrowThatSparesTheGoodBalloonIsRight()
 		{
-			// the arrow from the top-left floor flies left, off the board: the good balloon stays (right),
-			// the next level's balloon needing one hit stays too (wrong)
+			// an arrow on the floor cell 0 flies at the good balloon of cell 1 beside it, or away
 			Harness.StartGame("numberballoon");
-			RightThenWrong(ShootLeftFromTheFloor, ShootLeftFromTheFloor);
-		}
-
-		private static void ShootLeftFromTheFloor()
-		{
-			Host.Find("arrowElements").GetComponent<Games.NumberBalloon.ArrowImage_NB>().OnPointerDown();
-			Object.FindObjectsOfType<Games.NumberBalloon.BalloonElement_NB>().First(b => b.name == "0").OnPointerClick();
-			Host.Call("NumberBalloonController.OnClickAnswerBtn");
+			Issue10Tests.WrongThenRight(right => Issue10Tests.Shoot("arrowElements", "rotation", "0", "1", !right, () => Host.Call("NumberBalloonController.OnClickAnswerBtn")));
 		}
 
 		[Fact]

@@ -152,17 +152,9 @@ namespace Games.Tests
 		[Fact]
 		public void SuperKillBalloonNoBalloonLeftAfterTheArrowsIsRight()
 		{
-			// an arrow from the top-left cell flies left, off the board: a board of a rock only is
-			// cleared (right), the next level's balloon in the far corner stays (wrong)
+			// an arrow on cell 17, under the balloon of cell 12, flies at it or past it
 			Harness.StartGame("superkillballoonkaizen");
-			RightThenWrong(ShootLeftFromTheCorner, ShootLeftFromTheCorner);
-		}
-
-		private static void ShootLeftFromTheCorner()
-		{
-			Host.Find("arrowElement").GetComponent<Games.SuperKillBalloonKaizen.ArrowElement>().OnPointerDown();
-			Host.Find("0").GetComponent<Games.SuperKillBalloonKaizen.BalloonElement>().OnDrop();
-			Host.Call("SuperKillBalloonController.OnClickAnswerBtn");
+			Issue10Tests.WrongThenRight(right => Issue10Tests.Shoot("arrowElement", "Rotation", "17", "12", right, () => Host.Call("SuperKillBalloonController.OnClickAnswerBtn")));
 		}
 
 		[Fact]

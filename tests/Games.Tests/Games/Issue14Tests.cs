@@ -21,7 +21,7 @@ namespace Games.Tests
 
 			Assert.Equal(10, cube(0));
 			Assert.False(makeCube.gameObject.activeSelf);
-			Assert.Equal(20, Answer(() => Host.Call("JalroRoController.MyClick")));
+			Assert.Equal(20, Answer(() => Issue10Tests.PlaceArrow("JalroRoAddYa.clickUI", true, "JalroRoController.MyClick")));
 			Assert.Equal(-5, cube(1));
 			Engine.Run(10.5f);
 			Host.Call("BossView.Skip");

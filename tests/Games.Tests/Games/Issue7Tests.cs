@@ -97,10 +97,8 @@ namespace Games.Tests
 		public void BalloonsBombs()
 		{
 			Harness.StartGame("balloonsbombs");
-			// One balloon and nothing to pop it: it is picked. Then (the next level) two balloons, of which one is picked.
-			// A tap on a balloon's collider sends it OnMouseUpAsButton.
-			Assert.Equal(1, Play(() => Host.Tap("balloon_1")));
-			Assert.Equal(-1, Play(() => Host.Tap("balloon_1")));
+			// The balloon that no arrow hits is picked; a tap on a balloon's collider sends it OnMouseUpAsButton.
+			Issue10Tests.WrongThenRight(right => Issue10Tests.TapBalloon(!right));
 		}
 
 		[Fact]
