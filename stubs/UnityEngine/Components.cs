@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): rendering, camera, physics, animation and audio components as plain
-// data. Nothing is drawn; a ray hits the colliders that lie under it (not one that it starts inside), and touching 2D
-// colliders get trigger messages; an Animator tells Player (Animator.Playing) of each state it plays, for the events
-// of that state's clip.
+// data. Nothing is drawn; a ray hits the colliders that lie under it (not one that it starts inside), a CharacterController
+// stops short of a collider that is not a trigger, and touching 2D colliders get trigger messages; an Animator tells
+// Player (Animator.Playing) of each state it plays, for the events of that state's clip.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -159,7 +159,22 @@ namespace UnityEngine
 	{
 		public Vector3 center { get; set; }
 		public Vector3 size { get; set; } = Vector3.one;
-		public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), Vector3.Scale(transform.lossyScale, size)); } }
+		/// <summary>The box that holds the box as it is turned.</summary>
+		public override Bounds bounds
+		{
+			get
+			{
+				Vector3 s = Vector3.Scale(transform.lossyScale, size), held = Vector3.zero;
+				for (int i = 0; i < 3; i++)
+				{
+					Vector3 edge = Vector3.zero;
+					edge[i] = s[i];
+					edge = transform.rotation * edge;
+					held += new Vector3(Math.Abs(edge.x), Math.Abs(edge.y), Math.Abs(edge.z));
+				}
+				return new Bounds(transform.TransformPoint(center), held);
+			}
+		}
 	}
 	public class SphereCollider : Collider { public Vector3 center { get; set; } public float radius { get; set; } = 0.5f; }
 	public class CapsuleCollider : Collider { public Vector3 center { get; set; } public float radius { get; set; } = 0.5f; public float height { get; set; } = 2; public int direction { get; set; } = 1; }
@@ -167,9 +182,14 @@ namespace UnityEngine
 	public class CharacterController : Collider
 	{
 		public Vector3 velocity { get; private set; }
-		/// <summary>Moves without collisions (the frame's contacts send the trigger messages).</summary>
+		public float radius { get; set; } = 0.5f;
+		public override Bounds bounds { get { return new Bounds(transform.position, Vector3.Scale(transform.lossyScale, new Vector3(2 * radius, 1, 2 * radius))); } }
+		/// <summary>Moves, unless that would take it into a collider that is not a trigger: then it stays short of it (the frame's contacts send the trigger messages).</summary>
 		public CollisionFlags Move(Vector3 motion)
 		{
+			Bounds to = bounds;
+			to.center += motion;
+			if (FindObjectsOfType<Collider>().Any(c => c.enabled && !c.isTrigger && c.gameObject != gameObject && Contacts.Overlap(to, c.bounds, false))) { velocity = Vector3.zero; return CollisionFlags.Sides; }
 			transform.position += motion; velocity = Time.deltaTime > 0 ? motion / Time.deltaTime : Vector3.zero;
 			return CollisionFlags.None;
 		}

@@ -54,7 +54,7 @@ namespace UnityEngine
 			foreach (var kv in now) touching.Add(kv.Key, kv.Value);
 		}
 
-		private static bool Overlap(Bounds a, Bounds b, bool flat)
+		internal static bool Overlap(Bounds a, Bounds b, bool flat)
 		{
 			for (int k = 0; k < (flat ? 2 : 3); k++)
 				if (a.min[k] >= b.max[k] || b.min[k] >= a.max[k]) return false;

@@ -180,13 +180,15 @@ namespace Games.Tests
 		[Fact]
 		public void CrocodileScoresTheStepOntoTheGoalAndSendsThePlayerBackFromTheCrocodile()
 		{
-			// The level q1: a crocodile facing west, the player and the goal in a row.
-			Harness.StartGame("crocodile");
+			// The level q1: a crocodile facing west, the player and the goal in a row; the goal loads it again, in place of the old one.
+			IGameController game = Harness.StartGame("crocodile");
 			Transform player = Host.Find("Player").transform;
 			Vector3 start = player.position;
+			int parts = Harness.Clones();
 			Assert.Equal(0, Play(() => { Host.Call("CrocodilePlayer.Move", "3"); Engine.Run(1); }));
 			Assert.Equal(start, player.position);
-			Assert.Equal(10, Play(() => Host.Call("CrocodilePlayer.Move", "1")));
+			Assert.Equal(10, PlayRight(game, () => Host.Call("CrocodilePlayer.Move", "1")));
+			Assert.Equal(parts, Harness.Clones());
 			Assert.Empty(Engine.Errors);
 		}
 

@@ -111,8 +111,9 @@ namespace Games.Tests
 		[Fact]
 		public void KaidanMazeReachesTheGoalPastItsWalls()
 		{
-			// The question's floor of 2 x 2 tiles, on the 4-tile maze of Player's prefab line.
+			// The question's floor of 2 x 2 tiles, on the 4-tile maze of Player's prefab line: the goal above the start.
 			Harness.StartGame("kaidanmaze");
+			Assert.True(Host.Find("goal(Clone)").transform.position.y > UnityEngine.Object.FindObjectOfType<Games.KaidanMaze.KaidanMazePlayer>().transform.position.y);
 			Assert.Equal(0, Answer(() => Host.Call("KaidanMazePlayer.LongPressMove", "3")));
 			Assert.True(Answer(() => Host.Call("KaidanMazePlayer.LongPressMove", "0")) > 0);
 			Assert.Empty(Engine.Errors);
@@ -137,9 +138,9 @@ namespace Games.Tests
 		}
 
 		/// <summary>
-		/// The ice mazes as the program holds them (the level q1: the player two cells left of the goal): slid to
-		/// the right, the player reaches the goal, whose trigger loads the next maze as a right answer; slid to
-		/// the left, it meets no goal and nothing is scored.
+		/// The ice mazes as the program holds them (the level q1: the player two cells left of the goal, walls
+		/// round them): slid to the left, the player stops at the wall and nothing is scored; slid to the right,
+		/// it reaches the goal, whose trigger loads the maze again, in place of the old one, as a right answer.
 		/// </summary>
 		[Theory]
 		[InlineData("icefloor")]
@@ -147,8 +148,10 @@ namespace Games.Tests
 		public void IceFloorScoresWhenThePlayerSlidesIntoTheGoal(string qtype)
 		{
 			Harness.StartGame(qtype);
-			Assert.True(Answer(() => Host.Call("IcePlayer.Move", "1")) > 0);
+			int parts = Clones();
 			Assert.Equal(0, Answer(() => Host.Call("IcePlayer.Move", "3")));
+			Assert.True(Answer(() => Host.Call("IcePlayer.Move", "1")) > 0);
+			Assert.Equal(parts, Clones());
 			Assert.Empty(Engine.Errors);
 		}
 

@@ -172,11 +172,13 @@ namespace Games.Tests
 			var player = UnityEngine.Object.FindObjectOfType<Games.Rittai.RittaiPlayer>();
 			int before = Harness.Score();
 
-			player.PointerEnter(3);
-			Engine.Run(0.5f);
-			player.PointerExit(3);
+			// up, the block before the goal stops the player; right to the block there, then up past it into the goal
+			Action<int> walk = dir => { player.PointerEnter(dir); Engine.Run(0.5f); player.PointerExit(dir); };
+			walk(0);
 			Assert.Equal(before, Harness.Score());
-			Assert.Equal(10, Play(game, () => player.PointerEnter(1)));
+			Assert.True(player.transform.position.z < -1.5f);
+			walk(1);
+			Assert.Equal(10, Play(game, () => player.PointerEnter(0)));
 			Assert.Empty(Engine.Errors);
 		}
 
@@ -185,6 +187,8 @@ namespace Games.Tests
 		{
 			Harness.StartGame("rotatedoor");
 			var player = UnityEngine.Object.FindObjectOfType<Games.RotateDoor.RotateDoorPlayer>();
+			// one stone, on the tile right of the start
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == "stone"));
 			int before = Harness.Score();
 			Action<int> move = i => { player.Move(i); Engine.Run(0.5f); };
 

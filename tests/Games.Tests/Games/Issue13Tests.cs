@@ -123,6 +123,7 @@ namespace Games.Tests
 			Harness.StartGame("windmaze");
 			Engine.Step();
 			var tiles = Host.Find("maze").GetComponentsInChildren<Games.WindMaze.WindMazeTile>();
+			Assert.True(tiles[0].transform.position.x < tiles[1].transform.position.x && tiles[1].transform.position.x < tiles[2].transform.position.x);
 			foreach (int tile in new[] { 0, 2, 1 })
 			{
 				tiles[tile].OnClick();
@@ -182,13 +183,15 @@ namespace Games.Tests
 		[Fact]
 		public void WaterMazeGoalReachedIsRight()
 		{
-			// the player walks by its arrow buttons: up onto the crystal, which raises the water, on and right
-			// into the goal, which scores; on the next maze a walk away from the goal scores nothing
+			// the player walks by its arrow buttons: up, the block before the goal stops it and nothing is scored;
+			// right, to the crystal's block, which raises the water, then up past the block into the goal, which scores
 			Harness.StartGame("watermaze");
-			Walk(0, 0.2f);
+			Transform player = Host.Find("player").transform;
+			Assert.Equal(0, Harness.Answer(() => Walk(0, 0.4f)));
+			Assert.True(player.position.z < -1.5f);
+			Walk(1, 0.4f);
 			Assert.True(Host.Find("Water").activeSelf);
-			Assert.Equal(10, Harness.Answer(() => { Walk(0, 0.2f); Walk(1, 0.4f); }));
-			Assert.Equal(0, Harness.Answer(() => Walk(3, 0.4f)));
+			Assert.Equal(10, Harness.Answer(() => Walk(0, 0.4f)));
 			Assert.Empty(Engine.Errors);
 		}
 

@@ -41,25 +41,24 @@ namespace Games.Tests
 			Assert.Empty(Engine.Errors);
 		}
 
-		/// <summary>The stamp rolled right, onto the goal: its face's trigger touches the goal's floor.</summary>
-		private static int RollOntoTheGoal()
+		/// <summary>The stamp rolled by its direction buttons, a second a roll (its face's trigger on the goal's floor scores).</summary>
+		private static int Roll(params int[] directions)
 		{
-			return Answer(() => Host.Call("CubeStampController.PressDirectionButton", "2"));
+			return Answer(() => { foreach (int d in directions) { Host.Call("CubeStampController.PressDirectionButton", d.ToString()); Engine.Run(1); } });
 		}
 
 		[Fact]
 		public void CubeStampTakesTheStampLandedOnTheGoalTurnedAsItsKey()
 		{
+			// "twisted" (the goal's key turned back to front): up, right and down land the stamp on it turned
+			// wrong, once, and it rolls back; undone, the way round wins in its five moves. Then "right": one roll.
 			Harness.StartGame("cubestamp");
-			var stamp = Host.Find("stampNormal").transform;
-			Vector3 start = stamp.position;
-
-			Assert.Equal(0, RollOntoTheGoal());
-			Assert.True(Vector3.Distance(start, stamp.position) < 0.01f);
-			Engine.Run(10.5f);
-			Host.Call("BossView.Skip");
-			Engine.Step();
-			Assert.Equal(10, RollOntoTheGoal());
+			Assert.Equal(0, Roll(1, 2, 3));
+			Assert.Equal("3", Harness.Find<UnityEngine.UI.Text>("nokoriCount").text);
+			Host.Call("CubeStampController.Undo");
+			Engine.Run(1);
+			Assert.Equal(10, Roll(2, 2, 3, 0));
+			Assert.Equal(10, Roll(2));
 			Assert.Empty(Engine.Errors);
 		}
 

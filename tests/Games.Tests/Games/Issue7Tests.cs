@@ -153,7 +153,8 @@ namespace Games.Tests
 
 		/// <summary>
 		/// The bomb mazes as the program holds them (Player's prefab line, the level q1 beside it): a step down
-		/// into the fence (bomb) or the wall (bomb2nd) sends the player back; two steps right reach the goal.
+		/// into the fence (bomb) or the wall (bomb2nd) sends the player back; two steps right reach the goal,
+		/// which loads the maze again, in place of the old one.
 		/// </summary>
 		[Theory]
 		[InlineData("bomb", "BombPlayer")]
@@ -163,9 +164,11 @@ namespace Games.Tests
 			Harness.StartGame(qtype);
 			Transform player = Host.Find("Player").transform;
 			Vector3 start = player.position;
+			int parts = Clones();
 			Assert.Equal(0, Play(() => { Host.Call(mover + ".Move", "2"); Engine.Run(1); }));
 			Assert.Equal(start, player.position);
 			Assert.Equal(1, Play(() => { Host.Call(mover + ".Move", "1"); Engine.Run(1); Host.Call(mover + ".Move", "1"); }));
+			Assert.Equal(parts, Clones());
 		}
 	}
 }
