@@ -4,14 +4,16 @@
 // (while Pinging) and relays each message that a client sends to the others in its room, as
 // {"type": <message>, "user": <token>, …its fields}. Where the game waits on the server it answers as
 // plainly as the messages imply: two players in one matchmaking room make a match (waiting, ready; the
-// TUTORIAL room, where a new player can neither wait nor leave, matches the one player alone); in
+// TUTORIAL room, where a new player can neither wait nor leave, matches the one player alone, and a
+// player's "update" matches those who wait, however few, with no bots); in
 // the match's room it lists the users on login and moves on once every player has sent the same step
 // (usersready, animationsfinished, selectweapon, start, go, timeup), echoing each choice to all. In the
 // battle it keeps the points that each player's right answers save (save_attack: saveattack with the
 // gem count; reset_attack: resetattack), takes them off the monster's hp on an attack (damage: "hp" the
 // damage in percent of the monster's hp, "bossdead" once its hp is gone) and answers the boss's attack
 // (boss_attack, once for each attack's number: teamdamage, the monster's attack in percent of the team's
-// hp, 100 a player). A player who leaves a match's room is dropped from it: the others go on without
+// hp, 100 a player; teamdead once the team's hp is gone). A player who leaves a match's room is
+// dropped from it: the others go on without
 // them and get the users left. The match's contents come from the data folders: lobby/users.json (the
 // profiles by token), lobby/usersready.json (the monster; a DEBUG room takes "id,hp,attack,speed" from
 // the master's extraData), lobby/selectweapon.json (the weapons offered) and lobby/start.json (the battle).
@@ -49,7 +51,7 @@ namespace GameServer
 			// The points that each player's right answers have saved for their next attack.
 			public readonly Dictionary<string, List<int>> Saved = new Dictionary<string, List<int>>();
 			public JsonObject Monster;
-			public double Damage;
+			public double Damage, TeamDamage;
 			public int BossAttacks;
 		}
 
@@ -136,7 +138,7 @@ namespace GameServer
 				c.ExtraData = extraData;
 			}
 			List<Client> queue = clients.Where(q => q.Channel == c.Channel && q.Room == c.Room && q.Queued).ToList();
-			if (queue.Count < (c.Room == "TUTORIAL" ? 1 : 2))
+			if (queue.Count < (c.Room == "TUTORIAL" || message == "update" ? 1 : 2))
 			{
 				To(queue, "waiting", new JsonObject { ["users"] = new JsonArray(queue.Select(q => Profile(q.Token)).ToArray()) });
 				return;
@@ -196,7 +198,11 @@ namespace GameServer
 					// each player's meter sends the boss's attack: it strikes once for its number
 					if ((int)data["attacknum"] <= m.BossAttacks) break;
 					m.BossAttacks = (int)data["attacknum"];
-					To(room, "teamdamage", new JsonObject { ["damage"] = Number(m.Monster["attack"]) / m.Users.Count });
+					double hit = Number(m.Monster["attack"]) / m.Users.Count;
+					m.TeamDamage += hit;
+					To(room, "teamdamage", new JsonObject { ["damage"] = hit });
+					// the team's hp is gone: it has lost
+					if (m.TeamDamage >= 100) To(room, "teamdead", new JsonObject { ["results"] = new JsonArray() });
 					break;
 				default:
 					data["type"] = message;

@@ -86,6 +86,38 @@ namespace Games.Tests
 			Assert.Empty(Engine.Errors);
 		}
 
+		/// <summary>Alone in the queue: the update ten seconds on starts the match with no one else, and the battle loads.</summary>
+		private static void AloneInBattle()
+		{
+			Server server = StartLobby("woods-1");
+			Assert.True(Engine.RunUntil(() => Host.Find("weaponSelectPanel").activeSelf, 40f));
+			Assert.NotNull(server.Last("socket/update"));
+			Host.Call("Lobby.SelectWeapon");
+			Assert.True(Engine.RunUntil(() => InScene("Game") && Harness.Model() is BossModel && server.Last("games/start") != null, 20f));
+		}
+
+		[Fact]
+		public void APlayerAloneFightsTheBossAndARightAnswersAttackHitsIt()
+		{
+			AloneInBattle();
+			LayoutElement bossHp = Ui.Find("hpGague/remainingHealth").GetComponent<LayoutElement>();
+			float full = bossHp.preferredWidth;
+			BattleTests.Answer(3);
+			Assert.True(Engine.RunUntil(() => Ui.Active("gems0"), 5f));
+			Host.Call("BossView.Attack");
+			Assert.True(Engine.RunUntil(() => bossHp.preferredWidth < full, 5f));
+			Assert.Empty(Engine.Errors);
+		}
+
+		[Fact]
+		public void ATeamWhoseHpTheBossTakesLosesTheBattle()
+		{
+			AloneInBattle();
+			// the boss's second attack takes the lone player's 100 hp (57 each)
+			Assert.True(Engine.RunUntil(() => Ui.Active("niceTryMessage"), 60f));
+			Assert.Empty(Engine.Errors);
+		}
+
 		[Fact]
 		public void LeavingTheQueueReturnsToTheMap()
 		{

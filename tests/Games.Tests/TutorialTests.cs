@@ -169,9 +169,11 @@ namespace Games.Tests
 			Host.Call("GameTutorial.OnScreenClick");
 			Assert.False(Host.Find("gameTutorial").activeSelf);
 
-			// time up: the results lead back to the map, whose tutorial ends it
+			// the boss's second attack takes the team's hp: the results lead back to the map, whose tutorial ends it
 			MapView.IsTutorialEnd = false;
-			Assert.True(Engine.RunUntil(() => Active("userResultsContinue"), 70f));
+			Assert.True(Engine.RunUntil(() => Active("allResultsContinue"), 70f));
+			Host.Call("BossView.OnContinueFromAllResults");
+			Assert.True(Engine.RunUntil(() => Active("userResultsContinue"), 5f));
 			Host.Call("BossView.OnContinueFromUserResults");
 			Assert.True(MapView.IsTutorialEnd);
 			Assert.True(Ui.SceneIs("Map"));

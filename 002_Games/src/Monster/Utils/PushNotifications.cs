@@ -32,8 +32,8 @@ namespace Monster.Utils
 
         /// <summary>
         /// Also run by Unity when the component is enabled. Notifications are on by default until
-        /// turned off. Each run adds the handlers again, so turning them on repeatedly gives
-        /// duplicate callbacks.
+        /// turned off. Each run adds the handlers again; the registration handler is taken off
+        /// first, so turning them on again sends the token once.
         /// </summary>
         private void OnEnable()
         {
@@ -59,6 +59,7 @@ namespace Monster.Utils
             manager.SetBadge(UTNotifications.Manager.Instance.GetBadge());
 
             /* Register code delegates/listeners */
+            manager.OnSendRegistrationId -= SendRegistrationId;
             manager.OnSendRegistrationId += SendRegistrationId; //Triggered once you get the necessary registration ids from the providers. You can send it to your server.
             manager.OnNotificationClicked += OnNotificationClicked; //Triggered when you click on a notification.
             manager.OnNotificationsReceived += OnNotificationsReceived; //Triggered when you receive one or several notifications. Will detect all notifications regardless of the app being closed, paused, or open.
