@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Core.Boss;
 using Games.Count;
@@ -51,6 +52,25 @@ namespace Games.Tests
 			Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Game" && !Ui.Active("numbers0"), 15f));
 			CanvasGroup loading = Harness.Find<CanvasGroup>("GameLoader(Clone)");
 			Assert.True(!loading.gameObject.activeSelf || loading.alpha == 0);
+		}
+
+		[Fact]
+		public void WorldCupPlaysItsGamesInTurnEachWithItsOwnPoints()
+		{
+			Harness.StartGame("worldcup");
+			var makeCube = UnityEngine.Object.FindObjectOfType<Games.MakeCube.MakeCubeController>();
+			Func<bool, int> cube = right => Harness.ScoreChange(() => Host.Call("MakeCubeController.OnClickAnswerBtn", PictureGameTests.Cube(right)));
+
+			Assert.Equal(10, cube(true));
+			Assert.False(makeCube.gameObject.activeSelf);
+			Assert.Equal(20, Harness.ScoreChange(() => BalloonGameTests.PlaceArrow("JalroRoAddYa.clickUI", true, "JalroRoController.MyClick")));
+			Assert.Equal(-5, cube(false));
+			Engine.Run(10.5f);
+			Host.Call("BossView.Skip");
+			Engine.Step();
+			Assert.True(makeCube.gameObject.activeSelf);
+			Assert.Equal("2", Harness.Model().OnGameFinished().answers.Last().status);
+			Assert.Empty(Engine.Errors);
 		}
 	}
 }

@@ -71,5 +71,30 @@ namespace Games.Tests
 			Assert.Equal(-1680f, Host.Find("allIslands").transform.localPosition.x);
 			Assert.Empty(Engine.Errors);
 		}
+
+		/// <summary>One finger put down at x, moved to each of the points in turn, and lifted, a frame each.</summary>
+		private static void Swipe(params float[] xs)
+		{
+			foreach (float x in xs)
+			{
+				Input.TouchList.Clear();
+				Input.TouchList.Add(new Touch { position = new Vector2(x, 300) });
+				Engine.Step();
+			}
+			Input.TouchList.Clear();
+			Engine.Run(0.5f);
+		}
+
+		[Fact]
+		public void ASwipeOnTheWorldMapPastTheThresholdTurnsToTheNextWorld()
+		{
+			StartWorldMap("SeasonWorld", "Worlds");
+			Swipe(400, 450, 500);
+			Assert.Equal("SeasonWorld", TextOf("ribbonText"));
+			Swipe(200, 500);
+			Assert.Equal("HomeWorld", TextOf("ribbonText"));
+			Swipe(500, 300, 200);
+			Assert.Equal("SeasonWorld", TextOf("ribbonText"));
+		}
 	}
 }

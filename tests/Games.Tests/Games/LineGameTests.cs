@@ -10,149 +10,88 @@ using static Games.Tests.Harness;
 
 namespace Games.Tests
 {
-	/// <summary>Issue 12's games, each started as the battle does and played to a right and a wrong answer.</summary>
-	public class Issue12Tests
+	/// <summary>The games of lines and beams drawn, each started as the battle does and played to a right and a wrong answer.</summary>
+	public class LineGameTests
 	{
-		/// <summary>Makes the move, runs the frames until the score moves and the next question is loaded; returns the change.</summary>
-		private static int Play(IGameController game, Action move)
+		[Fact]
+		public void ExtendLineIsRightWhenTheChoiceWhoseLineRunsTheWayOfTheQuestionsIsPicked()
 		{
-			object question = Get(game, "nextQuestion");
-			int before = Harness.Score();
-			move();
-			Engine.RunUntil(() => Harness.Score() != before && Get(game, "nextQuestion") != question, 10);
+			// the question's line, extended to its goals, runs corner to corner; each choice draws one line
+			Harness.StartGame("extendline");
+			Func<Transform, Vector3> way = t => { LineRenderer l = t.GetComponentInChildren<LineRenderer>(); return l.GetPosition(1) - l.GetPosition(0); };
+			RightThenWrong(right => Host.Call("ExtendLineController.OnClickAnswerBtn", Enumerable.Range(0, 3)
+				.First(i => (Vector3.Angle(way(UnityEngine.Object.FindObjectOfType<GameAnsBtnManager>().ansBtns[i].transform), way(Host.Find("gamebox").transform)) < 1) == right).ToString()));
+		}
+
+		[Fact]
+		public void NumberLinkIsRightWhenTheLinesGiveEachNumberItsCount()
+		{
+			// Draws a line from one number circle to another: a finger drags from the one (NAME#N) and enters the other.
+			Action<int, int> link = (from, to) =>
+			{
+				Vector3 at = Host.Find("numberCirclePrefab(Clone)#" + to).transform.position;
+				Host.Drag("numberCirclePrefab(Clone)#" + from, at.x, at.y);
+			};
+			Harness.StartGame("numberlink");
+			Assert.Contains("numberCirclePrefab(Clone) pos=(250.0,0.0,-0.2)", Host.Tree()); // where to aim
+			Assert.Equal(0, ScoreChange(() => link(1, 2)));
+			Assert.Equal(10, ScoreChange(() => link(2, 3)));
+		}
+
+		[Fact]
+		public void OneStrokeIsRightWhenTheStrokeRunsThroughEveryCell()
+		{
+			Action<string[]> stroke = cells => { foreach (string cell in cells) Host.Find(cell).GetComponent<Games.OneStroke.OneStrokeButton>().OnPointerEnter(null); };
+			Harness.StartGame("onestroke");
 			Engine.Step();
-			return Harness.Score() - before;
+			// a stroke that skips the middle cell is not drawn
+			Assert.Equal(0, ScoreChange(() => { stroke(new[] { "1-1", "1-3" }); Host.Call("OneStrokeController.OnReleaseAll"); }));
+			Assert.Equal(10, ScoreChange(() => stroke(new[] { "1-1", "1-2", "1-3" })));
 		}
 
-		/// <summary>NAME#N (as Player's commands take it) of the first object of that name that is as asked, in tree order.</summary>
-		private static string Nth(string name, Func<Transform, bool> which)
+		[Fact]
+		public void SuperOneStrokeIsRightWhenTheStrokeRunsThroughEveryCellFromTheBattery()
 		{
-			var all = Engine.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>(true)).Where(t => t.name == name).ToList();
-			return name + "#" + (all.FindIndex(t => which(t)) + 1);
+			Harness.StartGame("superonestroke");
+			Action<string[]> stroke = cells => { foreach (string c in cells) Host.Find(c).GetComponent<SuperOneStrokeButton>().OnPointerEnter(null); };
+
+			stroke(new[] { "1-2", "1-3", "2-3", "3-3" });
+			stroke(new[] { "1-1", "1-2", "1-3", "2-3" });
+			Host.Call("SuperOneStrokeController.OnReleaseAll");
+			Assert.Equal(0, Harness.Score());
+			Assert.Equal(10, ScoreChange(() => stroke(new[] { "1-1", "1-2", "1-3", "2-3", "3-3" })));
 		}
 
-		/// <summary>
-		/// The board of q1 (its contents' ans: 3, 4) takes piece 3 in the left frame and piece 4 in the right; a piece shows
-		/// its kind by its sprite (NAME3, NAME4). The right fill, or each piece in the other frame.
-		/// </summary>
-		private static void Fill(string piece, string sprite, string frame, bool right)
+		/// <summary>The line through the points (in order) or joining the marks is right, and not a part of it.</summary>
+		[Theory]
+		[InlineData("connectinorder")]
+		[InlineData("connectmark")]
+		public void ConnectInOrderIsRightWhenTheLineJoinsAllThePoints(string qtype)
 		{
-			foreach (int kind in new[] { 3, 4 })
+			Harness.StartGame(qtype);
+			Assert.Equal(0, ScoreChange(() => Draw("Node0-0", "Node0-1")));
+			Assert.Equal(10, ScoreChange(() => Draw("Node0-1", "Node0-2")));
+		}
+
+		/// <summary>A stroke of the finger over the drawing panel, through the named nodes.</summary>
+		private static void Draw(params string[] nodes)
+		{
+			GameObject panel = Host.Find("DrawPanel");
+			PointerEventData e = PointerInput.Data(panel, Host.Find(nodes[0]).transform.position);
+			ExecuteEvents.Execute(panel, e, ExecuteEvents.beginDragHandler);
+			foreach (string n in nodes.Skip(1))
 			{
-				Vector3 at = Host.Find(frame + ((kind == 3) == right ? "#1" : "#2")).transform.position;
-				Host.Drag(Nth(piece, t => t.GetComponent<Image>().sprite.name == sprite + kind), at.x, at.y);
+				e.position = Host.Find(n).transform.position;
+				ExecuteEvents.Execute(panel, e, ExecuteEvents.dragHandler);
+				Engine.Step();
 			}
+			ExecuteEvents.Execute(panel, e, ExecuteEvents.endDragHandler);
 		}
 
 		[Fact]
-		public void ProgressionTakesTheButtonWithTheMissingNumber()
+		public void PittanIsRightWhenTheAnswerLinesAndNoOthersAreDrawn()
 		{
-			var game = (Games.Progression.ProgressionController)Harness.StartGame("progression");
-			Func<string, Text> answer = s => UnityEngine.Object.FindObjectsOfType<Text>().First(t => t.name == "AnswersText" && t.text == s);
-			Assert.Equal("2 → 4 → ?", string.Join(" ", Get<Text[]>(game, "NumbersText").Select(t => t.text)));
-
-			Assert.Equal(10, Play(game, () => game.AnswerButton(answer("6"))));
-			Assert.Equal(-5, Play(game, () => game.AnswerButton(answer("7"))));
-			Assert.Empty(Engine.Errors);
-		}
-
-		[Fact]
-		public void ProjectionJudgesTheChoiceByTheShapesTag()
-		{
-			var game = (Games.Projection.ProjectionController)Harness.StartGame("projection");
-
-			Assert.Equal(10, Play(game, () => game.OnClick(1)));
-			Assert.Equal(-5, Play(game, () => game.OnClick(0)));
-			Assert.Empty(Engine.Errors);
-		}
-
-		[Fact]
-		public void PuzzleKaizenJudgesThePieceDroppedInTheGap()
-		{
-			var game = Harness.StartGame("puzzlekaizen");
-			Action<bool> drop = right =>
-			{
-				var gap = UnityEngine.Object.FindObjectsOfType<Games.PuzzleKaizen.PuzzleDrop>().Single(d => d.enabled);
-				var piece = UnityEngine.Object.FindObjectsOfType<Games.PuzzleKaizen.PuzzleDrag>().First(p => (p.index == 2) == right);
-				PointerInput.Drag(piece.gameObject, gap.transform.position, gap.gameObject);
-			};
-
-			Assert.Equal(10, Play(game, () => drop(true)));
-			Assert.Equal(-5, Play(game, () => drop(false)));
-			Assert.Empty(Engine.Errors);
-		}
-
-		[Fact]
-		public void PuzzleJudgesThePieceDroppedInTheGap()
-		{
-			var game = Harness.StartGame("puzzle");
-			Action<bool> drop = right =>
-			{
-				GameObject gap = Host.Find("Piece2");
-				var piece = UnityEngine.Object.FindObjectsOfType<Games.Puzzle.PuzzlePieceMoveHandler>().First(p => (p.nowPieceNum == 2) == right);
-				PointerInput.Drag(piece.gameObject, gap.transform.position, gap);
-			};
-
-			Assert.Equal(10, Play(game, () => drop(true)));
-			Assert.Equal(-5, Play(game, () => drop(false)));
-			Assert.Empty(Engine.Errors);
-		}
-
-		[Fact]
-		public void PathGameTakesTheBoardWhenEveryFrameHoldsItsPiece()
-		{
-			var game = Harness.StartGame("pathgamecontroller");
-			Assert.False(Get<Image[]>(game, "Stars_lv1")[1].enabled);
-
-			Assert.Equal(10, Play(game, () => Fill("Pieces_lv1", "PieceImages", "Frames_lv1", true)));
-			Assert.Equal(-5, Play(game, () => Fill("Pieces_lv1", "PieceImages", "Frames_lv1", false)));
-			Assert.Empty(Engine.Errors);
-		}
-
-		[Fact]
-		public void RotateDoorMazeIsClearedAtTheGoalPastTheBoxAndTheDoor()
-		{
-			Harness.StartGame("rotatedoormaze");
-			var player = UnityEngine.Object.FindObjectOfType<Games.RotateDoorMaze.RotateDoorMazePlayer>();
-			int before = Harness.Score();
-			Action<int> move = i => { player.Move(i); Engine.Run(0.5f); };
-
-			move(0); move(2); move(1);
-			Assert.Equal(3, player.PlayerID);
-			move(2); move(1);
-			Assert.Equal(before, Harness.Score());
-			move(1);
-			Assert.Equal(90, Mathf.RoundToInt(Host.Find("I").transform.eulerAngles.z));
-			Assert.True(Engine.RunUntil(() => Harness.Score() == before + 10, 10));
-			Assert.Empty(Engine.Errors);
-		}
-
-		[Fact]
-		public void SimplePuzzleTakesTheChoiceThatShowsTheSpunShape()
-		{
-			var game = (Games.SimplePuzzle.SpinSpinController)Harness.StartGame("simplepuzzle");
-			var choices = ((GameAnsBtnManager)Get(game, "gameAnsBtnManager")).ansBtns;
-			Func<bool, int> choice = right => Array.FindIndex(choices, b => (b.transform.GetChild(0).name == "ansObject(Clone)") == right);
-
-			Assert.Equal(10, Play(game, () => game.OnClickChoice(choice(true))));
-			Assert.Equal(-5, Play(game, () => game.OnClickChoice(choice(false))));
-			Assert.Empty(Engine.Errors);
-		}
-
-		[Fact]
-		public void PathGameKaizenTakesTheBoardWhenEveryFrameHoldsItsPiece()
-		{
-			var game = Harness.StartGame("pathgamekaizen");
-
-			Assert.Equal(10, Play(game, () => Fill("piece", "pieceImages", "frame", true)));
-			Assert.Equal(-5, Play(game, () => Fill("piece", "pieceImages", "frame", false)));
-			Assert.Empty(Engine.Errors);
-		}
-
-		[Fact]
-		public void PittanIsClearedWhenTheAnswerLinesAndNoOthersAreDrawn()
-		{
-			var game = Harness.StartGame("pittan");
+			Harness.StartGame("pittan");
 			// The preview shows the line to draw (its image drawn); the board's line of that name, "(0.0, 0.0) → (1.0, 0.0) …", is it.
 			string drawn = Host.Find("rootPreviewConnections").GetComponentsInChildren<Games.Pittan.PittanNodeConnection>().Single(l => l.transform.Find("image").GetComponent<Image>().color.a > 0).name;
 			var lines = Host.Find("rootConnections").GetComponentsInChildren<Games.Pittan.PittanNodeConnection>();
@@ -165,87 +104,13 @@ namespace Games.Tests
 			tap(answer);
 			Engine.Run(1);
 			Assert.Equal(before, Harness.Score());
-			Assert.Equal(10, Play(game, () => tap(wrong)));
-			Assert.Empty(Engine.Errors);
+			Assert.Equal(10, ScoreChange(() => tap(wrong)));
 		}
 
 		[Fact]
-		public void RittaiIsClearedWhenThePlayerWalksOntoTheGoal()
+		public void Pittan3DIsRightWhenTheAnswerLinesAndNoOthersAreDrawn()
 		{
-			var game = Harness.StartGame("rittai");
-			var player = UnityEngine.Object.FindObjectOfType<Games.Rittai.RittaiPlayer>();
-			int before = Harness.Score();
-
-			// up, the block before the goal stops the player; right to the block there, then up past it into the goal
-			Action<int> walk = dir => { player.PointerEnter(dir); Engine.Run(0.5f); player.PointerExit(dir); };
-			walk(0);
-			Assert.Equal(before, Harness.Score());
-			Assert.True(player.transform.position.z < -1.5f);
-			walk(1);
-			Assert.Equal(10, Play(game, () => player.PointerEnter(0)));
-			Assert.Empty(Engine.Errors);
-		}
-
-		[Fact]
-		public void RotateDoorIsClearedAtTheGoalAroundTheStone()
-		{
-			Harness.StartGame("rotatedoor");
-			var player = UnityEngine.Object.FindObjectOfType<Games.RotateDoor.RotateDoorPlayer>();
-			// one stone, on the tile right of the start
-			Assert.Single(UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == "stone"));
-			int before = Harness.Score();
-			Action<int> move = i => { player.Move(i); Engine.Run(0.5f); };
-
-			move(0); move(1);
-			Assert.Equal(0, player.currentTile);
-			move(2); move(1); move(1);
-			Assert.Equal(before, Harness.Score());
-			move(0);
-			Assert.True(Engine.RunUntil(() => Harness.Score() == before + 10, 10));
-			Assert.Empty(Engine.Errors);
-		}
-
-		[Fact]
-		public void SeeAboveTakesTheMapOfTheMazeFlownThrough()
-		{
-			var game = (Games.SeeAbove.SeeAboveController)Harness.StartGame("seeabove");
-			Func<bool, int> map = right => Enumerable.Range(1, 3).First(i => (Host.Find(i.ToString()).transform.Find("answerMaze(Clone)") != null) == right) - 1;
-
-			Assert.Equal(10, Play(game, () => game.ShowAnswer(map(true))));
-			Assert.Equal(-5, Play(game, () => game.ShowAnswer(map(false))));
-			Assert.Empty(Engine.Errors);
-		}
-
-		[Fact]
-		public void PlanesIsClearedWhenThePlaneIsFlownToItsGoal()
-		{
-			// The question q1 of Player's table: plane 1 at the origin, its goal 3 to the right.
-			Harness.StartGame("planes");
-			var flown = UnityEngine.Object.FindObjectOfType<Games.Planes.PlaneObject>();
-			int before = Harness.Score();
-			Action<float> point = x => { Input.mousePosition = Camera.main.WorldToScreenPoint(new Vector3(x, 0, 0)); Engine.Run(0.2f); };
-			Action<float, float> drag = (from, to) =>
-			{
-				point(from);
-				Input.Press(KeyCode.Mouse0);
-				point(from + (to - from) / 2);
-				point(to);
-				Input.Release(KeyCode.Mouse0);
-				Engine.Step();
-			};
-
-			drag(-3, -1);
-			Assert.Equal(0, flown.transform.position.x);
-			Assert.Equal(before, Harness.Score());
-			Host.Drag("plane", 3, 0); // the finger on the plane (the game reads it from Input)
-			Assert.True(Engine.RunUntil(() => Harness.Score() == before + 10, 10));
-			Assert.Empty(Engine.Errors);
-		}
-
-		[Fact]
-		public void Pittan3DIsClearedWhenTheAnswerLinesAndNoOthersAreDrawn()
-		{
-			var game = Harness.StartGame("pittan3d");
+			Harness.StartGame("pittan3d");
 			// q1's block is drawn by the line between nodes (0,0,0) and (0,0,-1) (its contents' line), the first two of
 			// Player's table; a line lies midway between its nodes.
 			Func<string, string> line = to => Nth("prefabConnections(Clone)", t => t.parent.name == "rootConnections" && t.position == (Host.Find("nodes#1").transform.position + Host.Find(to).transform.position) / 2);
@@ -257,10 +122,68 @@ namespace Games.Tests
 			Host.Tap(answer);
 			Engine.Run(1);
 			Assert.Equal(before, Harness.Score());
-			Assert.Equal(10, Play(game, () => Host.Tap(wrong)));
+			Assert.Equal(10, ScoreChange(() => Host.Tap(wrong)));
 			// the other question, q2 in the old form (z one step higher), has the same line
 			Assert.True(answerLine.IsConnectionAnswer());
-			Assert.Empty(Engine.Errors);
+		}
+
+		[Fact]
+		public void GetRichIsRightWhenTheLineTakesTheCoins()
+		{
+			Harness.StartGame("getrich");
+			// A line drawn by a finger from a cell of the left column (cells 0, 3, 6; the grid's EventTrigger, Player's table) to the right.
+			Action<string, float> line = (cell, y) =>
+			{
+				Host.Drag(cell, 245, y);
+				Host.Call("GetRichController.OnClickSubmitButton");
+			};
+			Assert.Equal(6, ScoreChange(() => line("0", 245)));
+			Assert.Equal(-6, ScoreChange(() => line("3", 0)));
+		}
+
+		[Fact]
+		public void DivideBlockIsRightWhenTheGridIsSplitIntoItsPieces()
+		{
+			// The question q1 of Player's table: a grid of two rows, b00 b01 over b10 b11; the hint's piece is two blocks side by side.
+			Harness.StartGame("divideblock");
+			// A stroke: the finger drags from one block onto the next.
+			Action<string, string> stroke = (from, to) => Host.Drag(from, Host.Find(to).transform.position.x, Host.Find(to).transform.position.y);
+			stroke("b00", "b10");
+			Assert.Equal(0, ScoreChange(() => stroke("b01", "b11")));
+			Host.Call("Games.DivideBlock.DivideSameController.Restart");
+			Engine.Step();
+			stroke("b00", "b01");
+			Assert.Equal(10, ScoreChange(() => stroke("b10", "b11")));
+		}
+
+		[Fact]
+		public void DivideBlockKaizenIsRightWhenEachPieceHasItsOwnColour()
+		{
+			Harness.StartGame("divideblockkaizen");
+			GameObject[] blocks = Host.Find("blocksParent").GetComponentsInChildren<Games.DivideBlockKaizen.DivideSameBlock>().Select(b => b.gameObject).ToArray();
+			// A stroke: the finger drags from one block to another and enters what lies between (a coloured block keeps its colour).
+			Action<int, int> stroke = (from, to) => PointerInput.Drag(blocks[from], blocks[to].transform.position);
+			// one colour for all is no answer
+			Assert.Equal(0, ScoreChange(() => { stroke(0, 1); stroke(1, 3); stroke(3, 2); }));
+			PointerInput.Tap(blocks[2]);
+			PointerInput.Tap(blocks[3]);
+			Assert.Equal(10, ScoreChange(() => stroke(2, 3)));
+		}
+
+		/// <summary>
+		/// The level: the beamer firing right at a mirror (its face Wall up and right of it: the beam goes up) above
+		/// the goal (Player's prefab lines). Turned by a tap, the mirror sends the beam down into the goal; untouched,
+		/// the next one sends it away.
+		/// </summary>
+		[Theory]
+		[InlineData("laserbeam", "LaserBeamController")]
+		[InlineData("doublelaserbeam", "DoubleLaserBeamController")]
+		public void LaserBeamIsRightWhenTheBeamReachesTheGoal(string qtype, string controller)
+		{
+			Harness.StartGame(qtype);
+			Host.Tap("WallContainer(Clone)");
+			Engine.Run(1);
+			RightThenWrong(right => Host.Call(controller + ".Submit"));
 		}
 	}
 }

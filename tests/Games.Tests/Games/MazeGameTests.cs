@@ -1,122 +1,316 @@
+using System;
 using System.Linq;
 using PlayerApp;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
+
+using static Games.Tests.Harness;
 
 namespace Games.Tests
 {
-	/// <summary>The games of issue 13, each started as the battle does and played to a right and a wrong answer.</summary>
-	public class Issue13Tests
+	/// <summary>The games of a piece moved through a maze to its goal, each started as the battle does and played to a right and a wrong answer.</summary>
+	public class MazeGameTests
 	{
-		/// <summary>Plays the right answer, then the wrong one: 10 points, then 5 taken off.</summary>
-		private static void RightThenWrong(System.Action right, System.Action wrong)
+		[Fact]
+		public void ArrowMazeIsRightWhenTheCarFollowsTheArrowToTheGoal()
 		{
-			right();
-			Assert.True(Engine.RunUntil(() => Harness.Score() == 10, 10), string.Join("\n", Engine.Errors));
+			Harness.StartGame("arrowmaze");
+			Engine.Run(4);
+			// The car starts on the left square; the arrow leads right to the goal, the way left is blocked.
+			RightThenWrong(right => Host.Call("ArrowMazePlayer.Move", right ? "1" : "3"), 0);
+		}
+
+		[Fact]
+		public void ArrowBarrierMazeIsRightWhenTheMushroomStepsToTheGoal()
+		{
+			Harness.StartGame("arrowbarriermaze");
+			// The mushroom starts in the top left corner, the goal is to its right; the way left is the maze's edge.
+			RightThenWrong(right => Host.Call("ArrowBarrierMazePlayer.LongPressMove", right ? "1" : "3"), 0);
+		}
+
+		[Fact]
+		public void AroundTheWorldIsRightWhenTheTripGoesToTheGoalIsland()
+		{
+			IGameController game = Harness.StartGame("aroundtheworld");
+			Engine.Run(1);
+			// Two islands: the start (left) and the goal (right). Going to the goal ends the trip; the start is no move.
+			RightThenWrong(right => PointerInput.Tap(Get<GameObject[,]>(game, "panels")[0, right ? 1 : 0]), 0);
+		}
+
+		[Fact]
+		public void CoinMazeBattleScoresThePlayerWhoStepsOntoTheCoin()
+		{
+			var game = Harness.StartGame("coinmazebattle");
+			Engine.Run(1);
+			var menus = Get<Games.CoinMazeBattle.CoinMazeBattlePlayerMenu[]>(game, "playerMenus");
+			// Player 1 (top left) steps right onto the coin; player 2 (bottom left) runs into the maze's edge.
+			Host.Call("CoinMazeBattleController.OnDirectionalPadPressed", "3");
 			Engine.Run(2);
-			wrong();
-			Assert.True(Engine.RunUntil(() => Harness.Score() == 5, 10), string.Join("\n", Engine.Errors));
+			Assert.Equal(1, menus[0].PlayerScore);
+			Host.Call("CoinMazeBattleController.OnDirectionalPadPressed", "5");
+			Engine.Run(2);
+			Assert.Equal(0, menus[1].PlayerScore);
 			Assert.Empty(Engine.Errors);
 		}
 
-		[Fact]
-		public void TaoreruTowerSaidToFallThatFallsIsRight()
+		/// <summary>
+		/// The bomb mazes as the program holds them (Player's prefab line, the level q1 beside it): a step down
+		/// into the fence (bomb) or the wall (bomb2nd) sends the player back; two steps right reach the goal,
+		/// which loads the maze again, in place of the old one.
+		/// </summary>
+		[Theory]
+		[InlineData("bomb", "BombPlayer")]
+		[InlineData("bomb2nd", "Bomb2ndPlayer")]
+		public void BombMazeIsRightWhenThePlayerReachesTheGoalAndSendsItBackFromABomb(string qtype, string mover)
 		{
-			Harness.StartGame("taoreru");
-			RightThenWrong(() => Host.Call("TaoreruController.OnClickTrueButton"), () => Host.Call("TaoreruController.OnClickFalseButton"));
+			Harness.StartGame(qtype);
+			Transform player = Host.Find("Player").transform;
+			Vector3 start = player.position;
+			int parts = Clones();
+			Assert.Equal(0, ScoreChange(() => { Host.Call(mover + ".Move", "2"); Engine.Run(1); }));
+			Assert.Equal(start, player.position);
+			Assert.Equal(10, ScoreChange(() => { Host.Call(mover + ".Move", "1"); Engine.Run(1); Host.Call(mover + ".Move", "1"); }));
+			Assert.Equal(parts, Clones());
 		}
 
 		[Fact]
-		public void UnbalanceBlockWhosePullTopplesTheTowerIsRight()
+		public void CrocodileIsRightWhenThePlayerStepsOntoTheGoalAndSendsItBackFromTheCrocodile()
 		{
-			Harness.StartGame("unbalance");
-			RightThenWrong(() => Host.Call("UnbalanceController.OnClickBlueButton"), () => Host.Call("UnbalanceController.OnClickRedButton"));
+			// The level q1: a crocodile facing west, the player and the goal in a row; the goal loads it again, in place of the old one.
+			Harness.StartGame("crocodile");
+			Transform player = Host.Find("Player").transform;
+			Vector3 start = player.position;
+			int parts = Clones();
+			Assert.Equal(0, ScoreChange(() => { Host.Call("CrocodilePlayer.Move", "3"); Engine.Run(1); }));
+			Assert.Equal(start, player.position);
+			Assert.Equal(10, ScoreChange(() => Host.Call("CrocodilePlayer.Move", "1")));
+			Assert.Equal(parts, Clones());
 		}
 
 		[Fact]
-		public void TwoImagesChoiceThatThePanelsMakeIsRight()
+		public void HorseLabyrinthIsRightWhenTheKnightHopsOntoTheGoal()
 		{
-			Harness.StartGame("twoimages");
-			RightThenWrong(() => Host.Call("TwoimagesController.OnClickAnswerBtn", Choice(true)), () => Host.Call("TwoimagesController.OnClickAnswerBtn", Choice(false)));
-		}
-
-		/// <summary>The index of the choice whose image is (or is not) the question's correct one.</summary>
-		private static string Choice(bool correct)
-		{
-			var controller = Object.FindObjectOfType<Games.TwoImages.TwoimagesController>();
-			var choices = controller.GetComponentsInChildren<UnityEngine.UI.Image>().Where(i => i.name == "choiceImages").ToList();
-			return choices.FindIndex(i => i.sprite.name.EndsWith("_correct") == correct).ToString();
-		}
-
-		[Fact]
-		public void TwoColorsCutFaceOfTheQuestionsSolidIsRight()
-		{
-			Harness.StartGame("twocolors");
-			RightThenWrong(() => Host.Call("TwocolorsController.ToggleAns", Face("q1")), () => Host.Call("TwocolorsController.ToggleAns", Face("c1")));
-		}
-
-		/// <summary>The index of the answer button that shows the cut face of that solid.</summary>
-		private static string Face(string solid)
-		{
-			var buttons = Object.FindObjectOfType<GameAnsBtnManager>().ansBtns.ToList();
-			return buttons.FindIndex(b => b.transform.Find(solid + "_lower(Clone)") != null).ToString();
+			// The 3x3 squares as Player's prefab line lays them out, a knight's step (2.73) apart.
+			IGameController game = Harness.StartGame("horselabyrinth");
+			// A tap on a square: the game reads the pointer (its position and button) from Input.
+			GameObject[] squares = Get<GameObject[]>(game, "masues3x3");
+			Action<int> hop = i => PointerInput.Tap(squares[i]);
+			Assert.Equal(0, ScoreChange(() => hop(7)));
+			Host.Call("horseLabyrinthController.Restart");
+			Assert.Equal(10, ScoreChange(() => hop(5)));
+			Assert.Equal(10, ScoreChange(() => hop(5)));
 		}
 
 		[Fact]
-		public void TransitCarThatDrivesByRoadToTheGoalIsRight()
+		public void InOrderIsRightWhenThePlayerReachesTheGoalWithTheKeysInOrder()
+		{
+			// The level q1: the start, key 1 to its right, key 0 below it and the goal below that.
+			Harness.StartGame("inorder");
+			Assert.Equal(0, ScoreChange(() => Host.Call("InOrderPlayer.Move", "3")));
+			Assert.Equal(0, ScoreChange(() => Host.Call("InOrderPlayer.Move", "2")));
+			Assert.Equal(10, ScoreChange(() => Host.Call("InOrderPlayer.Move", "2")));
+		}
+
+		[Fact]
+		public void KaidanMazeIsRightWhenThePlayerReachesTheGoalPastItsWalls()
+		{
+			// The question's floor of 2 x 2 tiles, on the 4-tile maze of Player's prefab line: the goal above the start.
+			Harness.StartGame("kaidanmaze");
+			Assert.True(Host.Find("goal(Clone)").transform.position.y > UnityEngine.Object.FindObjectOfType<Games.KaidanMaze.KaidanMazePlayer>().transform.position.y);
+			RightThenWrong(right => Host.Call("KaidanMazePlayer.LongPressMove", right ? "0" : "3"), 0);
+		}
+
+		[Fact]
+		public void JunbanPlaneIsRightWhenThePlaneFliesThroughTheCheckpointsInOrder()
+		{
+			// The question q1 of Player's table: the plane at (0, 4), checkpoint 1 at (-3, 8) and 2, the goal, at (1.2, 4).
+			// The finger drags the plane to each point of the world (the game follows the pointer that Input reports).
+			Action<float, float> finger = (x, y) => { Host.Drag("pointer-2", x, y); Engine.Run(1); };
+			Harness.StartGame("junbanplane");
+			Engine.Run(1);
+			Assert.Equal(0, ScoreChange(() => finger(1.2f, 4)));
+			Assert.Equal(10, ScoreChange(() => { finger(-3, 8); finger(2, 8); finger(1.2f, 4); }));
+		}
+
+		/// <summary>
+		/// The ice mazes as the program holds them (the level q1: the player two cells left of the goal, walls
+		/// round them): slid to the left, the player stops at the wall and nothing is scored; slid to the right,
+		/// it reaches the goal, whose trigger loads the maze again, in place of the old one, as a right answer.
+		/// </summary>
+		[Theory]
+		[InlineData("icefloor")]
+		[InlineData("icefloor2nd")]
+		public void IceFloorIsRightWhenThePlayerSlidesIntoTheGoal(string qtype)
+		{
+			Harness.StartGame(qtype);
+			int parts = Clones();
+			Assert.Equal(0, ScoreChange(() => Host.Call("IcePlayer.Move", "3")));
+			Assert.Equal(10, ScoreChange(() => Host.Call("IcePlayer.Move", "1")));
+			Assert.Equal(parts, Clones());
+		}
+
+		/// <summary>
+		/// The maze turns under the ladybug: tilted so that the goal's pillar stands up from her corner, she
+		/// climbs it into the goal; tilted the other way, no pillar stands up and she stays.
+		/// </summary>
+		[Fact]
+		public void LadybugMazeIsRightWhenTheLadybugReachesTheGoal()
+		{
+			Harness.StartGame("ladybugmaze");
+			RightThenWrong(right => Host.Call("LadybugMazePlayer.Move", right ? "1" : "0"), 0);
+		}
+
+		/// <summary>Steps of a maze's arrow buttons (an empty direction is the undo button).</summary>
+		private static void Move(string controller, params string[] dirs)
+		{
+			foreach (string dir in dirs)
+			{
+				if (dir == "") Host.Call(controller + ".Undo");
+				else Host.Call(controller + ".Move", dir);
+				Host.Call(controller + ".ReleaseButton");
+				Engine.Run(0.5f);
+			}
+		}
+
+		[Fact]
+		public void MathMazeIsRightWhenTheGoalIsReachedWithItsNumber()
+		{
+			Harness.StartGame("mathmaze");
+			Assert.Equal(0, ScoreChange(() => Move("MathMazeController", "1", "0")));
+			Assert.Equal(10, ScoreChange(() => Move("MathMazeController", "", "", "0", "1")));
+		}
+
+		[Fact]
+		public void MoaiMazeIsRightWhenTheGoalIsReachedAndTheStatueAgainstTheWallBlocksTheWay()
+		{
+			Harness.StartGame("moaimaze");
+			Assert.Equal(0, ScoreChange(() => Move("MoaiMazeController", "1")));
+			Assert.Equal(10, ScoreChange(() => Move("MoaiMazeController", "0", "1")));
+		}
+
+		[Fact]
+		public void MonoMazeIsRightWhenTheRouteRunsInTheColourPattern()
+		{
+			var maze = (Games.MonoMaze.MonoMazeController)Harness.StartGame("monomaze");
+			Action<int, int> touch = (x, y) => maze.ArrNodes[x, y].transform.GetChild(0).GetComponent<Games.MonoMaze.NodeBehavior>().OnTouch();
+			// red, red, then red again breaks the pattern (red, red, blue) and is not taken
+			Assert.Equal(0, ScoreChange(() => { touch(0, 0); touch(1, 0); touch(1, 1); }));
+			Assert.Equal(10, ScoreChange(() => { touch(2, 0); touch(3, 0); }));
+		}
+
+		[Fact]
+		public void OneStrokeProgrammingIsRightWhenTheProgramLightsEveryBulb()
+		{
+			// two bulbs straight above the battery: one step up lights one, two light both
+			Harness.StartGame("onestrokeprogramming");
+			Engine.Step();
+			// a tap on the first piece left in the pieces box puts it at the end of the program, which then runs
+			Action go = () =>
+			{
+				var piece = Host.Find("rootPuzzlePiecesContainer").GetComponentsInChildren<Games.OneStrokeProgramming.MovePuzzlePiece>().First();
+				var tap = new PointerEventData { pointerCurrentRaycast = new RaycastResult { gameObject = piece.gameObject } };
+				piece.OnPointerDown(tap);
+				piece.OnPointerUp(tap);
+				Engine.Step();
+				Host.Call("OneStrokeProgrammingController.OnPressedGoButton");
+			};
+			Assert.Equal(0, ScoreChange(go));
+			Assert.Equal(10, ScoreChange(go));
+		}
+
+		[Fact]
+		public void RotateDoorMazeIsRightAtTheGoalPastTheBoxAndTheDoor()
+		{
+			Harness.StartGame("rotatedoormaze");
+			var player = UnityEngine.Object.FindObjectOfType<Games.RotateDoorMaze.RotateDoorMazePlayer>();
+			Action<int> move = i => { player.Move(i); Engine.Run(0.5f); };
+
+			move(0); move(2); move(1);
+			Assert.Equal(3, player.PlayerID);
+			Assert.Equal(0, ScoreChange(() => { move(2); move(1); }));
+			Assert.Equal(10, ScoreChange(() =>
+			{
+				move(1);
+				Assert.Equal(90, Mathf.RoundToInt(Host.Find("I").transform.eulerAngles.z));
+			}));
+		}
+
+		[Fact]
+		public void RittaiIsRightWhenThePlayerWalksOntoTheGoal()
+		{
+			Harness.StartGame("rittai");
+			var player = UnityEngine.Object.FindObjectOfType<Games.Rittai.RittaiPlayer>();
+
+			// up, the block before the goal stops the player; right to the block there, then up past it into the goal
+			Action<int> walk = dir => { player.PointerEnter(dir); Engine.Run(0.5f); player.PointerExit(dir); };
+			Assert.Equal(0, ScoreChange(() => walk(0)));
+			Assert.True(player.transform.position.z < -1.5f);
+			walk(1);
+			Assert.Equal(10, ScoreChange(() => player.PointerEnter(0)));
+		}
+
+		[Fact]
+		public void RotateDoorIsRightAtTheGoalAroundTheStone()
+		{
+			Harness.StartGame("rotatedoor");
+			var player = UnityEngine.Object.FindObjectOfType<Games.RotateDoor.RotateDoorPlayer>();
+			// one stone, on the tile right of the start
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == "stone"));
+			Action<int> move = i => { player.Move(i); Engine.Run(0.5f); };
+
+			move(0); move(1);
+			Assert.Equal(0, player.currentTile);
+			Assert.Equal(0, ScoreChange(() => { move(2); move(1); move(1); }));
+			Assert.Equal(10, ScoreChange(() => move(0)));
+		}
+
+		[Fact]
+		public void PlanesIsRightWhenThePlaneIsFlownToItsGoal()
+		{
+			// The question q1 of Player's table: plane 1 at the origin, its goal 3 to the right.
+			Harness.StartGame("planes");
+			var flown = UnityEngine.Object.FindObjectOfType<Games.Planes.PlaneObject>();
+			Action<float> point = x => { Input.mousePosition = Camera.main.WorldToScreenPoint(new Vector3(x, 0, 0)); Engine.Run(0.2f); };
+			Action<float, float> drag = (from, to) =>
+			{
+				point(from);
+				Input.Press(KeyCode.Mouse0);
+				point(from + (to - from) / 2);
+				point(to);
+				Input.Release(KeyCode.Mouse0);
+				Engine.Step();
+			};
+
+			Assert.Equal(0, ScoreChange(() => drag(-3, -1)));
+			Assert.Equal(0, flown.transform.position.x);
+			Assert.Equal(10, ScoreChange(() => Host.Drag("plane", 3, 0))); // the finger on the plane (the game reads it from Input)
+		}
+
+		[Fact]
+		public void TransitIsRightWhenTheCarDrivesByRoadToTheGoal()
 		{
 			// the player's car, a road to the next car, a road down from it to the goal: the goal out of reach first scores nothing
 			Harness.StartGame("transit");
 			Engine.Step();
 			var places = Host.Find("gameGrid").GetComponentsInChildren<Games.Transit.TransitController.Place>();
-			foreach (int place in new[] { 2, 1 }) Tap(places[place].gameObject);
-			Assert.Equal(0, Harness.Score());
-			Tap(places[2].gameObject);
-			Assert.True(Engine.RunUntil(() => Harness.Score() == 10, 10));
-			Assert.Empty(Engine.Errors);
-		}
-
-		private static void Tap(GameObject button)
-		{
-			button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-			Engine.Run(0.5f);
+			Action<int> tap = place => { places[place].GetComponent<UnityEngine.UI.Button>().onClick.Invoke(); Engine.Run(0.5f); };
+			Assert.Equal(0, ScoreChange(() => { tap(2); tap(1); }));
+			Assert.Equal(10, ScoreChange(() => tap(2)));
 		}
 
 		[Fact]
-		public void TurnBlocksTurnThatDropsTheAnswerBlockOffTheBoardIsRight()
-		{
-			// the answer block has walls above, left and below it: a left turn keeps it, a right turn from the start drops it
-			Harness.StartGame("turnblocks");
-			Engine.Step();
-			Host.Call("TurnBlocksController.TurnLeft");
-			Engine.Run(2);
-			Assert.Equal(0, Harness.Score());
-			Host.Call("TurnBlocksController.TurnRight");
-			Engine.Run(2);
-			Host.Call("TurnBlocksController.TurnRight");
-			Assert.True(Engine.RunUntil(() => Harness.Score() == 10, 10));
-			Assert.Empty(Engine.Errors);
-		}
-
-		[Fact]
-		public void TwinMazeMovesThatBringBothPiecesToTheirGoalsAreRight()
+		public void TwinMazeIsRightWhenBothPiecesReachTheirGoals()
 		{
 			// down puts the first piece on a needle and both go back; right, right reaches both goals
 			Harness.StartGame("twinmaze");
-			Host.Call("TwinMazeController.OnClickButton", "3");
-			Engine.Run(2);
-			Assert.Equal(0, Harness.Score());
-			foreach (string right in new[] { "2", "2" })
-			{
-				Host.Call("TwinMazeController.OnClickButton", right);
-				Engine.Run(0.5f);
-			}
-			Assert.True(Engine.RunUntil(() => Harness.Score() == 10, 10));
-			Assert.Empty(Engine.Errors);
+			Action<string> press = dir => { Host.Call("TwinMazeController.OnClickButton", dir); Engine.Run(0.5f); };
+			Assert.Equal(0, ScoreChange(() => press("3")));
+			Assert.Equal(10, ScoreChange(() => { press("2"); press("2"); }));
 		}
 
 		[Fact]
-		public void WindMazeWayToTheGoalWithTheWindIsRight()
+		public void WindMazeIsRightWhenTheWayToTheGoalIsWithTheWind()
 		{
 			// goal, start, wind change in a row, the wind from the left: the goal against the wind is
 			// not taken; to the wind change, which turns the wind, then back to the start and the goal is
@@ -124,127 +318,118 @@ namespace Games.Tests
 			Engine.Step();
 			var tiles = Host.Find("maze").GetComponentsInChildren<Games.WindMaze.WindMazeTile>();
 			Assert.True(tiles[0].transform.position.x < tiles[1].transform.position.x && tiles[1].transform.position.x < tiles[2].transform.position.x);
-			foreach (int tile in new[] { 0, 2, 1 })
+			Assert.Equal(0, ScoreChange(() =>
 			{
-				tiles[tile].OnClick();
-				Engine.Run(1.5f);
-			}
-			Assert.Equal(0, Harness.Score());
-			tiles[0].OnClick();
-			Assert.True(Engine.RunUntil(() => Harness.Score() == 10, 10));
-			Assert.Empty(Engine.Errors);
+				foreach (int tile in new[] { 0, 2, 1 })
+				{
+					tiles[tile].OnClick();
+					Engine.Run(1.5f);
+				}
+			}));
+			Assert.Equal(10, ScoreChange(() => tiles[0].OnClick()));
 		}
 
 		[Fact]
-		public void StampFloorThatTheCubePrintsOnIsRight()
+		public void StampIsRightWhenTheFloorThatTheCubePrintsOnIsPicked()
 		{
-			// the cube rolls right twice from its top face: the second roll prints, on the third floor
+			// the cube rolls right twice from its top face: the second roll prints, on the third floor (the floors go x by x, two rows each)
 			Harness.StartGame("stamp");
-			RightThenWrong(() => Floor(2), () => Floor(1));
-		}
-
-		/// <summary>Taps the floor of that x on the cube's row (the floors go x by x, two rows each).</summary>
-		private static void Floor(int x)
-		{
-			Engine.Step();
-			Host.Find("parents0").GetComponentsInChildren<Games.Stamp.FloorClickHandler>(true)[x * 2].OnPointerClick(null);
+			RightThenWrong(right =>
+			{
+				Engine.Step();
+				Host.Find("parents0").GetComponentsInChildren<Games.Stamp.FloorClickHandler>(true)[right ? 4 : 2].OnPointerClick(null);
+			});
 		}
 
 		[Fact]
-		public void SuperKillBalloonNoBalloonLeftAfterTheArrowsIsRight()
-		{
-			// an arrow on cell 17, under the balloon of cell 12, flies at it or past it
-			Harness.StartGame("superkillballoonkaizen");
-			Issue10Tests.WrongThenRight(right => Issue10Tests.Shoot("arrowElement", "Rotation", "17", "12", right, () => Host.Call("SuperKillBalloonController.OnClickAnswerBtn")));
-		}
-
-		[Fact]
-		public void SixSightViewFromTheCameraIsRight()
-		{
-			// the two cubes lie side by side; of the three pictures (five tiles a row, white where a cube shows) the
-			// right one is two tiles side by side. The answer is submitted when the camera's shutter animation ends
-			// (its clip's event, Player's table)
-			Harness.StartGame("sixsight");
-			RightThenWrong(() => Snap(Picture(true)), () => Snap(Picture(false)));
-		}
-
-		/// <summary>The choice whose picture is (or is not) two white tiles side by side.</summary>
-		private static string Picture(bool sideBySide)
-		{
-			var tiles = Object.FindObjectOfType<Games.SixSight.SixSightController>().GetComponentsInChildren<UnityEngine.UI.Image>();
-			return Enumerable.Range(1, 3).Select(k => tiles.Where(i => i.name == "answerTiles" + k).Select((i, n) => i.color == Color.white ? n : -1).Where(n => n >= 0).ToList())
-				.ToList().FindIndex(w => (w.Count == 2 && w[1] == w[0] + 1) == sideBySide).ToString();
-		}
-
-		private static void Snap(string choice)
-		{
-			Host.Call("Games.SixSight.SixSightController.OnAnswerClicked", choice);
-			Engine.Run(1.5f);
-		}
-
-		[Fact]
-		public void WaterMazeGoalReachedIsRight()
+		public void WaterMazeIsRightWhenTheGoalIsReached()
 		{
 			// the player walks by its arrow buttons: up, the block before the goal stops it and nothing is scored;
 			// right, to the crystal's block, which raises the water, then up past the block into the goal, which scores
 			Harness.StartGame("watermaze");
 			Transform player = Host.Find("player").transform;
-			Assert.Equal(0, Harness.Answer(() => Walk(0, 0.4f)));
+			Action<int> walk = direction =>
+			{
+				Host.Call("WaterMazePlayer.PointerEnter", direction.ToString());
+				Engine.Run(0.4f);
+				Host.Call("WaterMazePlayer.PointerExit", direction.ToString());
+			};
+			Assert.Equal(0, ScoreChange(() => walk(0)));
 			Assert.True(player.position.z < -1.5f);
-			Walk(1, 0.4f);
+			walk(1);
 			Assert.True(Host.Find("Water").activeSelf);
-			Assert.Equal(10, Harness.Answer(() => Walk(0, 0.4f)));
-			Assert.Empty(Engine.Errors);
-		}
-
-		private static void Walk(int direction, float seconds)
-		{
-			Host.Call("WaterMazePlayer.PointerEnter", direction.ToString());
-			Engine.Run(seconds);
-			Host.Call("WaterMazePlayer.PointerExit", direction.ToString());
+			Assert.Equal(10, ScoreChange(() => walk(0)));
 		}
 
 		[Fact]
-		public void TsuraraMazeStairUpToTheGoalIsRight()
+		public void TsuraraMazeIsRightWhenTheStairLeadsUpToTheGoal()
 		{
 			// two floors of 2x2: the icicle right of the start falls when the player steps under it and then
 			// blocks its tile; the stair below the start leads up to the goal's floor
 			Harness.StartGame("tsuraramaze");
-			var player = Object.FindObjectOfType<Games.TsuraraMaze.TsuraraMazePlayer>();
-			foreach (string dir in new[] { "1", "3" }) Step(dir);
+			var player = UnityEngine.Object.FindObjectOfType<Games.TsuraraMaze.TsuraraMazePlayer>();
+			Step("1", "3");
 			Vector3 start = player.transform.localPosition;
 			Step("1");
 			Assert.Equal(start, player.transform.localPosition);
-			foreach (string dir in new[] { "2", "0" }) Step(dir);
+			Step("2", "0");
 			Assert.Equal(0, Harness.Score());
-			Step("1");
-			Assert.True(Engine.RunUntil(() => Harness.Score() == 10, 10));
-			Assert.Empty(Engine.Errors);
+			Assert.Equal(10, ScoreChange(() => Step("1")));
 		}
 
 		[Fact]
 		public void TsuraraMazeUndoHangsTheIcicleAgainAndTakesThePlayerDownTheStair()
 		{
 			Harness.StartGame("tsuraramaze");
-			var player = Object.FindObjectOfType<Games.TsuraraMaze.TsuraraMazePlayer>();
+			var player = UnityEngine.Object.FindObjectOfType<Games.TsuraraMaze.TsuraraMazePlayer>();
 			Vector3 start = player.transform.localPosition;
 			Step("1");
 			Host.Call("TsuraraMazePlayer.Back");
 			Assert.Equal(start, player.transform.localPosition);
 			Step("1");
 			Assert.NotEqual(start, player.transform.localPosition);
-			foreach (string dir in new[] { "3", "2" }) Step(dir);
+			Step("3", "2");
 			Assert.False(Host.Find("floor0").activeSelf);
 			Host.Call("TsuraraMazePlayer.Back");
 			Assert.True(Host.Find("floor0").activeSelf);
 			Assert.Empty(Engine.Errors);
 		}
 
-		/// <summary>A step of the arrow buttons: 0 up, 1 right, 2 down, 3 left.</summary>
-		private static void Step(string dir)
+		/// <summary>Steps of the arrow buttons: 0 up, 1 right, 2 down, 3 left.</summary>
+		private static void Step(params string[] dirs)
 		{
-			Host.Call("TsuraraMazePlayer.Move", dir);
-			Engine.Run(0.5f);
+			foreach (string dir in dirs)
+			{
+				Host.Call("TsuraraMazePlayer.Move", dir);
+				Engine.Run(0.5f);
+			}
+		}
+
+		[Fact]
+		public void MissionMazeIsRightWhenTheCheeseIsWhereTheMouseStopsAfterItsInstructions()
+		{
+			Harness.StartGame("missionmaze");
+			RightThenWrong(right => Host.Tap(right ? "2,0" : "2,2"));
+		}
+
+		/// <summary>The stamp rolled by its direction buttons, a second a roll (its face's trigger on the goal's floor scores).</summary>
+		private static int Roll(params int[] directions)
+		{
+			return ScoreChange(() => { foreach (int d in directions) { Host.Call("CubeStampController.PressDirectionButton", d.ToString()); Engine.Run(1); } });
+		}
+
+		[Fact]
+		public void CubeStampIsRightWhenTheStampLandsOnTheGoalTurnedAsItsKey()
+		{
+			// "twisted" (the goal's key turned back to front): up, right and down land the stamp on it turned
+			// wrong, once, and it rolls back; undone, the way round wins in its five moves. Then "right": one roll.
+			Harness.StartGame("cubestamp");
+			Assert.Equal(0, Roll(1, 2, 3));
+			Assert.Equal("3", Harness.Find<UnityEngine.UI.Text>("nokoriCount").text);
+			Host.Call("CubeStampController.Undo");
+			Engine.Run(1);
+			Assert.Equal(10, Roll(2, 2, 3, 0));
+			Assert.Equal(10, Roll(2));
 		}
 	}
 }

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using PlayerApp;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -10,218 +9,192 @@ using static Games.Tests.Harness;
 
 namespace Games.Tests
 {
-	/// <summary>
-	/// Issue 8's mini-games, each started as the battle does and played to a right answer (10 points)
-	/// and a wrong one (5 off, or none for the games that wait for a right one).
-	/// </summary>
-	public class Issue8GamesTests
+	/// <summary>The games of the view, cut, fold or picture chosen, each started as the battle does and played to a right and a wrong answer.</summary>
+	public class PictureGameTests
 	{
-		/// <summary>Plays a move and runs the frames until the score changes (or 10 s pass).</summary>
-		private static int Play(Action move)
-		{
-			int before = Harness.Score();
-			move();
-			Engine.RunUntil(() => Harness.Score() != before, 10);
-			return Harness.Score();
-		}
-
-		/// <summary>Plays a right move, then runs the frames until the next question is loaded.</summary>
-		private static int PlayRight(IGameController game, Action move)
-		{
-			bool loaded = false;
-			game.AddOnQuestionLoadedEvent(() => loaded = true);
-			int score = Play(move);
-			Engine.RunUntil(() => loaded, 10);
-			Engine.Step();
-			return score;
-		}
-
 		/// <summary>The placeholders of an array field, in order (they share its name).</summary>
 		private static GameObject[] Entries(string field)
 		{
 			return Engine.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>(true)).Where(t => t.name == field).Select(t => t.gameObject).ToArray();
 		}
 
-		/// <summary>The first of the three answer slots that does (or doesn't) hold the named model.</summary>
+		/// <summary>The first of the three answer slots that does (or doesn't) hold the named model (of the question: NAME or qN-NAME).</summary>
 		private static string Slot(Func<int, GameObject> slot, string model, bool holds)
 		{
-			return Enumerable.Range(0, 3).First(i => slot(i).transform.Cast<Transform>().Any(t => t.name == model + "(Clone)") == holds).ToString();
+			return Enumerable.Range(0, 3).First(i => slot(i).transform.Cast<Transform>().Any(t => t.name.EndsWith(model + "(Clone)")) == holds).ToString();
 		}
 
-		private static void Pointer<T>(GameObject g, ExecuteEvents.EventFunction<T> f) where T : IEventSystemHandler
+		/// <summary>The first of the answer buttons (GameAnsBtnManager's) that does (or doesn't) hold the named model.</summary>
+		private static string Choice(string model, bool holds)
 		{
-			ExecuteEvents.Execute(g, PointerInput.Data(g, g.transform.position), f);
+			return Slot(i => UnityEngine.Object.FindObjectOfType<GameAnsBtnManager>().ansBtns[i].gameObject, model, holds);
+		}
+
+		/// <summary>The index of the choice (choiceImages) whose picture is (or is not) the question's correct one, by its sprite's name.</summary>
+		private static string Correct(bool correct)
+		{
+			return Engine.Roots().SelectMany(r => r.GetComponentsInChildren<Image>()).Where(i => i.name == "choiceImages").ToList()
+				.FindIndex(i => i.sprite.name.EndsWith("_correct") == correct).ToString();
 		}
 
 		[Fact]
-		public void ConnectImagesScoresTheCorrectPictureAndDeductsADummy()
+		public void BongardIsRightWhenTheOddPanelIsTapped()
 		{
-			IGameController game = Harness.StartGame("connectimages");
+			// q1's odd panel (its contents' ans, 2) is the panel 002, named by its sprite
+			Harness.StartGame("bongard");
+			RightThenWrong(right => Host.Tap(right ? "002" : "001"));
+		}
+
+		[Fact]
+		public void BackViewIsRightWhenTheViewFromBehindIsPicked()
+		{
+			// the view from behind is the question's choice -1, the others -2 and -3
+			Harness.StartGame("backview");
+			RightThenWrong(right => Host.Call("BackViewController.ToggleAnsButton", Choice("-1", right)));
+		}
+
+		[Fact]
+		public void ConnectImagesIsRightWhenTheCorrectPictureIsPicked()
+		{
 			// The player tells the pictures apart by the sprite names that the tree shows.
-			Func<bool, string> slot = correct => Host.Tree().Split('\n').Where(l => l.Contains("choiceImages")).Select((l, i) => new { l, i })
-				.First(x => x.l.Contains("sprite=q1_correct") == correct).i.ToString();
-			Assert.Equal(10, PlayRight(game, () => Host.Call("Games.ConnectImages.ConnectimagesController.OnClickAnswerBtn", slot(true))));
-			Assert.Equal(5, Play(() => Host.Call("Games.ConnectImages.ConnectimagesController.OnClickAnswerBtn", slot(false))));
-			Assert.Empty(Engine.Errors);
+			Harness.StartGame("connectimages");
+			RightThenWrong(right => Host.Call("Games.ConnectImages.ConnectimagesController.OnClickAnswerBtn", Correct(right)));
 		}
 
 		[Fact]
-		public void CubeAttachScoresTheCubeThatFitsAndDeductsAnother()
+		public void CubeAttachIsRightWhenTheCubeThatFitsIsPicked()
 		{
-			IGameController game = Harness.StartGame("cubeattach");
-			Assert.Equal(10, PlayRight(game, () => Host.Call("Games.CubeAttach.CubeAttachController.OnClickChoice", Slot(i => UnityEngine.Object.FindObjectOfType<GameAnsBtnManager>().ansBtns[i].gameObject, "q1-true", true))));
-			Assert.Equal(5, Play(() => Host.Call("Games.CubeAttach.CubeAttachController.OnClickChoice", Slot(i => UnityEngine.Object.FindObjectOfType<GameAnsBtnManager>().ansBtns[i].gameObject, "q1-true", false))));
-			Assert.Empty(Engine.Errors);
+			Harness.StartGame("cubeattach");
+			RightThenWrong(right => Host.Call("Games.CubeAttach.CubeAttachController.OnClickChoice", Choice("q1-true", right)));
 		}
 
 		[Fact]
-		public void CubeCubeScoresThePairThatMakesTheShapeAndDeductsAWrongPair()
+		public void CubeCubeIsRightWhenThePairThatMakesTheShapeIsPicked()
 		{
-			IGameController game = Harness.StartGame("cubecube");
-			string odd = Slot(i => Entries("ansBtnImages")[i], "q1-false", true);
-			Assert.Equal(10, PlayRight(game, () =>
+			// the two pieces that make the shape, or the odd one (q1-false) and another
+			Harness.StartGame("cubecube");
+			RightThenWrong(right =>
 			{
-				foreach (string i in new[] { "0", "1", "2" }.Where(i => i != odd))
+				string odd = Slot(i => Entries("ansBtnImages")[i], "q1-false", true);
+				string[] others = new[] { "0", "1", "2" }.Where(i => i != odd).ToArray();
+				foreach (string i in right ? others : new[] { odd, others[0] })
 					Host.Call("Games.CubeCube.CubeCubeController.OnClickChoice", i);
-			}));
-			odd = Slot(i => Entries("ansBtnImages")[i], "q1-false", true);
-			Host.Call("Games.CubeCube.CubeCubeController.OnClickChoice", odd);
-			Assert.Equal(5, Play(() => Host.Call("Games.CubeCube.CubeCubeController.OnClickChoice", odd == "0" ? "1" : "0")));
-			Assert.Empty(Engine.Errors);
+			});
 		}
 
 		[Fact]
-		public void CubeCombinationScoresThePieceThatCompletesTheShapeAndDeductsAnother()
+		public void CubeCombinationIsRightWhenThePieceThatCompletesTheShapeIsPicked()
 		{
-			IGameController game = Harness.StartGame("cubecombination");
-			Assert.Equal(10, PlayRight(game, () => Host.Call("Games.CubeCombination.CubeCombinationController.OnClickChoice", Slot(i => Host.Find((i + 1).ToString()), "q1-true", true))));
-			Assert.Equal(5, Play(() => Host.Call("Games.CubeCombination.CubeCombinationController.OnClickChoice", Slot(i => Host.Find((i + 1).ToString()), "q1-true", false))));
-			Assert.Empty(Engine.Errors);
+			Harness.StartGame("cubecombination");
+			RightThenWrong(right => Host.Call("Games.CubeCombination.CubeCombinationController.OnClickChoice", Slot(i => Host.Find((i + 1).ToString()), "q1-true", right)));
 		}
 
 		[Fact]
-		public void DivideBlockScoresTheGridSplitIntoItsPiecesAndWaitsOnAWrongSplit()
+		public void DanmenKaizenIsRightWhenTheCrossSectionOfTheCutIsPicked()
 		{
-			// The question q1 of Player's table: a grid of two rows, b00 b01 over b10 b11; the hint's piece is two blocks side by side.
-			Harness.StartGame("divideblock");
-			// A stroke: the finger drags from one block onto the next.
-			Action<string, string> stroke = (from, to) => Host.Drag(from, Host.Find(to).transform.position.x, Host.Find(to).transform.position.y);
-			stroke("b00", "b10");
-			Assert.Equal(0, Play(() => stroke("b01", "b11")));
-			Host.Call("Games.DivideBlock.DivideSameController.Restart");
-			Engine.Step();
-			stroke("b00", "b01");
-			Assert.Equal(10, Play(() => stroke("b10", "b11")));
-			Assert.Empty(Engine.Errors);
-		}
-
-		[Fact]
-		public void DivideBlockKaizenScoresEachPieceInItsOwnColourAndWaitsOnOneColourForAll()
-		{
-			Harness.StartGame("divideblockkaizen");
-			GameObject[] blocks = Host.Find("blocksParent").GetComponentsInChildren<Games.DivideBlockKaizen.DivideSameBlock>().Select(b => b.gameObject).ToArray();
-			// A stroke: the finger drags from one block to another and enters what lies between (a coloured block keeps its colour).
-			Action<int, int> stroke = (from, to) => PointerInput.Drag(blocks[from], blocks[to].transform.position);
-			Assert.Equal(0, Play(() => { stroke(0, 1); stroke(1, 3); stroke(3, 2); }));
-			PointerInput.Tap(blocks[2]);
-			PointerInput.Tap(blocks[3]);
-			Assert.Equal(10, Play(() => stroke(2, 3)));
-			Assert.Empty(Engine.Errors);
-		}
-
-		[Fact]
-		public void DanmenKaizenScoresTheCrossSectionOfTheCutAndDeductsAnother()
-		{
-			IGameController game = Harness.StartGame("danmenkaizen");
 			// The door's and the blade's animation events come at the ends of their clips (Player's table).
-			Engine.Run(1.1f);
-			Assert.Equal(10, PlayRight(game, () =>
+			Harness.StartGame("danmenkaizen");
+			RightThenWrong(right =>
 			{
-				Host.Call("Games.DanmenKaizen.DanmenController.OnAnswerSelected", Slot(i => Host.Find("transAnswerChoices" + i), "m0", true));
-			}));
-			Engine.Run(2.2f);
-			Assert.Equal(5, Play(() =>
-			{
-				Host.Call("Games.DanmenKaizen.DanmenController.OnAnswerSelected", Slot(i => Host.Find("transAnswerChoices" + i), "m0", false));
-			}));
+				Engine.Run(right ? 1.1f : 2.2f);
+				Host.Call("Games.DanmenKaizen.DanmenController.OnAnswerSelected", Slot(i => Host.Find("transAnswerChoices" + i), "m0", right));
+			});
 			Assert.Equal(16, Games.DanmenKaizen.BLINDED_AM_ME.MeshCut._new_vertices.Count);
-			Assert.Empty(Engine.Errors);
 		}
 
 		[Fact]
-		public void DoubleLaserBeamScoresTheBeamMirroredIntoItsGoalAndDeductsOneTurnedAway()
+		public void ProjectionIsRightWhenTheChoiceWithTheShapesTagIsPicked()
 		{
-			// The question's board: a beamer firing right at a mirror (its face Wall up and right of it: the beam
-			// goes up) above the goal (Player's prefab lines).
-			IGameController game = Harness.StartGame("doublelaserbeam");
-			// Turned by a tap, the mirror sends the beam down into its goal; untouched, the next one sends it away.
-			Host.Tap("WallContainer(Clone)");
-			Engine.Run(0.6f);
-			Assert.Equal(10, PlayRight(game, () => Host.Call("Games.DoubleLaserBeam.DoubleLaserBeamController.Submit")));
-			Assert.Equal(5, Play(() => Host.Call("Games.DoubleLaserBeam.DoubleLaserBeamController.Submit")));
-			Assert.Empty(Engine.Errors);
+			Harness.StartGame("projection");
+			RightThenWrong(right => Host.Call("ProjectionController.OnClick", right ? "1" : "0"));
 		}
 
 		[Fact]
-		public void CrocodileScoresTheStepOntoTheGoalAndSendsThePlayerBackFromTheCrocodile()
+		public void SimplePuzzleIsRightWhenTheChoiceThatShowsTheSpunShapeIsPicked()
 		{
-			// The level q1: a crocodile facing west, the player and the goal in a row; the goal loads it again, in place of the old one.
-			IGameController game = Harness.StartGame("crocodile");
-			Transform player = Host.Find("Player").transform;
-			Vector3 start = player.position;
-			int parts = Harness.Clones();
-			Assert.Equal(0, Play(() => { Host.Call("CrocodilePlayer.Move", "3"); Engine.Run(1); }));
-			Assert.Equal(start, player.position);
-			Assert.Equal(10, PlayRight(game, () => Host.Call("CrocodilePlayer.Move", "1")));
-			Assert.Equal(parts, Harness.Clones());
-			Assert.Empty(Engine.Errors);
+			Harness.StartGame("simplepuzzle");
+			RightThenWrong(right => Host.Call("SpinSpinController.OnClickChoice", Choice("ansObject", right)));
 		}
 
 		[Fact]
-		public void CombineBlocksScoresThePieceDroppedOntoTheBoardAndNotOneHangingOffIt()
+		public void SixSightIsRightWhenTheViewFromTheCameraIsPicked()
 		{
-			Harness.StartGame("combineblocks");
-			Engine.Run(1.2f);
-			// The finger on a corner block of the square piece (turned a quarter at the start).
-			GameObject block = Host.Find("block(Clone)");
-			Vector3 board = Host.Find("board").transform.position, corner = block.transform.position - block.transform.parent.position;
-			Pointer(block, ExecuteEvents.pointerEnterHandler);
-			Assert.Equal(0, Play(() => Host.Drag("block(Clone)", board.x - corner.x, board.y - corner.y)));
-			Assert.Equal(10, Play(() => Host.Drag("block(Clone)", board.x + corner.x, board.y + corner.y)));
-			Assert.Empty(Engine.Errors);
-		}
-
-		/// <summary>A stroke of the finger over the drawing panel, through the named nodes.</summary>
-		private static void Draw(params string[] nodes)
-		{
-			GameObject panel = Host.Find("DrawPanel");
-			PointerEventData e = PointerInput.Data(panel, Host.Find(nodes[0]).transform.position);
-			ExecuteEvents.Execute(panel, e, ExecuteEvents.beginDragHandler);
-			foreach (string n in nodes.Skip(1))
+			// the two cubes lie side by side; of the three pictures (five tiles a row, white where a cube shows) the
+			// right one is two tiles side by side. The answer is submitted when the camera's shutter animation ends
+			// (its clip's event, Player's table)
+			Harness.StartGame("sixsight");
+			RightThenWrong(right =>
 			{
-				e.position = Host.Find(n).transform.position;
-				ExecuteEvents.Execute(panel, e, ExecuteEvents.dragHandler);
-				Engine.Step();
-			}
-			ExecuteEvents.Execute(panel, e, ExecuteEvents.endDragHandler);
+				var tiles = UnityEngine.Object.FindObjectOfType<Games.SixSight.SixSightController>().GetComponentsInChildren<Image>();
+				Host.Call("Games.SixSight.SixSightController.OnAnswerClicked", Enumerable.Range(1, 3).Select(k => tiles.Where(i => i.name == "answerTiles" + k).Select((i, n) => i.color == Color.white ? n : -1).Where(n => n >= 0).ToList())
+					.ToList().FindIndex(w => (w.Count == 2 && w[1] == w[0] + 1) == right).ToString());
+				Engine.Run(1.5f);
+			});
 		}
 
 		[Fact]
-		public void ConnectInOrderScoresTheLineThroughThePointsInOrderAndNotAPartOfIt()
+		public void TwoColorsIsRightWhenTheCutFaceOfTheQuestionsSolidIsPicked()
 		{
-			Harness.StartGame("connectinorder");
-			Assert.Equal(0, Play(() => Draw("Node0-0", "Node0-1")));
-			Assert.Equal(10, Play(() => Draw("Node0-1", "Node0-2")));
-			Assert.Empty(Engine.Errors);
+			Harness.StartGame("twocolors");
+			RightThenWrong(right => Host.Call("TwocolorsController.ToggleAns", Choice("q1_lower", right)));
 		}
 
 		[Fact]
-		public void ConnectMarkScoresTheLineJoiningTheMarksAndNotAPartOfIt()
+		public void TwoImagesIsRightWhenTheChoiceThatThePanelsMakeIsPicked()
 		{
-			Harness.StartGame("connectmark");
-			Assert.Equal(0, Play(() => Draw("Node0-0", "Node0-1")));
-			Assert.Equal(10, Play(() => Draw("Node0-1", "Node0-2")));
-			Assert.Empty(Engine.Errors);
+			Harness.StartGame("twoimages");
+			RightThenWrong(right => Host.Call("TwoimagesController.OnClickAnswerBtn", Correct(right)));
+		}
+
+		/// <summary>The slot of the piece that completes the cube (its cubes are named by their places, the others' are plain clones), or another.</summary>
+		internal static string Cube(bool right)
+		{
+			return Enumerable.Range(0, 3).First(i => Host.Find("choiceParents" + i).GetComponentsInChildren<Transform>().Any(t => t.name.StartsWith("(")) == right).ToString();
+		}
+
+		[Fact]
+		public void MakeCubeIsRightWhenThePieceThatCompletesTheCubeIsPickedFromItsShuffledSlot()
+		{
+			UnityEngine.Random.InitState(1); // the same slots each run: the right piece is not in the first
+			Harness.StartGame("makecube");
+			Assert.NotEqual("0", Cube(true));
+			RightThenWrong(right => Host.Call("MakeCubeController.OnClickAnswerBtn", Cube(right)));
+		}
+
+		[Fact]
+		public void FoldPaperIsRightWhenTheUnfoldedPaperIsPicked()
+		{
+			Harness.StartGame("foldpaper");
+			RightThenWrong(right => Host.Call("FoldPaperController.OnClickAnswerBtn", Choice("q1-ans", right)));
+		}
+
+		[Fact]
+		public void JunbanLineIsRightWhenTheChoiceJoiningThePiecesInOrderIsPicked()
+		{
+			// Pieces 1, 2, 3 apart on the board; each choice's picture draws its lines over a copy of them.
+			Harness.StartGame("junbanline");
+			RightThenWrong(right => Host.Call("JunbanLineController.OnClickChoice", Enumerable.Range(0, 3).First(k =>
+			{
+				Transform picture = Host.Find("choiceButtons" + k).transform.GetChild(0);
+				Vector3[] pieces = new[] { "1", "2", "2", "3" }.Select(n => picture.Find(n).position).ToArray();
+				return UnityEngine.Object.FindObjectsOfType<LineRenderer>().Where(l => l.name == "ChoiceLineObject" + (k + 1))
+					.SelectMany(l => new[] { l.GetPosition(0), l.GetPosition(1) }).SequenceEqual(pieces) == right;
+			}).ToString()));
+		}
+
+		[Fact]
+		public void PaintRollerIsRightWhenThePaintedBoardIsPickedAmongThree()
+		{
+			// the answer board that shows the painted (red) square
+			Harness.StartGame("paintroller");
+			RightThenWrong(right => Host.Call("PaintRollerController.SubmitAns", Slot(i => Entries("answerAreas")[i], "redsquarePrefab", right)));
+		}
+
+		[Fact]
+		public void SeeAboveIsRightWhenTheMapOfTheMazeFlownThroughIsPicked()
+		{
+			Harness.StartGame("seeabove");
+			RightThenWrong(right => Host.Call("SeeAboveController.ShowAnswer", Slot(i => Host.Find((i + 1).ToString()), "answerMaze", right)));
 		}
 	}
 }

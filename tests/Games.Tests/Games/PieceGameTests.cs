@@ -1,9 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using PlayerApp;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -11,78 +10,31 @@ using static Games.Tests.Harness;
 
 namespace Games.Tests
 {
-	/// <summary>Issue 7's mini-games, each started as the battle does and played to a right and a wrong answer.</summary>
-	public class Issue7Tests
+	/// <summary>The games of pieces placed on a board, each started as the battle does and played to a right and a wrong answer.</summary>
+	public class PieceGameTests
 	{
-		/// <summary>Plays one move, waits for the score to change and the next question: +1 up, -1 down, 0 none.</summary>
-		private static int Play(Action move)
-		{
-			return Math.Sign(ScoreChange(move));
-		}
-
 		[Fact]
-		public void Bongard()
+		public void ArrangeWatermelonIsRightWhenTheGroupsAreSaidEqualOrNotAsTheyAre()
 		{
-			IGameController game = Harness.StartGame("bongard");
-			Func<bool, string> panel = right => Get<List<GameObject>>(game, "questionPrefabs").First(p => (p.name == "002") == right).name;
-			Assert.Equal(1, Play(() => Host.Tap(panel(true))));
-			Assert.Equal(-1, Play(() => Host.Tap(panel(false))));
-		}
-
-		[Fact]
-		public void BackView()
-		{
-			IGameController game = Harness.StartGame("backview");
-			Func<bool, string> choice = right => ((Get<int>(game, "ans") + (right ? 0 : 1)) % 3).ToString();
-			Assert.Equal(1, Play(() => Host.Call("BackViewController.ToggleAnsButton", choice(true))));
-			Assert.Equal(-1, Play(() => Host.Call("BackViewController.ToggleAnsButton", choice(false))));
-		}
-
-		[Fact]
-		public void ArrangeWatermelon()
-		{
-			IGameController game = Harness.StartGame("arrangewatermelon");
 			// q1 holds two melons against one watermelon, q2 two against two.
-			Func<bool> equal = () => (string)Get<Dictionary<string, object>>(game, "nextQuestion")["name"] == "q2";
+			Harness.StartGame("arrangewatermelon");
+			Func<string, int> count = name => UnityEngine.Object.FindObjectsOfType<Transform>().Count(t => t.name == name);
 			Engine.Run(2);
-			bool first = equal();
-			Assert.Equal(1, Play(() => Host.Call("ArrangeWatermelonController.Decide", first.ToString())));
-			bool second = equal();
-			Assert.Equal(-1, Play(() => Host.Call("ArrangeWatermelonController.Decide", (!second).ToString())));
+			RightThenWrong(right => Host.Call("ArrangeWatermelonController.Decide", (count("melon") == count("wmelon") == right).ToString()));
 		}
 
 		[Fact]
-		public void BlockOverlap()
+		public void BlockOverlapIsRightWhenTheCellsWhereBothShapesAreFilledAreMarked()
 		{
 			// The shapes of Player's Jsons/block and the question's front and back.
 			Harness.StartGame("blockoverlap");
-			// The cells where both shapes are filled: the first one only.
+			// The cells where both shapes are filled: the first one only (the next board is submitted unmarked).
 			Host.Tap("unit0_0");
-			Assert.Equal(1, Play(() => Host.Call("BlockOverlapController.Submit")));
-			Assert.Equal(-1, Play(() => Host.Call("BlockOverlapController.Submit")));
+			RightThenWrong(right => Host.Call("BlockOverlapController.Submit"));
 		}
 
 		[Fact]
-		public void ArrowMaze()
-		{
-			Harness.StartGame("arrowmaze");
-			Engine.Run(4);
-			// The car starts on the left square; the arrow leads right to the goal, the way left is blocked.
-			Assert.Equal(1, Play(() => Host.Call("ArrowMazePlayer.Move", "1")));
-			Assert.Equal(0, Play(() => Host.Call("ArrowMazePlayer.Move", "3")));
-		}
-
-		[Fact]
-		public void ArrowBarrierMaze()
-		{
-			Harness.StartGame("arrowbarriermaze");
-			// The mushroom starts in the top left corner, the goal is to its right; the way left is the maze's edge.
-			Assert.Equal(1, Play(() => Host.Call("ArrowBarrierMazePlayer.LongPressMove", "1")));
-			Assert.Equal(0, Play(() => Host.Call("ArrowBarrierMazePlayer.LongPressMove", "3")));
-		}
-
-		[Fact]
-		public void ColorfulPallete()
+		public void ColorfulPalleteIsRightWhenTheCellTakesAColourUnlikeItsNeighbours()
 		{
 			Harness.StartGame("colorfulpallete");
 			Engine.Run(1);
@@ -91,31 +43,12 @@ namespace Games.Tests
 			// table) and let go on the cell; the splash's clip then ends.
 			Vector3 cell = UnityEngine.Object.FindObjectsOfType<Games.ColorfulPallete.ColorfulPaletteCellBlock>()
 				.First(c => c.gameObject.activeInHierarchy && c.transform.Find("patternImage").GetComponent<Image>().sprite == null).transform.position;
-			Assert.Equal(0, Play(() => Host.Drag("PaletteKetchup", cell.x, cell.y)));
-			Assert.Equal(1, Play(() => Host.Drag("PaletteMayonnaise", cell.x, cell.y)));
+			Assert.Equal(0, ScoreChange(() => Host.Drag("PaletteKetchup", cell.x, cell.y)));
+			Assert.Equal(10, ScoreChange(() => Host.Drag("PaletteMayonnaise", cell.x, cell.y)));
 		}
 
 		[Fact]
-		public void BalloonsBombs()
-		{
-			Harness.StartGame("balloonsbombs");
-			// The balloon that no arrow hits is picked; a tap on a balloon's collider sends it OnMouseUpAsButton.
-			Issue10Tests.WrongThenRight(right => Issue10Tests.TapBalloon(!right));
-		}
-
-		[Fact]
-		public void AroundTheWorld()
-		{
-			IGameController game = Harness.StartGame("aroundtheworld");
-			Engine.Run(1);
-			// Two islands: the start (left) and the goal (right). Going to the goal ends the trip; the start is no move.
-			Func<int, GameObject> panel = j => Get<GameObject[,]>(game, "panels")[0, j];
-			Assert.Equal(1, Play(() => UnityEngine.EventSystems.PointerInput.Tap(panel(1))));
-			Assert.Equal(0, Play(() => UnityEngine.EventSystems.PointerInput.Tap(panel(0))));
-		}
-
-		[Fact]
-		public void BlackWhiteTictactoe()
+		public void BlackWhiteTictactoeIsWonByTheSideThatMakesARowAndNotEndedByTheClock()
 		{
 			Harness.StartGame("blackwhitetictactoe");
 			// A two-player game (IMultiplayerGame) is not ended by the battle's clock.
@@ -140,39 +73,169 @@ namespace Games.Tests
 		}
 
 		[Fact]
-		public void CoinMazeBattle()
+		public void FourIsInvalidIsRightWhenThePieceLeavesNoRowOfFour()
 		{
-			var game = Harness.StartGame("coinmazebattle");
-			Engine.Run(1);
-			var menus = Get<Games.CoinMazeBattle.CoinMazeBattlePlayerMenu[]>(game, "playerMenus");
-			// Player 1 (top left) steps right onto the coin; player 2 (bottom left) runs into the maze's edge.
-			Host.Call("CoinMazeBattleController.OnDirectionalPadPressed", "3");
-			Engine.Run(2);
-			Assert.Equal(1, menus[0].PlayerScore);
-			Host.Call("CoinMazeBattleController.OnDirectionalPadPressed", "5");
-			Engine.Run(2);
-			Assert.Equal(0, menus[1].PlayerScore);
-			Assert.Empty(Engine.Errors);
+			Harness.StartGame("fourisinvalid");
+			RightThenWrong(right => PointerInput.Drag(Host.Find(right ? "playerMaruPrefab(Clone)" : "playerBatuPrefab(Clone)"), Vector2.zero, Host.Find("boardHolePrefab(Clone)")));
+		}
+
+		[Fact]
+		public void GhostMansionIsRightWhenTheLightShowsTheGhostsWithoutWakingOne()
+		{
+			Harness.StartGame("ghostmansion");
+			RightThenWrong(right =>
+			{
+				Host.Call("GhostMansionAddLight.OnPointerDown");
+				Array.Find(UnityEngine.Object.FindObjectsOfType<Games.GhostMansion.GhostMansionElement>(), e => e.X == 0 && e.Y == (right ? 0 : 2)).OnPointerEnter();
+				Host.Call("GhostMansionAddLight.OnPointerUp");
+			});
+		}
+
+		[Fact]
+		public void FitTheBlocksKaizenIsRightWhenTheShapeFillsTheFreeCells()
+		{
+			IGameController game = Harness.StartGame("fittheblockskaizen");
+			// the shape comes turned: turned back upright, its upper block is picked and dropped on a free cell
+			while (Get<int>(game, "blockRotationZ") != 0)
+			{
+				Host.Call("FitTheBlocksController.Rotate", "true");
+				Engine.Run(1);
+			}
+			Vector3[] cells = Host.Find("boardBlocksRect").GetComponentsInChildren<Games.FitTheBlocksKaizen.FitTheBlocksDrop>().Select(c => c.transform.position).ToArray();
+			Action<Vector3> drop = at =>
+			{
+				Host.Tap("dragBlockPrefab(Clone)");
+				Host.Drag("dragBlocksParent", at.x, at.y);
+			};
+			// on the lower cell the lower block hangs off the board; on the upper one the shape fills both cells
+			Assert.Equal(0, ScoreChange(() => drop(cells[1])));
+			Assert.Equal(10, ScoreChange(() => drop(cells[0])));
+		}
+
+		/// <summary>The shape's one block dropped on an open cell (fittheblocks) or a cell of its colour (the colourful one) fits; on another it goes back.</summary>
+		[Theory]
+		[InlineData("fittheblocks")]
+		[InlineData("fitthecolorfulblocks")]
+		public void FitTheBlocksIsRightWhenTheBlockIsDroppedOnACellThatTakesIt(string qtype)
+		{
+			Harness.StartGame(qtype);
+			RightThenWrong(right => PointerInput.Drag(Host.Find("Block1"), Vector2.zero, Host.Find(right ? "Piece1" : "Piece2")), 0);
+			Assert.Equal(Vector3.zero, Host.Find("Block1").transform.localPosition);
+		}
+
+		[Fact]
+		public void CombineBlocksIsRightWhenThePieceIsDroppedOntoTheBoardAndNotHangingOffIt()
+		{
+			Harness.StartGame("combineblocks");
+			Engine.Run(1.2f);
+			// The finger on a corner block of the square piece (turned a quarter at the start).
+			GameObject block = Host.Find("block(Clone)");
+			Vector3 board = Host.Find("board").transform.position, corner = block.transform.position - block.transform.parent.position;
+			ExecuteEvents.Execute(block, PointerInput.Data(block, block.transform.position), ExecuteEvents.pointerEnterHandler);
+			Assert.Equal(0, ScoreChange(() => Host.Drag("block(Clone)", board.x - corner.x, board.y - corner.y)));
+			Assert.Equal(10, ScoreChange(() => Host.Drag("block(Clone)", board.x + corner.x, board.y + corner.y)));
+		}
+
+		[Fact]
+		public void PuzzleIsRightWhenThePieceOfTheGapIsDroppedInIt()
+		{
+			Harness.StartGame("puzzle");
+			RightThenWrong(right =>
+			{
+				GameObject gap = Host.Find("Piece2");
+				var piece = UnityEngine.Object.FindObjectsOfType<Games.Puzzle.PuzzlePieceMoveHandler>().First(p => (p.nowPieceNum == 2) == right);
+				PointerInput.Drag(piece.gameObject, gap.transform.position, gap);
+			});
+		}
+
+		[Fact]
+		public void PuzzleKaizenIsRightWhenThePieceOfTheGapIsDroppedInIt()
+		{
+			Harness.StartGame("puzzlekaizen");
+			RightThenWrong(right =>
+			{
+				var gap = UnityEngine.Object.FindObjectsOfType<Games.PuzzleKaizen.PuzzleDrop>().Single(d => d.enabled);
+				var piece = UnityEngine.Object.FindObjectsOfType<Games.PuzzleKaizen.PuzzleDrag>().First(p => (p.index == 2) == right);
+				PointerInput.Drag(piece.gameObject, gap.transform.position, gap.gameObject);
+			});
 		}
 
 		/// <summary>
-		/// The bomb mazes as the program holds them (Player's prefab line, the level q1 beside it): a step down
-		/// into the fence (bomb) or the wall (bomb2nd) sends the player back; two steps right reach the goal,
-		/// which loads the maze again, in place of the old one.
+		/// The board of q1 (its contents' ans: 3, 4) takes piece 3 in the left frame and piece 4 in the right; a piece shows
+		/// its kind by its sprite (NAME3, NAME4). The right fill, or each piece in the other frame.
 		/// </summary>
-		[Theory]
-		[InlineData("bomb", "BombPlayer")]
-		[InlineData("bomb2nd", "Bomb2ndPlayer")]
-		public void BombMaze(string qtype, string mover)
+		private static void Fill(string piece, string sprite, string frame, bool right)
 		{
-			Harness.StartGame(qtype);
-			Transform player = Host.Find("Player").transform;
-			Vector3 start = player.position;
-			int parts = Clones();
-			Assert.Equal(0, Play(() => { Host.Call(mover + ".Move", "2"); Engine.Run(1); }));
-			Assert.Equal(start, player.position);
-			Assert.Equal(1, Play(() => { Host.Call(mover + ".Move", "1"); Engine.Run(1); Host.Call(mover + ".Move", "1"); }));
-			Assert.Equal(parts, Clones());
+			foreach (int kind in new[] { 3, 4 })
+			{
+				Vector3 at = Host.Find(frame + ((kind == 3) == right ? "#1" : "#2")).transform.position;
+				Host.Drag(Nth(piece, t => t.GetComponent<Image>().sprite.name == sprite + kind), at.x, at.y);
+			}
+		}
+
+		[Fact]
+		public void PathGameIsRightWhenEveryFrameHoldsItsPiece()
+		{
+			var game = Harness.StartGame("pathgamecontroller");
+			Assert.False(Get<Image[]>(game, "Stars_lv1")[1].enabled);
+			RightThenWrong(right => Fill("Pieces_lv1", "PieceImages", "Frames_lv1", right));
+		}
+
+		[Fact]
+		public void PathGameKaizenIsRightWhenEveryFrameHoldsItsPiece()
+		{
+			Harness.StartGame("pathgamekaizen");
+			RightThenWrong(right => Fill("piece", "pieceImages", "frame", right));
+		}
+
+		[Fact]
+		public void TaoreruTowerIsRightWhenTheTowerThatFallsIsSaidToFall()
+		{
+			Harness.StartGame("taoreru");
+			RightThenWrong(right => Host.Call(right ? "TaoreruController.OnClickTrueButton" : "TaoreruController.OnClickFalseButton"));
+		}
+
+		[Fact]
+		public void UnbalanceBlockIsRightWhenTheBlockWhosePullTopplesTheTowerIsPicked()
+		{
+			Harness.StartGame("unbalance");
+			RightThenWrong(right => Host.Call(right ? "UnbalanceController.OnClickBlueButton" : "UnbalanceController.OnClickRedButton"));
+		}
+
+		[Fact]
+		public void TurnBlocksIsRightWhenTheTurnDropsTheAnswerBlockOffTheBoard()
+		{
+			// the answer block has walls above, left and below it: a left turn keeps it, a right turn from the start drops it
+			Harness.StartGame("turnblocks");
+			Engine.Step();
+			Assert.Equal(0, ScoreChange(() => Host.Call("TurnBlocksController.TurnLeft")));
+			Assert.Equal(10, ScoreChange(() =>
+			{
+				Host.Call("TurnBlocksController.TurnRight");
+				Engine.Run(2);
+				Host.Call("TurnBlocksController.TurnRight");
+			}));
+		}
+
+		[Fact]
+		public void MakeTreesIsRightWhenTheSeedsJoinAllTrees()
+		{
+			Harness.StartGame("maketrees");
+			RightThenWrong(right => Host.Call("MakeTreesController.OnClick", right ? "1" : "8"));
+		}
+
+		[Fact]
+		public void MoguraRescueIsRightWhenTheHoleJoinsTheMoleToTheExit()
+		{
+			Harness.StartGame("mogurarescue");
+			RightThenWrong(right => Host.Call("MoguraRescueController.OnClick", right ? "4" : "0"));
+		}
+
+		[Fact]
+		public void OthelloIsRightWhenThePieceTurnsTheLastWhite()
+		{
+			Harness.StartGame("othello");
+			RightThenWrong(right => Host.Call((right ? "2 , 0" : "0 , 1") + ".OnPointerClick")); // call "2 , 0".OnPointerClick
 		}
 	}
 }
