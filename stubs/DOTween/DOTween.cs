@@ -12,7 +12,7 @@ namespace DG.Tweening
 
 	public enum Ease { Linear, OutQuad, OutCubic, InOutBack }
 
-	public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+	public enum RotateMode { Fast, FastBeyond360 }
 
 	/// <summary>
 	/// A tween or a sequence: a timeline of duration × loops that Goto moves along, firing the

@@ -53,7 +53,7 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.EventSystems
 {
-	public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, Scroll, UpdateSelected, Select, Deselect, Move, InitializePotentialDrag, BeginDrag, EndDrag, Submit, Cancel }
+	public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, Scroll, Select, Move, BeginDrag, EndDrag, Submit, Cancel }
 	public interface IEventSystemHandler { }
 	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData e); }
 	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData e); }
@@ -324,7 +324,7 @@ namespace UnityEngine.UI
 
 	public class Image : MaskableGraphic
 	{
-		public enum Type { Simple, Sliced, Tiled, Filled }
+		public enum Type { Simple, Sliced, Filled }
 		[SerializeField] private Sprite m_Sprite;
 		public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
 		public Type type { get; set; }
@@ -421,8 +421,8 @@ namespace UnityEngine.UI
 
 	public class InputField : Selectable, IPointerClickHandler
 	{
-		public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
-		public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
+		public enum ContentType { Standard, IntegerNumber, DecimalNumber, Name, Custom }
+		public enum LineType { SingleLine, MultiLineNewline }
 		public class SubmitEvent : UnityEvent<string> { }
 		public class OnChangeEvent : UnityEvent<string> { }
 		public delegate char OnValidateInput(string text, int charIndex, char addedChar);

@@ -13,7 +13,7 @@ namespace UnityEngine
 		public int width { get; set; } = 2;
 		public int height { get; set; } = 2;
 	}
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum TextureFormat { RGBA32 = 4 }
 	public class Texture2D : Texture
 	{
 		private Color[] pixels;
@@ -210,9 +210,9 @@ namespace UnityEngine
 		}
 		public bool SimpleMove(Vector3 speed) { Move(speed * Time.deltaTime); return true; }
 	}
-	public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
-	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
-	public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic, ContinuousSpeculative }
+	public enum CollisionFlags { None = 0, Sides = 1, Below = 4 }
+	public enum RigidbodyInterpolation { None, Interpolate }
+	public enum CollisionDetectionMode { ContinuousDynamic }
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity { get; set; }

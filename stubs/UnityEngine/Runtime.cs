@@ -54,7 +54,7 @@ namespace UnityEngine
 	{
 		Tab = 9, Escape = 27, Mouse0 = 323
 	}
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Ended }
 	public struct Touch
 	{
 		public Vector2 position;
