@@ -256,7 +256,7 @@ namespace Games.Tests
 			Harness.StartGame("rotatedoor");
 			var player = UnityEngine.Object.FindObjectOfType<Games.RotateDoor.RotateDoorPlayer>();
 			// one stone, on the tile right of the start
-			Assert.Single(UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == "stone"));
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name == "stone");
 			Action<int> move = i => { player.Move(i); Engine.Run(0.5f); };
 
 			move(0); move(1);
