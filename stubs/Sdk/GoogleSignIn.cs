@@ -7,7 +7,7 @@ using SdkStandIns;
 namespace Google
 {
 	// Read by the game's own FutureAPIImpl<T>.
-	public enum GoogleSignInStatusCode { Success, Error }
+	public enum GoogleSignInStatusCode { Success }
 
 	public class GoogleSignInConfiguration
 	{

@@ -6,9 +6,9 @@ using SdkStandIns;
 namespace UnityEngine.Purchasing
 {
 	public enum ProductType { Consumable, NonConsumable }
-	public enum PurchaseProcessingResult { Complete, Pending }
+	public enum PurchaseProcessingResult { Complete }
 	public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable }
-	public enum PurchaseFailureReason { PurchasingUnavailable, ProductUnavailable, UserCancelled, Unknown }
+	public enum PurchaseFailureReason { PurchasingUnavailable, ProductUnavailable, UserCancelled }
 
 	public interface IStoreListener
 	{
@@ -24,8 +24,6 @@ namespace UnityEngine.Purchasing
 		void InitiatePurchase(Product product);
 	}
 
-	public interface IStoreExtension { }
-	public interface IAppleExtensions : IStoreExtension { }
 	public interface IExtensionProvider { }
 	public interface IPurchasingModule { }
 
@@ -100,7 +98,7 @@ namespace UnityEngine.Purchasing
 		}
 	}
 
-	class Store : IStoreController, IExtensionProvider, IAppleExtensions
+	class Store : IStoreController, IExtensionProvider
 	{
 		readonly IStoreListener listener;
 		public ProductCollection products { get; }

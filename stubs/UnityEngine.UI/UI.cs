@@ -21,7 +21,7 @@ namespace UnityEngine
 		public bool interactable { get; set; } = true;
 		public bool blocksRaycasts { get; set; } = true;
 	}
-	public interface ICanvasRaycastFilter { bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera); }
+	public interface ICanvasRaycastFilter { }
 }
 
 namespace UnityEngine.Events
@@ -53,7 +53,7 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.EventSystems
 {
-	public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, Scroll, Select, Move, BeginDrag, EndDrag, Submit, Cancel }
+	public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, BeginDrag, EndDrag }
 	public interface IEventSystemHandler { }
 	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData e); }
 	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData e); }
@@ -64,7 +64,6 @@ namespace UnityEngine.EventSystems
 	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData e); }
 	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData e); }
 	public interface IDropHandler : IEventSystemHandler { void OnDrop(PointerEventData e); }
-	public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData e); }
 
 	public class BaseEventData
 	{
@@ -74,8 +73,6 @@ namespace UnityEngine.EventSystems
 	public struct RaycastResult
 	{
 		public GameObject gameObject;
-		public Vector3 worldPosition;
-		public Vector2 screenPosition;
 	}
 	public class PointerEventData : BaseEventData
 	{
@@ -83,26 +80,16 @@ namespace UnityEngine.EventSystems
 		public PointerEventData(EventSystem es) { }
 		public Vector2 position { get; set; }
 		public Vector2 delta { get; set; }
-		public Vector2 pressPosition { get; set; }
-		public Vector3 worldPosition { get; set; }
 		public int pointerId { get; set; }
-		public float clickTime { get; set; }
 		public bool dragging { get; set; }
 		public GameObject pointerEnter { get; set; }
 		public GameObject pointerPress { get; set; }
-		public GameObject rawPointerPress { get; set; }
 		public GameObject pointerDrag { get; set; }
 		public RaycastResult pointerCurrentRaycast { get; set; }
-		public RaycastResult pointerPressRaycast { get; set; }
 	}
 
 	public class UIBehaviour : MonoBehaviour
 	{
-		protected virtual void Awake() { }
-		protected virtual void OnEnable() { }
-		protected virtual void Start() { }
-		protected virtual void OnDisable() { }
-		protected virtual void OnDestroy() { }
 		public virtual bool IsActive() { return isActiveAndEnabled; }
 	}
 
@@ -120,11 +107,10 @@ namespace UnityEngine.EventSystems
 			{
 				RectTransform r = g.transform as RectTransform;
 				if (g.raycastTarget && g.isActiveAndEnabled && r != null && r.rect.Contains((Vector2)r.InverseTransformPoint(e.position)))
-					results.Add(new RaycastResult { gameObject = g.gameObject, screenPosition = e.position, worldPosition = e.position });
+					results.Add(new RaycastResult { gameObject = g.gameObject });
 			}
 		}
 	}
-	public class BaseRaycaster : UIBehaviour { }
 
 	public static class ExecuteEvents
 	{
@@ -194,8 +180,8 @@ namespace UnityEngine.EventSystems
 	{
 		public static PointerEventData Data(GameObject target, Vector2 pos)
 		{
-			RaycastResult r = new RaycastResult { gameObject = target, screenPosition = pos, worldPosition = pos };
-			return new PointerEventData { position = pos, pressPosition = pos, worldPosition = pos, pointerCurrentRaycast = r, pointerPressRaycast = r, pointerEnter = target, pointerPress = target, rawPointerPress = target, clickTime = Time.unscaledTime };
+			RaycastResult r = new RaycastResult { gameObject = target };
+			return new PointerEventData { position = pos, pointerCurrentRaycast = r, pointerEnter = target, pointerPress = target };
 		}
 		private static Vector2 PositionOf(GameObject g) { return g.transform.position; }
 		/// <summary>The finger on the screen over a world point: where a UI object is (the stand-in's canvas is the screen), else through the main camera.</summary>
@@ -205,11 +191,11 @@ namespace UnityEngine.EventSystems
 			return ui || Camera.main == null ? world : (Vector2)Camera.main.WorldToScreenPoint(world);
 		}
 		/// <summary>What Input reports for the next frame: the mouse at that point and one touch there.</summary>
-		private static void Finger(Vector2 screen, TouchPhase phase, Vector2 delta)
+		private static void Finger(Vector2 screen)
 		{
 			Input.mousePosition = screen;
 			Input.TouchList.Clear();
-			Input.TouchList.Add(new Touch { position = screen, deltaPosition = delta, phase = phase, tapCount = 1 });
+			Input.TouchList.Add(new Touch { position = screen });
 		}
 		/// <summary>The active UI object that lies on top at a world point (its rectangle holds it) and takes T, else null.</summary>
 		public static GameObject At<T>(Vector2 p, GameObject except = null) where T : IEventSystemHandler
@@ -224,13 +210,13 @@ namespace UnityEngine.EventSystems
 			Vector2 at = PositionOf(target), screen = ScreenOf(target, at);
 			bool collider = target.GetComponent<Collider>() != null || target.GetComponent<Collider2D>() != null;
 			PointerEventData e = Data(target, at);
-			Finger(screen, TouchPhase.Began, Vector2.zero);
+			Finger(screen);
 			Input.Press(KeyCode.Mouse0);
 			ExecuteEvents.ExecuteHierarchy(target, e, ExecuteEvents.pointerEnterHandler);
 			ExecuteEvents.ExecuteHierarchy(target, e, ExecuteEvents.pointerDownHandler);
 			if (collider) target.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
 			Engine.Step();
-			Finger(screen, TouchPhase.Ended, Vector2.zero);
+			Finger(screen);
 			Input.Release(KeyCode.Mouse0);
 			ExecuteEvents.ExecuteHierarchy(target, e, ExecuteEvents.pointerUpHandler);
 			ExecuteEvents.ExecuteHierarchy(target, e, ExecuteEvents.pointerClickHandler);
@@ -247,7 +233,7 @@ namespace UnityEngine.EventSystems
 		{
 			Vector2 from = PositionOf(target);
 			PointerEventData e = Data(target, from);
-			Finger(ScreenOf(target, from), TouchPhase.Began, Vector2.zero);
+			Finger(ScreenOf(target, from));
 			Input.Press(KeyCode.Mouse0);
 			GameObject over = ExecuteEvents.ExecuteHierarchy(target, e, ExecuteEvents.pointerEnterHandler);
 			ExecuteEvents.ExecuteHierarchy(target, e, ExecuteEvents.pointerDownHandler);
@@ -259,9 +245,9 @@ namespace UnityEngine.EventSystems
 			for (int i = 1; i <= steps; i++)
 			{
 				Vector2 p = Vector2.Lerp(from, to, i / (float)steps);
-				e.delta = p - last; e.position = p; e.worldPosition = p; last = p;
-				e.pointerCurrentRaycast = new RaycastResult { gameObject = dropOn, screenPosition = p, worldPosition = p };
-				Finger(ScreenOf(target, p), TouchPhase.Moved, ScreenOf(target, p) - ScreenOf(target, p - e.delta));
+				e.delta = p - last; e.position = p; last = p;
+				e.pointerCurrentRaycast = new RaycastResult { gameObject = dropOn };
+				Finger(ScreenOf(target, p));
 				GameObject now = ExecuteEvents.GetEventHandler<IPointerEnterHandler>(At<IPointerEnterHandler>(p, dragged == target ? target : null));
 				if (now != over)
 				{
@@ -273,7 +259,7 @@ namespace UnityEngine.EventSystems
 				ExecuteEvents.Execute(dragged, e, ExecuteEvents.dragHandler);
 				Engine.Run(2 * Engine.FrameTime); // the finger moves over two frames a step
 			}
-			Finger(ScreenOf(target, to), TouchPhase.Ended, Vector2.zero);
+			Finger(ScreenOf(target, to));
 			Input.Release(KeyCode.Mouse0);
 			ExecuteEvents.ExecuteHierarchy(target, e, ExecuteEvents.pointerUpHandler);
 			if (dropOn != null) ExecuteEvents.ExecuteHierarchy(dropOn, e, ExecuteEvents.dropHandler);
@@ -313,18 +299,18 @@ namespace UnityEngine.UI
 		public readonly List<int> Indices = new List<int>();
 		public int currentVertCount { get { return Vertices.Count; } }
 		public void Clear() { Vertices.Clear(); Indices.Clear(); }
-		public void AddVert(Vector3 p, Color32 c, Vector2 uv) { Vertices.Add(new UIVertex { position = p, color = c, uv0 = uv }); }
+		public void AddVert(Vector3 p, Color32 c, Vector2 uv) { Vertices.Add(new UIVertex { position = p }); }
 		public void AddTriangle(int a, int b, int c) { Indices.Add(a); Indices.Add(b); Indices.Add(c); }
 		public void Dispose() { }
 	}
 	public struct UIVertex
 	{
-		public Vector3 position; public Color32 color; public Vector2 uv0;
+		public Vector3 position;
 	}
 
 	public class Image : MaskableGraphic
 	{
-		public enum Type { Simple, Sliced, Filled }
+		public enum Type { Simple, Sliced }
 		[SerializeField] private Sprite m_Sprite;
 		public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
 		public Type type { get; set; }
@@ -338,13 +324,12 @@ namespace UnityEngine.UI
 		public int fontSize { get; set; } = 14;
 	}
 
-	public abstract class BaseMeshEffect : UIBehaviour { }
-	public class Shadow : BaseMeshEffect
+	public class Shadow : UIBehaviour
 	{
 		public Color effectColor { get; set; } = new Color(0, 0, 0, 0.5f);
 	}
 	public class Outline : Shadow { }
-	public class GraphicRaycaster : BaseRaycaster { }
+	public class GraphicRaycaster : UIBehaviour { }
 
 	public struct SpriteState { public Sprite pressedSprite; }
 
@@ -370,13 +355,12 @@ namespace UnityEngine.UI
 		public virtual void OnPointerExit(PointerEventData e) { }
 	}
 
-	public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+	public class Button : Selectable, IPointerClickHandler
 	{
 		public class ButtonClickedEvent : UnityEvent { }
 		[SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 		public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
 		public virtual void OnPointerClick(PointerEventData e) { if (IsActive() && IsInteractable()) m_OnClick.Invoke(); }
-		public virtual void OnSubmit(BaseEventData e) { if (IsActive() && IsInteractable()) m_OnClick.Invoke(); }
 	}
 
 	public class Toggle : Selectable, IPointerClickHandler
@@ -421,7 +405,7 @@ namespace UnityEngine.UI
 
 	public class InputField : Selectable, IPointerClickHandler
 	{
-		public enum ContentType { Standard, IntegerNumber, DecimalNumber, Name, Custom }
+		public enum ContentType { Standard, IntegerNumber, DecimalNumber }
 		public enum LineType { SingleLine, MultiLineNewline }
 		public class SubmitEvent : UnityEvent<string> { }
 		public class OnChangeEvent : UnityEvent<string> { }
@@ -434,7 +418,6 @@ namespace UnityEngine.UI
 		public SubmitEvent onEndEdit = new SubmitEvent();
 		public OnChangeEvent onValueChanged = new OnChangeEvent();
 		public OnValidateInput onValidateInput;
-		public bool isFocused { get; private set; }
 		public string text
 		{
 			get { return m_Text; }
@@ -451,7 +434,6 @@ namespace UnityEngine.UI
 		/// <summary>The player types: each character goes through onValidateInput, then the edit ends.</summary>
 		public void Type(string typed)
 		{
-			isFocused = true;
 			string t = "";
 			foreach (char c in typed ?? "")
 			{
@@ -459,16 +441,14 @@ namespace UnityEngine.UI
 				if (a != '\0') t += a;
 			}
 			text = t;
-			isFocused = false;
 			onEndEdit.Invoke(m_Text);
 		}
-		public void ActivateInputField() { isFocused = true; }
-		public virtual void OnPointerClick(PointerEventData e) { ActivateInputField(); }
+		public virtual void OnPointerClick(PointerEventData e) { }
 	}
 
 	public class Dropdown : Selectable, IPointerClickHandler
 	{
-		public class OptionData { public string text; public Sprite image; public OptionData() { } public OptionData(string t) { text = t; } public OptionData(string t, Sprite i) { text = t; image = i; } }
+		public class OptionData { public string text; public OptionData() { } public OptionData(string t) { text = t; } public OptionData(string t, Sprite i) { text = t; } }
 		public class DropdownEvent : UnityEvent<int> { }
 		[SerializeField] private int m_Value;
 		public List<OptionData> options = new List<OptionData>();
@@ -527,11 +507,9 @@ namespace UnityEngine.UI
 	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { public override void Arrange() { Line(false); } }
 	public class GridLayoutGroup : LayoutGroup
 	{
-		public enum Axis { Horizontal, Vertical }
 		public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
 		public Vector2 cellSize = new Vector2(100, 100);
 		public Vector2 spacing;
-		public Axis startAxis;
 		public Constraint constraint;
 		public int constraintCount = 2;
 		public override void Arrange()
@@ -546,7 +524,7 @@ namespace UnityEngine.UI
 			float w = cols * cellSize.x + (cols - 1) * spacing.x, h = rows * cellSize.y + (rows - 1) * spacing.y;
 			for (int i = 0; i < cs.Count; i++)
 			{
-				int col = startAxis == Axis.Horizontal ? i % cols : i / rows, row = startAxis == Axis.Horizontal ? i / cols : i % rows;
+				int col = i % cols, row = i / cols;
 				cs[i].sizeDelta = cellSize;
 				cs[i].anchoredPosition = new Vector2(-w / 2 + cellSize.x / 2 + col * (cellSize.x + spacing.x), h / 2 - cellSize.y / 2 - row * (cellSize.y + spacing.y));
 			}

@@ -29,12 +29,8 @@ namespace UnityEngine
 		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
 		public Rect textureRect { get { return rect; } }
-		public Vector2 pivot { get; private set; }
-		public float pixelsPerUnit { get; private set; } = 100;
 		public Vector4 border { get { return Vector4.zero; } }
-		public Vector2[] vertices { get { return new Vector2[0]; } }
-		public static Sprite Create(Texture2D t, Rect r, Vector2 pivot) { return Create(t, r, pivot, 100); }
-		public static Sprite Create(Texture2D t, Rect r, Vector2 pivot, float ppu) { return new Sprite { texture = t, rect = r, pivot = pivot, pixelsPerUnit = ppu, name = t != null ? t.name : "" }; }
+		public static Sprite Create(Texture2D t, Rect r, Vector2 pivot) { return new Sprite { texture = t, rect = r, name = t != null ? t.name : "" }; }
 	}
 
 	public class Shader : Object
@@ -65,8 +61,7 @@ namespace UnityEngine
 		public int subMeshCount { get { return submeshes.Count; } set { while (submeshes.Count < value) submeshes.Add(new int[0]); while (submeshes.Count > value) submeshes.RemoveAt(submeshes.Count - 1); } }
 		public Bounds bounds { get; set; }
 		public int[] GetTriangles(int sub) { return submeshes[sub]; }
-		public void SetTriangles(int[] t, int sub) { subMeshCount = Math.Max(subMeshCount, sub + 1); submeshes[sub] = t; }
-		public void SetTriangles(List<int> t, int sub) { SetTriangles(t.ToArray(), sub); }
+		public void SetTriangles(List<int> t, int sub) { subMeshCount = Math.Max(subMeshCount, sub + 1); submeshes[sub] = t.ToArray(); }
 		public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; submeshes = new List<int[]> { new int[0] }; }
 		public void RecalculateNormals() { normals = new Vector3[vertices.Length]; }
 		public void RecalculateBounds()
@@ -111,7 +106,6 @@ namespace UnityEngine
 	{
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
-		public Vector2 size { get; set; } = Vector2.one;
 	}
 	public class LineRenderer : Renderer
 	{
@@ -133,7 +127,6 @@ namespace UnityEngine
 		public float orthographicSize { get; set; } = 5;
 		public float fieldOfView { get; set; } = 60;
 		public float depth { get; set; }
-		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 		private float Scale { get { return Screen.height / (2f * orthographicSize); } }
 		public Vector3 WorldToScreenPoint(Vector3 p)
 		{
@@ -196,7 +189,6 @@ namespace UnityEngine
 	public class MeshCollider : Collider { }
 	public class CharacterController : Collider
 	{
-		public Vector3 velocity { get; private set; }
 		public float radius { get; set; } = 0.5f;
 		public override Bounds bounds { get { return new Bounds(transform.position, Vector3.Scale(transform.lossyScale, new Vector3(2 * radius, 1, 2 * radius))); } }
 		/// <summary>Moves, unless that would take it into a collider that is not a trigger: then it stays short of it (the frame's contacts send the trigger messages).</summary>
@@ -204,13 +196,13 @@ namespace UnityEngine
 		{
 			Bounds to = bounds;
 			to.center += motion;
-			if (FindObjectsOfType<Collider>().Any(c => c.enabled && !c.isTrigger && c.gameObject != gameObject && Contacts.Overlap(to, c.bounds, false))) { velocity = Vector3.zero; return CollisionFlags.Sides; }
-			transform.position += motion; velocity = Time.deltaTime > 0 ? motion / Time.deltaTime : Vector3.zero;
+			if (FindObjectsOfType<Collider>().Any(c => c.enabled && !c.isTrigger && c.gameObject != gameObject && Contacts.Overlap(to, c.bounds, false))) return CollisionFlags.Sides;
+			transform.position += motion;
 			return CollisionFlags.None;
 		}
 		public bool SimpleMove(Vector3 speed) { Move(speed * Time.deltaTime); return true; }
 	}
-	public enum CollisionFlags { None = 0, Sides = 1, Below = 4 }
+	public enum CollisionFlags { None = 0, Sides = 1 }
 	public enum RigidbodyInterpolation { None, Interpolate }
 	public enum CollisionDetectionMode { ContinuousDynamic }
 	public class Rigidbody : Component
@@ -228,12 +220,10 @@ namespace UnityEngine
 	public class Collision
 	{
 		public GameObject gameObject { get; set; }
-		public Collider collider { get; set; }
 	}
 	public struct RaycastHit
 	{
 		public Vector3 point { get; set; }
-		public Vector3 normal { get; set; }
 		public float distance { get; set; }
 		public Collider collider { get; set; }
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
@@ -256,7 +246,7 @@ namespace UnityEngine
 				tmin = Math.Max(tmin, t1); tmax = Math.Min(tmax, t2);
 				if (tmin > tmax) return false;
 			}
-			hit = new RaycastHit { point = ray.GetPoint(tmin), distance = tmin, collider = c, normal = -ray.direction };
+			hit = new RaycastHit { point = ray.GetPoint(tmin), distance = tmin, collider = c };
 			return true;
 		}
 		public static RaycastHit[] RaycastAll(Ray ray, float max = float.PositiveInfinity, int mask = -1)
@@ -266,8 +256,7 @@ namespace UnityEngine
 			return hits.OrderBy(h => h.distance).ToArray();
 		}
 		public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray, out hit, float.PositiveInfinity); }
-		public static bool Raycast(Ray ray, out RaycastHit hit, float max) { return Raycast(ray, out hit, max, -1); }
-		public static bool Raycast(Ray ray, out RaycastHit hit, float max, int mask) { RaycastHit[] a = RaycastAll(ray, max, mask); hit = a.FirstOrDefault(); return a.Length > 0; }
+		public static bool Raycast(Ray ray, out RaycastHit hit, float max) { RaycastHit[] a = RaycastAll(ray, max); hit = a.FirstOrDefault(); return a.Length > 0; }
 		public static bool Raycast(Vector3 origin, Vector3 dir, out RaycastHit hit) { return Raycast(new Ray(origin, dir), out hit); }
 	}
 
@@ -296,22 +285,19 @@ namespace UnityEngine
 			}
 		}
 	}
-	public enum RigidbodyType2D { Dynamic, Kinematic, Static }
 	public class Rigidbody2D : Component
 	{
 		public Vector2 velocity { get; set; }
 		public float gravityScale { get; set; } = 1;
 		public bool isKinematic { get; set; }
 		public bool simulated { get; set; } = true;
-		public RigidbodyType2D bodyType { get; set; }
 		public float mass { get; set; } = 1;
 		public void AddForce(Vector2 f) { velocity += f / mass * Time.fixedDeltaTime; }
 	}
-	public class Collision2D { public GameObject gameObject { get; set; } public Collider2D collider { get; set; } }
+	public class Collision2D { }
 	public struct RaycastHit2D
 	{
 		public Collider2D collider { get; set; }
-		public Vector2 point { get; set; }
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
 		public static implicit operator bool(RaycastHit2D h) { return h.collider != null; }
 	}
@@ -322,12 +308,11 @@ namespace UnityEngine
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 dir, float distance, int mask = -1)
 		{
 			Collider2D c = OverlapPoint(origin);
-			return c != null ? new RaycastHit2D { collider = c, point = origin } : default(RaycastHit2D);
+			return c != null ? new RaycastHit2D { collider = c } : default(RaycastHit2D);
 		}
 	}
 	public struct LayerMask
 	{
-		public int value;
 		public static int NameToLayer(string name) { return 0; }
 	}
 
@@ -367,7 +352,6 @@ namespace UnityEngine
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1;
 		public bool loop { get; set; }
-		public float time { get; set; }
 		private float startedAt = -1;
 		public bool isPlaying { get { return clip != null && startedAt >= 0 && (loop || Time.time - startedAt < clip.length); } }
 		public void Play() { startedAt = Time.time; }
@@ -389,7 +373,7 @@ namespace UnityEngine
 	}
 	public class RectOffset
 	{
-		public int left, right, top, bottom;
+		public int left, right, top;
 		public RectOffset() { }
 		public int horizontal { get { return left + right; } }
 	}
@@ -397,6 +381,5 @@ namespace UnityEngine
 	{
 		public readonly List<KeyValuePair<string, string>> Fields = new List<KeyValuePair<string, string>>();
 		public void AddField(string k, string v) { Fields.Add(new KeyValuePair<string, string>(k, v ?? "")); }
-		public byte[] data { get { return System.Text.Encoding.UTF8.GetBytes(string.Join("&", Fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value)))); } }
 	}
 }

@@ -34,7 +34,7 @@ namespace UnityEngine
 			{
 				Rigidbody2D rb = c.GetComponentInParent<Rigidbody2D>();
 				if (rb == null || rb.simulated)
-					shapes.Add(new Shape { c = c, trigger = c.isTrigger, body = rb, dynamic = rb != null && !rb.isKinematic && rb.bodyType == RigidbodyType2D.Dynamic, flat = true });
+					shapes.Add(new Shape { c = c, trigger = c.isTrigger, body = rb, dynamic = rb != null && !rb.isKinematic, flat = true });
 			}
 			shapes = shapes.OrderBy(s => s.body == null).ToList();
 			var now = new Dictionary<Tuple<Component, Component>, bool>();
@@ -77,8 +77,8 @@ namespace UnityEngine
 		private static object Argument(Component other, bool trigger, bool flat)
 		{
 			if (trigger) return other;
-			if (flat) return new Collision2D { gameObject = other.gameObject, collider = (Collider2D)other };
-			return new Collision { gameObject = other.gameObject, collider = (Collider)other };
+			if (flat) return new Collision2D();
+			return new Collision { gameObject = other.gameObject };
 		}
 	}
 }

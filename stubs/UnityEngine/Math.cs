@@ -210,11 +210,11 @@ namespace UnityEngine
 
 	public struct Matrix4x4
 	{
-		public float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m33;
+		public float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23;
 		public static Matrix4x4 TRS(Vector3 t, Quaternion r, Vector3 s)
 		{
 			Vector3 X = r * new Vector3(s.x, 0, 0), Y = r * new Vector3(0, s.y, 0), Z = r * new Vector3(0, 0, s.z);
-			return new Matrix4x4 { m00 = X.x, m10 = X.y, m20 = X.z, m01 = Y.x, m11 = Y.y, m21 = Y.z, m02 = Z.x, m12 = Z.y, m22 = Z.z, m03 = t.x, m13 = t.y, m23 = t.z, m33 = 1 };
+			return new Matrix4x4 { m00 = X.x, m10 = X.y, m20 = X.z, m01 = Y.x, m11 = Y.y, m21 = Y.z, m02 = Z.x, m12 = Z.y, m22 = Z.z, m03 = t.x, m13 = t.y, m23 = t.z };
 		}
 		public Vector3 MultiplyPoint(Vector3 p) { return new Vector3(m00 * p.x + m01 * p.y + m02 * p.z + m03, m10 * p.x + m11 * p.y + m12 * p.z + m13, m20 * p.x + m21 * p.y + m22 * p.z + m23); }
 	}
@@ -302,10 +302,8 @@ namespace UnityEngine
 	{
 		public const float PI = (float)Math.PI;
 		public const float Infinity = float.PositiveInfinity;
-		public const float NegativeInfinity = float.NegativeInfinity;
 		public const float Deg2Rad = PI / 180f;
 		public const float Rad2Deg = 180f / PI;
-		public static readonly float Epsilon = float.Epsilon;
 		public static float Sin(float f) { return (float)Math.Sin(f); }
 		public static float Cos(float f) { return (float)Math.Cos(f); }
 		public static float Tan(float f) { return (float)Math.Tan(f); }

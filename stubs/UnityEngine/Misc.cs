@@ -41,10 +41,7 @@ namespace UnityEngine.Networking
 	public class DownloadHandlerBuffer : DownloadHandler { }
 	public class UploadHandler { }
 	public class UploadHandlerRaw : UploadHandler { internal byte[] data; public UploadHandlerRaw(byte[] d) { data = d; } }
-	public class UnityWebRequestAsyncOperation : AsyncOperation
-	{
-		public UnityWebRequest webRequest { get; internal set; }
-	}
+	public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
 	/// <summary>A web request carried out by HttpClient; the frame loop waits for it before the next frame.</summary>
 	public class UnityWebRequest : IDisposable
@@ -70,7 +67,7 @@ namespace UnityEngine.Networking
 
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
-			UnityWebRequestAsyncOperation op = new UnityWebRequestAsyncOperation { webRequest = this };
+			UnityWebRequestAsyncOperation op = new UnityWebRequestAsyncOperation();
 			HttpRequestMessage msg = new HttpRequestMessage(new HttpMethod(method), url);
 			if (form != null) msg.Content = new FormUrlEncodedContent(form.Fields);
 			else if (uploadHandler is UploadHandlerRaw) msg.Content = new ByteArrayContent(((UploadHandlerRaw)uploadHandler).data);
@@ -151,8 +148,6 @@ namespace UnityEngine
 		private readonly Networking.UnityWebRequest request;
 		public WWW(string url) { request = Networking.UnityWebRequest.Get(url); request.SendWebRequest(); }
 		public override bool keepWaiting { get { return !request.isDone; } }
-		public string error { get { return request.error; } }
-		public string text { get { return request.downloadHandler.text; } }
 		public byte[] bytes { get { return request.downloadHandler.data; } }
 		public void LoadImageIntoTexture(Texture2D texture) { texture.LoadImage(bytes); }
 		public void Dispose() { }

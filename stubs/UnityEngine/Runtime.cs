@@ -30,7 +30,7 @@ namespace UnityEngine
 		internal static void Reset() { time = deltaTime = unscaledTime = unscaledDeltaTime = 0; timeScale = 1; frameCount = 0; levelLoadTime = 0; }
 	}
 
-	public enum LogType { Error, Assert, Warning, Log, Exception }
+	public enum LogType { Error, Warning, Log, Exception }
 
 	public static class Debug
 	{
@@ -54,13 +54,9 @@ namespace UnityEngine
 	{
 		Tab = 9, Escape = 27, Mouse0 = 323
 	}
-	public enum TouchPhase { Began, Moved, Ended }
 	public struct Touch
 	{
 		public Vector2 position;
-		public Vector2 deltaPosition;
-		public TouchPhase phase;
-		public int tapCount;
 	}
 
 	/// <summary>Keys, mouse and touches as the player's finger gives them: Player and tests press them for one frame.</summary>

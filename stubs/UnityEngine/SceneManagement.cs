@@ -42,11 +42,10 @@ namespace UnityEngine.SceneManagement
 		{
 			Engine.AtEndOfFrame(() => LoadNow(name, mode));
 		}
-		public static AsyncOperation LoadSceneAsync(string name) { return LoadSceneAsync(name, LoadSceneMode.Single); }
-		public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode)
+		public static AsyncOperation LoadSceneAsync(string name)
 		{
 			AsyncOperation op = new AsyncOperation();
-			Engine.AtEndOfFrame(() => WaitActivation(op, name, mode));
+			Engine.AtEndOfFrame(() => WaitActivation(op, name, LoadSceneMode.Single));
 			return op;
 		}
 		private static void WaitActivation(AsyncOperation op, string name, LoadSceneMode mode)

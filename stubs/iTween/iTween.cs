@@ -56,8 +56,7 @@ public class iTween : MonoBehaviour
 	public static void ScaleFrom(GameObject target, Hashtable args) { From(target, "scaleto", args); }
 	public static void ColorTo(GameObject target, Hashtable args) { Launch(target, "colorto", args); }
 	public static void ColorTo(GameObject target, Color color, float time) { ColorTo(target, Hash("color", color, "time", time)); }
-	public static void ColorFrom(GameObject target, Hashtable args) { From(target, "colorto", args); }
-	public static void ColorFrom(GameObject target, Color color, float time) { ColorFrom(target, Hash("color", color, "time", time)); }
+	public static void ColorFrom(GameObject target, Color color, float time) { From(target, "colorto", Hash("color", color, "time", time)); }
 	public static void ShakePosition(GameObject target, Hashtable args) { Launch(target, "shakeposition", args); }
 	public static void ShakePosition(GameObject target, Vector3 amount, float time) { ShakePosition(target, Hash("amount", amount, "time", time)); }
 	public static void PunchPosition(GameObject target, Hashtable args) { Launch(target, "punchposition", args); }
