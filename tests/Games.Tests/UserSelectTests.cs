@@ -154,9 +154,8 @@ namespace Games.Tests
 			Host.Call("UserSelect.OnSettings");
 			Engine.Step();
 			Assert.Equal("v1.0.0", TextOf("versionNumber"));
-			Find("bgmSlider").GetComponent<Slider>().value = 0.25f;
-			Host.Call("GeneralSettings.OnSoundChange");
-			Assert.Equal(0.25f, PlayerPrefs.GetFloat(Const.PlayerPrefsKey.BGM_VOLUME_KEY));
+			Host.TypeText("bgmSlider", "0.5");
+			Assert.Equal(0.5f, PlayerPrefs.GetFloat(Const.PlayerPrefsKey.BGM_VOLUME_KEY));
 
 			Host.Call("GeneralSettings.TogglePushNotifications", "true");
 			Assert.True(Engine.RunUntil(() => server.Last("register_push") != null, 1f));
@@ -177,7 +176,8 @@ namespace Games.Tests
 			Engine.Step();
 			Host.TypeText("nameField", "Aki");
 			Host.TypeText("emailField", "aki at example");
-			Find("typeDropdown").GetComponent<Dropdown>().value = 1;
+			Host.TypeText("bodyField", "Hello");
+			Host.TypeText("typeDropdown", "1");
 			Host.Call("InquiryController.OnClickSendBtn");
 			Assert.True(Active("InquiryController/errorPopup"));
 			Assert.Equal("inquiryError", TextOf("InquiryController/errorMessage"));
@@ -187,6 +187,7 @@ namespace Games.Tests
 			Assert.True(Engine.RunUntil(() => Active("InquiryController/donePopup"), 1f));
 			Assert.Equal("aki@example.jp", server.Last("contact")["mail"]);
 			Assert.Equal("その他", server.Last("contact")["kind"]);
+			Assert.Equal("Hello", server.Last("contact")["message"]);
 
 			Host.Call("GeneralSettings.ToggleContact");
 			Host.Call("GeneralSettings.ToggleContact");
