@@ -111,13 +111,19 @@ namespace Games.Tests
 		public void Pittan3DIsRightWhenTheAnswerLinesAndNoOthersAreDrawn()
 		{
 			Harness.StartGame("pittan3d");
-			// q1's block is drawn by the line between nodes (0,0,0) and (0,0,-1) (its contents' line), the first two of
-			// Player's table; a line lies midway between its nodes.
-			Func<string, string> line = to => Nth("prefabConnections(Clone)", t => t.parent.name == "rootConnections" && t.position == (Host.Find("nodes#1").transform.position + Host.Find(to).transform.position) / 2);
-			string answer = line("nodes#2"), wrong = line("nodes#3");
+			// q1's block is drawn by the line between nodes (0,0,0) and (0,0,-1) (its contents' line; the board's nodes are
+			// named by their index); a line lies midway between its nodes.
+			Vector3 place = (Host.Find("(0,0,0)").transform.position + Host.Find("(0,0,-1)").transform.position) / 2;
+			var lines = Engine.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>(true)).Where(t => t.name == "prefabConnections(Clone)").ToList();
+			string answer = Nth("prefabConnections(Clone)", t => t.parent.name == "rootConnections" && t.position == place);
+			string wrong = Nth("prefabConnections(Clone)", t => t.parent.name == "rootConnections" && t.position != place);
 			var answerLine = Host.Find(answer).GetComponent<Games.Pittan3D.Pittan3DNodeConnection>();
 			int before = Harness.Score();
 
+			// every other line of the board (each drawn twice, once from each of its nodes) is drawn and taken off again
+			for (int i = 0; i < lines.Count; i++)
+				if (lines[i].parent.name == "rootConnections" && lines[i].position != place) Host.Tap("prefabConnections(Clone)#" + (i + 1));
+			Assert.Empty(Engine.Errors);
 			Host.Tap(wrong);
 			Host.Tap(answer);
 			Engine.Run(1);

@@ -344,7 +344,8 @@ namespace Games.Tests
 		[Fact]
 		public void WaterMazeIsRightWhenTheGoalIsReached()
 		{
-			// the player walks by its arrow buttons: up, the block before the goal stops it and nothing is scored;
+			// the player walks by its arrow buttons: left, the barrier on the board's edge stops it; up, the block
+			// before the goal stops it and nothing is scored;
 			// right, to the crystal's block, which raises the water, then up past the block into the goal, which scores
 			Harness.StartGame("watermaze");
 			Transform player = Host.Find("player").transform;
@@ -354,6 +355,8 @@ namespace Games.Tests
 				Engine.Run(0.4f);
 				Host.Call("WaterMazePlayer.PointerExit", direction.ToString());
 			};
+			walk(3);
+			Assert.True(player.position.x > -0.5f);
 			Assert.Equal(0, ScoreChange(() => walk(0)));
 			Assert.True(player.position.z < -1.5f);
 			walk(1);
