@@ -147,7 +147,7 @@ namespace Games.Rittai
                             AddBarriers(mazeParent, new Vector3(x - 0.49f, 0, z), 0, true);
                         else if (i == STAGE.GetLength(0) - 1)
                             AddBarriers(mazeParent, new Vector3(x + 0.49f, 0, z), 0, true);
-                        else if (j == 0)
+                        if (j == 0)
                             AddBarriers(mazeParent, new Vector3(x, 0, z + 0.49f), 90, true);
                         else if (j == STAGE.GetLength(1) - 1)
                             AddBarriers(mazeParent, new Vector3(x, 0, z - 0.49f), 90, true);

@@ -160,9 +160,6 @@ namespace Games.WaterMaze
                     // get an outer barrier.
                     if (cell != "X" && cell != "XB" && cell != "G" && cell != "S")
                     {
-                        // The i checks are an else-if chain, so a corner cell only gets the x-side
-                        // barrier from this chain; the last-column side is checked on its own
-                        // below.
                         if (i == 0)
                         {
                             GameObject wallF = Instantiate(barrier, mazeParent);
@@ -173,7 +170,7 @@ namespace Games.WaterMaze
                             GameObject wallB = Instantiate(barrier, mazeParent);
                             wallB.transform.localPosition = new Vector3(x + 0.49f, 0f, z);
                         }
-                        else if (j == 0)
+                        if (j == 0)
                         {
                             GameObject wallL = Instantiate(barrier, mazeParent);
                             wallL.transform.localPosition = new Vector3(x, 0f, z + 0.49f);
