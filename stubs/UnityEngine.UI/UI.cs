@@ -478,7 +478,7 @@ namespace UnityEngine.UI
 			{
 				foreach (Transform t in transform)
 				{
-					if (!t.gameObject.activeSelf) continue;
+					if (!t.gameObject.activeSelf || Engine.Destroying(t.gameObject)) continue; // one destroyed this frame is gone when Unity lays out
 					LayoutElement le = t.GetComponent<LayoutElement>();
 					if (le != null && le.ignoreLayout) continue;
 					yield return (RectTransform)t;

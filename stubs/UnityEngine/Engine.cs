@@ -143,6 +143,7 @@ namespace UnityEngine
 
 		// ---- destroy ----
 		internal static void ScheduleDestroy(Object o, float t) { destroyQueue.Add(new KeyValuePair<Object, float>(o, Time.time + t)); }
+		internal static bool Destroying(Object o) { return destroyQueue.Any(d => d.Key == o && Time.time >= d.Value); }
 		internal static void DestroyNow(Object o)
 		{
 			if (o.destroyed) return;

@@ -43,12 +43,12 @@ namespace Games.Tests
 
 		/// <summary>
 		/// Picks up the palette's arrow (NAME#i) that flies from the cell at the balloon's cell, or one that does not
-		/// (its rotation turns an arrow drawn pointing left), drops it on the cell and presses go.
+		/// (the turn of its arrowImg, drawn pointing left, as tree shows it), drops it on the cell and presses go.
 		/// </summary>
-		private static void Shoot(string palette, string rotation, string cell, string balloon, bool aimed, Action go)
+		private static void Shoot(string palette, string cell, string balloon, bool aimed, Action go)
 		{
 			Vector3 to = Host.Find(balloon).transform.position - Host.Find(cell).transform.position;
-			int i = Enumerable.Range(1, 8).First(n => (Vector3.Angle(Quaternion.Euler(0, 0, (float)Get(Host.Find(palette + "#" + n).GetComponent<MonoBehaviour>(), rotation)) * Vector3.left, to) < 1) == aimed);
+			int i = Enumerable.Range(1, 8).First(n => (Vector3.Angle(Host.Find(palette + "#" + n).transform.Find("arrowImg").rotation * Vector3.left, to) < 1) == aimed);
 			Host.Call(palette + "#" + i + ".OnPointerDown");
 			Host.Call(cell + ".OnPointerClick");
 			go();
@@ -73,7 +73,7 @@ namespace Games.Tests
 		{
 			// an arrow on cell 17, under the balloon of cell 12, flies at it or past it
 			Harness.StartGame("killballoon");
-			RightThenWrong(right => Shoot("arrowElement", "Rotation", "17", "12", right, () => Host.Tap("goBtnImg")));
+			RightThenWrong(right => Shoot("arrowElement", "17", "12", right, () => Host.Tap("goBtnImg")));
 		}
 
 		/// <summary>The balloon that no arrow hits is picked (a tap on a balloon's collider sends it OnMouseUpAsButton).</summary>
@@ -91,7 +91,7 @@ namespace Games.Tests
 		{
 			// an arrow on the floor cell 0 flies at the good balloon of cell 1 beside it, or away (on q1: its next level, q2, holds a balloon to hit there)
 			Harness.StartGame("numberballoon");
-			Action<bool> shoot = right => Shoot("arrowElements", "rotation", "0", "1", !right, () => Host.Call("NumberBalloonController.OnClickAnswerBtn"));
+			Action<bool> shoot = right => Shoot("arrowElements", "0", "1", !right, () => Host.Call("NumberBalloonController.OnClickAnswerBtn"));
 			Assert.Equal(0, ScoreChange(() => shoot(false)));
 			Assert.Equal(10, ScoreChange(() => shoot(true)));
 		}
@@ -101,7 +101,7 @@ namespace Games.Tests
 		{
 			// an arrow on cell 17, under the balloon of cell 12, flies at it or past it
 			Harness.StartGame("superkillballoonkaizen");
-			RightThenWrong(right => Shoot("arrowElement", "Rotation", "17", "12", right, () => Host.Call("SuperKillBalloonController.OnClickAnswerBtn")));
+			RightThenWrong(right => Shoot("arrowElement", "17", "12", right, () => Host.Call("SuperKillBalloonController.OnClickAnswerBtn")));
 		}
 
 		[Fact]

@@ -32,10 +32,12 @@ namespace Games.Tests
 		[Fact]
 		public void AroundTheWorldIsRightWhenTheTripGoesToTheGoalIsland()
 		{
-			IGameController game = Harness.StartGame("aroundtheworld");
+			Harness.StartGame("aroundtheworld");
 			Engine.Run(1);
-			// Two islands: the start (left) and the goal (right). Going to the goal ends the trip; the start is no move.
-			RightThenWrong(right => PointerInput.Tap(Get<GameObject[,]>(game, "panels")[0, right ? 1 : 0]), 0);
+			// The level q1 (field [[0, 1]]), two islands side by side on the board: the start (left) and the goal (right).
+			// Going to the goal ends the trip; the start is no move.
+			var islands = Host.Find("panelGroupBase(Clone)").GetComponentsInChildren<Games.AroundTheWorld.AroundTheWorldPanelController>().OrderBy(p => p.transform.position.x).ToArray();
+			RightThenWrong(right => PointerInput.Tap(islands[right ? 1 : 0].gameObject), 0);
 		}
 
 		[Fact]
@@ -317,7 +319,8 @@ namespace Games.Tests
 			Harness.StartGame("windmaze");
 			Engine.Step();
 			var tiles = Host.Find("maze").GetComponentsInChildren<Games.WindMaze.WindMazeTile>();
-			Assert.True(tiles[0].transform.position.x < tiles[1].transform.position.x && tiles[1].transform.position.x < tiles[2].transform.position.x);
+			Vector3[] at = tiles.Select(t => t.transform.position).ToArray();
+			Assert.True(at[0].x < at[1].x && at[1].x < at[2].x);
 			Assert.Equal(0, ScoreChange(() =>
 			{
 				foreach (int tile in new[] { 0, 2, 1 })
@@ -327,6 +330,10 @@ namespace Games.Tests
 				}
 			}));
 			Assert.Equal(10, ScoreChange(() => tiles[0].OnClick()));
+			// the maze loaded again: its tiles where the first load put them, the player on the start
+			Engine.Run(4);
+			Assert.Equal(at, Host.Find("maze").GetComponentsInChildren<Games.WindMaze.WindMazeTile>().Select(t => t.transform.position));
+			Assert.Equal(at[1], Host.Find("playerController").transform.position);
 		}
 
 		[Fact]

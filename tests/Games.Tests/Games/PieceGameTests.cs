@@ -94,9 +94,9 @@ namespace Games.Tests
 		[Fact]
 		public void FitTheBlocksKaizenIsRightWhenTheShapeFillsTheFreeCells()
 		{
-			IGameController game = Harness.StartGame("fittheblockskaizen");
-			// the shape comes turned: turned back upright, its upper block is picked and dropped on a free cell
-			while (Get<int>(game, "blockRotationZ") != 0)
+			Harness.StartGame("fittheblockskaizen");
+			// the shape comes turned (its rot= in tree): turned back upright, its upper block is picked and dropped on a free cell
+			while (Host.Find("dragBlocksParent").transform.rotation != Quaternion.identity)
 			{
 				Host.Call("FitTheBlocksController.Rotate", "true");
 				Engine.Run(1);
