@@ -16,7 +16,9 @@
 // dropped from it: the others go on without
 // them and get the users left. The match's contents come from the data folders: lobby/users.json (the
 // profiles by token), lobby/usersready.json (the monster; a DEBUG room takes "id,hp,attack,speed" from
-// the master's extraData), lobby/selectweapon.json (the weapons offered) and lobby/start.json (the battle).
+// the master's extraData), lobby/selectweapon.json (the weapons offered), lobby/start.json (the battle) and
+// lobby/results.json (each player's play type and rewards by token, which the match's end carries: the
+// bossdead damage, teamdead and timeup).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -181,7 +183,7 @@ namespace GameServer
 					if (All(m, message, c.Token)) To(room, "go", new JsonObject { ["bots"] = new JsonArray() });
 					break;
 				case "time_up":
-					if (All(m, message, c.Token)) To(room, "timeup", new JsonObject { ["results"] = new JsonArray() });
+					if (All(m, message, c.Token)) To(room, "timeup", Results(m, false));
 					break;
 				case "save_attack":
 					Saved(m, c.Token).Add((int)data["damage"]);
@@ -201,8 +203,8 @@ namespace GameServer
 					double hit = Number(m.Monster["attack"]) / m.Users.Count;
 					m.TeamDamage += hit;
 					To(room, "teamdamage", new JsonObject { ["damage"] = hit });
-					// the team's hp is gone: it has lost
-					if (m.TeamDamage >= 100) To(room, "teamdead", new JsonObject { ["results"] = new JsonArray() });
+					// this attack takes the last of the team's hp: it has lost
+					if (m.TeamDamage >= 100 && m.TeamDamage - hit < 100) To(room, "teamdead", Results(m, false));
 					break;
 				default:
 					data["type"] = message;
@@ -246,7 +248,7 @@ namespace GameServer
 		/// The attacker's saved points taken off the monster's hp: "hp" is that damage in percent of
 		/// the monster's full hp (the share of the boss's gauge), and the boss is dead at 0.
 		/// </summary>
-		private static JsonObject Attack(Match m, string token)
+		private JsonObject Attack(Match m, string token)
 		{
 			double hp = Number(m.Monster["hp"]), damage = Saved(m, token).Sum();
 			Saved(m, token).Clear();
@@ -254,8 +256,32 @@ namespace GameServer
 			return new JsonObject
 			{
 				["user"] = token, ["hp"] = damage * 100 / hp, ["blocks"] = 0, ["bossdead"] = m.Damage >= hp,
-				["results"] = new JsonObject { ["results"] = new JsonArray() }
+				["results"] = m.Damage >= hp ? Results(m, true) : new JsonObject { ["results"] = new JsonArray() }
 			};
+		}
+
+		/// <summary>
+		/// The match's end: one result a player (the profile, weapon, game and play type) and each one's
+		/// rewards from lobby/results.json, with the monster when it is beaten. A player whom the file does
+		/// not hold has type 0 and no rewards; a match begun outside the lobby has chosen no weapon (none)
+		/// or game (the first).
+		/// </summary>
+		private JsonObject Results(Match m, bool won)
+		{
+			JsonObject data = Data("lobby/results"), rewards = new JsonObject();
+			JsonArray results = new JsonArray();
+			foreach (string u in m.Users)
+			{
+				JsonNode player = data[u] ?? new JsonObject { ["rewards"] = new JsonObject() };
+				results.Add(new JsonObject
+				{
+					["user"] = Profile(u), ["weapon"] = m.Weapons.GetValueOrDefault(u),
+					["qtype"] = (string)m.Monster["game" + (m.Games.GetValueOrDefault(u) + 1)], ["playertype"] = player["playertype"]?.DeepClone()
+				});
+				rewards[u] = player["rewards"].DeepClone();
+				rewards[u]["monster"] = won ? (string)m.Monster["monsterid"] : null;
+			}
+			return new JsonObject { ["results"] = results, ["rewards"] = rewards };
 		}
 
 		private static double Number(JsonNode value)

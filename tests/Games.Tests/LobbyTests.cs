@@ -110,11 +110,16 @@ namespace Games.Tests
 		}
 
 		[Fact]
-		public void ATeamWhoseHpTheBossTakesLosesTheBattle()
+		public void ATeamWhoseHpTheBossTakesLosesTheBattleAndSeesItsResults()
 		{
 			AloneInBattle();
 			// the boss's second attack takes the lone player's 100 hp (57 each)
 			Assert.True(Engine.RunUntil(() => Ui.Active("niceTryMessage"), 60f));
+			// one result, the player's own, and the coins of their rewards
+			Assert.True(Engine.RunUntil(() => Ui.Active("allResultsContinue"), 5f));
+			Assert.Equal("Aki", Ui.TextOf("resultPanels0/playerName"));
+			Assert.False(Ui.Active("resultPanels1"));
+			Assert.Equal("15", Ui.TextOf("gemCount"));
 			Assert.Empty(Engine.Errors);
 		}
 
