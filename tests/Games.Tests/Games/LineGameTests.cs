@@ -114,7 +114,7 @@ namespace Games.Tests
 			// q1's block is drawn by the line between nodes (0,0,0) and (0,0,-1) (its contents' line; the board's nodes are
 			// named by their index); a line lies midway between its nodes.
 			Vector3 place = (Host.Find("(0,0,0)").transform.position + Host.Find("(0,0,-1)").transform.position) / 2;
-			var lines = Engine.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>(true)).Where(t => t.name == "prefabConnections(Clone)").ToList();
+			var lines = Named("prefabConnections(Clone)");
 			string answer = Nth("prefabConnections(Clone)", t => t.parent.name == "rootConnections" && t.position == place);
 			string wrong = Nth("prefabConnections(Clone)", t => t.parent.name == "rootConnections" && t.position != place);
 			var answerLine = Host.Find(answer).GetComponent<Games.Pittan3D.Pittan3DNodeConnection>();

@@ -15,7 +15,7 @@ namespace Games.Tests
 		/// <summary>The placeholders of an array field, in order (they share its name).</summary>
 		private static GameObject[] Entries(string field)
 		{
-			return Engine.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>(true)).Where(t => t.name == field).Select(t => t.gameObject).ToArray();
+			return Named(field).Select(t => t.gameObject).ToArray();
 		}
 
 		/// <summary>The first of the three answer slots that does (or doesn't) hold the named model (of the question: NAME or qN-NAME).</summary>
