@@ -122,7 +122,7 @@ public class BattleSocket : Singleton<BattleSocket>
         if (firstConnect)
         {
             string url = "client?token=" + PlayerPrefs.GetString(Constants.USER_TOKEN);
-            websocket = new WebSocket(new Uri(domain + "/client" + url));
+            websocket = new WebSocket(new Uri(domain + "/" + url));
             yield return websocket.Connect();
         }
         
