@@ -219,8 +219,8 @@ namespace Core.Boss
 
             currentUserIcon.color = color;
 
-            // Colours only the charged gems, so gemcount must not exceed the gem array length.
-            for(var i = 0; i < gemcount; i++)
+            // Colours only the charged gems that have an icon in the gem array.
+            for(var i = 0; i < gemcount && i < gems.Length; i++)
             {
                 gems[i].color = color;
             }
