@@ -171,9 +171,11 @@ namespace Core.Boss {
         StartCoroutine(view.OnDamage(user, hp));
         // Blocks push the meter back, and the result is floored and clamped at 0. For example, 7.6
         // - 3 gives 4.6, which becomes 4. A larger block count gives 0.
-        bossAttack = Mathf.Floor(bossAttack - Convert.ToInt16(jsonNode["blocks"].Get<long>()));
-        if (bossAttack < 0) {
-          bossAttack = 0;
+        if (bossAttack >= 0) {
+          bossAttack = Mathf.Floor(bossAttack - Convert.ToInt16(jsonNode["blocks"].Get<long>()));
+          if (bossAttack < 0) {
+            bossAttack = 0;
+          }
         }
       }
     }
