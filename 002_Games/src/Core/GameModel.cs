@@ -672,7 +672,7 @@ namespace Core
             }
             var lastAnswer = answerData.answers[answerData.answers.Length - 1];
             // Shifts startTime so elapsed time continues from the closing record's seconds.
-            startTime = (playtime - System.Convert.ToSingle(lastAnswer.second));
+            startTime = (answerData.currentTime - System.Convert.ToSingle(lastAnswer.second));
 
             var levels = new int[answerData.gameLevel.Length][][];
             for (int gameNum = 0; gameNum < answerData.gameLevel.Length; gameNum++)
