@@ -240,6 +240,7 @@ public class CubeStampController : IGameController {
 		stampWrong.SetActive(false);
 		floorGoal.SetActive(true);
 		floorGoalWrong.SetActive(false);
+		floorGoalWrong.transform.position = floorGoal.transform.position;
 		OnRotationComplete();
 	}
 
