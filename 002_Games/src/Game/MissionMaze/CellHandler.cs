@@ -157,7 +157,7 @@ namespace Game.MissionMaze
             cheeseCellImages[4].GetComponent<RectTransform>().sizeDelta = new Vector2(width, height);
             cheeseCellImages[5].GetComponent<RectTransform>().sizeDelta = new Vector2(width, height);
 
-            for (int i = 2; i < 5; i++)
+            for (int i = 2; i <= 5; i++)
             {
                 cheeseCellImages[i].gameObject.SetActive(false);
             }
