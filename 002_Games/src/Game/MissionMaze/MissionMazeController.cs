@@ -352,13 +352,16 @@ namespace Game.MissionMaze{
 			int nx = x + dx;
 			int ny = y - dy;
 			// The scan steps over every non-Move cell until it reaches a Move or Cheese cell;
-			// nothing stops it at the board edge.
+			// past the board edge the mouse stays where it is.
 			while (!CheckCell (nx, ny, CellType.Move)) {			// 問題盤からはみ出る、もしくはスタート位置だった場合は何もしない。もしチーズがあったらそこまでに進める。
 				if (CheckCell (nx, ny, CellType.Cheese)) {
 					break;
 				}
 				if (CheckCell (nx, ny, CellType.Move)) {			// もしCellがあったら(Moveは上書きされない)
 					break;
+				}
+				if (nx < 0 || columnSize <= nx || ny < 0 || rowSize <= ny) {
+					return new int[] { x, y };
 				}
 				nx += dx;		// 移動する
 				ny -= dy;
