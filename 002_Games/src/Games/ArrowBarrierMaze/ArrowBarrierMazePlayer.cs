@@ -280,9 +280,9 @@ namespace Games.ArrowBarrierMaze
 
                 StartCoroutine(MovePlayer(new Vector3(0, -movementDistance, 0)));
 
-                // With maxCol 5 the bound is 20. Because the test is > instead of >=, tile 20 on
-                // the bottom row takes the += branch.
-                if (currentTile > (maxCol * (maxCol - 1)))
+                // With maxCol 5 the bound is 20, so tile 20 and the rest of the bottom row
+                // count as the edge.
+                if (currentTile >= (maxCol * (maxCol - 1)))
                 {
                     currentTile = previousTile;
                     boundaryTile = true;
