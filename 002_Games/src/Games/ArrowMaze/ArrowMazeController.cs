@@ -52,6 +52,7 @@ namespace Games.ArrowMaze
         /// straight to the player and goal pop-in.
         /// </summary>
         private bool firstAnim = true;
+        private Coroutine thiefRoutine;
 
         IList<Tile> allTiles;
         GameObject obj;
@@ -714,7 +715,7 @@ namespace Games.ArrowMaze
             yield return new WaitForEndOfFrame();
             // pgWidth is never assigned in this class, so the offset stays 0 unless it is set
             // elsewhere.
-            iTween.MoveTo(player.gameObject, iTween.Hash("position", new Vector3(player.transform.localPosition.x, player.transform.localPosition.y + (pgWidth * 2), 0), "time", 0.2f));
+            iTween.MoveTo(player.gameObject, iTween.Hash("position", new Vector3(player.transform.localPosition.x, player.transform.localPosition.y + (pgWidth * 2), 0), "islocal", true, "time", 0.2f));
             iTween.ScaleTo(player.gameObject, iTween.Hash("scale", new Vector3(1, 1, 1), "time", 0.2f));
             yield return new WaitForSeconds(0.2f);
             player.GetComponent<ArrowMazePlayer>().ResetPlayer();
@@ -725,9 +726,13 @@ namespace Games.ArrowMaze
         {
             yield return new WaitForEndOfFrame();
             goalImage[3].gameObject.SetActive(true);
-            iTween.MoveTo(goal.gameObject, iTween.Hash("position", new Vector3(goal.transform.localPosition.x, goal.transform.localPosition.y + (pgWidth * 2), 0), "time", 0.2f));
+            iTween.MoveTo(goal.gameObject, iTween.Hash("position", new Vector3(goal.transform.localPosition.x, goal.transform.localPosition.y + (pgWidth * 2), 0), "islocal", true, "time", 0.2f));
             iTween.ScaleTo(goal.gameObject, iTween.Hash("scale", new Vector3(1, 1, 1), "time", 0.2f));
-            StartCoroutine(ThiefAnimation());
+            if (thiefRoutine != null)
+            {
+                StopCoroutine(thiefRoutine);
+            }
+            thiefRoutine = StartCoroutine(ThiefAnimation());
         }
 
         /// <summary>
@@ -758,7 +763,7 @@ namespace Games.ArrowMaze
             yield return new WaitForSeconds(0.5f);
             goalImage[0].gameObject.SetActive(false);
             goalImage[1].gameObject.SetActive(true);
-            StartCoroutine(ThiefAnimation());
+            thiefRoutine = StartCoroutine(ThiefAnimation());
         }
 
         void CleanUp()
