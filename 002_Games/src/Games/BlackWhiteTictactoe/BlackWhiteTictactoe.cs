@@ -311,7 +311,7 @@ namespace Games.BlackWhiteTictactoe
             selectedTile = currentTile;
 
             // If a ghost was just selected
-            if (selectedTile.IsGhost())
+            if (selectedTile.IsGhost() && previousTile != null && previousTile.IsChoice())
             {
                 HidePlaceableGhosts();
 
