@@ -114,12 +114,10 @@ public class Bomb2ndPlayer : MonoBehaviour
         // turn before. Leaving it during Back just clears isBack.
         if (col.gameObject.tag == "once" && !isBack)
         {
-            // The exit and completed counters rise together here; Back refuses to run unless they
-            // are equal.
+            // The exit counter rises here and the completed counter when the lift tween ends;
+            // Back and Move refuse to run unless they are equal.
             triggerExitCount += 1;
-            iTween.MoveTo(player,iTween.Hash("y",1.9f,"time",1,"easetype","easeInQuint"));
-
-            triggerCompletedCount += 1;
+            iTween.MoveTo(player,iTween.Hash("y",1.9f,"time",1,"easetype","easeInQuint","oncomplete","LiftCompleteHandler","oncompletetarget",gameObject));
 
             // Needs at least two turns; a "once" exit before the first Move would index out of
             // range.
@@ -129,6 +127,11 @@ public class Bomb2ndPlayer : MonoBehaviour
         {
             isBack = false;
         }
+    }
+
+    void LiftCompleteHandler()
+    {
+        triggerCompletedCount += 1;
     }
 
     public void OnOpenedDoorEnter(Collider col)
@@ -227,7 +230,7 @@ public class Bomb2ndPlayer : MonoBehaviour
     /// </summary>
     public void Move(int i)
     {
-        if (isTimeOver || isFinished || isMoving || resetting || skipping || isBack)
+        if (isTimeOver || isFinished || isMoving || resetting || skipping || isBack || triggerCompletedCount != triggerExitCount)
             return;
 
         controller.Busy();
