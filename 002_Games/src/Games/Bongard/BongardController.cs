@@ -63,10 +63,9 @@ namespace Games.Bongard
         {
             base.LoadQuestion(question);
             Init();
-            CreateQuestion();
-            // Must run after CreateQuestion, which therefore still sees the tutorial flag from the
-            // previous question when placing panels.
+            // Must run before CreateQuestion, which uses the tutorial flag when placing panels.
             isTutorialOrigin = isTutorial && tutorialMaxPlayCount > 0;
+            CreateQuestion();
             if (isTutorialOrigin) {
                 StartCoroutine(Tutorial());
             }
@@ -176,6 +175,7 @@ namespace Games.Bongard
                     tutorialAnsObj = questionPrefabs[i];
                     // The gray layer is moved to the front, then the answer panel in front of it,
                     // so only that panel is highlighted and clickable.
+                    tutorialGrayLayer.gameObject.SetActive(true);
                     tutorialGrayLayer.SetAsLastSibling();
                     tutorialAnsObj.transform.SetAsLastSibling();
                     tutorialAnsObj.GetComponent<Animator>().enabled = true;
