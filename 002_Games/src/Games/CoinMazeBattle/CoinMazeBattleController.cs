@@ -167,7 +167,7 @@ namespace Games.CoinMazeBattle
 					{
 						// Uses the same index formula as InitTileMap, so this index points at the
 						// tile made for this cell.
-						int tileId = i * mapHeight + j;
+						int tileId = i * mapWidth + j;
 						CoinMazeBattleTile tile = tiles[tileId];
 	                    Vector3 position = tile.transform.position;
 
@@ -261,7 +261,7 @@ namespace Games.CoinMazeBattle
 				for (int j = 0; j < subString.Length; j++)
 				{
 					CoinMazeBattleTile clone = Instantiate(parameters.prefabTile).GetComponent<CoinMazeBattleTile>();
-					int tileId = i * mapHeight + j;
+					int tileId = i * mapWidth + j;
 
 					//p is player1 start tile
 					//e is player2 start tile
@@ -408,7 +408,7 @@ namespace Games.CoinMazeBattle
 
 				// Without this check, stepping left from the first column would wrap to the last
 				// cell of the previous row.
-				if(next % mapHeight == mapHeight - 1){
+				if(next % mapWidth == mapWidth - 1){
 					return currentTile;
 				}
 
@@ -441,7 +441,7 @@ namespace Games.CoinMazeBattle
 
 				// Without this check, stepping right from the last column would wrap to the start
 				// of the next row.
-				if(next % mapHeight == 0){
+				if(next % mapWidth == 0){
 					return currentTile;
 				}
 
@@ -551,7 +551,7 @@ namespace Games.CoinMazeBattle
 		/// tiles none.
 		/// </summary>
 		private void SetBorderFromIndex(CoinMazeBattleTile tile, int i, int j) {
-			int index = i * mapHeight + j;
+			int index = i * mapWidth + j;
 			int length = mapHeight * mapWidth;
 			tile.HideBorders ();
 
