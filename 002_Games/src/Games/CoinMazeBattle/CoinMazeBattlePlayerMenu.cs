@@ -70,7 +70,7 @@ namespace Games.CoinMazeBattle
 				.Join (DOTween.Sequence ()
 					.Join (countDown10BackgroundRectTransform.DOAnchorPosX (0.0f, 0.5f, true))
 					.Join (countDown10CanvasGroup.DOFade (1.0f, 0.5f)));
-			sequence2.Join (countDown10DigitsContainer.DOAnchorPosX ((int)playerIndex == 0 ? countDown10DigitsContainer.anchoredPosition.x - 20.0f : countDown10DigitsContainer.anchoredPosition.x + 20.0f, 0.5f, true))
+			sequence2.Join (countDown10DigitsContainer.DOAnchorPosX (countDown10DigitsContainer.anchoredPosition.x, 0.5f, true))
 				.Join (DOTween.Sequence ()
 					.Join (countDown10CanvasGroup.DOFade (0.0f, 0.5f))
 					.Join (countDown10BackgroundRectTransform.DOAnchorPosX ((int)playerIndex == 0 ? -countDown10BackgroundRectTransform.sizeDelta.x : countDown10BackgroundRectTransform.sizeDelta.x, 0.5f, true)));
