@@ -55,6 +55,9 @@ namespace Games.DivideBlockKaizen
 			}
 			isSelected = true;
 			image.color = mainController.GetNextColor();
+
+			if (mainController.CheckAllSelected())
+				mainController.CheckAnswer();
 		}
 
 		public void OnPointerUp(PointerEventData pointerEventData)
