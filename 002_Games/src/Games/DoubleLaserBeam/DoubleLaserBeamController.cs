@@ -524,10 +524,11 @@ namespace Games.DoubleLaserBeam
                         samePosList.Add(beam.GetPosition(vertexSize - 1));
                         // Three hits on the same mirror position mean the beam is bouncing in a
                         // closed loop, so tracing stops; a looping beam is not counted as escaping
-                        // and does not by itself clear ifAllCorrect.
+                        // but still clears ifAllCorrect because it never reaches its goal.
                         if (samePosList.Count(n => n == samePosList.Last()) >= 3)
                         {
                             looping = true;
+                            ifAllCorrect = false;
                             break;
                         }
                     }
