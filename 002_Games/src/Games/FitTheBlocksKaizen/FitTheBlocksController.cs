@@ -213,7 +213,7 @@ namespace Games.FitTheBlocksKaizen
 
 					// Stores the active block's offset on the cell it hit, so the drop can align
 					// the shape with that cell.
-					if (child.GetComponent<FitTheBlocksBlock>().IsActiveChild() && activeDropController != null)
+					if (child == activeChild && hit && activeDropController != null)
 					{
 						activeDropController.SetActiveChildLocalPosition(child.localPosition);
 					}
