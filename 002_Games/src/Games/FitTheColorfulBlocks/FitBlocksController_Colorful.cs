@@ -358,6 +358,7 @@ namespace Games.FitTheColorfulBlocks
                 }
                 foreach (GameObject piece in pieces)
                 {
+                    if (piece == null) { continue; }
                     // Positions are snapped down to multiples of 5 world units before comparing.
                     // For example, 12.3 and 14.9 both give 10, but 14.9 and 15.1 give 10 and 15,
                     // so a cell sitting near a boundary can miss.
