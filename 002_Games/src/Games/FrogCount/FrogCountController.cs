@@ -131,7 +131,10 @@ namespace Games.FrogCount
 					GameObject m = b.gameObject;
 					m.GetComponent<MeshRenderer>().material.color = c;
 				}else if(b.gameObject.name.Contains("frog")){
-					b.gameObject.GetComponentInChildren<MeshRenderer>().materials[1] = hara;
+					MeshRenderer fr = b.gameObject.GetComponentInChildren<MeshRenderer>();
+					Material[] mats = fr.materials;
+					mats[1] = hara;
+					fr.materials = mats;
 				}
 			}
 		}
