@@ -470,7 +470,7 @@ namespace Games.GhostMansion
                 if (keeps[x, j].Dead.activeSelf || keeps[x, j].KabeR.gameObject.activeSelf) break;
 
                 // Only LightUp cells are turned back to floor; a cell also lit by another light is
-                // cleared too, and stays dark until that light is placed again.
+                // lit again afterwards by RelightBeams.
                 if (keeps[x, j].LightUp.activeSelf)
                 {
                     keeps[x, j].HideAll();
@@ -509,6 +509,41 @@ namespace Games.GhostMansion
                 }
             }
 
+            //残りのライトの光を再配置
+            RelightBeams(keeps);
+        }
+
+        //配置済みライトから床に光を再配置
+        private void RelightBeams(GhostMansionElement[,] keeps)
+        {
+            for (int a = 0; a < InitSize; a++)
+            {
+                for (int b = 0; b < InitSize; b++)
+                {
+                    if (!keeps[a, b].Light.activeSelf) continue;
+
+                    for (int j = b - 1; j > -1; j--)
+                    {
+                        if (keeps[a, j].Dead.activeSelf || keeps[a, j].KabeR.gameObject.activeSelf) break;
+                        if (keeps[a, j].Floor.activeSelf) { keeps[a, j].HideAll(); keeps[a, j].LightUp.SetActive(true); }
+                    }
+                    for (int i = a - 1; i > -1; i--)
+                    {
+                        if (keeps[i, b].Dead.activeSelf || keeps[i, b].KabeB.gameObject.activeSelf) break;
+                        if (keeps[i, b].Floor.activeSelf) { keeps[i, b].HideAll(); keeps[i, b].LightUp.SetActive(true); }
+                    }
+                    for (int j = b + 1; j < InitSize; j++)
+                    {
+                        if (keeps[a, j].Dead.activeSelf || keeps[a, j - 1].KabeR.gameObject.activeSelf) break;
+                        if (keeps[a, j].Floor.activeSelf) { keeps[a, j].HideAll(); keeps[a, j].LightUp.SetActive(true); }
+                    }
+                    for (int i = a + 1; i < InitSize; i++)
+                    {
+                        if (keeps[i, b].Dead.activeSelf || keeps[i - 1, b].KabeB.gameObject.activeSelf) break;
+                        if (keeps[i, b].Floor.activeSelf) { keeps[i, b].HideAll(); keeps[i, b].LightUp.SetActive(true); }
+                    }
+                }
+            }
         }
 
         /// <summary>
