@@ -129,7 +129,7 @@ namespace Games.IcLeftBalloon
 
 
             // Release is ignored during the answer playback.
-            if (Input.GetMouseButtonUp(0) && !controller.QuestionAnswerin)
+            if (Input.GetMouseButtonUp(0) && canMove && !controller.QuestionAnswerin)
             {
                 canMove = false;
                 if (Tobj != null)
@@ -178,7 +178,7 @@ namespace Games.IcLeftBalloon
             {
                 // A second arrow dropped into an occupied cell evicts the older one, which is
                 // child 0, and refunds it.
-                if (this.gameObject.transform.parent.transform.childCount == 2)
+                if (this.gameObject.transform.parent.transform.childCount == 2 && this.gameObject.transform.GetSiblingIndex() == 1)
                 {
                     int count = Convert.ToInt32(CountText.text);
                     count++;
