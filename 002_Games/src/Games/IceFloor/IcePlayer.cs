@@ -57,10 +57,12 @@ namespace Games.IceFloor
                 v = -previousVector;
                 rb.velocity = new Vector3(v.x, v.y , v.z );
                 transform.Rotate(0, -10, 0);
-                // The 0.1 tolerance depends on speed 12 and the frame time; a large step can
-                // overshoot and never stop.
-                if (Vector3.Distance(this.transform.position,previousPosition) < 0.1)
+                // Stops within the 0.1 tolerance, or once the saved position is no longer ahead
+                // of the reverse motion, snapping back onto it.
+                if (Vector3.Distance(this.transform.position,previousPosition) < 0.1
+                    || Vector3.Dot(previousPosition - this.transform.position, v) <= 0)
                 {
+                    this.transform.position = previousPosition;
                     x = 0;
                     z = 0;
                     direction = new Vector3(x, 0, z).normalized;
@@ -175,6 +177,7 @@ namespace Games.IceFloor
             if (col.gameObject.tag != "ground")
             {
                 isMoving = false;
+                isUndoing = false;
                 Singleton<AudioManager>.Instance.PlaySE(Const.AudioName.SE_MAZE_CRASH, false);
                 this.gameObject.GetComponent<Transform>().position
                     = new Vector3(this.transform.position.x - x / 5.5f,
