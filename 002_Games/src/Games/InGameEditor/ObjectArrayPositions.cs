@@ -97,6 +97,7 @@ namespace Games.InGameEditor
             // A row added from the button copies the previous row's position, or zero for the
             // first row, so consecutive entries start out equal.
             newPositionEditor.SetInputFields(positionEditors.Count == 1 ? Vector3.zero : positionEditors[positionEditors.Count - 2].GetPosition()); 
+            newPositionEditor.SetContentType(contentType);
 
             if (OnPositionsUpdated != null)
             {
@@ -178,6 +179,7 @@ namespace Games.InGameEditor
                 positionEditors[i].transform.SetParent(rootPositionEditor.transform);
             }
 
+            buttonAddNewObject.transform.SetParent(rootPositionEditor.transform);
             buttonAddNewObject.transform.SetAsFirstSibling();
 
             yield return null;
