@@ -99,6 +99,7 @@ namespace Games.InGameEditor
 			// The second position is also seeded from the previous row's first position, not from
 			// its second.
 			editor.SetInputFields2 ( (positionPairEditors.Count == 1) ? Vector3.zero : positionPairEditors [ positionPairEditors.Count - 2 ].GetPosition() );
+			editor.SetContentType( contentType );
 
 			if ( this.OnPositionsUpdated != null )
 				this.OnPositionsUpdated.Invoke ( GetPositions () );
