@@ -213,6 +213,15 @@ namespace DG.Tweening
 			return Easing.Ease(e.ToString(), t);
 		}
 
+		/// <summary>Kills the playing top-level tweens of a target.</summary>
+		internal static int Kill(object target, bool complete)
+		{
+			Tween[] mine = tweens.FindAll(t => t.active && t.parent == null && t.target == target).ToArray();
+			foreach (Tween t in mine)
+				t.KillTween(complete);
+			return mine.Length;
+		}
+
 		sealed class Runner : MonoBehaviour
 		{
 			void Update() { Tick(); }
@@ -237,6 +246,7 @@ namespace DG.Tweening
 	/// <summary>The DO… shortcuts on Unity components that the game calls.</summary>
 	public static class ShortcutExtensions
 	{
+		public static int DOKill(this Component c, bool complete = false) { return DOTween.Kill(c, complete); }
 		public static Tweener DOMove(this Transform t, Vector3 endValue, float duration, bool snapping = false) { return V3(t, () => t.position, v => t.position = v, endValue, duration, snapping); }
 		public static Tweener DOMoveX(this Transform t, float endValue, float duration, bool snapping = false) { return F(t, () => t.position.x, x => { Vector3 p = t.position; p.x = x; t.position = p; }, endValue, duration, snapping); }
 		public static Tweener DOLocalMoveX(this Transform t, float endValue, float duration, bool snapping = false) { return F(t, () => t.localPosition.x, x => { Vector3 p = t.localPosition; p.x = x; t.localPosition = p; }, endValue, duration, snapping); }

@@ -178,6 +178,7 @@ namespace Games.InOrder
             if (beforeTurn.lilyPad != null)
             {
                 // The pad is restored at once to its full scale, with no tween.
+                beforeTurn.lilyPad.transform.DOKill();
                 beforeTurn.lilyPad.transform.localScale = new Vector3(1f, 0.05f, 1f);
                 beforeTurn.lilyPad.name = beforeTurn.lilyPad.name.Replace("Sunk", string.Empty);
             }
