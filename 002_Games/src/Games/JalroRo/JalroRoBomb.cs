@@ -109,7 +109,7 @@ namespace Games.JalroRo{
             {
                 Tobj.GetComponent<Image>().color = new Color(1, 1, 1, 1);
             }
-            if (Input.GetMouseButtonUp(0)&&!controller.QuestionAnswerin)
+            if (Input.GetMouseButtonUp(0)&&canMove&&!controller.QuestionAnswerin)
             {
                 canMove = false;
                 if (Tobj != null)
@@ -146,7 +146,7 @@ namespace Games.JalroRo{
             {
                 // A trap holding two items keeps only the newer one: the first child is destroyed
                 // and the stock matching children[1] gets one back.
-                if (gameObject.transform.parent.transform.childCount == 2 )//2つのオブジェクトを指定したら、１つしか次に入らないように
+                if (gameObject.transform.parent.transform.childCount == 2 && gameObject.transform.GetSiblingIndex() != 0)//2つのオブジェクトを指定したら、１つしか次に入らないように
                 {
 					// GetComponentsInChildren includes the trap itself at index 0, so index 1 is
 					// its first child.
