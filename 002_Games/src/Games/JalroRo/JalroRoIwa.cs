@@ -114,7 +114,7 @@ namespace Games.JalroRo
 			}
 
 			// Release is ignored while a question is being answered, so the piece stays draggable.
-			if(Input.GetMouseButtonUp(0) && !controller.QuestionAnswerin) {
+			if(Input.GetMouseButtonUp(0) && canMove && !controller.QuestionAnswerin) {
 				canMove = false;
 				if(Tobj != null) {
 					// Snapping reparents the piece to the slot; the slot is then moved last among
@@ -150,7 +150,7 @@ namespace Games.JalroRo
 			// Runs every frame while the piece sits in a slot; with two children, the older one
 			// (child 0) is replaced by this piece.
 			if(gameObject.transform.parent != null && gameObject.transform.parent.name == "wana" && !controller.QuestionAnswerin){
-				if(gameObject.transform.parent.transform.childCount == 2){
+				if(gameObject.transform.parent.transform.childCount == 2 && gameObject.transform.GetSiblingIndex() != 0){
 					children = gameObject.transform.parent.GetComponentsInChildren<Transform>();
 					// children[0] is the slot itself, so children[1] is its first descendant, the
 					// piece placed earlier.
