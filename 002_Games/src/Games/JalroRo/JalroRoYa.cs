@@ -111,7 +111,7 @@ namespace Games.JalroRo
 			}
 
 			// Release is ignored while a question is being answered.
-			if(Input.GetMouseButtonUp(0) && !controller.QuestionAnswerin) {
+			if(Input.GetMouseButtonUp(0) && canMove && !controller.QuestionAnswerin) {
 				canMove = false;
 				if(Tobj != null) {
 					transform.position = Tobj.transform.position;
@@ -147,7 +147,7 @@ namespace Games.JalroRo
 			if(gameObject.transform.parent != null && gameObject.transform.parent.name == "wana" && !controller.QuestionAnswerin){
 				// With two pieces in one slot, the first placed (child 0) is refunded to its
 				// counter and destroyed.
-				if(gameObject.transform.parent.transform.childCount == 2){
+				if(gameObject.transform.parent.transform.childCount == 2 && gameObject.transform.GetSiblingIndex() != 0){
 					children = gameObject.transform.parent.GetComponentsInChildren<Transform>();
 					var tmpObj = children[1];
 					if(tmpObj.name == "ya"){
