@@ -90,19 +90,21 @@ namespace Games.KaidanMaze
 
 
             floorNumCount = maze.Count;
+            var maxTileCount = 0;
 
             for (var i = 0; i < floorNumCount; i++)
             {
                 // the element of maze is the floor data // and the leght of data is the total num of tile to build maze map // 4-block, 9-block, 16-block, 25-block, 36-block
 
                 numFloors[i] = (IList)maze[i];
-                // The arrays are created again on every pass, so only the tile count of the last
-                // floor sets their second dimension. Floors that have more tiles than the last one
-                // would index out of range.
-                currentMazeAllTiles = new GameObject[allFloors.Length, numFloors[i].Count];
-                stairArray = new string[allFloors.Length, numFloors[i].Count];
-                stairCaseKeyArray = new bool[allFloors.Length, numFloors[i].Count];
+                // The arrays are created after this loop, and the floor with the most tiles sets
+                // their second dimension.
+                maxTileCount = Mathf.Max(maxTileCount, numFloors[i].Count);
             }
+
+            currentMazeAllTiles = new GameObject[allFloors.Length, maxTileCount];
+            stairArray = new string[allFloors.Length, maxTileCount];
+            stairCaseKeyArray = new bool[allFloors.Length, maxTileCount];
 
             for (var i = 0; i < floorNumCount; i++)
             {
