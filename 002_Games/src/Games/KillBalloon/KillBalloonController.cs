@@ -399,10 +399,9 @@ namespace Games.KillBalloon
 
 			// 矢印アニメーションの開始処理
 			yield return StartArrowAnimation();
-			// The check runs after the last arrow was launched, not after it arrived; the arrows
-			// fly for 1.2 seconds while only 0.2 seconds are waited here, so hits landing later
-			// are missed by the check.
-			yield return new WaitForSeconds(0.2f);
+			// The arrows fly for 1.2 seconds; 0.5 seconds already passed after the last launch,
+			// so the remaining 0.7 seconds are waited here before the check.
+			yield return new WaitForSeconds(0.7f);
 
 			// 解答の正誤チェック
 			bool correct = CheckAns();
@@ -488,6 +487,7 @@ namespace Games.KillBalloon
 								element.Arrow.gameObject, iTween.Hash(
 								"x", x,
 								"y", y,
+								"islocal", true,
 								"time", arrowTime,
 								"easetype", iTween.EaseType.linear));
 							break;
@@ -512,6 +512,7 @@ namespace Games.KillBalloon
 								element.Arrow.gameObject, iTween.Hash(
 								"x", x,
 								"y", y,
+								"islocal", true,
 								"time", arrowTime,
 								"easetype", iTween.EaseType.linear));
 							break;
