@@ -252,6 +252,7 @@ namespace Games.MathMaze
             if (CheckingBlock(dir, playerTile, playerNextTile))
             {
                 playerController.ChangeDir(dir);
+                return;
             }
             else
             {
