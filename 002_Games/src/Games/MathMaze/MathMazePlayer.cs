@@ -125,8 +125,6 @@ namespace Games.MathMaze
                 switch (lastOperator)
                 {
                     case '+':
-                        if (playerScore == 0)
-                            break;
                         playerScore -= lastValue;
                         break;
                     case '-':
