@@ -90,7 +90,7 @@ namespace Games.MathMaze
                     case '+':
                     case '-':
                         // オペレータなら
-                        code += tags[0].ToString();
+                        code += tags[i].ToString();
                         break;
                         
                 }
@@ -104,11 +104,11 @@ namespace Games.MathMaze
 
             }
 
-            if (code[0] != 'g' && code[0] != 's' && !IsUsed())
+            if (code.Length > 0 && code[0] != 'g' && code[0] != 's' && !IsUsed())
             {
                 tileText.text = code;
             }
-            else if (code[0] == 'g')
+            else if (code.Length > 0 && code[0] == 'g')
             {
                 // Removes the leading 'g' so only the goal's number is shown.
                 tileText.text = code.Substring(1);
@@ -173,7 +173,7 @@ namespace Games.MathMaze
         /// </summary>
         public void Undo()
         {
-            if (code[0] != 'g')
+            if (code.Length == 0 || code[0] != 'g')
             {
                 tileText.text = code;
             }
