@@ -266,6 +266,7 @@ namespace Games.MoguraRescue
       {
         Button btn = masuesCont[i].GetComponent<Button>();
         btn.enabled = true;
+        btn.onClick.RemoveAllListeners();
         // Only empty cells get a click handler; moles and the exit stay inert, and a fresh copy of
         // i is captured so each lambda keeps its own index.
         if (masuesCont[i].name == "masuObj")
