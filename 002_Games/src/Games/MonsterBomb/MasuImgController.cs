@@ -22,7 +22,8 @@ namespace Games.MonsterBomb
         /// </summary>
         public void InitImg(int imgNum, int bombNum, Text cntText)
         {
-            // A wall or plain tile keeps whatever life it had before.
+            // A wall or plain tile starts again from the default life.
+            life = 10;
             this.Monster.SetActive(false);
             Monster2.SetActive(false);
             Monster3.SetActive(false);
