@@ -16,9 +16,9 @@ namespace Games.NumberBalloon
         {
             if (canvasRect == null)
             {
-                // GetComponentInParent also checks this object first, so this can return the
-                // arrow's own RectTransform.
-                canvasRect = transform.GetComponentInParent<RectTransform>();
+                // GetComponentInParent also checks the object it is called on, so the lookup
+                // starts at the parent to skip the arrow's own RectTransform.
+                canvasRect = transform.parent.GetComponentInParent<RectTransform>();
             }
         }
 
