@@ -99,7 +99,7 @@ namespace Games.NumberPittan
             // iTween.Stop ends every tween on this object, including any scale tween still
             // running.
             iTween.Stop(gameObject);
-            gameObject.transform.rotation = new Quaternion(0, 0, 0, 0);
+            gameObject.transform.rotation = Quaternion.identity;
         }
     }
 }
