@@ -317,7 +317,7 @@ namespace Games.PathGameController
                     int num;
                     int rnd;
                     // For a prefilled frame its own piece is not offered; instead a decoy type is
-                    // chosen that appears in no answer and no earlier decoy.
+                    // chosen that appears in no answer and no earlier decoy while such a type remains.
                     if (System.Convert.ToBoolean(initState[i]))
                     {
                         // 回答ピースと最初から当て嵌まっているフレームの判定、無効化処理
@@ -329,12 +329,12 @@ namespace Games.PathGameController
                         // ダブって無い色を選ぶ
                         while (true)
                         {
-                            // Draws from the 11 piece sprites; this loop only ends if enough types
-                            // remain unused by the answer and earlier decoys.
+                            // Draws from the 11 piece sprites; once every type is used by the answer
+                            // and earlier decoys, any drawn type is accepted.
                             rnd = UnityEngine.Random.Range(0, 11);
 
                             //フレームに使ってない色が来たら検索終了
-                            if (frameChoices.Contains(rnd))
+                            if (frameChoices.Contains(rnd) && HasUnusedType(frameChoices))
                             {
                                 continue;
                             }
@@ -415,6 +415,21 @@ namespace Games.PathGameController
                     canvasNum = 4;
                     break;
             }
+        }
+
+        /// <summary>
+        /// True while at least one of the 11 piece types is not in the given list.
+        /// </summary>
+        private bool HasUnusedType(List<int> used)
+        {
+            for (int t = 0; t < 11; t++)
+            {
+                if (!used.Contains(t))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         /// <summary>
