@@ -17,6 +17,7 @@ namespace Games.PathGameController
 
         private Vector2 localPos = Vector2.zero;
         private RectTransform obj;
+        private bool isCounted;
 
         /// <summary>
         /// ピースの添付判定
@@ -45,9 +46,10 @@ namespace Games.PathGameController
             {
                 return;
             }
-            // Incremented only after the isAnswering check, but OnEndDrag always decrements, so a
-            // drag refused here still lowers the count at its end.
+            // Incremented only after the isAnswering check; OnEndDrag decrements only a drag that
+            // was counted here.
             PathGameController.DragingPiece++;
+            isCounted = true;
             
             // Stops the piece blocking raycasts so the frame underneath can receive OnDrop.
             cangrp.blocksRaycasts = false;
@@ -92,7 +94,11 @@ namespace Games.PathGameController
         /// </summary>
         public void OnEndDrag(PointerEventData e)
         {
-            PathGameController.DragingPiece--;
+            if (isCounted)
+            {
+                PathGameController.DragingPiece--;
+                isCounted = false;
+            }
             cangrp.blocksRaycasts = true;
 
             // 添付されていない場合は元居た所に戻す
