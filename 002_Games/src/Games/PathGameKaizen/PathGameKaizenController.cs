@@ -288,8 +288,9 @@ namespace Games.PathGameKaizen
         {
             foreach (Transform t in canvasParent.transform)
             {
-                // Destroy takes effect at frame end, so the old canvas is still present when
-                // InitializeArrays searches the scene right after this.
+                // Destroy takes effect at frame end, so the old canvas is deactivated first to keep
+                // InitializeArrays' scene search right after this from finding it.
+                t.gameObject.SetActive(false);
                 Destroy(t.gameObject);
             }
             Instantiate(
