@@ -183,7 +183,8 @@ namespace Games.Pittan
             tapTutorialAnimator.gameObject.SetActive(false);
             tutorialIncorrectConnection = null;
             // Live editing builds the editor controls instead of loading the question. Every
-            // control change round-trips through SyncJsonAndGridLayout.
+            // other control change round-trips through SyncJsonAndGridLayout, while the JSON
+            // field loads its own text into the grid.
             if (inGameLevelEditor != null && inGameLevelEditor.IsLiveEditing())
             {
                 inGameLevelEditor.AddInputField("QuestionNo", "問題番号 (例：0001 〜 9999)", InputField.ContentType.Standard, InputField.LineType.SingleLine, new Vector2(250, 40), (val) =>
@@ -213,7 +214,7 @@ namespace Games.Pittan
                 });
                 inGameLevelEditor.AddInputField("JsonValue", string.Empty, InputField.ContentType.Standard, InputField.LineType.MultiLineNewline, new Vector2(400, 500), (val) =>
                 {
-                    SyncJsonAndGridLayout();
+                    ConvertFromJsonToGridLayout();
                 });
                 inGameLevelEditor.AddButton("Reset", "Reset", () =>
                 {
