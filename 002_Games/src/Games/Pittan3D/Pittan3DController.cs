@@ -808,6 +808,7 @@ namespace Games.Pittan3D
             List<RaycastResult> raycastResults = new List<RaycastResult>();
             p.position = p.position + inputPositionOffset;
             EventSystem.current.RaycastAll(p, raycastResults);
+            p.position = p.position - inputPositionOffset;
 
             for (int i = 0; i < raycastResults.Count; i++)
             {
@@ -861,6 +862,7 @@ namespace Games.Pittan3D
                 List<RaycastResult> raycastResults = new List<RaycastResult>();
                 p.position = p.position + inputPositionOffset;
                 EventSystem.current.RaycastAll(p, raycastResults);
+                p.position = p.position - inputPositionOffset;
 
                 for (int i = 0; i < raycastResults.Count; i++)
                 {
@@ -905,6 +907,7 @@ namespace Games.Pittan3D
             List<RaycastResult> raycastResults2 = new List<RaycastResult>();
             p2.position = p2.position + inputPositionOffset;
             EventSystem.current.RaycastAll(p2, raycastResults2);
+            p2.position = p2.position - inputPositionOffset;
 
             for (int i = 0; i < raycastResults2.Count; i++)
             {
