@@ -21,7 +21,7 @@ namespace Games.Pittan3D
         }
         /// <summary>
         /// Angles are absolute: the rotation is cleared first, then the camera turns by newRotation
-        /// in degrees from its current position.
+        /// in degrees from its original position.
         /// </summary>
         public void RotateAround(float newRotation) {
             if(rotation == newRotation) {
@@ -30,6 +30,7 @@ namespace Games.Pittan3D
 			}			
             transform.rotation = Quaternion.identity;            
             rotation = newRotation;
+            transform.position = originalPosition;
             transform.RotateAround(lookAtTarget.position, Vector3.up, rotation);
             transform.LookAt(lookAtTarget);
         }
