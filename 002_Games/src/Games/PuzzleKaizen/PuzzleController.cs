@@ -99,7 +99,7 @@ namespace Games.PuzzleKaizen
                 GameObject piece = null;
                 // Cells are numbered from 1 in grid order; answer cells become drop places and all
                 // others show their picture slice.
-                if (i == ans1 || i == ans2)
+                if (i == ans1 || (boardSize == 3 && i == ans2))
                 {
                     piece = Instantiate(dropPlacePrefab);
 
