@@ -50,6 +50,7 @@ namespace Games.PuzzleKaizen
 				// ドロップポイントから削除
 				if (drop != null) {
 					drop.RemoveObjFromDrop();
+					drop = null;
 				}	
 				// 最初は親をツリー上Canvasにします（それでないとドラッグ中に他のドロップ処理が働いてしまう）
 				transform.SetParent(canvasRect, false);
