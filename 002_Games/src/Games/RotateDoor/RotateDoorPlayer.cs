@@ -56,12 +56,11 @@ namespace Games.RotateDoor
         }
 
         /// <summary>
-        /// Direction i is 0 = up, 1 = right, 2 = down, 3 = left. Any other value does nothing, but
-        /// isMoving stays true until a later tween completes.
+        /// Direction i is 0 = up, 1 = right, 2 = down, 3 = left. Any other value does nothing.
         /// </summary>
         public void Move(int i)
         {
-            if (isRotating || mainControllerScript.isShakingDoor)
+            if (isMoving || isRotating || mainControllerScript.isShakingDoor)
             {
                 return;
             }
@@ -186,6 +185,8 @@ namespace Games.RotateDoor
                     }
                 }
             }
+            else
+                isMoving = false;
         }
 
         private void iTweenShake()
