@@ -251,16 +251,19 @@ namespace Games.RotateDoorMaze
                 {
                     case 'T':
                         NowDoor[i].gameObject.GetComponent<Image>().sprite = doorSprites[0];
+                        NowDoor[i].gameObject.GetComponent<Image>().enabled = true;
                         NowDoor[i].gameObject.name = "T";
                         NowDoor[i].gameObject.GetComponent<RotateDoorMazeDoor>().Type = "T";
                         break;
                     case 'L':
                         NowDoor[i].gameObject.GetComponent<Image>().sprite = doorSprites[1];
+                        NowDoor[i].gameObject.GetComponent<Image>().enabled = true;
                         NowDoor[i].gameObject.name = "L";
                         NowDoor[i].gameObject.GetComponent<RotateDoorMazeDoor>().Type = "L";
                         break;
                     case 'I':
                         NowDoor[i].gameObject.GetComponent<Image>().sprite = doorSprites[2];
+                        NowDoor[i].gameObject.GetComponent<Image>().enabled = true;
                         NowDoor[i].gameObject.name = "I";
                         NowDoor[i].gameObject.GetComponent<RotateDoorMazeDoor>().Type = "I";
                         break;
@@ -293,6 +296,7 @@ namespace Games.RotateDoorMaze
                 }
                 else
                 {
+                    NowDoor[i].gameObject.transform.rotation = Quaternion.Euler(0, 0, 0);
                     NowDoor[i].gameObject.GetComponent<RotateDoorMazeDoor>().R = NowDoor[i].gameObject.GetComponent<RotateDoorMazeDoor>().R0;
                 }
             }
