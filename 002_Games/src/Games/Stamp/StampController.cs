@@ -229,7 +229,7 @@ namespace Games.Stamp {
             float angleX = (float)Mathf.Atan(tanOfAngleX) * 180f / pi;
             camera.transform.eulerAngles = new Vector3(angleX,0, 0);
             float targetAspectRatio = (float)(right - left) / 2.0f / Mathf.Sqrt(((cameraHeight - xx) * (cameraHeight - xx) + (up - down) * (up - down)));
-            float theta = 1.0f / Mathf.Tan(angleX);
+            float theta = 1.0f / Mathf.Tan(angleX * pi / 180f);
             float dyOfAboveCameraPanel = (cameraHeight - xx) / (up - down) / (2.0f - theta * theta) *(theta * theta) * 1.1f;
             var size = 4f / 3f;
             dyOfAboveCameraPanel *= size;
