@@ -99,9 +99,9 @@ namespace Games.Tests
 		[Fact]
 		public void SuperKillBalloonIsRightWhenNoBalloonIsLeftAfterTheArrows()
 		{
-			// an arrow on cell 17, under the balloon of cell 12, flies at it or past it
+			// an arrow on cell 13, right of the balloon of cell 12, flies at it or past it (q2's cell 17 holds a rock)
 			Harness.StartGame("superkillballoonkaizen");
-			RightThenWrong(right => Shoot("arrowElement", "17", "12", right, () => Host.Call("SuperKillBalloonController.OnClickAnswerBtn")));
+			RightThenWrong(right => Shoot("arrowElement", "13", "12", right, () => Host.Call("SuperKillBalloonController.OnClickAnswerBtn")));
 		}
 
 		[Fact]

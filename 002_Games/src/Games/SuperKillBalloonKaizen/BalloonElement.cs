@@ -113,7 +113,7 @@ namespace Games.SuperKillBalloonKaizen
 		/// <summary>
 		/// Dropping on a cell that already holds an arrow or bomb gives that item back to its count
 		/// before placing the new one; blocked cells accept nothing, but the held item is still
-		/// released.
+		/// released and counted back.
 		/// </summary>
 		public void OnDrop()
 		{
@@ -153,6 +153,7 @@ namespace Games.SuperKillBalloonKaizen
 						}	
 					
 				}
+				if (Balloon.activeSelf || StaticBomb.activeSelf || Rock.activeSelf) controller.ChangeArrowCount(+1);
 				ArrowOnFloor.SetActive(false);
 				arrow.IsNew = false;
 				arrow.gameObject.SetActive(false);
@@ -202,6 +203,7 @@ namespace Games.SuperKillBalloonKaizen
 						}	
 					
 				}
+				if (Balloon.activeSelf || StaticBomb.activeSelf || Rock.activeSelf) controller.ChangeBombCount(+1);
 				BombOnFloor.SetActive(false);
 				bomb.IsNew = false;
 				bomb.gameObject.SetActive(false);
