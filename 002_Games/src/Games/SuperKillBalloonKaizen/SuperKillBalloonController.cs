@@ -357,7 +357,7 @@ namespace Games.SuperKillBalloonKaizen
 			yield return new WaitForSeconds(0.1f);
 			yield return StartArrowAnimation();
 			//wait
-			yield return new WaitForSeconds(0.2f);
+			yield return new WaitForSeconds(0.7f);
 			bool correct = CheckAns();
 			if (!correct)
 			{
@@ -418,7 +418,7 @@ namespace Games.SuperKillBalloonKaizen
 							// 2000 of straight shots.
 							x = arrowRect.anchoredPosition.x + 1500f;
 							y = arrowRect.anchoredPosition.y + 1500f;
-							iTween.MoveTo(element.Arrow.gameObject, iTween.Hash("x", x, "y", y, "time", arrowTime, "easetype", iTween.EaseType.linear));
+							iTween.MoveTo(element.Arrow.gameObject, iTween.Hash("x", x, "y", y, "islocal", true, "time", arrowTime, "easetype", iTween.EaseType.linear));
 							break;
 						case -90:
 							y = arrowRect.anchoredPosition.y + 2000f;
@@ -427,7 +427,7 @@ namespace Games.SuperKillBalloonKaizen
 						case -45:
 							x = arrowRect.anchoredPosition.x - 1500f;
 							y = arrowRect.anchoredPosition.y + 1500f;
-							iTween.MoveTo(element.Arrow.gameObject, iTween.Hash("x", x, "y", y, "time", arrowTime, "easetype", iTween.EaseType.linear));
+							iTween.MoveTo(element.Arrow.gameObject, iTween.Hash("x", x, "y", y, "islocal", true, "time", arrowTime, "easetype", iTween.EaseType.linear));
 							break;
 						case 0:
 							x = arrowRect.anchoredPosition.x - 2000f;
