@@ -365,6 +365,7 @@ namespace Games.TsuraraMaze
             firstTurn.position = transform.localPosition;
             firstTurn.rotation = 1;
             firstTurn.tileNum = currentTile;
+            firstTurn.floorNum = currentFloorNum;
 
             turns = new List<Turn>();
             turns.Add(firstTurn);
