@@ -351,7 +351,7 @@ namespace Games.TurnBlocks {
             }
             // The scan starts at 1 and stops short of the edges so that the right and down
             // neighbour checks stay inside the grid.
-            for (var arrayHeight = 1; arrayHeight < boardHeight - 5; arrayHeight++) {
+            for (var arrayHeight = 1; arrayHeight < boardHeight - 1; arrayHeight++) {
                 for (var arrayWidth = 1; arrayWidth < boardWidth - 1; arrayWidth++) {
                     if (boardArray[arrayHeight, arrayWidth] == 2) {
                         if (firstAnswerPieceFound)
@@ -657,6 +657,15 @@ namespace Games.TurnBlocks {
             Destroy (piece);
         }
 
+        private bool IsBlockTypeGone (int blockType) {
+            foreach (var cell in boardArray) {
+                if (cell == blockType) {
+                    return false;
+                }
+            }
+            return true;
+        }
+
         /// <summary>
         /// Tweens each type's tiles by the rows it fell, using the axis and sign for the current
         /// rotation so the screen motion matches "down" in grid terms. Input is re-enabled only
@@ -700,16 +709,17 @@ namespace Games.TurnBlocks {
                                 "time", timePerIndex,
                                 "easetype", "easeOutQuad"));
 
-                        // A type that fell five or more rows is moved under the graveyard, which
+                        // A type that has left the grid entirely is moved under the graveyard, which
                         // is given the board's upcoming rotation. The piece is then destroyed once
                         // the longest fall has finished.
-                        if (distancesMovedPerPiece[distancesMovedPerPieceArrayCounter] >= 5) {
+                        if (distancesMovedPerPiece[distancesMovedPerPieceArrayCounter] > 0 &&
+                            IsBlockTypeGone (availableBlockTypesArray[distancesMovedPerPieceArrayCounter])) {
                             graveyard.transform.localEulerAngles = nextGameBoardPosition;
                             rect.gameObject.transform.SetParent (graveyard.transform, false);
                             StartCoroutine (DestroyIndividualPiece (tile, fallSpeed * maxTime));
                             isDestroyOccured = true;
                         }
-                        else if (distancesMovedPerPiece[distancesMovedPerPieceArrayCounter] < 5 && distancesMovedPerPiece[distancesMovedPerPieceArrayCounter] > 0) {
+                        else if (distancesMovedPerPiece[distancesMovedPerPieceArrayCounter] > 0) {
                             StartCoroutine (PlayFloorSE (timePerIndex));
                         }
 
