@@ -68,6 +68,7 @@ namespace Games.WindMaze
             goal.enabled = false;
             tree.enabled = false;
             windChange.enabled = false;
+            isWindChangeButton = false;
 
             switch (info)
             {
