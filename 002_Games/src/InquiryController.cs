@@ -122,8 +122,8 @@ public class InquiryController : MonoBehaviour
             return true;
         }
 
-        // Dropdown index 0 is rejected, so the first reason cannot be submitted.
-        if (typeDropdown.value == 0)
+        // A negative dropdown index means no reason is selected.
+        if (typeDropdown.value < 0)
         {
             return true;
         }
