@@ -98,6 +98,7 @@ namespace Monster.HTTP
 				}
 				else
 				{
+					retryCount = 0;
 					waiting = false;
 				}
 			}
@@ -144,6 +145,7 @@ namespace Monster.HTTP
 		public void Cancel()
 		{
 			this.cancelled = true;
+			this.retryCount = 0;
 			this.waiting = false;
 		}
 	}
