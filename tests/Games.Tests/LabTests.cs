@@ -65,7 +65,7 @@ namespace Games.Tests
 			Host.Call("Lab.OnSwitchWeapon", "true");
 			Engine.Run(0.5f);
 			Assert.Equal("bow (Lv.1)", TextOf("weaponTitle"));
-			Assert.True(Active("weaponButtonDisabled") && Active("weaponDisabledImages2"));
+			Assert.True(Active("weaponButtonDisabled") && Active("weaponDisabledImages4"));
 			Host.Call("Lab.OnSwitchWeapon", "true");
 			Engine.Run(0.5f);
 			Assert.Equal("sword (Lv.2)", TextOf("weaponTitle"));

@@ -506,7 +506,8 @@ namespace Monster.Lab
         {
             this.weaponButtons[0].Interactable(false);
             this.weaponButtons[1].Interactable(false);
-            this.weaponDisabledImages[2].SetActive(true);
+            var previousDisabled = this.weaponDisabledImages[2];
+            previousDisabled.SetActive(true);
             if (right)
             {
                 iTween.MoveTo(this.weaponViewer.gameObject,
@@ -541,6 +542,7 @@ namespace Monster.Lab
             this.weaponViewer.localPosition = Vector3.zero;
             this.SetWeapons(right);
             this.SetWeaponButton();
+            previousDisabled.SetActive(false);
             this.weaponDisabledImages[2].SetActive(this.weaponDetails[this.selectedItem].locked);
             this.weaponButtons[0].Interactable(true);
             this.weaponButtons[1].Interactable(true);
