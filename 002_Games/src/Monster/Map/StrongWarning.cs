@@ -5,13 +5,25 @@ namespace Monster.Map
 {
     public class StrongWarning : MonoBehaviour
     {
+        private bool lowered;
+
         /// <summary>
-        /// Restarts on every enable; disabling the object stops the coroutine, and the next enable
-        /// reads the current position as the origin.
+        /// Restarts on every enable; disabling the object stops the coroutine and lifts a lowered
+        /// mark back, so the next enable reads the origin again.
         /// </summary>
         private void OnEnable()
         {
             StartCoroutine(Animate());
+        }
+
+        private void OnDisable()
+        {
+            if (lowered)
+            {
+                Vector3 pos = transform.localPosition;
+                transform.localPosition = new Vector3(pos.x, pos.y + 4, pos.z);
+                lowered = false;
+            }
         }
 
         private IEnumerator Animate()
@@ -22,8 +34,10 @@ namespace Monster.Map
             while(true)
             {
                 transform.localPosition = origin;
+                lowered = false;
                 yield return new WaitForSeconds(0.3f);
                 transform.localPosition = newPos;
+                lowered = true;
                 yield return new WaitForSeconds(0.3f);
             }
         }
