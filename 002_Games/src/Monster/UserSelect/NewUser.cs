@@ -44,7 +44,7 @@ namespace Monster.UserSelect
 
             // Convert.ToBoolean accepts only "True" or "False", ignoring case, and throws on
             // anything else. Convert.ToBoolean of a null string returns false.
-            isTutorial = !System.Convert.ToBoolean(PlayerPrefs.GetString(Constants.FINISHED_TUTORIAL));
+            isTutorial = !System.Convert.ToBoolean(PlayerPrefs.GetString(Constants.FINISHED_TUTORIAL, "False"));
             if (isTutorial)
             {
                 for(int i=0; i < closeButtons.Length; i++)
