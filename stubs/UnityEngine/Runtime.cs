@@ -31,6 +31,7 @@ namespace UnityEngine
 	}
 
 	public enum LogType { Error, Warning, Log, Exception }
+	public enum RuntimePlatform { Android = 11 }
 
 	public static class Debug
 	{
@@ -189,6 +190,8 @@ namespace UnityEngine
 	{
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
+		/// <summary>The stand-in plays the device of an Android phone.</summary>
+		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static string identifier { get; set; } = "jp.games.monster";
 		public static bool runInBackground { get; set; }
 		/// <summary>URLs the game asked the device to open (a browser or a store).</summary>

@@ -39,7 +39,7 @@ namespace Monster.Utils
         {
             // Sets the provider before the opt-out check, so RemoveToken always sends the right
             // provider.
-            provider = UniVersionManager.IsAmazon() ? "amazon" : "android";
+            provider = Application.platform != RuntimePlatform.Android ? "ios" : (UniVersionManager.IsAmazon() ? "amazon" : "android");
 
             if(!Convert.ToBoolean(PlayerPrefs.GetString(Constants.ENABLE_NOTIFICATIONS, "true")))
             {
