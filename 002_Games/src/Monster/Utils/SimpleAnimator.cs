@@ -22,10 +22,14 @@ namespace Monster.Utils
 
         /// <summary>
         /// Loops through the frames while the object is active, waiting time seconds per frame.
-        /// With no sprites and an active object the loop never yields.
+        /// With no sprites the coroutine ends at once.
         /// </summary>
         private IEnumerator Animate()
         {
+            if (sprites.Length == 0)
+            {
+                yield break;
+            }
             while(gameObject.activeSelf)
             {
                 for (int num = 0; num < sprites.Length; num++)
