@@ -55,7 +55,10 @@ public class NormalLevel : IQuestionLevel
             Dictionary<string, System.Object> question = questions[i];	
             if (Convert.ToBoolean(question["is_touch_hint"]))
             {
-                answeredQuestions.Add(i);
+                if (!answeredQuestions.Contains(i))
+                {
+                    answeredQuestions.Add(i);
+                }
                 return question;
             }
         }
