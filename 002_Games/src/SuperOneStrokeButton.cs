@@ -54,7 +54,8 @@ public class SuperOneStrokeButton : MonoBehaviour, IPointerEnterHandler, IPointe
 
 	public void OnPointerEnter(PointerEventData eventData)
 	{
-		if (controller.isPlaying && controller.isDragging) {
+		// The start cell takes the pointer unpressed too: a press over it brings no new enter.
+		if (controller.isPlaying && (controller.isDragging || isStart)) {
 			// A stroke may only begin on the start cell.
 			if (controller.selectedBtns.Count < 1 && !isStart)
 				return;

@@ -48,9 +48,9 @@ public class SuperOneStrokeController : IGameController
 
     void Update()
     {
-        // isDragging turns true on the first frame and stays true; OnPointerEnter relies on it for
-        // every move.
-        isDragging = true;
+        // isDragging follows whether the pointer is held down; OnPointerEnter relies on it for
+        // every move after the start cell.
+        isDragging = Input.GetMouseButton (0) || Input.touchCount > 0;
     }
 
 	public void OnReleaseAll()

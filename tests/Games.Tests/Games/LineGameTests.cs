@@ -53,7 +53,8 @@ namespace Games.Tests
 		public void SuperOneStrokeIsRightWhenTheStrokeRunsThroughEveryCellFromTheBattery()
 		{
 			Harness.StartGame("superonestroke");
-			Action<string[]> stroke = cells => { foreach (string c in cells) Host.Find(c).GetComponent<SuperOneStrokeButton>().OnPointerEnter(null); };
+			// the finger goes down on the first cell and moves a cell a frame, as the EventSystem gives it
+			Action<string[]> stroke = cells => { Input.Press(KeyCode.Mouse0); foreach (string c in cells) { Host.Find(c).GetComponent<SuperOneStrokeButton>().OnPointerEnter(null); Engine.Step(); } Input.Release(KeyCode.Mouse0); Engine.Step(); };
 
 			stroke(new[] { "1-2", "1-3", "2-3", "3-3" });
 			stroke(new[] { "1-1", "1-2", "1-3", "2-3" });
