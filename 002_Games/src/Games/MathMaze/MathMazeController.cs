@@ -265,7 +265,7 @@ namespace Games.MathMaze
             // gets an entry, so each step matches one entry that Undo removes.
             MathMazeTile playerNextTileController = tileController[playerNextTile];
             var code = playerNextTileController.GetCode();
-            if (code == "0")
+            if (code == "0" || code.Length == 0)
             {
                 if (playerNextTileController.IsUsed() == false)
                 {
