@@ -137,10 +137,13 @@ namespace Games.KillBalloon
 						Arrow.transform.localRotation = Quaternion.Euler(0, 0, Rotation);
 					}
 				}
+				if (Balloon.activeSelf) {
+					controller.ChangeArrowCount(1);
+				}
 				// オブジェクトを非表示
 				OnFloor.SetActive(false);
 				// The drop always ends the drag, even on a balloon cell, where the dragged arrow
-				// is discarded without being placed or counted back.
+				// is counted back without being placed.
 				arrow.IsNew = false;
 				arrow.gameObject.SetActive(false);
 				// 待機中解除
