@@ -21,9 +21,9 @@ namespace Games.KillBalloon
         {
             if (canvasRect == null)
             {
-                // GetComponentInParent also searches this object first, so this can return the
-                // arrow's own RectTransform.
-                canvasRect = this.transform.GetComponentInParent<RectTransform>();
+                // GetComponentInParent also searches the object it is called on, so the lookup
+                // starts at the parent to skip the arrow's own RectTransform.
+                canvasRect = this.transform.parent.GetComponentInParent<RectTransform>();
             }
         }
 
