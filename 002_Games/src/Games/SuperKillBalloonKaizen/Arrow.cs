@@ -15,7 +15,7 @@ namespace Games.SuperKillBalloonKaizen
 
 		private void Awake(){
         	if (canvasRect == null) {
-	            canvasRect = GetComponentInParent<RectTransform>();
+	            canvasRect = transform.parent.GetComponentInParent<RectTransform>();
 	        }
 		}
 		private void OnEnable(){
