@@ -15,11 +15,12 @@ namespace Games.SuperKillBalloonKaizen
 
 		private void Awake()
 		{
-			// GetComponentInParent also searches this object itself, so without an assigned
-			// canvasRect this resolves to the bomb's own RectTransform.
+			// GetComponentInParent also searches the object it is called on, so without an
+			// assigned canvasRect the lookup starts at the parent to skip the bomb's own
+			// RectTransform.
 			if (canvasRect == null)
 			{
-				canvasRect = transform.GetComponentInParent<RectTransform>();
+				canvasRect = transform.parent.GetComponentInParent<RectTransform>();
 			}
 		}
 
