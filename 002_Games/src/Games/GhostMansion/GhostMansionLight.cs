@@ -39,7 +39,7 @@ namespace Games.GhostMansion
             if (canvasRect == null)
             {
                 // Used only when no canvas rect was set in the inspector.
-                canvasRect = transform.GetComponentInParent<RectTransform>();
+                canvasRect = transform.parent.GetComponentInParent<RectTransform>();
             }
         }
 
