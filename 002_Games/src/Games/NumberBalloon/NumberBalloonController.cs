@@ -438,9 +438,9 @@ namespace Games.NumberBalloon
             // next one launches.
             yield return StartArrowAnimation();
 
-            // Wait so that the last hits land before the check; the last flight is still running,
-            // and a late trigger could be missed.
-            yield return new WaitForSeconds(0.2f);
+            // The arrows fly for 1.2 seconds; 0.5 seconds already passed after the last launch,
+            // so the remaining 0.7 seconds are waited here before the check.
+            yield return new WaitForSeconds(0.7f);
 
             //正解判定
             bool correct = CheckAns();
