@@ -442,6 +442,7 @@ namespace Games.NumberBalloon
                     iTween.MoveTo(Arrow.gameObject, iTween.Hash(
                         "x", x,
                         "y", y,
+                        "islocal", true,
                         "time", arrowTime,
                         "easetype", iTween.EaseType.linear)
                     );
@@ -460,6 +461,7 @@ namespace Games.NumberBalloon
                     iTween.MoveTo(Arrow.gameObject, iTween.Hash(
                         "x", x,
                         "y", y,
+                        "islocal", true,
                         "time", arrowTime,
                         "easetype", iTween.EaseType.linear)
                     );
@@ -478,6 +480,7 @@ namespace Games.NumberBalloon
                     iTween.MoveTo(Arrow.gameObject, iTween.Hash(
                         "x", x,
                         "y", y,
+                        "islocal", true,
                         "time", arrowTime,
                         "easetype", iTween.EaseType.linear)
                     );
@@ -496,6 +499,7 @@ namespace Games.NumberBalloon
                     iTween.MoveTo(Arrow.gameObject, iTween.Hash(
                         "x", x,
                         "y", y,
+                        "islocal", true,
                         "time", arrowTime,
                         "easetype", iTween.EaseType.linear)
                     );
