@@ -252,6 +252,8 @@ namespace Games.FitTheBlocks
                 bool found = false;
                 foreach (GameObject j in pieces)
                 {
+                    if (j == null)
+                        continue;
                     // Positions are compared after rounding down to multiples of 5, so small
                     // offsets still match: 12.3 and 14.9 both become 10.
                     if (Rounder(blockX) == Rounder(j.transform.position.x))
