@@ -177,6 +177,17 @@ namespace Games.Tests
 			Assert.Equal(10, ScoreChange(() => stroke(2, 3)));
 		}
 
+		[Fact]
+		public void DivideBlockKaizenIsRightWhenATapColoursTheLastBlock()
+		{
+			// Taps and strokes take the two colours in turn: red for block 2, blue for 0 and 1, red again for block 3.
+			Harness.StartGame("divideblockkaizen");
+			GameObject[] blocks = Host.Find("blocksParent").GetComponentsInChildren<Games.DivideBlockKaizen.DivideSameBlock>().Select(b => b.gameObject).ToArray();
+			PointerInput.Tap(blocks[2]);
+			PointerInput.Drag(blocks[0], blocks[1].transform.position);
+			Assert.Equal(10, ScoreChange(() => PointerInput.Tap(blocks[3])));
+		}
+
 		/// <summary>
 		/// The level: the beamer firing right at a mirror (its face Wall up and right of it: the beam goes up) above
 		/// the goal (Player's prefab lines). Turned by a tap, the mirror sends the beam down into the goal; untouched,
