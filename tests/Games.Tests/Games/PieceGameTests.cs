@@ -73,6 +73,21 @@ namespace Games.Tests
 		}
 
 		[Fact]
+		public void BlackWhiteTictactoeKeepsTheBoardPieceTappedBeforeAPreview()
+		{
+			Harness.StartGame("blackwhitetictactoe");
+			Engine.Run(1);
+			// The first side puts the tray's white permanent piece (its 7th) on tile 1; the second picks a piece,
+			// taps that tile and then a preview: nothing is placed and tile 1 keeps its piece.
+			Host.Tap("prefabTile(Clone)#7");
+			Host.Tap("tiles#1");
+			foreach (string name in new[] { "prefabTile(Clone)#1", "tiles#1", "tiles#2" }) Host.Tap(name);
+			Assert.True(Host.Find("tiles#1").activeSelf);
+			Assert.Equal(Games.BlackWhiteTictactoe.PieceTypes.WhitePermanent, Host.Find("tiles#1").GetComponent<Games.BlackWhiteTictactoe.Tile>().GetPieceType());
+			Assert.True(Host.Find("tiles#2").GetComponent<Games.BlackWhiteTictactoe.Tile>().IsGhost());
+		}
+
+		[Fact]
 		public void FourIsInvalidIsRightWhenThePieceLeavesNoRowOfFour()
 		{
 			Harness.StartGame("fourisinvalid");
