@@ -41,7 +41,8 @@ namespace Games.Tests
 		[Fact]
 		public void OneStrokeIsRightWhenTheStrokeRunsThroughEveryCell()
 		{
-			Action<string[]> stroke = cells => { foreach (string cell in cells) Host.Find(cell).GetComponent<Games.OneStroke.OneStrokeButton>().OnPointerEnter(null); };
+			// the finger goes down on the first cell and moves a cell a frame, as the EventSystem gives it
+			Action<string[]> stroke = cells => { Input.Press(KeyCode.Mouse0); foreach (string cell in cells) { Host.Find(cell).GetComponent<Games.OneStroke.OneStrokeButton>().OnPointerEnter(null); Engine.Step(); } Input.Release(KeyCode.Mouse0); Engine.Step(); };
 			Harness.StartGame("onestroke");
 			Engine.Step();
 			// a stroke that skips the middle cell is not drawn

@@ -61,7 +61,8 @@ namespace Games.OneStroke
 
         public void OnPointerEnter(PointerEventData eventData)
         {
-            if (controller.isPlaying && controller.isDragging)
+            // The start cell takes the pointer unpressed too: a press over it brings no new enter.
+            if (controller.isPlaying && (controller.isDragging || isStart))
             {
                 // While the path is empty, a stroke may only begin on the start cell.
                 if (controller.selectedBtns.Count < 1 && !isStart)

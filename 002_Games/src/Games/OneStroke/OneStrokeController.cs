@@ -53,8 +53,9 @@ namespace Games.OneStroke
 
         private void Update()
         {
-            // Set every frame, so after the first frame isDragging is always true.
-            isDragging = true;
+            // isDragging follows whether the pointer is held down; OnPointerEnter relies on it for
+            // every move after the start cell.
+            isDragging = Input.GetMouseButton(0) || Input.touchCount > 0;
         }
 
         public void OnReleaseAll()
