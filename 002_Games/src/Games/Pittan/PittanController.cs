@@ -545,6 +545,7 @@ namespace Games.Pittan
             var raycastResult = new List<RaycastResult>();
             pointerData.position = pointerData.position + inputPositionOffset;
             EventSystem.current.RaycastAll(pointerData, raycastResult);
+            pointerData.position = pointerData.position - inputPositionOffset;
 
             for (var i = 0; i < raycastResult.Count; i++)
             {
@@ -594,6 +595,7 @@ namespace Games.Pittan
                 var raycastResult = new List<RaycastResult>();
                 pointerData.position = pointerData.position + inputPositionOffset;
                 EventSystem.current.RaycastAll(pointerData, raycastResult);
+                pointerData.position = pointerData.position - inputPositionOffset;
 
                 for (int i = 0; i < raycastResult.Count; i++)
                 {
@@ -635,6 +637,7 @@ namespace Games.Pittan
             var raycastResult2 = new List<RaycastResult>();
             pointerData2.position = pointerData2.position + inputPositionOffset;
             EventSystem.current.RaycastAll(pointerData2, raycastResult2);
+            pointerData2.position = pointerData2.position - inputPositionOffset;
             for (int i = 0; i < raycastResult2.Count; i++)
             {
                 var result = raycastResult2[i];
