@@ -107,14 +107,14 @@ namespace Games.Bomb2nd {
 
                     if (obj == "A" || objR == "A")
                     {
-                        GameObject hogeA = Instantiate(prefabs[4], new Vector3(x, 2.8f, y), Quaternion.identity) as GameObject;
-                        hogeA.name = "A";
+                        GameObject itemA = Instantiate(prefabs[4], new Vector3(x, 2.8f, y), Quaternion.identity);
+                        itemA.name = "A";
                     }
                     else if (obj == "a" || objR == "a")
                     {
-                        GameObject hogea = Instantiate(prefabs[5], new Vector3(x, 2.45f, y), Quaternion.Euler(0, 220, 330)) as GameObject;
-                        hogea.name ="a";
-                        hogea.transform.GetChild(0).GetChild(0).GetComponent<Renderer>().material.color = new Color(0.3f, 0.3f, 0.3f);
+                        GameObject itemLowerA = Instantiate(prefabs[5], new Vector3(x, 2.45f, y), Quaternion.Euler(0, 220, 330));
+                        itemLowerA.name ="a";
+                        itemLowerA.transform.GetChild(0).GetChild(0).GetComponent<Renderer>().material.color = new Color(0.3f, 0.3f, 0.3f);
                     }
                     x++;
                 }
