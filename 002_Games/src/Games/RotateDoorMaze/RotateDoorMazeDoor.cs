@@ -42,8 +42,7 @@ namespace Games.RotateDoorMaze
         /// </summary>
         private void AngleRotate90(int inputnum, int num, int rotatedangle)
         {
-            int tmpPnum = P.NumI;
-            if (tmpPnum == inputnum)
+            if (P.NumI == inputnum)
             {
                 // For example, at z = 90 with num = -1, the door tweens to 0.
                 iTween.RotateTo(gameObject, iTween.Hash("z", transform.eulerAngles.z + (90 * num), "time", 0.5f));
@@ -67,7 +66,6 @@ namespace Games.RotateDoorMaze
 
         public void CheckRange()
         {
-            int tmpPnum = P.NumI;
             // Tile01 to Tile04 are the four tiles around this door's corner. The player only
             // affects the door while standing on one of them.
             if (P.PlayerID == Tile01.Id || P.PlayerID == Tile02.Id || P.PlayerID == Tile03.Id || P.PlayerID == Tile04.Id)
