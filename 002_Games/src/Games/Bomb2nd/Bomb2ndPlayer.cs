@@ -169,7 +169,6 @@ public class Bomb2ndPlayer : MonoBehaviour
             // and -11.
             keyX += 0.5f;
             keyZ += 0.5f;         
-            string g = col.gameObject.name;
             bombCount += 1;
             turns[turns.Count-1].bomb = col.gameObject;
 
