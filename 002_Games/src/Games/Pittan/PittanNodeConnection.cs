@@ -94,13 +94,12 @@ namespace Games.Pittan
             var isH = IsHorizontal();
             
             var pos = sourceNode.GetNodeIndex();
-            var anixPos = nodeIndex;
 
             var offsetValue = isPreview ? offsetPreview : offset;
             // Position is the sum of both node indexes times the offset, i.e. twice the offset
             // times the midpoint: nodes (1,2) and (2,2) with offset 75 give (225, -300). Y is
             // negated because rows grow downward.
-            rectTransform.anchoredPosition3D = new Vector3((pos.x + anixPos.x) * offsetValue, -(pos.y + anixPos.y) * offsetValue, 0);
+            rectTransform.anchoredPosition3D = new Vector3((pos.x + nodeIndex.x) * offsetValue, -(pos.y + nodeIndex.y) * offsetValue, 0);
             
             var sizeValue = isPreview ? sizePreview : size;
             // Size is stored as a vertical line (thin, long), so horizontal lines swap its
