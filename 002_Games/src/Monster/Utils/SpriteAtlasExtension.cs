@@ -16,12 +16,12 @@ namespace Monster.Utils
             var sprites = new Sprite[spriteAtlas.spriteCount];
             spriteAtlas.GetSprites(sprites);
 
-            IDictionary<string, Sprite> idis = new Dictionary<string, Sprite>();
+            IDictionary<string, Sprite> spritesByName = new Dictionary<string, Sprite>();
             for (int i = 0; i < sprites.Length; i++)
             {
-                idis.Add(sprites[i].name.Replace("(Clone)", string.Empty), sprites[i]);
+                spritesByName.Add(sprites[i].name.Replace("(Clone)", string.Empty), sprites[i]);
             }
-            return idis;
+            return spritesByName;
         }
     }
 }
