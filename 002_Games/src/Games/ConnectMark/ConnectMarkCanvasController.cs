@@ -333,11 +333,11 @@ namespace Games.ConnectMark
 
                     var mark = mainController.currentQuestion.mark[i][j];
 
-                    ConnectMarkNodeController cmnc = node.GetComponent<ConnectMarkNodeController>();
-                    cmnc.setMarkNumber(mark);
+                    ConnectMarkNodeController nodeController = node.GetComponent<ConnectMarkNodeController>();
+                    nodeController.setMarkNumber(mark);
                     // This sets the GameObject's tag. ConnectMarkController.LoadQuestion finds old
                     // nodes by this tag and destroys them.
-                    cmnc.tag = "cmNode";
+                    nodeController.tag = "cmNode";
                 }
             }
 
@@ -345,29 +345,29 @@ namespace Games.ConnectMark
             {
                 for (int j = 0; j < yokoSize; j++)
                 {
-                    ConnectMarkNodeController cmnc = nodeMatrix[i, j].GetComponent<ConnectMarkNodeController>();
+                    ConnectMarkNodeController nodeController = nodeMatrix[i, j].GetComponent<ConnectMarkNodeController>();
                     // Neighbour slots are 0 up, 1 right, 2 down and 3 left. Slots that point off
                     // the grid stay null.
-                    cmnc.nearestNode = new GameObject[4];
+                    nodeController.nearestNode = new GameObject[4];
 
                     if (i != 0)
                     {
-                        cmnc.nearestNode[0] = nodeMatrix[i - 1, j];
+                        nodeController.nearestNode[0] = nodeMatrix[i - 1, j];
                     }
 
                     if (j != yokoSize - 1)
                     {
-                        cmnc.nearestNode[1] = nodeMatrix[i, j + 1];
+                        nodeController.nearestNode[1] = nodeMatrix[i, j + 1];
                     }
 
                     if (i != tateSize - 1)
                     {
-                        cmnc.nearestNode[2] = nodeMatrix[i + 1, j];
+                        nodeController.nearestNode[2] = nodeMatrix[i + 1, j];
                     }
 
                     if (j != 0)
                     {
-                        cmnc.nearestNode[3] = nodeMatrix[i, j - 1];
+                        nodeController.nearestNode[3] = nodeMatrix[i, j - 1];
                     }
                 }
             }
@@ -380,7 +380,7 @@ namespace Games.ConnectMark
                     GameObject line = (GameObject)Instantiate(Resources.Load(Const.DirPath.GAMEASSETS_DIR_PATH + "ConnectMark/Prefabs/Line"));
                     LineRenderer lr = line.GetComponent<LineRenderer>();
 
-                    ConnectMarkLineController cmlc = line.GetComponent<ConnectMarkLineController>();
+                    ConnectMarkLineController lineController = line.GetComponent<ConnectMarkLineController>();
 
                     line.name = "Line" + i + j + "-" + i + (j + 1);
 
@@ -398,13 +398,13 @@ namespace Games.ConnectMark
                     // A z of 1 places the idle lines behind the rubber band.
                     line.transform.localPosition = new Vector3(0f, 0f, 1f);
 
-                    cmlc.isVertical = false;
-                    cmlc.connectedNode = new GameObject[] { nodeMatrix[i, j], nodeMatrix[i, j + 1] };
+                    lineController.isVertical = false;
+                    lineController.connectedNode = new GameObject[] { nodeMatrix[i, j], nodeMatrix[i, j + 1] };
 
                     // Lines wake up active (see ConnectMarkLineController.Awake). Switching them
                     // off here therefore runs the full off-path, including the colour change and
                     // node flags.
-                    cmlc.setActive(false);
+                    lineController.setActive(false);
 
                     var col = ((GameObject)Instantiate(Resources.Load(
                         Const.DirPath.GAMEASSETS_DIR_PATH + "ConnectMark/Prefabs/LineCollider"),
@@ -430,7 +430,7 @@ namespace Games.ConnectMark
                 {
                     GameObject line = (GameObject)Instantiate(Resources.Load(Const.DirPath.GAMEASSETS_DIR_PATH + "ConnectMark/Prefabs/Line"));
                     LineRenderer lr = line.GetComponent<LineRenderer>();
-                    ConnectMarkLineController cmlc = line.GetComponent<ConnectMarkLineController>();
+                    ConnectMarkLineController lineController = line.GetComponent<ConnectMarkLineController>();
 
                     line.name = "Line" + i + j + "-" + (i + 1) + j;
 
@@ -444,10 +444,10 @@ namespace Games.ConnectMark
                     line.transform.SetParent(this.gameObject.transform.parent.transform, false);
                     line.transform.localPosition = new Vector3(0f, 0f, 1f);
 
-                    cmlc.isVertical = true;
-                    cmlc.connectedNode = new GameObject[] { nodeMatrix[i, j], nodeMatrix[i + 1, j] };
+                    lineController.isVertical = true;
+                    lineController.connectedNode = new GameObject[] { nodeMatrix[i, j], nodeMatrix[i + 1, j] };
 
-                    cmlc.setActive(false);
+                    lineController.setActive(false);
 
                     var col = ((GameObject)Instantiate(Resources.Load(
                         Const.DirPath.GAMEASSETS_DIR_PATH + "ConnectMark/Prefabs/LineCollider"),
