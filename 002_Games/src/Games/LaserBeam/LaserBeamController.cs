@@ -329,12 +329,12 @@ namespace Games.LaserBeam {
                     beam.SetPosition(vertexSize - 1, hit.transform.parent.parent.localPosition);
                     rayOrigin = (hit.transform.parent).position;
                     lineOrigin = hit.transform.parent.parent.localPosition;
-                    LaserBeamAnimateController LBAC = hit.transform.gameObject.GetComponentInParent<LaserBeamAnimateController>();
+                    LaserBeamAnimateController mirror = hit.transform.gameObject.GetComponentInParent<LaserBeamAnimateController>();
 
                     // Reflecting across the mirror axis: rotating by q twice maps the direction to
                     // its mirror image over moveV, e.g. up (90°) across a 45° mirror becomes right
                     // (0°).
-                    Vector2 moveV = new Vector2(Mathf.Cos(LBAC.nowAngle * Mathf.PI / 180), Mathf.Sin(LBAC.nowAngle * Mathf.PI / 180));
+                    Vector2 moveV = new Vector2(Mathf.Cos(mirror.nowAngle * Mathf.PI / 180), Mathf.Sin(mirror.nowAngle * Mathf.PI / 180));
                     Quaternion q = Quaternion.FromToRotation(direction, moveV);
                     direction = q * q * direction;
                     ray = new Ray(rayOrigin, canvasTransform.TransformDirection(direction));
@@ -394,9 +394,9 @@ namespace Games.LaserBeam {
                     beam.SetPosition(vertexSize - 1, hit.transform.parent.parent.localPosition);// 壁の座標をゲットします。
                     rayOrigin = (hit.transform.parent).position;
                     lineOrigin = hit.transform.parent.parent.localPosition; // Ray の起点と、配列に加える値の起点が異なるので
-                    LaserBeamAnimateController LBAC = hit.transform.gameObject.GetComponentInParent<LaserBeamAnimateController>();
+                    LaserBeamAnimateController mirror = hit.transform.gameObject.GetComponentInParent<LaserBeamAnimateController>();
 
-                    Vector2 moveV = new Vector2(Mathf.Cos((LBAC.nowAngle) * Mathf.PI / 180), Mathf.Sin((LBAC.nowAngle) * Mathf.PI / 180));
+                    Vector2 moveV = new Vector2(Mathf.Cos((mirror.nowAngle) * Mathf.PI / 180), Mathf.Sin((mirror.nowAngle) * Mathf.PI / 180));
                     Quaternion q = Quaternion.FromToRotation(direction, moveV);
                     direction = q * q * direction;
                     ray = new Ray(rayOrigin, canvasTransform.TransformDirection(direction));
