@@ -60,9 +60,9 @@ namespace Games.DoubleLaserBeam
 
             // Old walls, beams, beamers and goals are destroyed before building the new question
             // so nothing from the last layout stays.
-            foreach (DoubleLaserBeamAnimateController DLBAC in FindObjectsOfType<DoubleLaserBeamAnimateController>())
+            foreach (DoubleLaserBeamAnimateController animateController in FindObjectsOfType<DoubleLaserBeamAnimateController>())
             {
-                Destroy(DLBAC.gameObject);
+                Destroy(animateController.gameObject);
             }
 
             foreach (LineRenderer LR in beams)
@@ -386,8 +386,8 @@ namespace Games.DoubleLaserBeam
                 {
                     // Only the matching goal keeps its collider, so the ray passes through other
                     // colours' goals instead of stopping on them.
-                    foreach (GameObject ggs in goals)
-                        ggs.GetComponent<BoxCollider>().enabled = false;
+                    foreach (GameObject goalObject in goals)
+                        goalObject.GetComponent<BoxCollider>().enabled = false;
                     GameObject beamer = beamers[i];
                     GameObject goal = goals[i];
                     LineRenderer beam = beams[i];
@@ -481,8 +481,8 @@ namespace Games.DoubleLaserBeam
                 Singleton<AudioManager>.Instance.PlaySE(Const.AudioName.SE_LASERBEAM);
                 // Disabling every goal collider except this beam's goal lets the ray pass over the
                 // wrong-colour goals.
-                foreach (GameObject ggs in goals)
-                    ggs.GetComponent<BoxCollider>().enabled = false;
+                foreach (GameObject goalObject in goals)
+                    goalObject.GetComponent<BoxCollider>().enabled = false;
                 goals[i].GetComponent<BoxCollider>().enabled = true;
                 GameObject beamer = beamers[i];
                 GameObject goal = goals[i];
