@@ -183,12 +183,12 @@ namespace Games.WaterMaze
                             wallR.transform.localPosition = new Vector3(x, 0f, z - 0.49f);
                             wallR.transform.localEulerAngles = new Vector3(0f, 90f, 0f);
                             
-                            GameObject gle = Instantiate(glass, waterParent);
-                            gle.transform.localPosition = new Vector3(x, 0f, z - 0.49f);
+                            GameObject glassObj = Instantiate(glass, waterParent);
+                            glassObj.transform.localPosition = new Vector3(x, 0f, z - 0.49f);
                         }
 
-                        GameObject wat = Instantiate(water, waterParent);
-                        wat.transform.localPosition = new Vector3(x, 0f, z);
+                        GameObject waterObj = Instantiate(water, waterParent);
+                        waterObj.transform.localPosition = new Vector3(x, 0f, z);
                     }
 
                     // "0" and "1" are single-cell bridges, "1" being the broken one; "2" and "3"
@@ -297,8 +297,8 @@ namespace Games.WaterMaze
                         }
                         else if (cell == "G")
                         {
-                            GameObject goa = Instantiate(goal, block.transform);
-                            goa.transform.localPosition = new Vector3(0f, 1f, 0f);
+                            GameObject goalObj = Instantiate(goal, block.transform);
+                            goalObj.transform.localPosition = new Vector3(0f, 1f, 0f);
                         }
                         else if (cell == "XB")
                         {
@@ -311,28 +311,28 @@ namespace Games.WaterMaze
                         // the grid edge.
                         if (i == 0 || maze[i - 1, j] == " ")
                         {
-                            GameObject br1 = Instantiate(barrier, block.transform);
-                            br1.transform.localPosition = new Vector3(-0.5f, 1f, 0f);
+                            GameObject barrierObj = Instantiate(barrier, block.transform);
+                            barrierObj.transform.localPosition = new Vector3(-0.5f, 1f, 0f);
                         }
 
                         if (i == maze.GetLength(0) - 1 || maze[i + 1, j] == " ")
                         {
-                            GameObject br1 = Instantiate(barrier, block.transform);
-                            br1.transform.localPosition = new Vector3(0.5f, 1f, 0f);
+                            GameObject barrierObj = Instantiate(barrier, block.transform);
+                            barrierObj.transform.localPosition = new Vector3(0.5f, 1f, 0f);
                         }
 
                         if (j == 0 || maze[i, j - 1] == " ")
                         {
-                            GameObject br1 = Instantiate(barrier, block.transform);
-                            br1.transform.localPosition = new Vector3(0f, 1f, 0.5f);
-                            br1.transform.localEulerAngles = new Vector3(0f, 90f, 0f);
+                            GameObject barrierObj = Instantiate(barrier, block.transform);
+                            barrierObj.transform.localPosition = new Vector3(0f, 1f, 0.5f);
+                            barrierObj.transform.localEulerAngles = new Vector3(0f, 90f, 0f);
                         }
 
                         if (j == maze.GetLength(1) - 1 || maze[i, j + 1] == " ")
                         {
-                            GameObject br1 = Instantiate(barrier, block.transform);
-                            br1.transform.localPosition = new Vector3(0f, 1f, -0.5f);
-                            br1.transform.localEulerAngles = new Vector3(0f, 90f, 0f);
+                            GameObject barrierObj = Instantiate(barrier, block.transform);
+                            barrierObj.transform.localPosition = new Vector3(0f, 1f, -0.5f);
+                            barrierObj.transform.localEulerAngles = new Vector3(0f, 90f, 0f);
                         }
                     }
 
