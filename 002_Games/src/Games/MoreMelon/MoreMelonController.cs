@@ -82,8 +82,8 @@ namespace Games.MoreMelon
 				// The solution overlays stay hidden until Check shows them.
 				if (child.gameObject.name == "strikeout" || child.gameObject.name == "strikeoutPlaneMelon" || child.gameObject.name == "strikeoutPlaneWmelon")
 				{
-					GameObject tmp = child.gameObject;
-					tmp.SetActive(false);
+					GameObject strikeoutObj = child.gameObject;
+					strikeoutObj.SetActive(false);
 
 				}
 			}
@@ -133,31 +133,31 @@ namespace Games.MoreMelon
 			{
 				if (child.gameObject.name == "strikeout")
 				{
-					GameObject tmp = child.gameObject;
-					tmp.SetActive(true);
+					GameObject strikeoutObj = child.gameObject;
+					strikeoutObj.SetActive(true);
 
 					// Line colours repeat every 10 lines, so colors[10] and colors[11] are never
 					// used.
-					tmp.GetComponent<Renderer>().material.color = colors[colorNum % 10];
+					strikeoutObj.GetComponent<Renderer>().material.color = colors[colorNum % 10];
 					colorNum++;
 				}
 
 				if (child.gameObject.name == "strikeoutPlaneMelon")
 				{
-					GameObject tmp = child.gameObject;
-					tmp.SetActive(true);
-					Color SOPMColor = tmp.GetComponent<SpriteRenderer>().material.color;
-					SOPMColor.a = 0.5f;
-					tmp.GetComponent<SpriteRenderer>().material.color = SOPMColor;
+					GameObject strikeoutObj = child.gameObject;
+					strikeoutObj.SetActive(true);
+					Color strikeoutColor = strikeoutObj.GetComponent<SpriteRenderer>().material.color;
+					strikeoutColor.a = 0.5f;
+					strikeoutObj.GetComponent<SpriteRenderer>().material.color = strikeoutColor;
 				}
 
 				if (child.gameObject.name == "strikeoutPlaneWmelon")
 				{
-					GameObject tmp = child.gameObject;
-					tmp.SetActive(true);
-					Color SOPMColor = tmp.GetComponent<SpriteRenderer>().material.color;
-					SOPMColor.a = 0.5f;
-					tmp.GetComponent<SpriteRenderer>().material.color = SOPMColor;
+					GameObject strikeoutObj = child.gameObject;
+					strikeoutObj.SetActive(true);
+					Color strikeoutColor = strikeoutObj.GetComponent<SpriteRenderer>().material.color;
+					strikeoutColor.a = 0.5f;
+					strikeoutObj.GetComponent<SpriteRenderer>().material.color = strikeoutColor;
 				}
 			}
 
