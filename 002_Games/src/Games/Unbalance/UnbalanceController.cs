@@ -154,8 +154,8 @@ namespace Games.Unbalance
             Debug.Log(color);
             // Finds the block by name anywhere in the scene, so only one object per colour name
             // should exist.
-            GameObject DereatC = GameObject.Find(color);
-            Destroy(DereatC);
+            GameObject block = GameObject.Find(color);
+            Destroy(block);
             foreach (GameObject cubes in Cubes)
             {
                 // Adds physics only after the picked block is gone, so the rest falls freely. A
