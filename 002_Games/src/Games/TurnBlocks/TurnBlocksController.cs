@@ -279,16 +279,16 @@ namespace Games.TurnBlocks {
                             if (isAnswerHorizontal) {
                                 rot = Quaternion.Euler (0, 0, 90);
                             }
-                            var tempObj = Instantiate (piecePrefab, innerTilesGameObject.transform);
-                            tempObj.transform.position = position;
-                            tempObj.transform.rotation = rot;
-                            tempObj.GetComponent<Image>().sprite = answerType[answerPieceCounter];
+                            var answerTile = Instantiate (piecePrefab, innerTilesGameObject.transform);
+                            answerTile.transform.position = position;
+                            answerTile.transform.rotation = rot;
+                            answerTile.GetComponent<Image>().sprite = answerType[answerPieceCounter];
                             // Tiles are grouped by cell code as a string, so all cells of one type
                             // animate together by the same distance.
                             if (movingTileDictionary.ContainsKey(piece.ToString())) {
-                                movingTileDictionary[piece.ToString()].Add(tempObj);
+                                movingTileDictionary[piece.ToString()].Add(answerTile);
                             } else {
-                                movingTileDictionary.Add(piece.ToString(), new List<GameObject> { tempObj });
+                                movingTileDictionary.Add(piece.ToString(), new List<GameObject> { answerTile });
                             }
                             
                             answerPieceCounter++;
@@ -300,15 +300,15 @@ namespace Games.TurnBlocks {
                         continue;
                     }
                     
-                    var posi = gamePiecesArray[modifiedIndex].transform.position;
-                    var tempObje = Instantiate (piecePrefab, innerTilesGameObject.transform);
-                    tempObje.transform.position = posi;
+                    var tilePosition = gamePiecesArray[modifiedIndex].transform.position;
+                    var tile = Instantiate (piecePrefab, innerTilesGameObject.transform);
+                    tile.transform.position = tilePosition;
                     // Movable codes start at 3, so code 3 uses pieceSprites[0].
-                    tempObje.GetComponent<Image>().sprite = pieceSprites [piece - 3];
+                    tile.GetComponent<Image>().sprite = pieceSprites [piece - 3];
                     if (movingTileDictionary.ContainsKey(piece.ToString())) {
-                        movingTileDictionary[piece.ToString()].Add(tempObje);
+                        movingTileDictionary[piece.ToString()].Add(tile);
                     } else {
-                        movingTileDictionary.Add(piece.ToString(), new List<GameObject> { tempObje });
+                        movingTileDictionary.Add(piece.ToString(), new List<GameObject> { tile });
                     }
                 }
             }
