@@ -269,10 +269,10 @@ namespace Games.Rittai
                         else if (val.Length == 2)
                         {
                             var warpNum = System.Convert.ToInt16(val[1].ToString());
-                            var warpOjb = Instantiate(warp, wallObj.transform);
-                            warpOjb.GetComponentInChildren<SpriteRenderer>().sprite = warpSprites[warpNum];
-                            warpOjb.transform.localPosition = new Vector3(0, 1, 0);
-                            var warpPad = warpOjb.AddComponent<WarpPad>();
+                            var warpObj = Instantiate(warp, wallObj.transform);
+                            warpObj.GetComponentInChildren<SpriteRenderer>().sprite = warpSprites[warpNum];
+                            warpObj.transform.localPosition = new Vector3(0, 1, 0);
+                            var warpPad = warpObj.AddComponent<WarpPad>();
                             warpPad.WarpNum = warpNum;
 
                             var warpPartner = FindPartner(warpNum);
