@@ -154,17 +154,17 @@ namespace Games.Stamp {
                 rotateSpeed = 0.2f;
             // Walks the path once from the origin to find its bounding box, so the grid can be
             // sized and the start shifted to keep every step at a non-negative index.
-            int mnx = 0, mnz = 0, mxx = 0, mxz = 0, nx = 0, nz = 0;
+            int minX = 0, minZ = 0, maxX = 0, maxZ = 0, nx = 0, nz = 0;
             for (int i = 0; i < instructions.Length; i++) {
                 int dir = GetDirectionIndex(instructions[i]);
                 nx += dx[dir]; nz += dz[dir];
-                mnx = Mathf.Min (nx, mnx); mnz = Mathf.Min (nz, mnz);
-                mxx = Mathf.Max (nx, mxx); mxz = Mathf.Max (nz, mxz);
+                minX = Mathf.Min (nx, minX); minZ = Mathf.Min (nz, minZ);
+                maxX = Mathf.Max (nx, maxX); maxZ = Mathf.Max (nz, maxZ);
             }
             // The grid is at least 3 by 2 even for a very short path, and sx/sz move the start so
             // the minimum reached lands on 0.
-            szX = Mathf.Max(3, mxx - mnx + 1); szZ = Mathf.Max(2, mxz - mnz + 1);
-            sx = Mathf.Max (0, -mnx); sz = Mathf.Max (0, -mnz);
+            szX = Mathf.Max(3, maxX - minX + 1); szZ = Mathf.Max(2, maxZ - minZ + 1);
+            sx = Mathf.Max (0, -minX); sz = Mathf.Max (0, -minZ);
             // Picks a preset parent for the grid area; a size not listed keeps the previous
             // parentNum, so a new board shape needs its own case and parent.
             switch (szX * szZ) {
