@@ -226,7 +226,7 @@ namespace Games.Stamp {
             camera.transform.position = new Vector3(centerX, cameraY, cameraZ );
             
             float tanOfAngleX = (cameraHeight - xx) / (up - down);
-            float angleX = (float)Mathf.Atan(tanOfAngleX) * 180f / pi;
+            float angleX = Mathf.Atan(tanOfAngleX) * 180f / pi;
             camera.transform.eulerAngles = new Vector3(angleX,0, 0);
             float targetAspectRatio = (float)(right - left) / 2.0f / Mathf.Sqrt(((cameraHeight - xx) * (cameraHeight - xx) + (up - down) * (up - down)));
             float theta = 1.0f / Mathf.Tan(angleX * pi / 180f);
@@ -235,7 +235,7 @@ namespace Games.Stamp {
             dyOfAboveCameraPanel *= size;
             var maximumDy = Mathf.Max(dyOfAboveCameraPanel, targetAspectRatio);
             maximumDy /= size;
-            var angle = (float)Mathf.Atan(maximumDy) * 180 / pi;
+            var angle = Mathf.Atan(maximumDy) * 180 / pi;
             Debug.Log(targetAspectRatio.ToString() + " " + dyOfAboveCameraPanel.ToString());
             camera.fieldOfView = angle * 2.0f;
             // Hidden hinge lines along each tile edge, one more than the tile count per axis; a
