@@ -102,19 +102,19 @@ namespace Games.FrogCount
 			}
 			// Only levels 30, 35 and 40 move the mountain off centre. Every other level places it
 			// at (0, 3, 0).
-			float clx = 0f;
-			float clz = 0f;
+			float mountainX = 0f;
+			float mountainZ = 0f;
 			switch(level) {
 				case 30 :
-					clx = -0.1f;clz = 0f;break;
+					mountainX = -0.1f;mountainZ = 0f;break;
 				case 35 :
-					clx = 0f;clz = 0f;break;
+					mountainX = 0f;mountainZ = 0f;break;
 				case 40 :
-					clx = 0f;clz = 0.1f;break;
+					mountainX = 0f;mountainZ = 0.1f;break;
 			}
 			// The prefab is loaded by the question's "name" from Resources. Its result is cast
 			// with 'as', so a missing prefab gives null before Instantiate runs.
-			puzzle = Instantiate((Resources.Load(Const.DirPath.GAMEASSETS_DIR_PATH+"FrogCount/Prefabs/"+nextQuestion["name"])) as GameObject,new Vector3(clx,3f,clz),Quaternion.identity);
+			puzzle = Instantiate((Resources.Load(Const.DirPath.GAMEASSETS_DIR_PATH+"FrogCount/Prefabs/"+nextQuestion["name"])) as GameObject,new Vector3(mountainX,3f,mountainZ),Quaternion.identity);
 			// Passing false keeps the local position set above instead of converting it to world
 			// space under the new parent.
 			puzzle.transform.SetParent(transform,false);
