@@ -154,23 +154,23 @@ namespace Games.JalroRo{
 					Transform o = children[1];
                     if (o.name == "ya")//矢印（削除）
                     {
-                        int Yc = Convert.ToInt32(YaCountText.text);
-                        Yc++;
-                        YaCountText.text = Yc.ToString();
+                        int yaCount = Convert.ToInt32(YaCountText.text);
+                        yaCount++;
+                        YaCountText.text = yaCount.ToString();
                         Destroy(gameObject.transform.parent.transform.GetChild(0).gameObject);
                     }
                     if (o.name == "iwa")//石（削除）
                     {
-                        int Ic = Convert.ToInt32(IwaCountText.text);
-                        Ic++;
-                        IwaCountText.text = Ic.ToString();
+                        int iwaCount = Convert.ToInt32(IwaCountText.text);
+                        iwaCount++;
+                        IwaCountText.text = iwaCount.ToString();
                         Destroy(gameObject.transform.parent.transform.GetChild(0).gameObject);
                     }
 					if (o.name == "bomb")//爆弾（削除）
 					{
-						int Bc = Convert.ToInt32(BombCountText.text);
-						Bc++;
-						BombCountText.text = Bc.ToString();
+						int bombCount = Convert.ToInt32(BombCountText.text);
+						bombCount++;
+						BombCountText.text = bombCount.ToString();
 						Destroy(gameObject.transform.parent.transform.GetChild(0).gameObject);
 					}
                 }
