@@ -154,8 +154,8 @@ namespace Games.JalroRo
 					children = gameObject.transform.parent.GetComponentsInChildren<Transform>();
 					// children[0] is the slot itself, so children[1] is its first descendant, the
 					// piece placed earlier.
-					var tmpObj = children[1];
-					if(tmpObj.name == "ya"){
+					var olderPiece = children[1];
+					if(olderPiece.name == "ya"){
 						int num = Convert.ToInt32(YaCountText.text);
 						num++;
 						YaCountText.text = num.ToString();
@@ -163,13 +163,13 @@ namespace Games.JalroRo
 						// is destroyed.
 						Destroy(gameObject.transform.parent.transform.GetChild(0).gameObject);
 					}
-					if(tmpObj.name == "iwa"){
+					if(olderPiece.name == "iwa"){
 						int num = Convert.ToInt32(IwaCountText.text);
 						num++;
 						IwaCountText.text = num.ToString();
 						Destroy(gameObject.transform.parent.transform.GetChild(0).gameObject);
 					}
-					if(tmpObj.name == "bomb"){
+					if(olderPiece.name == "bomb"){
 						int num = Convert.ToInt32(BombCountText.text);
 						num++;
 						BombCountText.text = num.ToString();
