@@ -149,20 +149,20 @@ namespace Games.JalroRo
 				// counter and destroyed.
 				if(gameObject.transform.parent.transform.childCount == 2 && gameObject.transform.GetSiblingIndex() != 0){
 					children = gameObject.transform.parent.GetComponentsInChildren<Transform>();
-					var tmpObj = children[1];
-					if(tmpObj.name == "ya"){
+					var olderPiece = children[1];
+					if(olderPiece.name == "ya"){
 						int num = Convert.ToInt32(YaCountText.text);
 						num++;
 						YaCountText.text = num.ToString();
 						Destroy(gameObject.transform.parent.transform.GetChild(0).gameObject);
 					}
-					if(tmpObj.name == "iwa"){
+					if(olderPiece.name == "iwa"){
 						int num = Convert.ToInt32(IwaCountText.text);
 						num++;
 						IwaCountText.text = num.ToString();
 						Destroy(gameObject.transform.parent.transform.GetChild(0).gameObject);
 					}
-					if(tmpObj.name == "bomb"){
+					if(olderPiece.name == "bomb"){
 						int num = Convert.ToInt32(BombCountText.text);
 						num++;
 						BombCountText.text = num.ToString();
