@@ -144,7 +144,7 @@ namespace Games.Bomb {
                     // Every opened object sharing the touched object's name gets a particle, so
                     // same-named blocks blast together.
                     if (go.gameObject.name == col.gameObject.name) {
-                        GameObject obj = (GameObject)Instantiate(this.particle, go.transform.position, Quaternion.identity);
+                        GameObject obj = Instantiate(this.particle, go.transform.position, Quaternion.identity);
                         Vector3 worldAngle = obj.transform.rotation.eulerAngles;
                         worldAngle.x = -0.5f;
                         obj.transform.rotation = Quaternion.Euler(worldAngle);
