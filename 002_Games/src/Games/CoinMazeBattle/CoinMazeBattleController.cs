@@ -190,7 +190,7 @@ namespace Games.CoinMazeBattle
 						
 						switch (type) {
 						case 'p':
-							prefabObj = Instantiate (parameters.prefabPlayer1) as GameObject;
+							prefabObj = Instantiate (parameters.prefabPlayer1);
 							prefabObj.transform.SetParent (rootObjects.transform, false);
 							prefabObj.transform.SetPositionAndRotation (position, parameters.prefabPlayer1.transform.localRotation);
 							if (playerController1 == null) {
@@ -201,7 +201,7 @@ namespace Games.CoinMazeBattle
 							playerController1.Init (tileId, parameters.moveSpeed, parameters.GetTileSize(mapWidth, mapHeight));
 							break;
 						case 'e':
-							prefabObj = Instantiate (parameters.prefabPlayer2) as GameObject;
+							prefabObj = Instantiate (parameters.prefabPlayer2);
 							prefabObj.transform.SetParent (rootObjects.transform, false);
 							prefabObj.transform.SetPositionAndRotation (position, parameters.prefabPlayer2.transform.localRotation);
 							if (playerController2 == null) {
