@@ -126,7 +126,7 @@ namespace Games.Foldpaper
             GameObject question_obj = Resources.Load(Const.DirPath.GAMEASSETS_DIR_PATH + "Foldpaper/Prefabs/Questions/" + nextQuestion["name"] ) as GameObject;
             // The question prefab is placed at a fixed world position and then scaled up by 1.2 on
             // x and y only.
-            questionObj = Instantiate(question_obj, new Vector3(0.0f, 0.5f, 99.6f), Quaternion.identity) as GameObject;
+            questionObj = Instantiate(question_obj, new Vector3(0.0f, 0.5f, 99.6f), Quaternion.identity);
             questionObj.transform.localScale = new Vector3(questionObj.transform.localScale.x * 1.2f, questionObj.transform.localScale.y * 1.2f, questionObj.transform.localScale.z);
             questionObj.transform.SetParent(transform);
         }
@@ -157,7 +157,7 @@ namespace Games.Foldpaper
 
             answerNames = new string[3];
             ansObj = Resources.Load(Const.DirPath.GAMEASSETS_DIR_PATH + "Foldpaper/Prefabs/Choices/" + nextQuestion["name"] + "-ans" ) as GameObject;
-            ansObj = Instantiate(ansObj, new Vector3(0.0f, 0.0f, -1.0f), Quaternion.identity) as GameObject;
+            ansObj = Instantiate(ansObj, new Vector3(0.0f, 0.0f, -1.0f), Quaternion.identity);
             // worldPositionStays is false so the prefab keeps its local layout under the button;
             // the ×90 scale then sizes it for the UI.
             ansObj.transform.SetParent(gameAnsBtnManager.ansBtns[ansNum].transform, false);
@@ -168,7 +168,7 @@ namespace Games.Foldpaper
             {
                 int nn = i + 1;
                 choiceObj[i] = Resources.Load(Const.DirPath.GAMEASSETS_DIR_PATH + "Foldpaper/Prefabs/Choices/" + nextQuestion["name"] + "-" + nn, typeof(GameObject)) as GameObject;
-                choiceObj[i] = Instantiate(choiceObj[i], new Vector3(0.0f, 0.0f, -1.0f), Quaternion.identity) as GameObject;
+                choiceObj[i] = Instantiate(choiceObj[i], new Vector3(0.0f, 0.0f, -1.0f), Quaternion.identity);
                 choiceObj[i].transform.SetParent(gameAnsBtnManager.ansBtns[ans[i]].transform, false);
                 choiceObj[i].transform.localScale = new Vector3(choiceObj[i].transform.localScale.x * 90f, choiceObj[i].transform.localScale.y * 90f, choiceObj[i].transform.localScale.z * 90f);
                 answerNames[ans[i]] = nextQuestion["name"] + "-" + nn;
