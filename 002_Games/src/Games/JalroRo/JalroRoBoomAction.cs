@@ -119,7 +119,7 @@ namespace Games.JalroRo
             {
                 Count = 1;
                 boomEffect = Resources.Load<GameObject>(Const.DirPath.GAMEASSETS_DIR_PATH + "JalroRo/Prefabs/JalroRoBoomEffect");
-                child = (GameObject)Instantiate(boomEffect, new Vector3(transform.position.x, transform.position.y, this.transform.position.z), Quaternion.identity);
+                child = Instantiate(boomEffect, new Vector3(transform.position.x, transform.position.y, this.transform.position.z), Quaternion.identity);
                 child.transform.parent = parent.transform;
                 // Scale shrinks with level, e.g. 0.56 at level 90 versus 1 at level 10, matching
                 // the smaller dist.
