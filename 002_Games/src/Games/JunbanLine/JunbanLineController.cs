@@ -152,7 +152,7 @@ namespace Games.JunbanLine
 			{
 				// The thumbnail is placed and scaled before child positions are read, so the
 				// world-space lines match it.
-				GameObject choice = Instantiate(this.piecesGroup) as GameObject;
+				GameObject choice = Instantiate(this.piecesGroup);
 				choiceObjects.Add(choice);
 				choice.transform.parent = choiceButtons[i].transform;
 				choice.transform.localScale = new Vector3(0.1f, 0.15f, 1f);
