@@ -126,7 +126,7 @@ namespace Games.MoaiMaze {
 			tileController = new MoaiMazeTile[mazeNum];
 
 			for (int i = 0; i < mazeNum; i++) {
-				tile [i] = (GameObject)Instantiate (tileObj, Vector3.zero, Quaternion.identity);
+				tile [i] = Instantiate (tileObj, Vector3.zero, Quaternion.identity);
 				tile [i].transform.SetParent (maze.transform, false);
 				tileController [i] = tile [i].GetComponent<MoaiMazeTile> ();
 				tileController [i].SetController (this);
@@ -220,7 +220,7 @@ namespace Games.MoaiMaze {
 			moaiController = new MoaiMazeMoai[numOfMoai];
 			moaiUndoController = new MoaiMazeUndo[numOfMoai];
 			for (int i = 0; i < numOfMoai; i++) {
-				moai[i] = (GameObject)Instantiate(moaiObj,Vector3.zero,Quaternion.identity);
+				moai[i] = Instantiate(moaiObj,Vector3.zero,Quaternion.identity);
 				moai[i].transform.SetParent(horizontalLayout.transform,false);
 				moaiController[i] = moai[i].GetComponent<MoaiMazeMoai>();
 				moaiUndoController [i] = moai [i].GetComponent<MoaiMazeUndo> ();
