@@ -166,7 +166,7 @@ namespace Games.NumberLink
             }
 
             //線を生成して、始点のセルを現在の初期値にする
-            currentLineObj = Instantiate(lineDrawPrefab) as GameObject;
+            currentLineObj = Instantiate(lineDrawPrefab);
             currentLine = currentLineObj.GetComponent<LineRenderer>();
             // With worldPositionStays false the line keeps its local layout under the board, and
             // it starts at the current circle.
