@@ -80,7 +80,7 @@ namespace Games.Planes
             finishedPlaneCount = 0;
             // Prefab
 			GameObject mondai = Resources.Load(Const.DirPath.GAMEASSETS_DIR_PATH + "Planes/Prefabs/" + nextQuestion["name"]) as GameObject;
-            mondaiPrefab = (GameObject)Instantiate(mondai, new Vector3(0, 0, 0), Quaternion.identity);
+            mondaiPrefab = Instantiate(mondai, new Vector3(0, 0, 0), Quaternion.identity);
 
             // Prefabの中に入っているplanesをとる
             GameObject planesObj = mondaiPrefab.transform.Find("planes").gameObject;
