@@ -85,7 +85,7 @@ namespace Games.Projection
             }
 
             GameObject prefab = Resources.Load(Const.DirPath.GAMEASSETS_DIR_PATH + "Projection/Prefabs/" + nextQuestion["name"]) as GameObject;
-            puzzle = (GameObject)Instantiate(prefab, new Vector3(0f, 0.2f, 1f), Quaternion.identity);
+            puzzle = Instantiate(prefab, new Vector3(0f, 0.2f, 1f), Quaternion.identity);
             puzzle.transform.SetParent(transform);
 
             // The tag search covers the whole scene, so every "Cube" object is recolored, not only
