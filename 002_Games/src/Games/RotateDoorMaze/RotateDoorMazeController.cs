@@ -229,7 +229,7 @@ namespace Games.RotateDoorMaze
                             NowMaze[i].name = "box";
                             // Boxes are instantiated under the canvas and tracked in boxObjects so
                             // the next load can destroy them.
-                            GameObject tempBox = Instantiate(box, transform.position, Quaternion.identity) as GameObject;
+                            GameObject tempBox = Instantiate(box, transform.position, Quaternion.identity);
                             boxObjects.Add(tempBox);
                             tempBox.transform.parent = canvasObject.transform;
                             tempBox.transform.localScale = Vector3.one / 2.0f;
