@@ -54,15 +54,15 @@ namespace Games.MoguraRescue
     {
       int road_ropeX = 0;
       addNum = int.Parse(question["count"].ToString());
-      RectTransform r1 = road_exit.GetComponent<RectTransform>();
-      RectTransform r2 = road_exit_seikai.GetComponent<RectTransform>();
-      RectTransform rm1 = mog_exit.GetComponent<RectTransform>();
-      RectTransform rm2 = mog_exit_yorokobigumi.GetComponent<RectTransform>();
-      RectTransform rofm1 = reaf_1.GetComponent<RectTransform>();
-      RectTransform rofm2 = reaf_2.GetComponent<RectTransform>();
-      RectTransform rofm5 = reaf_5.GetComponent<RectTransform>();
-      RectTransform rofm6 = reaf_6.GetComponent<RectTransform>();
-      RectTransform rb2 = background_2.GetComponent<RectTransform>();
+      RectTransform roadExitRect = road_exit.GetComponent<RectTransform>();
+      RectTransform roadExitSeikaiRect = road_exit_seikai.GetComponent<RectTransform>();
+      RectTransform mogExitRect = mog_exit.GetComponent<RectTransform>();
+      RectTransform mogExitYorokobigumiRect = mog_exit_yorokobigumi.GetComponent<RectTransform>();
+      RectTransform reaf1Rect = reaf_1.GetComponent<RectTransform>();
+      RectTransform reaf2Rect = reaf_2.GetComponent<RectTransform>();
+      RectTransform reaf5Rect = reaf_5.GetComponent<RectTransform>();
+      RectTransform reaf6Rect = reaf_6.GetComponent<RectTransform>();
+      RectTransform background2Rect = background_2.GetComponent<RectTransform>();
       
       base.LoadQuestion(question);
 
@@ -82,14 +82,14 @@ namespace Games.MoguraRescue
       switch(mog_pos.Count){
         case 3*3:
           questionLevel = 3;
-          r1.sizeDelta = new Vector2(100, 80);
-          r2.sizeDelta = new Vector2(100, 80);
-          rm1.sizeDelta = new Vector2(346, 81);
-          rm2.sizeDelta = new Vector2(400, 143);
-          rofm1.sizeDelta = new Vector2(100, 70);
-          rofm2.sizeDelta = new Vector2(100, 70);
-          rofm5.sizeDelta = new Vector2(100, 70);
-          rofm6.sizeDelta = new Vector2(100, 70);
+          roadExitRect.sizeDelta = new Vector2(100, 80);
+          roadExitSeikaiRect.sizeDelta = new Vector2(100, 80);
+          mogExitRect.sizeDelta = new Vector2(346, 81);
+          mogExitYorokobigumiRect.sizeDelta = new Vector2(400, 143);
+          reaf1Rect.sizeDelta = new Vector2(100, 70);
+          reaf2Rect.sizeDelta = new Vector2(100, 70);
+          reaf5Rect.sizeDelta = new Vector2(100, 70);
+          reaf6Rect.sizeDelta = new Vector2(100, 70);
           // Only the first row is scanned for the exit value 2, so the exit must sit in the top
           // row of the board data; if none is found exit_index keeps its previous value.
           for(int i = 0; i < questionLevel; i++)
@@ -102,26 +102,26 @@ namespace Games.MoguraRescue
               road_ropeX = 270*(i-1);
             }
           }
-          r1.anchoredPosition = new Vector2(road_ropeX, -254);
-          r2.anchoredPosition = new Vector2(road_ropeX, -254);
-          rm1.anchoredPosition = new Vector2(road_ropeX, 354);
-          rm2.anchoredPosition = new Vector2(road_ropeX, 354);
-          rofm1.anchoredPosition = new Vector2(600, -65);
-          rofm2.anchoredPosition = new Vector2(440, -65);
-          rofm5.anchoredPosition = new Vector2(-530, -65);
-          rofm6.anchoredPosition = new Vector2(-690, -65);
-          rb2.offsetMax = new Vector2(0, -95);
+          roadExitRect.anchoredPosition = new Vector2(road_ropeX, -254);
+          roadExitSeikaiRect.anchoredPosition = new Vector2(road_ropeX, -254);
+          mogExitRect.anchoredPosition = new Vector2(road_ropeX, 354);
+          mogExitYorokobigumiRect.anchoredPosition = new Vector2(road_ropeX, 354);
+          reaf1Rect.anchoredPosition = new Vector2(600, -65);
+          reaf2Rect.anchoredPosition = new Vector2(440, -65);
+          reaf5Rect.anchoredPosition = new Vector2(-530, -65);
+          reaf6Rect.anchoredPosition = new Vector2(-690, -65);
+          background2Rect.offsetMax = new Vector2(0, -95);
           break;
         case 4*4:
           questionLevel = 4;
-          r1.sizeDelta = new Vector2(80, 50);
-          r2.sizeDelta = new Vector2(80, 50);
-          rm1.sizeDelta = new Vector2(346, 81);
-          rm2.sizeDelta = new Vector2(344, 122);
-          rofm1.sizeDelta = new Vector2(100, 70);
-          rofm2.sizeDelta = new Vector2(100, 70);
-          rofm5.sizeDelta = new Vector2(100, 70);
-          rofm6.sizeDelta = new Vector2(100, 70);
+          roadExitRect.sizeDelta = new Vector2(80, 50);
+          roadExitSeikaiRect.sizeDelta = new Vector2(80, 50);
+          mogExitRect.sizeDelta = new Vector2(346, 81);
+          mogExitYorokobigumiRect.sizeDelta = new Vector2(344, 122);
+          reaf1Rect.sizeDelta = new Vector2(100, 70);
+          reaf2Rect.sizeDelta = new Vector2(100, 70);
+          reaf5Rect.sizeDelta = new Vector2(100, 70);
+          reaf6Rect.sizeDelta = new Vector2(100, 70);
           for(int i = 0; i < questionLevel; i++)
           {
             if(Convert.ToInt16(mog_pos[i]) == 2)
@@ -132,26 +132,26 @@ namespace Games.MoguraRescue
               road_ropeX = 210*i-315;
             }
           }
-          r1.anchoredPosition = new Vector2(road_ropeX, -242);
-          r2.anchoredPosition = new Vector2(road_ropeX, -242);
-          rm1.anchoredPosition = new Vector2(road_ropeX, 356);
-          rm2.anchoredPosition = new Vector2(road_ropeX, 356);
-          rofm1.anchoredPosition = new Vector2(600, -65);
-          rofm2.anchoredPosition = new Vector2(440, -65);
-          rofm5.anchoredPosition = new Vector2(-530, -65);
-          rofm6.anchoredPosition = new Vector2(-690, -65);
-          rb2.offsetMax = new Vector2(0, -95);
+          roadExitRect.anchoredPosition = new Vector2(road_ropeX, -242);
+          roadExitSeikaiRect.anchoredPosition = new Vector2(road_ropeX, -242);
+          mogExitRect.anchoredPosition = new Vector2(road_ropeX, 356);
+          mogExitYorokobigumiRect.anchoredPosition = new Vector2(road_ropeX, 356);
+          reaf1Rect.anchoredPosition = new Vector2(600, -65);
+          reaf2Rect.anchoredPosition = new Vector2(440, -65);
+          reaf5Rect.anchoredPosition = new Vector2(-530, -65);
+          reaf6Rect.anchoredPosition = new Vector2(-690, -65);
+          background2Rect.offsetMax = new Vector2(0, -95);
           break;
         case 5*5:
           questionLevel = 5;
-          r1.sizeDelta = new Vector2(80, 31);
-          r2.sizeDelta = new Vector2(80, 31);
-          rm1.sizeDelta = new Vector2(250, 55);
-          rm2.sizeDelta = new Vector2(324, 116);
-          rofm1.sizeDelta = new Vector2(70, 49);
-          rofm2.sizeDelta = new Vector2(70, 49);
-          rofm5.sizeDelta = new Vector2(70, 49);
-          rofm6.sizeDelta = new Vector2(70, 49);
+          roadExitRect.sizeDelta = new Vector2(80, 31);
+          roadExitSeikaiRect.sizeDelta = new Vector2(80, 31);
+          mogExitRect.sizeDelta = new Vector2(250, 55);
+          mogExitYorokobigumiRect.sizeDelta = new Vector2(324, 116);
+          reaf1Rect.sizeDelta = new Vector2(70, 49);
+          reaf2Rect.sizeDelta = new Vector2(70, 49);
+          reaf5Rect.sizeDelta = new Vector2(70, 49);
+          reaf6Rect.sizeDelta = new Vector2(70, 49);
           for(int i = 0; i < questionLevel; i++)
           {
             if(Convert.ToInt16(mog_pos[i]) == 2)
@@ -161,26 +161,26 @@ namespace Games.MoguraRescue
               road_ropeX = 180*(i-2);
             }
           }
-          r1.anchoredPosition = new Vector2(road_ropeX, -189);
-          r2.anchoredPosition = new Vector2(road_ropeX, -189);
-          rm1.anchoredPosition = new Vector2(road_ropeX, 388);
-          rm2.anchoredPosition = new Vector2(road_ropeX, 388);
-          rofm1.anchoredPosition = new Vector2(600, -29);
-          rofm2.anchoredPosition = new Vector2(460, -29);
-          rofm5.anchoredPosition = new Vector2(-510, -29);
-          rofm6.anchoredPosition = new Vector2(-650, -29);
-          rb2.offsetMax = new Vector2(0, -50);
+          roadExitRect.anchoredPosition = new Vector2(road_ropeX, -189);
+          roadExitSeikaiRect.anchoredPosition = new Vector2(road_ropeX, -189);
+          mogExitRect.anchoredPosition = new Vector2(road_ropeX, 388);
+          mogExitYorokobigumiRect.anchoredPosition = new Vector2(road_ropeX, 388);
+          reaf1Rect.anchoredPosition = new Vector2(600, -29);
+          reaf2Rect.anchoredPosition = new Vector2(460, -29);
+          reaf5Rect.anchoredPosition = new Vector2(-510, -29);
+          reaf6Rect.anchoredPosition = new Vector2(-650, -29);
+          background2Rect.offsetMax = new Vector2(0, -50);
           break;
         case 6*6:
           questionLevel = 6;
-          r1.sizeDelta = new Vector2(70, 33);
-          r2.sizeDelta = new Vector2(70, 33);
-          rm1.sizeDelta = new Vector2(238, 56);
-          rm2.sizeDelta = new Vector2(279, 100);
-          rofm1.sizeDelta = new Vector2(70, 49);
-          rofm2.sizeDelta = new Vector2(70, 49);
-          rofm5.sizeDelta = new Vector2(70, 49);
-          rofm6.sizeDelta = new Vector2(70, 49);
+          roadExitRect.sizeDelta = new Vector2(70, 33);
+          roadExitSeikaiRect.sizeDelta = new Vector2(70, 33);
+          mogExitRect.sizeDelta = new Vector2(238, 56);
+          mogExitYorokobigumiRect.sizeDelta = new Vector2(279, 100);
+          reaf1Rect.sizeDelta = new Vector2(70, 49);
+          reaf2Rect.sizeDelta = new Vector2(70, 49);
+          reaf5Rect.sizeDelta = new Vector2(70, 49);
+          reaf6Rect.sizeDelta = new Vector2(70, 49);
           for(int i = 0; i < questionLevel; i++)
           {
             if(Convert.ToInt16(mog_pos[i]) == 2)
@@ -190,15 +190,15 @@ namespace Games.MoguraRescue
               road_ropeX = 148*i-370;
             }
           }
-          r1.anchoredPosition = new Vector2(road_ropeX, -189);
-          r2.anchoredPosition = new Vector2(road_ropeX, -189);
-          rm1.anchoredPosition = new Vector2(road_ropeX, 388);
-          rm2.anchoredPosition = new Vector2(road_ropeX, 388);
-          rofm1.anchoredPosition = new Vector2(600, -29);
-          rofm2.anchoredPosition = new Vector2(460, -29);
-          rofm5.anchoredPosition = new Vector2(-510, -29);
-          rofm6.anchoredPosition = new Vector2(-650, -29);
-          rb2.offsetMax = new Vector2(0, -50);
+          roadExitRect.anchoredPosition = new Vector2(road_ropeX, -189);
+          roadExitSeikaiRect.anchoredPosition = new Vector2(road_ropeX, -189);
+          mogExitRect.anchoredPosition = new Vector2(road_ropeX, 388);
+          mogExitYorokobigumiRect.anchoredPosition = new Vector2(road_ropeX, 388);
+          reaf1Rect.anchoredPosition = new Vector2(600, -29);
+          reaf2Rect.anchoredPosition = new Vector2(460, -29);
+          reaf5Rect.anchoredPosition = new Vector2(-510, -29);
+          reaf6Rect.anchoredPosition = new Vector2(-650, -29);
+          background2Rect.offsetMax = new Vector2(0, -50);
           break;
         default:
           break;
