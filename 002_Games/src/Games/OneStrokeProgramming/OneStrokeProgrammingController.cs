@@ -602,9 +602,9 @@ namespace Games.OneStrokeProgramming {
 						}
 						ghostPuzzlePiece.transform.SetParent(newTarget.GetTargetLayoutGroup().transform, false);
 						if(newTarget.GetType() == typeof(CornerPuzzlePiece)) {
-							CornerPuzzlePiece cPuzz = (CornerPuzzlePiece)newTarget;
+							CornerPuzzlePiece corner = (CornerPuzzlePiece)newTarget;
 							ghostPuzzlePiece.CornerPuzzlePiece.SetParentGroup(newTarget.GetTargetLayoutGroup(), newTarget.ParentPuzzlePieceList, puzzlePieceEnd);
-							ghostPuzzlePiece.transform.SetSiblingIndex(cPuzz.ParentPuzzlePiece.transform.GetSiblingIndex());
+							ghostPuzzlePiece.transform.SetSiblingIndex(corner.ParentPuzzlePiece.transform.GetSiblingIndex());
 						} else {
 							ghostPuzzlePiece.CornerPuzzlePiece.SetParentGroup(newTarget.GetTargetLayoutGroup(), newTarget.ParentPuzzlePieceList, newTarget);
 						}
@@ -648,9 +648,9 @@ namespace Games.OneStrokeProgramming {
 				}
 				ghostPuzzlePiece.transform.SetParent(newTarget.GetTargetLayoutGroup().transform, false);
 				if(newTarget.GetType() == typeof(CornerPuzzlePiece)) {
-					CornerPuzzlePiece cPuzz = (CornerPuzzlePiece)newTarget;
-					ghostPuzzlePiece.CornerPuzzlePiece.SetParentGroup(newTarget.GetTargetLayoutGroup(), cPuzz.ParentPuzzlePieceList, cPuzz);
-					ghostPuzzlePiece.transform.SetSiblingIndex(cPuzz.ParentPuzzlePiece.transform.GetSiblingIndex());
+					CornerPuzzlePiece corner = (CornerPuzzlePiece)newTarget;
+					ghostPuzzlePiece.CornerPuzzlePiece.SetParentGroup(newTarget.GetTargetLayoutGroup(), corner.ParentPuzzlePieceList, corner);
+					ghostPuzzlePiece.transform.SetSiblingIndex(corner.ParentPuzzlePiece.transform.GetSiblingIndex());
 				} else {
 					ghostPuzzlePiece.CornerPuzzlePiece.SetParentGroup(newTarget.GetTargetLayoutGroup(), newTarget.ParentPuzzlePieceList, newTarget);
 				}
@@ -670,9 +670,9 @@ namespace Games.OneStrokeProgramming {
 				if(cornerP != null && cornerP.EndPuzzlePiece != null) {
 					draggedPuzzlePiece.transform.SetParent(cornerP.GetTargetLayoutGroup().transform, false);
 					if(cornerP.GetType() == typeof(CornerPuzzlePiece)) {
-						CornerPuzzlePiece cPuzz = (CornerPuzzlePiece)cornerP;
+						CornerPuzzlePiece corner = (CornerPuzzlePiece)cornerP;
 						draggedPuzzlePiece.CornerPuzzlePiece.SetParentGroup(cornerP.GetTargetLayoutGroup(), cornerP.ParentPuzzlePieceList, puzzlePieceEnd);
-						draggedPuzzlePiece.transform.SetSiblingIndex(cPuzz.ParentPuzzlePiece.transform.GetSiblingIndex());
+						draggedPuzzlePiece.transform.SetSiblingIndex(corner.ParentPuzzlePiece.transform.GetSiblingIndex());
 					} else {
 						draggedPuzzlePiece.CornerPuzzlePiece.SetParentGroup(cornerP.GetTargetLayoutGroup(), cornerP.ParentPuzzlePieceList, cornerP);
 					}
