@@ -87,24 +87,24 @@ namespace Games.BlockOverlap
 			// or 1.
 			int[][] frostBlock = new int[front.Count][];
 			for (int i = 0; i < front.Count; i++) {
-				List<object> tmp1 = front[i] as List<object>;
-				int[] tmp2 = new int[tmp1.Count];
-				for (int j = 0; j < tmp1.Count; j++) {
-					tmp2[j] = Convert.ToInt16(tmp1[j]);
+				List<object> rowData = front[i] as List<object>;
+				int[] row = new int[rowData.Count];
+				for (int j = 0; j < rowData.Count; j++) {
+					row[j] = Convert.ToInt16(rowData[j]);
 				}
-				frostBlock[i] = tmp2;
+				frostBlock[i] = row;
 			}
 
             //kasanaru
 			List<object> back = question["back"] as List<object>;
 			int[][] backBlock = new int[back.Count][];
 			for (int i = 0; i < back.Count; i++) {
-				List<object> tmp1 = back[i] as List<object>;
-				int[] tmp2 = new int[tmp1.Count];
-				for (int j = 0; j < tmp1.Count; j++) {
-					tmp2[j] = Convert.ToInt16(tmp1[j]);
+				List<object> rowData = back[i] as List<object>;
+				int[] row = new int[rowData.Count];
+				for (int j = 0; j < rowData.Count; j++) {
+					row[j] = Convert.ToInt16(rowData[j]);
 				}
-				backBlock[i] = tmp2;
+				backBlock[i] = row;
 			}
 
             // "type"(ブロック種類)を登録
@@ -194,13 +194,13 @@ namespace Games.BlockOverlap
 			int[][] frostBlock = new int[front.Count][];
 			for (int i = 0; i < front.Count; i++)
 			{
-				List<object> tmp1 = front[i] as List<object>;
-				int[] tmp2 = new int[tmp1.Count];
-				for (int j = 0; j < tmp1.Count; j++)
+				List<object> rowData = front[i] as List<object>;
+				int[] row = new int[rowData.Count];
+				for (int j = 0; j < rowData.Count; j++)
 				{
-					tmp2[j] = Convert.ToInt16(tmp1[j]);
+					row[j] = Convert.ToInt16(rowData[j]);
 				}
-				frostBlock[i] = tmp2;
+				frostBlock[i] = row;
 			}
 
 			questionPanelComponent[0].ShowOutLine(AddZero(frostBlock));
