@@ -118,8 +118,7 @@ namespace Game.MissionMaze{
 				arrays += Convert.ToString(list) + ',';
 			}
 			arrays = arrays.TrimEnd (',');
-			var boardData = arrays.Split (',');
-			return boardData;
+			return arrays.Split (',');
 		}
 
 		/*
