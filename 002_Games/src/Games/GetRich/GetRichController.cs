@@ -110,8 +110,7 @@ namespace Games.GetRich
 				boardString += (Convert.ToString(board) + ',') ;
 			}
 			boardString = boardString.TrimEnd(',');
-			string[] boardCodes = boardString.Split(',');
-			return boardCodes;
+			return boardString.Split(',');
 		}
 
 		private void CreateCellElement(string cellType, int index)
