@@ -362,8 +362,7 @@ namespace Games.LadybugMaze
         /// <returns>マス数</returns>
         private int GetMasu()
         {
-            var ret = ladybugMaze.GetMasu();
-            return ret;
+            return ladybugMaze.GetMasu();
         }
 
         /// <summary>
