@@ -177,8 +177,7 @@ namespace Games.NumberLink {
 		}
 
 		public int[] GetRowsAndColumns() {
-			int[] result = {rows, columns};
-			return result;
+			return new int[] {rows, columns};
 		}
 
 		public bool CheckAnswer() {
