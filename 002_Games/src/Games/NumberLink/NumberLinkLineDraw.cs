@@ -28,8 +28,7 @@ namespace Games.NumberLink {
 		}
 		
 		public int[] GetConnection() {
-			int[] result = {numberCircle1.index, numberCircle2.index};
-			return result;
+			return new int[] {numberCircle1.index, numberCircle2.index};
 		}
  	}
 }
