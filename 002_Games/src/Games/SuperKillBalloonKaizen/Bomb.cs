@@ -63,8 +63,7 @@ namespace Games.SuperKillBalloonKaizen
 			Vector2 worldPos = GetScreenPosition();
 			Debug.Log(Physics2D.Raycast(worldPos, -Vector2.up).collider);
 			Debug.Log(GetScreenPosition());
-			bool isHit = false;
-			return isHit;
+			return false;
 		}
 	}
 }
