@@ -71,7 +71,6 @@ public class MazeCameraController : MonoBehaviour
     public Vector3 GetCameraRotation()
     {
 
-        Vector3 returnRotation = new Vector3(40, -45, 0);
-        return returnRotation;
+        return new Vector3(40, -45, 0);
     }
 }
