@@ -332,9 +332,9 @@ namespace Games.AroundTheWorld
                 // colour with zero alpha.
                 if (field[i, j] == path.Peek()) return initColor;
                 
-                Color tmp = pathColor;
-                tmp.a = 0;
-                return tmp;
+                Color passedColor = pathColor;
+                passedColor.a = 0;
+                return passedColor;
             }
             return initColor;
         }
