@@ -64,21 +64,21 @@ namespace Games.BackView
             // is doubled and its x scale is set to 10.
             for (int j = 0; j < MainObj.transform.childCount; j++)
             {
-                GameObject tmp = ObjectCreator.Clone(MainObj);
-                for (int k = 0; k < tmp.transform.childCount; k++)
+                GameObject clone = ObjectCreator.Clone(MainObj);
+                for (int k = 0; k < clone.transform.childCount; k++)
                 {
                     if (k == i)
                     {
-                        tmp.transform.GetChild(k).transform.localPosition = new Vector3(tmp.transform.GetChild(k).localPosition.x, tmp.transform.GetChild(k).localPosition.y, tmp.transform.GetChild(k).localPosition.z * 2);
-                        tmp.transform.GetChild(k).transform.localScale = new Vector3(10, tmp.transform.GetChild(k).localScale.y, tmp.transform.GetChild(k).localScale.z);
+                        clone.transform.GetChild(k).transform.localPosition = new Vector3(clone.transform.GetChild(k).localPosition.x, clone.transform.GetChild(k).localPosition.y, clone.transform.GetChild(k).localPosition.z * 2);
+                        clone.transform.GetChild(k).transform.localScale = new Vector3(10, clone.transform.GetChild(k).localScale.y, clone.transform.GetChild(k).localScale.z);
                     }
                     else
                     {
-                        Destroy(tmp.transform.GetChild(k).gameObject);
+                        Destroy(clone.transform.GetChild(k).gameObject);
                     }
                 }
                 i++;
-                mainObjs.Add(tmp);
+                mainObjs.Add(clone);
             }
 
             // MainObj is left as an empty parent; the clones are attached to it after they fade
