@@ -141,8 +141,8 @@ namespace Games.BlockOverlap
 			blockPanel.transform.localScale = Vector3.one * 80;
 			blockPanel.AddComponent<BlockOverlapPanel>();
 			blockPanel.GetComponent<BlockOverlapPanel>().Set(block.array, Convert.ToInt16(nextQuestion["level"]));
-			var temp = blockPanel.transform.GetComponentsInChildren<Transform>();
-			foreach(var a in temp)
+			var children = blockPanel.transform.GetComponentsInChildren<Transform>();
+			foreach(var a in children)
             {
 				a.gameObject.layer = LayerMask.NameToLayer("GameUI");
             }
