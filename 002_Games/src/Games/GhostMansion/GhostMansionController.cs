@@ -163,8 +163,8 @@ namespace Games.GhostMansion
         {
             // Cells are created in row order so that the grid layout places them in the same order
             // as the flattened data.
-            GameObject tmp = ObjectCreator.CreateInObject(targetGrid.gameObject, panelElement);
-            GhostMansionElement element = tmp.GetComponent<GhostMansionElement>();
+            GameObject cellObj = ObjectCreator.CreateInObject(targetGrid.gameObject, panelElement);
+            GhostMansionElement element = cellObj.GetComponent<GhostMansionElement>();
 
             //各因子設定
             element.controller = this;
@@ -185,21 +185,21 @@ namespace Games.GhostMansion
             if (str.Contains("0"))
             {
                 //たおれ
-                tmp.name = "dead";
+                cellObj.name = "dead";
                 element.Dead.SetActive(true);
 
             }
             else if (str.Contains("1"))
             {
                 //床
-                tmp.name = "floor";
+                cellObj.name = "floor";
                 element.Floor.SetActive(true);
 
             }
             else if (str.Contains("g"))
             {
                 //おばけ
-                tmp.name = "ghost";
+                cellObj.name = "ghost";
                 element.Sleep.SetActive(true);
                 element.UpMotion(); //上下するモーション
 
