@@ -108,10 +108,10 @@ namespace Games.JunbanLine
 				else
 				{
 					this.pieces[i].SetActive(true);
-					var temp = pieceposList[i] as List<object>;
+					var piecePos = pieceposList[i] as List<object>;
 
 					//Macth Objection
-					this.pieces[i].transform.localPosition = piecePosition[Convert.ToInt32(temp[0]), Convert.ToInt32(temp[1])];
+					this.pieces[i].transform.localPosition = piecePosition[Convert.ToInt32(piecePos[0]), Convert.ToInt32(piecePos[1])];
 				}
 			}
 
