@@ -155,11 +155,11 @@ namespace Games.JunbanPlane
 			// previous step.
 			if (Time.frameCount % 10 == 0)
 			{
-				Vector3 tmp = Vector3.zero;
-				tmp.z = 26f;
-				tmp.x = this.transform.position.x + (this.screenToWorldPointPosition.x - this.prev.x);
-				tmp.y = this.transform.position.y + (this.screenToWorldPointPosition.y - this.prev.y);
-				this.transform.LookAt2D(tmp, Vector2.up);
+				Vector3 lookTarget = Vector3.zero;
+				lookTarget.z = 26f;
+				lookTarget.x = this.transform.position.x + (this.screenToWorldPointPosition.x - this.prev.x);
+				lookTarget.y = this.transform.position.y + (this.screenToWorldPointPosition.y - this.prev.y);
+				this.transform.LookAt2D(lookTarget, Vector2.up);
 			}
 
 			if (Time.frameCount % 2 == 0)
