@@ -232,10 +232,10 @@ namespace Games.MakeCube
         private void CreateChoice()
         {
             // ランダムに3つの中から適当なやつを挿入
-            var tmp = new List<int> { 0, 1, 2 };
+            var choiceOrder = new List<int> { 0, 1, 2 };
             // Shuffling decides which slot gets the answer: the slot holding 0 is the correct one,
             // and the slots holding 1 and 2 take choicefake1 and choicefake2.
-            tmp.Shuffle();
+            choiceOrder.Shuffle();
 
             flippedAnswerBlocks = levelData.blocks.Select(int.Parse).ToArray();
 
@@ -246,7 +246,7 @@ namespace Games.MakeCube
             {
                 choiceCubes[i] = Instantiate(prefabRootChoiceCubes, Vector3.zero, ROTATED_QUATERNION);
 
-                if (tmp[i] == 0)
+                if (choiceOrder[i] == 0)
                 {
                     // 正解
                     InstantiateDerivedCubes(choiceCubes[i].transform, levelData.blocks, false);
@@ -284,7 +284,7 @@ namespace Games.MakeCube
                 {
                     // ハズレ
                     var trans = choiceCubes[i].transform;
-                    var choiceFake = tmp[i] == 1 ? levelData.choicefake1 : levelData.choicefake2;
+                    var choiceFake = choiceOrder[i] == 1 ? levelData.choicefake1 : levelData.choicefake2;
                     var index = i;
                     InstantiateCubes(trans, choiceFake, false, true, index);
                     choiceCubes[i].transform.SetParent(choiceParents[i].transform, false);
