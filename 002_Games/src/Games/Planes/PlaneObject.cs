@@ -92,8 +92,8 @@ namespace Games.Planes {
                     gameObject.transform.position = objPos;
                     /* プレイヤーの移動距離が一定以上ならそこまででコライダーを生成 */
                     if(colliderInterval < distFromPromisedColPos) {
-                        GameObject tmp = GenerateCollider(promisedColPos);
-                        collst.Add(tmp);
+                        GameObject col = GenerateCollider(promisedColPos);
+                        collst.Add(col);
                         promisedColPos = objPos;
                         distFromPromisedColPos = 0f;
                     }
