@@ -247,19 +247,19 @@ namespace DG.Tweening
 	public static class ShortcutExtensions
 	{
 		public static int DOKill(this Component c, bool complete = false) { return DOTween.Kill(c, complete); }
-		public static Tweener DOMove(this Transform t, Vector3 endValue, float duration, bool snapping = false) { return V3(t, () => t.position, v => t.position = v, endValue, duration, snapping); }
-		public static Tweener DOMoveX(this Transform t, float endValue, float duration, bool snapping = false) { return F(t, () => t.position.x, x => { Vector3 p = t.position; p.x = x; t.position = p; }, endValue, duration, snapping); }
-		public static Tweener DOLocalMoveX(this Transform t, float endValue, float duration, bool snapping = false) { return F(t, () => t.localPosition.x, x => { Vector3 p = t.localPosition; p.x = x; t.localPosition = p; }, endValue, duration, snapping); }
-		public static Tweener DOLocalMoveY(this Transform t, float endValue, float duration, bool snapping = false) { return F(t, () => t.localPosition.y, y => { Vector3 p = t.localPosition; p.y = y; t.localPosition = p; }, endValue, duration, snapping); }
-		public static Tweener DOScale(this Transform t, Vector3 endValue, float duration) { return V3(t, () => t.localScale, v => t.localScale = v, endValue, duration, false); }
+		public static Tweener DOMove(this Transform t, Vector3 endValue, float duration, bool snapping = false) { return Vector3Tween(t, () => t.position, v => t.position = v, endValue, duration, snapping); }
+		public static Tweener DOMoveX(this Transform t, float endValue, float duration, bool snapping = false) { return FloatTween(t, () => t.position.x, x => { Vector3 p = t.position; p.x = x; t.position = p; }, endValue, duration, snapping); }
+		public static Tweener DOLocalMoveX(this Transform t, float endValue, float duration, bool snapping = false) { return FloatTween(t, () => t.localPosition.x, x => { Vector3 p = t.localPosition; p.x = x; t.localPosition = p; }, endValue, duration, snapping); }
+		public static Tweener DOLocalMoveY(this Transform t, float endValue, float duration, bool snapping = false) { return FloatTween(t, () => t.localPosition.y, y => { Vector3 p = t.localPosition; p.y = y; t.localPosition = p; }, endValue, duration, snapping); }
+		public static Tweener DOScale(this Transform t, Vector3 endValue, float duration) { return Vector3Tween(t, () => t.localScale, v => t.localScale = v, endValue, duration, false); }
 		public static Tweener DORotate(this Transform t, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast) { return Rotate(t, false, endValue, duration, mode); }
 		public static Tweener DOLocalRotate(this Transform t, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast) { return Rotate(t, true, endValue, duration, mode); }
 		public static Tweener DOAnchorPos(this RectTransform t, Vector2 endValue, float duration, bool snapping = false) { return DOTween.Make(t, () => t.anchoredPosition, v => t.anchoredPosition = snapping ? new Vector2(Mathf.Round(v.x), Mathf.Round(v.y)) : v, endValue, duration, Vector2.LerpUnclamped, (a, b) => a + b); }
-		public static Tweener DOAnchorPosX(this RectTransform t, float endValue, float duration, bool snapping = false) { return F(t, () => t.anchoredPosition.x, x => { Vector2 p = t.anchoredPosition; p.x = x; t.anchoredPosition = p; }, endValue, duration, snapping); }
+		public static Tweener DOAnchorPosX(this RectTransform t, float endValue, float duration, bool snapping = false) { return FloatTween(t, () => t.anchoredPosition.x, x => { Vector2 p = t.anchoredPosition; p.x = x; t.anchoredPosition = p; }, endValue, duration, snapping); }
 		public static Tweener DOColor(this Graphic g, Color endValue, float duration) { return DOTween.Make(g, () => g.color, c => g.color = c, endValue, duration, DOTween.LerpColor, (a, b) => a + b); }
-		public static Tweener DOFade(this Graphic g, float endValue, float duration) { return F(g, () => g.color.a, a => { Color c = g.color; c.a = a; g.color = c; }, endValue, duration, false); }
-		public static Tweener DOFade(this CanvasGroup g, float endValue, float duration) { return F(g, () => g.alpha, a => g.alpha = a, endValue, duration, false); }
-		public static Tweener DOFillAmount(this Image image, float endValue, float duration) { return F(image, () => image.fillAmount, v => image.fillAmount = v, endValue, duration, false); }
+		public static Tweener DOFade(this Graphic g, float endValue, float duration) { return FloatTween(g, () => g.color.a, a => { Color c = g.color; c.a = a; g.color = c; }, endValue, duration, false); }
+		public static Tweener DOFade(this CanvasGroup g, float endValue, float duration) { return FloatTween(g, () => g.alpha, a => g.alpha = a, endValue, duration, false); }
+		public static Tweener DOFillAmount(this Image image, float endValue, float duration) { return FloatTween(image, () => image.fillAmount, v => image.fillAmount = v, endValue, duration, false); }
 
 		/// <summary>Shakes away along punch and back, vibrato times, ending where it began.</summary>
 		public static Tweener DOPunchPosition(this Transform t, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1, bool snapping = false)
@@ -276,12 +276,12 @@ namespace DG.Tweening
 			return tw;
 		}
 
-		static Tweener F(object target, DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration, bool snapping)
+		static Tweener FloatTween(object target, DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration, bool snapping)
 		{
 			return DOTween.Make(target, getter, v => setter(snapping ? Mathf.Round(v) : v), endValue, duration, Mathf.LerpUnclamped, (a, b) => a + b);
 		}
 
-		static Tweener V3(object target, DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration, bool snapping)
+		static Tweener Vector3Tween(object target, DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration, bool snapping)
 		{
 			return DOTween.Make(target, getter, v => setter(snapping ? new Vector3(Mathf.Round(v.x), Mathf.Round(v.y), Mathf.Round(v.z)) : v), endValue, duration, Vector3.LerpUnclamped, (a, b) => a + b);
 		}
