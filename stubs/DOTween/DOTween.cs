@@ -228,12 +228,12 @@ namespace DG.Tweening
 		}
 	}
 
-	/// <summary>Chain settings; each returns the tween it was given.</summary>
 	/// <summary>Kill is an extension, as in DOTween: killing a tween that was never made (null) does nothing.</summary>
 	public static class TweenExtensions
 	{
 		public static void Kill(this Tween t, bool complete = false) { if (t != null) t.KillTween(complete); }
 	}
+	/// <summary>Chain settings; each returns the tween it was given.</summary>
 	public static class TweenSettingsExtensions
 	{
 		public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
