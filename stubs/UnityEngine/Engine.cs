@@ -469,8 +469,6 @@ namespace UnityEngine
 				foreach (object x in (IList)v) l.Add(Remap(x, map));
 				return l;
 			}
-			// A copy's events start without the listeners added at run time (only persistent calls are serialized).
-			if (v is UnityEngine.Events.UnityEventBase) return Activator.CreateInstance(t);
 			return v;
 		}
 	}
