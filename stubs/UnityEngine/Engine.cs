@@ -28,7 +28,7 @@ namespace UnityEngine
 		public static bool AssetMode { get { return assetDepth > 0; } }
 		/// <summary>Objects created inside the scope are assets (prefabs): they are not in a scene and get no messages.</summary>
 		public static IDisposable AssetScope() { assetDepth++; return new Scope(() => assetDepth--); }
-		private sealed class Scope : IDisposable { private Action a; public Scope(Action a) { this.a = a; } public void Dispose() { a?.Invoke(); a = null; } }
+		private sealed class Scope : IDisposable { private Action onDispose; public Scope(Action onDispose) { this.onDispose = onDispose; } public void Dispose() { onDispose?.Invoke(); onDispose = null; } }
 
 		/// <summary>Removes every object and all timers: a fresh engine (tests call it between runs).</summary>
 		public static void Reset()
