@@ -85,7 +85,7 @@ namespace UnityEngine
 		{
 			this.name = name;
 			isAsset = Engine.AssetMode;
-			sceneValue = isAsset ? default(SceneManagement.Scene) : SceneManager_Active();
+			sceneValue = isAsset ? default(SceneManagement.Scene) : SceneManagement.SceneManager.GetActiveScene();
 			components.Add(new RectTransform { owner = this });
 			if (!isAsset) Engine.Register(this);
 		}
@@ -93,7 +93,6 @@ namespace UnityEngine
 		{
 			foreach (Type t in types) if (!typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
 		}
-		private static SceneManagement.Scene SceneManager_Active() { return SceneManagement.SceneManager.GetActiveScene(); }
 
 		public Transform transform { get { return (Transform)components[0]; } }
 		public GameObject gameObject { get { return this; } }
