@@ -95,8 +95,8 @@ namespace UnityEngine.EventSystems
 
 	public class EventSystem : UIBehaviour
 	{
-		private static EventSystem cur;
-		public static EventSystem current { get { if (cur == null) cur = FindObjectOfType<EventSystem>(); return cur; } set { cur = value; } }
+		private static EventSystem currentSystem;
+		public static EventSystem current { get { if (currentSystem == null) currentSystem = FindObjectOfType<EventSystem>(); return currentSystem; } set { currentSystem = value; } }
 		public GameObject currentSelectedGameObject { get; private set; }
 		public void SetSelectedGameObject(GameObject g, BaseEventData e) { currentSelectedGameObject = g; }
 		/// <summary>The UI under the pointer: each active raycast target whose rectangle holds the position, the last drawn first.</summary>
