@@ -434,13 +434,13 @@ namespace UnityEngine.UI
 		/// <summary>The player types: each character goes through onValidateInput, then the edit ends.</summary>
 		public void Type(string typed)
 		{
-			string t = "";
+			string accepted = "";
 			foreach (char c in typed ?? "")
 			{
-				char a = onValidateInput != null ? onValidateInput(t, t.Length, c) : c;
-				if (a != '\0') t += a;
+				char validated = onValidateInput != null ? onValidateInput(accepted, accepted.Length, c) : c;
+				if (validated != '\0') accepted += validated;
 			}
-			text = t;
+			text = accepted;
 			onEndEdit.Invoke(m_Text);
 		}
 		public virtual void OnPointerClick(PointerEventData e) { }
