@@ -11,6 +11,8 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
+using static Games.Tests.Ui;
+
 namespace Games.Tests
 {
 	/// <summary>The screens' objects by name: "parent/child" reaches a child of the object of that name.</summary>
@@ -30,9 +32,6 @@ namespace Games.Tests
 
 	public class MapTests
 	{
-		private static bool Active(string path) { return Ui.Active(path); }
-		private static string TextOf(string path) { return Ui.TextOf(path); }
-
 		/// <summary>The map of the data in these folders, as its response has filled it; the map's session flags cleared.</summary>
 		public static Server StartMap(bool finishedTutorial, params string[] folders)
 		{
