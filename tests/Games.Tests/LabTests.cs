@@ -5,13 +5,12 @@ using PlayerApp;
 using UnityEngine;
 using Xunit;
 
+using static Games.Tests.Ui;
+
 namespace Games.Tests
 {
 	public class LabTests
 	{
-		private static bool Active(string path) { return Ui.Active(path); }
-		private static string TextOf(string path) { return Ui.TextOf(path); }
-
 		private static Server StartLab(params string[] folders)
 		{
 			Server server = TestServer.Start(folders);
