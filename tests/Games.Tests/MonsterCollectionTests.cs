@@ -5,13 +5,12 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
+using static Games.Tests.Ui;
+
 namespace Games.Tests
 {
 	public class MonsterCollectionTests
 	{
-		private static bool Active(string path) { return Ui.Active(path); }
-		private static string TextOf(string path) { return Ui.TextOf(path); }
-
 		private static void StartCollection()
 		{
 			TestServer.Start("Collection");
