@@ -5,13 +5,12 @@ using PlayerApp;
 using UnityEngine;
 using Xunit;
 
+using static Games.Tests.Ui;
+
 namespace Games.Tests
 {
 	public class TutorialTests
 	{
-		private static bool Active(string path) { return Ui.Active(path); }
-		private static string TextOf(string path) { return Ui.TextOf(path); }
-
 		/// <summary>The new user's tutorial up to the king's words after the name and the clothes.</summary>
 		private static void StartNewUserTutorial()
 		{
