@@ -3,13 +3,12 @@ using PlayerApp;
 using UnityEngine;
 using Xunit;
 
+using static Games.Tests.Ui;
+
 namespace Games.Tests
 {
 	public class WorldMapTests
 	{
-		private static bool Active(string path) { return Ui.Active(path); }
-		private static string TextOf(string path) { return Ui.TextOf(path); }
-
 		internal static void StartWorldMap(string selected, params string[] folders)
 		{
 			TestServer.Start(folders);
