@@ -13,19 +13,12 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
+using static Games.Tests.Ui;
+
 namespace Games.Tests
 {
 	public class UserSelectTests
 	{
-		private static GameObject Find(string path)
-		{
-			string[] names = path.Split(new[] { '/' }, 2);
-			GameObject g = Host.Find(names[0]);
-			return names.Length == 1 ? g : g.transform.Find(names[1]).gameObject;
-		}
-		private static bool Active(string path) { return Find(path).activeSelf; }
-		private static string TextOf(string path) { return Find(path).GetComponent<Text>().text; }
-
 		/// <summary>The user select screen once every slot has appeared.</summary>
 		private static Server StartUserSelect()
 		{
