@@ -36,7 +36,7 @@ namespace PlayerApp
 					{
 						case "call": Host.Call(w[1], w.Skip(2).ToArray()); break;
 						case "tap": Host.Tap(w[1]); break;
-						case "drag": Host.Drag(w[1], float.Parse(w[2]), float.Parse(w[3])); break;
+						case "drag": Host.Drag(w[1], w.Skip(2).Select(float.Parse).ToArray()); break;
 						case "type": Host.TypeText(w[1], string.Join(" ", w.Skip(2))); break;
 						case "wait": Engine.Run(float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture)); break;
 						case "tree": Console.Write(Host.Tree()); break;

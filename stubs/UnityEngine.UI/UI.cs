@@ -231,7 +231,13 @@ namespace UnityEngine.EventSystems
 		/// </summary>
 		public static void Drag(GameObject target, Vector2 to, GameObject dropOn = null, int steps = 4)
 		{
-			Vector2 from = PositionOf(target);
+			Drag(target, new[] { to }, dropOn, steps);
+		}
+
+		/// <summary>As Drag to a position, with the finger held down through each point of the path in turn: a stroke that turns corners.</summary>
+		public static void Drag(GameObject target, Vector2[] path, GameObject dropOn = null, int steps = 4)
+		{
+			Vector2 from = PositionOf(target), to = path[path.Length - 1];
 			PointerEventData e = Data(target, from);
 			Finger(ScreenOf(target, from));
 			Input.Press(KeyCode.Mouse0);
@@ -241,10 +247,16 @@ namespace UnityEngine.EventSystems
 			e.pointerDrag = dragged; e.dragging = true;
 			ExecuteEvents.Execute(dragged, e, ExecuteEvents.beginDragHandler);
 			Engine.Step();
+			List<Vector2> points = new List<Vector2>();
 			Vector2 last = from;
-			for (int i = 1; i <= steps; i++)
+			foreach (Vector2 corner in path)
 			{
-				Vector2 p = Vector2.Lerp(from, to, i / (float)steps);
+				for (int i = 1; i <= steps; i++) points.Add(Vector2.Lerp(last, corner, i / (float)steps));
+				last = corner;
+			}
+			last = from;
+			foreach (Vector2 p in points)
+			{
 				e.delta = p - last; e.position = p; last = p;
 				e.pointerCurrentRaycast = new RaycastResult { gameObject = dropOn };
 				Finger(ScreenOf(target, p));

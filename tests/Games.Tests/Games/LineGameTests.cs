@@ -41,27 +41,28 @@ namespace Games.Tests
 		[Fact]
 		public void OneStrokeIsRightWhenTheStrokeRunsThroughEveryCell()
 		{
-			// the finger goes down on the first cell and moves a cell a frame, as the EventSystem gives it
-			Action<string[]> stroke = cells => { Input.Press(KeyCode.Mouse0); foreach (string cell in cells) { Host.Find(cell).GetComponent<Games.OneStroke.OneStrokeButton>().OnPointerEnter(null); Engine.Step(); } Input.Release(KeyCode.Mouse0); Engine.Step(); };
 			Harness.StartGame("onestroke");
 			Engine.Step();
-			// a stroke that skips the middle cell is not drawn
-			Assert.Equal(0, ScoreChange(() => { stroke(new[] { "1-1", "1-3" }); Host.Call("OneStrokeController.OnReleaseAll"); }));
-			Assert.Equal(10, ScoreChange(() => stroke(new[] { "1-1", "1-2", "1-3" })));
+			// a stroke that goes round the middle cell, over the hidden row, is not drawn
+			Assert.Equal(0, ScoreChange(() => { Stroke("1-1", "2-1", "2-3", "1-3"); Host.Call("OneStrokeController.OnReleaseAll"); }));
+			Assert.Equal(10, ScoreChange(() => Stroke("1-1", "1-2", "1-3")));
 		}
 
 		[Fact]
 		public void SuperOneStrokeIsRightWhenTheStrokeRunsThroughEveryCellFromTheBattery()
 		{
 			Harness.StartGame("superonestroke");
-			// the finger goes down on the first cell and moves a cell a frame, as the EventSystem gives it
-			Action<string[]> stroke = cells => { Input.Press(KeyCode.Mouse0); foreach (string c in cells) { Host.Find(c).GetComponent<SuperOneStrokeButton>().OnPointerEnter(null); Engine.Step(); } Input.Release(KeyCode.Mouse0); Engine.Step(); };
-
-			stroke(new[] { "1-2", "1-3", "2-3", "3-3" });
-			stroke(new[] { "1-1", "1-2", "1-3", "2-3" });
+			Stroke("1-2", "1-3", "2-3", "3-3");
+			Stroke("1-1", "1-2", "1-3", "2-3");
 			Host.Call("SuperOneStrokeController.OnReleaseAll");
 			Assert.Equal(0, Harness.Score());
-			Assert.Equal(10, ScoreChange(() => stroke(new[] { "1-1", "1-2", "1-3", "2-3", "3-3" })));
+			Assert.Equal(10, ScoreChange(() => Stroke("1-1", "1-2", "1-3", "2-3", "3-3")));
+		}
+
+		/// <summary>The finger held down from the first cell through the places of the others (Player's drag with a path).</summary>
+		private static void Stroke(params string[] cells)
+		{
+			Host.Drag(cells[0], cells.Skip(1).SelectMany(c => new[] { Host.Find(c).transform.position.x, Host.Find(c).transform.position.y }).ToArray());
 		}
 
 		/// <summary>The line through the points (in order) or joining the marks is right, and not a part of it.</summary>
