@@ -49,8 +49,11 @@ namespace Games.Tests
 		public void BackViewIsRightWhenTheViewFromBehindIsPicked()
 		{
 			// the view from behind is the question's choice -1, the others -2 and -3
-			Harness.StartGame("backview");
+			var game = Harness.StartGame("backview");
+			Transform shown = Get<GameObject>(game, "MainObj").transform;
 			RightThenWrong(right => Host.Call("BackViewController.ToggleAnsButton", Choice("-1", right)));
+			// picked while it was still fading in, the object turned from the front to show its back
+			Assert.Equal(180, Mathf.RoundToInt(shown.eulerAngles.y));
 		}
 
 		[Fact]

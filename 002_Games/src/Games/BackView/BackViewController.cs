@@ -147,7 +147,8 @@ namespace Games.BackView
                 mainObjs[i].transform.localScale = Vector3.one;
             }
 
-            if (animCnt > 0)
+            // Once the player has answered, the flip is skipped so it does not fight Judge's spin.
+            if (animCnt > 0 && !answering)
             {
                 this.coroutines.Add(StartCoroutine(this.FlipAnimation()));
             }
@@ -293,7 +294,7 @@ namespace Games.BackView
 
         public void OnClickSubmitButton()
         {
-            // If a load animation is still running, its coroutines and tween are stopped and the
+            // If the load's flip is still running, its coroutines and tween are stopped and the
             // rotation is reset, so Judge starts from a known angle.
             if (this.MainObj.GetComponent<iTween>() != null)
             {
@@ -309,6 +310,9 @@ namespace Games.BackView
 
         IEnumerator Judge()
         {
+            // An answer given while the clones are still fading in waits until RotateOnLoad has
+            // reset the rotation and shown the object.
+            yield return new WaitUntil(() => MainObj.activeSelf);
             var y = MainObj.transform.eulerAngles.y;
             // The turns add up to -40 + 250 - 30 = 180 degrees, so the object ends up turned half
             // a turn from where it started.
