@@ -201,6 +201,12 @@ namespace Games.Tests
 		{
 			Harness.StartGame("pathgamekaizen");
 			RightThenWrong(right => Fill("piece", "pieceImages", "frame", right));
+			// a piece lifted off its frame and let go over nothing snaps back, and still counts there
+			Vector3 first = Host.Find("frame#1").transform.position, second = Host.Find("frame#2").transform.position;
+			Func<int, string> piece = kind => Nth("piece", t => t.GetComponent<Image>().sprite.name == "pieceImages" + kind);
+			Host.Drag(piece(3), first.x, first.y);
+			Host.Drag(piece(3), 900, 900);
+			Assert.Equal(10, ScoreChange(() => Host.Drag(piece(4), second.x, second.y)));
 		}
 
 		[Fact]

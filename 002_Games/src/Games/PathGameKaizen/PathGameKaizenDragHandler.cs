@@ -55,11 +55,18 @@ namespace Games.PathGameKaizen
             canvasGroup.blocksRaycasts = true;
 
             // The parent still being the start parent or the drag layer means no drop reparented
-            // the piece, so it snaps back to its slot.
+            // the piece, so it snaps back to its slot. A frame it snaps back to holds it again.
             if (transform.parent == startParent || transform.parent == startParent.parent.parent)
             {
                 transform.position = initialPosition;
                 transform.SetParent(startParent);
+                PathGameKaizenFrame frame = startParent.GetComponent<PathGameKaizenFrame>();
+                if (frame)
+                {
+                    frame.SetIsTaken(true);
+                    frame.SetInputPiece(GetComponent<PathGameKaizenPiece>().GetPieceType());
+                    GameObject.FindObjectOfType<PathGameKaizenController>().AddPieceToFrame(frame.frameNumber, GetComponent<PathGameKaizenPiece>().GetPieceType());
+                }
             }
 
             GetComponent<CanvasGroup>().blocksRaycasts = true;
