@@ -486,6 +486,8 @@ namespace Games.ConnectMark
                 {
                     ConnectMarkNodeController node = nodeMatrix[i, j].GetComponent<ConnectMarkNodeController>();
 
+                    // Marks copied onto blank nodes by an earlier judgement are cleared first.
+                    node.markNumber = mainController.currentQuestion.mark[i][j];
                     var numberOfOrigin = node.markNumber;
 
                     var numberOfInactiveNode = 0;
@@ -603,9 +605,9 @@ namespace Games.ConnectMark
                             {
                                 if (linkedNodes[0] == linkedNodes[1])
                                 {
-                                    // This writes markNumber on the node itself, and the value
-                                    // persists after Judgement returns. setMarkNumber is not
-                                    // called, so the sprite is unchanged.
+                                    // This writes markNumber on the node itself, until the next
+                                    // Judgement resets it. setMarkNumber is not called, so the
+                                    // sprite is unchanged.
                                     originNode.markNumber = linkedNodes[0];
                                     countFilled++;
                                 }
