@@ -91,18 +91,6 @@ namespace Games.CombineBlocks
 			{
 				return;
 			}
-			//ドロップされたブロックを動かした場合は、ブロックの下にcanPlaceのフラグを残すように
-			if (!this.transform.parent.Equals(this.originParent))
-			{
-				this.RemoveCanPlaceFlag();
-				foreach (Transform child in this.transform)
-				{
-					if (!child.name.StartsWith(this.block.name))
-					{
-						child.GetComponent<CanvasGroup>().blocksRaycasts = true;
-					}
-				}
-			}
 		}
 
 		//ドラッグ開始時のメソッド
@@ -113,8 +101,18 @@ namespace Games.CombineBlocks
 			{
 				return;
 			}
+			//ドロップされたブロックを動かした場合は、ブロックの下にcanPlaceのフラグを残すように
+			// (only once a drag begins: a tap leaves the piece and its cells as they are)
 			if (!this.transform.parent.Equals(this.originParent))
 			{
+				this.RemoveCanPlaceFlag();
+				foreach (Transform child in this.transform)
+				{
+					if (!child.name.StartsWith(this.block.name))
+					{
+						child.GetComponent<CanvasGroup>().blocksRaycasts = true;
+					}
+				}
 				// Moving the piece back to the tray before the drag keeps the layout coordinates
 				// consistent.
 				this.transform.SetParent(this.originParent, false);
