@@ -8,7 +8,7 @@ namespace Games.GetRich
 	/// This handler sits on the start and goal pieces. It drags them in canvas space, and the start
 	/// piece scores the tiles it touches while moving.
 	/// </summary>
-	public class GetRichPieceController : MonoBehaviour, IDragHandler, IEndDragHandler, IPointerDownHandler
+	public class GetRichPieceController : MonoBehaviour, IDragHandler, IEndDragHandler, IPointerDownHandler, IPointerUpHandler
 	{
 		private GetRichController controller = null;
 		private CanvasGroup canvasGroup;
@@ -79,6 +79,12 @@ namespace Games.GetRich
 					rect.sizeDelta = new Vector2( 40, 40 );
 				}
 			}
+		}
+
+		// A tap with no drag ends no drag, so the release puts the piece back as OnEndDrag does.
+		public void OnPointerUp(PointerEventData e)
+		{
+			OnEndDrag(e);
 		}
 
 		private void OnTriggerEnter2D(Collider2D col)
