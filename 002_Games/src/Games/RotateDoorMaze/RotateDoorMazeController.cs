@@ -200,6 +200,8 @@ namespace Games.RotateDoorMaze
             for (int i = 0; i < (NumMaze * NumMaze); i++)
             {
                 NowMaze[i].GetComponent<RotateDoorMazeTile>().Id = i;
+                // A box of an earlier question no longer stands on the tile.
+                NowMaze[i].name = "tile" + i;
 
                 // Each maze entry is scanned character by character. 'P' places the player, 'G'
                 // places the goal, '口' places a box, and '.' or any other character leaves the
