@@ -106,13 +106,6 @@ namespace Games.CombineBlocks
 			if (!this.transform.parent.Equals(this.originParent))
 			{
 				this.RemoveCanPlaceFlag();
-				foreach (Transform child in this.transform)
-				{
-					if (!child.name.StartsWith(this.block.name))
-					{
-						child.GetComponent<CanvasGroup>().blocksRaycasts = true;
-					}
-				}
 				// Moving the piece back to the tray before the drag keeps the layout coordinates
 				// consistent.
 				this.transform.SetParent(this.originParent, false);

@@ -63,9 +63,10 @@ namespace Games.PathGameKaizen
                 PathGameKaizenFrame frame = startParent.GetComponent<PathGameKaizenFrame>();
                 if (frame)
                 {
+                    int pieceType = GetComponent<PathGameKaizenPiece>().GetPieceType();
                     frame.SetIsTaken(true);
-                    frame.SetInputPiece(GetComponent<PathGameKaizenPiece>().GetPieceType());
-                    GameObject.FindObjectOfType<PathGameKaizenController>().AddPieceToFrame(frame.frameNumber, GetComponent<PathGameKaizenPiece>().GetPieceType());
+                    frame.SetInputPiece(pieceType);
+                    GameObject.FindObjectOfType<PathGameKaizenController>().AddPieceToFrame(frame.frameNumber, pieceType);
                 }
             }
 
